@@ -1,0 +1,16 @@
+namespace Biped
+{
+	/// <summary>
+	/// Menu node for the second coop finish screen.
+	/// </summary>
+	public class CoopModeFinishUINode2 : GameUIBaseNode
+	{
+		public override GameMenuType menuType
+		{
+			get
+			{
+				return GameMenuType.Game_Menu_Gaming_Finish_Coop_Node_2;
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace Biped {
+    /// <summary>
+    /// Category base for action units, adding nothing to CreatureMotionUnit.
+    /// </summary>
+    public class IActionMotionUnit : CreatureMotionUnit {
+        
+    }
+}

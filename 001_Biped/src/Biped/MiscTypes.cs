@@ -1,0 +1,113 @@
+namespace Biped
+{
+    public interface InterpolateAble<T>
+    {
+        T Interpolate(T other, float mix);
+    }
+
+    public interface IProgress
+    {
+        float GetProgress();
+        bool IsFinished();
+        uint GetCreatureID();
+    }
+
+    public interface ISyncable
+    {
+        void SetPercent(float percent);
+        float GetPercent();
+        bool NeedSync();
+        bool NeedRecover();
+        bool HasRecoverAurthur();
+    }
+
+    /// <summary>
+    /// subRenderers is marked NonSerialized, so Unity does not save it with the asset and it has to
+    /// be filled at runtime.
+    /// </summary>
+    [System.Serializable]
+    public struct MaterialSelect
+    {
+        public UnityEngine.Material[] materials;
+        public UnityEngine.MeshRenderer meshRenderer;
+        [System.NonSerialized]
+        public UnityEngine.MeshRenderer[] subRenderers;
+        public int subMaterialIndex;
+        public float startRatio;
+        public float endRatio;
+        public UnityEngine.AnimationCurve alphaMaskCurve;
+    }
+
+    /// <summary>
+    /// MM_IDLE restarts the count at 0, so the last four names alias the first four by value: IDLE
+    /// = ZERO, RIGHT_SUPPORT = LEFT_LIMB (1), LEFT_SUPPORT = RIGHT_LIMB (2), ALL_MOTION = TWO_LIMB
+    /// (3).
+    /// </summary>
+    public enum MotionMode
+    {
+        MM_ZERO = 0,
+        MM_LEFT_LIMB,
+        MM_RIGHT_LIMB,
+        MM_TWO_LIMB,
+        /// <summary>
+        /// Because of these aliases, a switch cannot list both names of a pair, and ToString may
+        /// return either name.
+        /// </summary>
+        MM_IDLE = 0,
+        MM_RIGHT_SUPPORT,
+        MM_LEFT_SUPPORT,
+        MM_ALL_MOTION,
+    }
+
+    /// <summary>
+    /// Values rise from VERYLOW = 0 to VERYHIGH = 4, so comparing values compares priority.
+    /// </summary>
+    public enum PhysicsColliderPriority
+    {
+        VERYLOW,
+        LOW,
+        MEDIUM,
+        HIGH,
+        VERYHIGH,
+    }
+
+    public delegate void PlayDelegate(UnityEngine.GameObject ob, EndReason reason);
+
+    public struct Report
+    {
+        public string tag;
+        public string content;
+        public int uniqueID;
+        public float startTime;
+        public UnityEngine.Coroutine task;
+        public string url;
+        public UnityEngine.Networking.UnityWebRequest www;
+    }
+
+    public struct SaveHistory
+    {
+        public string fileName;
+        public ulong SaveTime;
+    }
+
+    public delegate void SaveLoadDelegate(bool flag, UserSaveData data);
+
+    public struct SenseInfo
+    {
+        public bool validTag;
+        public float dist;
+        public UnityEngine.Vector3 dir;
+        public UnityEngine.Collider collider;
+    }
+
+    [System.Serializable]
+    public struct ShadowConfig
+    {
+        public float shadowDistance;
+        public UnityEngine.ShadowResolution shadowResolution;
+        public int shadowCascades;
+        public ConfigVar shadowDistanceVar;
+        public ConfigVar shadowResolutionVar;
+        public ConfigVar shadowCascadeVar;
+    }
+}

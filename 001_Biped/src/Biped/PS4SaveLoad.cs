@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Biped
+{
+    /// <summary>
+    /// Empty component.
+    /// </summary>
+    public class PS4SaveLoad : MonoBehaviour { }
+}

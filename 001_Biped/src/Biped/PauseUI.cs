@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Biped;
+
+public class PauseUI : MonoBehaviour
+{
+  public void LeaveGame()
+  {
+    SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELeaveGameOp, (object) ELeaveReason.LevelAbort);
+  }
+}

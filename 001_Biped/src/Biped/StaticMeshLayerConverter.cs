@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Biped
+{
+    /// <summary>
+    /// Has no members and does nothing at runtime.
+    /// </summary>
+    public class StaticMeshLayerConverter : MonoBehaviour
+    {
+    }
+}

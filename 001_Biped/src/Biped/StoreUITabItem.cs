@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Biped
+{
+    /// <summary>
+    /// Holds no behavior.
+    /// </summary>
+    public class StoreUITabItem : MonoBehaviour
+    {
+    }
+}

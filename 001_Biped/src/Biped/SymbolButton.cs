@@ -1,0 +1,42 @@
+using System;
+using UnityEngine;
+
+namespace Biped
+{
+    public class SymbolButton : EntityLogicComponent
+    {
+        public override EntityComponentType ComponentType => EntityComponentType.ECT_SymbolButton;
+
+        [NonSerialized]
+        public Rigidbody rig;
+        [NonSerialized]
+        public MeshCollider meshCol;
+        [NonSerialized]
+        public CreatureAttachMaterial attachMat;
+
+        public override void Init(EntityID id, int tickID)
+        {
+            base.Init(id, tickID);
+
+            // Uses the first Rigidbody found in the children. meshCol ends up as the last
+            // non-trigger MeshCollider under it, or null if there is none.
+            rig = GetComponentInChildren<Rigidbody>();
+
+            attachMat = rig.GetComponent<CreatureAttachMaterial>();
+
+            foreach (var i in rig.GetComponentsInChildren<MeshCollider>())
+            {
+                if (!i.isTrigger)
+                {
+                    this.meshCol = i;
+                }
+            }
+        }
+
+
+        public override void Tick(int tickID)
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using UnityEngine;
+
+namespace Biped
+{
+	/// <summary>
+	/// Drives attached platforms from an ISyncable's percent; syncProvider, when set, supplies it
+	/// instead of this object.
+	/// </summary>
+	public class SyncWithPlatform : EntityLogicComponent
+	{
+		public GameObject syncProvider;
+
+		public int rotateTimes = 1;
+
+		public ISyncable spinCounter;
+
+		public MoveablePlatform moveable;
+
+		public RotatablePlatform rotateble;
+
+		public ScalePlatform scaleble;
+
+		private float percent;
+
+		public float lerp = 1f;
+
+		public override EntityComponentType ComponentType => EntityComponentType.ECT_SyncWithPlatform;
+
+		public override void Init(EntityID id, int tickID)
+		{
+			base.Init(id, tickID);
+			if ((bool)rotateble)
+			{
+				// Scales the end angle once at init, so calling Init again would multiply it
+				// again.
+				rotateble.endAngle *= rotateTimes;
+			}
+			spinCounter = ((syncProvider == null) ? GetComponent<ISyncable>() : syncProvider.GetComponent<ISyncable>());
+		}
+
+		public void DoSync()
+		{
+			// lerp 1 jumps straight to the source percent; smaller values ease toward it over
+			// ticks.
+			float num = Mathf.Lerp(percent, spinCounter.GetPercent(), lerp);
+			// Platforms within 0.001 of the target are left alone.
+			if ((bool)moveable && Mathf.Abs(num - moveable.Ratio) > 0.001f)
+			{
+				moveable.DoPercent(num);
+			}
+			if ((bool)rotateble && Mathf.Abs(num - rotateble.Ratio) > 0.001f)
+			{
+				rotateble.DoPercent(num);
+			}
+			if ((bool)scaleble && Mathf.Abs(num - scaleble.Ratio) > 0.001f)
+			{
+				scaleble.DoPercent(num);
+			}
+			percent = num;
+		}
+
+		public override void Tick(int tickID)
+		{
+			if (!base.enabled)
+			{
+				return;
+			}
+			if (spinCounter != null)
+			{
+				if (spinCounter.NeedSync())
+				{
+					DoSync();
+					return;
+				}
+				if (spinCounter.NeedRecover())
+				{
+					if (!spinCounter.HasRecoverAurthur())
+					{
+						if ((bool)moveable)
+						{
+							moveable.UnDo();
+						}
+						if ((bool)rotateble)
+						{
+							rotateble.UnDo();
+						}
+						if ((bool)scaleble)
+						{
+							scaleble.UnDo();
+						}
+						// Dereferences moveable without a check, so this path expects one to be
+						// set; the smaller of the two ratios is written back as the source
+						// percent.
+						float a = moveable.timeLooper.GetRatioTime(tickID);
+						if ((bool)rotateble)
+						{
+							a = Mathf.Min(a, rotateble.timeLooper.GetRatioTime(tickID));
+						}
+						spinCounter.SetPercent(Mathf.Clamp01(a));
+					}
+					else
+					{
+						DoSync();
+					}
+					return;
+				}
+				// Neither syncing nor recovering: halt every platform.
+				if ((bool)moveable)
+				{
+					moveable.Stop();
+				}
+				if ((bool)rotateble)
+				{
+					rotateble.Stop();
+				}
+				if ((bool)scaleble)
+				{
+					scaleble.Stop();
+				}
+			}
+		}
+	}
+}

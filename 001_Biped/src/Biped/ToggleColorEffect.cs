@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Biped
+{
+	/// <summary>
+	/// Component with no members.
+	/// </summary>
+	public class ToggleColorEffect : MonoBehaviour
+	{
+	}
+}

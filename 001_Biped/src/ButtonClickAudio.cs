@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ButtonClickAudio : MonoBehaviour
+{
+	/// <summary>
+	/// Meant to be wired to a button's onClick in the Inspector; it always plays the cancel sound.
+	/// </summary>
+	public void PlayAudio() {
+		Biped.MonoSingleton<Biped.SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Cancel", gameObject);
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Behaviour left empty; it currently does nothing.
+/// </summary>
+public class IconBubbleDialogZone : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

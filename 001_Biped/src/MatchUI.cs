@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+using SimpleES;
+/// <summary>
+/// Component whose EndMatch method can be bound to a UI event.
+/// </summary>
+public class MatchUI : MonoBehaviour
+{
+    public void EndMatch()
+    {
+    }
+}

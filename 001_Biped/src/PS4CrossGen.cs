@@ -1,0 +1,10 @@
+using Biped;
+using MonsterLove.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Holds no members or behaviour.
+/// </summary>
+public class PS4CrossGen : MonoBehaviour
+{
+}

@@ -1,0 +1,11 @@
+using Sony.NP;
+using Sony.NP.Activities;
+using UnityEngine;
+
+/// <summary>
+/// Holds no members or behaviour.
+/// </summary>
+public class PS5Activities : MonoBehaviour
+{
+
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds no members or behaviour.
+/// </summary>
+public class PS5Friends
+{
+    
+}

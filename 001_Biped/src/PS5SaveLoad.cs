@@ -1,0 +1,14 @@
+using Unity.Collections;
+using Biped;
+using Sony.NP;
+using Sony.NP.Core;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine;
+
+/// <summary>
+/// Holds no members or behaviour.
+/// </summary>
+public class PS5SaveLoad : MonoBehaviour
+{
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker only; the constructor takes nothing and stores nothing.
+/// </summary>
+public class ReadOnlyAttribute : PropertyAttribute
+{
+    public ReadOnlyAttribute()
+    {
+
+    }
+}

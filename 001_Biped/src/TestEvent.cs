@@ -1,0 +1,13 @@
+using LevelEditor.Events.Behavior;
+using UnityEngine;
+
+/// <summary>
+/// Receives level editor events and logs their message.
+/// </summary>
+public class TestEvent : MonoBehaviour
+{
+    public void DebugMessage(string message)
+    {
+        Debug.Log(message);
+    }
+}

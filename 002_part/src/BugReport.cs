@@ -1,0 +1,30 @@
+/// <summary>
+/// Static pass-throughs to BugReportPINVOKE; arguments and return values are forwarded unchanged.
+/// </summary>
+public class BugReport
+{
+	public static void CrashTest() 
+	{
+	  BugReportPINVOKE.CrashTest();
+	}
+
+	/// <summary>
+	/// The version is split into ushort major and minor parts plus a uint build.
+	/// </summary>
+	public static void InitBugReport(string strAppName, string strAppCallName, string strRestartPath, string strRestartCmd, ushort wMajorVer, ushort wMinorVer, uint dwBuild, uint lcid) 
+	{
+	  BugReportPINVOKE.InitBugReport(strAppName, strAppCallName, strRestartPath, strRestartCmd, wMajorVer, wMinorVer, dwBuild, lcid);
+	}
+
+	public static bool SetExtRptFilePath(string strAppName, string strExtRptFilePath) 
+	{
+	  bool ret = BugReportPINVOKE.SetExtRptFilePath(strAppName, strExtRptFilePath);
+	  return ret;
+	}
+
+	public static bool SetBugReportPath(string strModulePath) {
+	  bool ret = BugReportPINVOKE.SetBugReportPath(strModulePath);
+	  return ret;
+	}
+ 
+}
