@@ -1,0 +1,144 @@
+// Stands in for the Unity engine: Component, Behaviour, MonoBehaviour, ScriptableObject.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject m_GameObject;
+
+        public Component() { m_GameObject = GameObject.s_Constructing; }
+
+        public GameObject gameObject => m_GameObject;
+        public Transform transform => m_GameObject?.transform;
+
+        public override string name
+        {
+            get { return m_GameObject != null ? m_GameObject.name : base.name; }
+            set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; }
+        }
+
+        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+
+        public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
+
+        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
+        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
+        public Component GetComponent(string type) => m_GameObject.GetComponent(type);
+        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
+        public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
+        public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
+        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
+        public Component GetComponentInChildren(Type t) => m_GameObject.GetComponentInChildren(t, false);
+        public Component GetComponentInChildren(Type t, bool includeInactive) => m_GameObject.GetComponentInChildren(t, includeInactive);
+        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(List<T> results) { m_GameObject.GetComponentsInChildren(false, results); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { m_GameObject.GetComponentsInChildren(includeInactive, result); }
+        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
+
+        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
+        public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName); }
+        public void BroadcastMessage(string methodName, object parameter) { m_GameObject.BroadcastMessage(methodName, parameter); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, options); }
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
+
+        internal override void DestroyNow()
+        {
+            if (m_Destroyed) return;
+            if (this is Transform)
+            {
+                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+                return;
+            }
+            Lifecycle.Destroyed(this);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                Lifecycle.EnabledChanged(this);
+            }
+        }
+
+        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool m_Awoken;
+        internal bool m_Started;
+        internal bool m_EnableCalled;
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (m_GameObject == null || !m_GameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, routine);
+        }
+
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            object r = Messages.Call(this, methodName, value);
+            return r is IEnumerator e ? StartCoroutine(e) : null;
+        }
+
+        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine, null, null); }
+        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, null, routine, null); }
+        public void StopCoroutine(string methodName) { Coroutines.Stop(this, null, null, methodName); }
+        public void StopAllCoroutines() { Coroutines.StopAll(this); }
+
+        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+
+    public class ScriptableObject : Object
+    {
+        internal static readonly List<ScriptableObject> s_All = new List<ScriptableObject>();
+
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Serializer.FillDefaults(so);
+            s_All.Add(so);
+            Messages.Call(so, "Awake", null);
+            Messages.Call(so, "OnEnable", null);
+            return so;
+        }
+
+        internal override void DestroyNow()
+        {
+            if (m_Destroyed) return;
+            Messages.Call(this, "OnDisable", null);
+            Messages.Call(this, "OnDestroy", null);
+            s_All.Remove(this);
+            m_Destroyed = true;
+        }
+    }
+}
