@@ -32,7 +32,7 @@ namespace Biped
             // here.
             if (ret == null)
             {
-                ret = Message.CreateMessage(id);
+                ret = Message.CreateMessage(id, false);
             }
 
             return ret;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Network;
+using Network = Biped;
 using System;
 using System.Collections.Generic;
 using System.Threading;
