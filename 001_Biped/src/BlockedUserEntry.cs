@@ -1,5 +1,4 @@
 using ELDAVEL.SkyBoxes.LevelEditor;
-using Biped.UI;
 using LevelEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;

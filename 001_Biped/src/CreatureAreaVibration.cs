@@ -1,4 +1,5 @@
 using UnityEngine;
+using Biped;
 
 public class CreatureAreaVibration : MonoBehaviour
 {

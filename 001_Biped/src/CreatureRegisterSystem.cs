@@ -1,4 +1,5 @@
 using UnityEngine;
+using Biped;
 
 /// <summary>
 /// Compares and hashes the enum by its integer value.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Biped;
 
 #region AI & Creature
 /// <summary>

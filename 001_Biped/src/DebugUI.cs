@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Biped;
-using Biped.Logic;
 using System.Collections.Generic;
 using System.Text;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Biped;
 
 /// <summary>
 /// Starts its effect and sound when interacted with, or whenever its checker counts a creature, and

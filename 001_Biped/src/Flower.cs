@@ -1,4 +1,5 @@
 using UnityEngine;
+using Biped;
 
 /// <summary>
 /// Flower attached to the first limb touching its material, with collisions against that creature's

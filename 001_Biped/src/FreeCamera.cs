@@ -1,7 +1,6 @@
 using UnityEngine;
 using Cinemachine;
 using Biped;
-using Biped.Logic.CodeControl;
 
 /// <summary>
 /// Mouse-look camera for debugging; it sits beside a CinemachineBrain so the brain can be stood

@@ -64,7 +64,7 @@ public class EventManager : SimpleSingleton<EventManager>
   {
   }
   // normal event
-  public void SendEvent(EEvent ev, System.Object data)
+  public void SendEvent(EEvent ev, System.Object data = null)
   {
     GetEventWrapper(ev).OnEvent(data);
   }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Biped;
 
 /// <summary>
 /// Puts the object back at its starting pose, with motion cleared, whenever it is inside a DEAD

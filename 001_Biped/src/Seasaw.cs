@@ -1,4 +1,5 @@
 using UnityEngine;
+using Biped;
 
 /// <summary>
 /// Rigid body that is turned back toward level with a fixed torque about its forward axis.

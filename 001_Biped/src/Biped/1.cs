@@ -7,8 +7,6 @@ using UnityEngine.Networking;
 
 namespace Biped
 {
-	public delegate void TextureCallBack(string url, int textureIdx);
-
 	/// <summary>
 	/// Indices start at 2 and count up. A failed download stores the negated index, so successes
 	/// are positive and failures are at most -2.

@@ -139,6 +139,7 @@ namespace Biped
             return areaLists[(int) aT];
         }
 
+        public bool SelfControl { get { return true; } }
         public void Resume()
         {
             AOICulling = false;

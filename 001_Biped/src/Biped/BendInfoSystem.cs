@@ -1,4 +1,3 @@
-using Biped.Shaders;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;

@@ -1,4 +1,3 @@
-using Biped.NetState;
 
 namespace Biped
 {

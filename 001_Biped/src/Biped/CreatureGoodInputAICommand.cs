@@ -1,4 +1,3 @@
-using BipedNetwork;
 using UnityEngine;
 
 

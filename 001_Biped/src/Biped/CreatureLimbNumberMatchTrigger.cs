@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using Bolt;
 using DG.Tweening;
 using Newtonsoft.Json;
-using ECS;
 
 namespace Biped
 {
@@ -13,7 +12,7 @@ namespace Biped
     /// The networked status is a single int, the valid limb count; state, status and frame counters
     /// are not captured.
     /// </summary>
-    [StatusComponent(ECS.EntityComponentType.ECT_CreatureLimbMatchTrigger, StatusType.SimpleInt)]
+    [StatusComponent(EntityComponentType.ECT_CreatureLimbMatchTrigger, StatusType.SimpleInt)]
     public class CreatureLimbNumberMatchTrigger : EntityLogicComponent, INetComponent
     {
         public CreatureLimbChecker limbChecker;
@@ -79,7 +78,7 @@ namespace Biped
             set { validLimbCountHistoryProperty.Value = value; }
         }
 
-        public override ECS.EntityComponentType ComponentType => EntityComponentType.ECT_CreatureLimbMatchTrigger;
+        public override EntityComponentType ComponentType => EntityComponentType.ECT_CreatureLimbMatchTrigger;
 
         public void ChangeRequirement(int newNum)
         {

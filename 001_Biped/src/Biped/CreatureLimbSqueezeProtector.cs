@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Bolt;
-using ECS;
 
 namespace Biped
 {
@@ -21,7 +20,7 @@ namespace Biped
         [NonSerialized]
         public TriggerCollector triggerCollector;
 
-        public override ECS.EntityComponentType ComponentType
+        public override EntityComponentType ComponentType
         {
             get { return EntityComponentType.ECT_CreatureLimbSqueezeProtector; }
         }

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Bolt;
-using ECS;
 
 namespace Biped
 {
@@ -10,9 +9,9 @@ namespace Biped
         [NonSerialized]
         public CreatureLimbChecker limbChecker;
 
-        public override ECS.EntityComponentType ComponentType
+        public override EntityComponentType ComponentType
         {
-            get { return ECS.EntityComponentType.ECT_CreatureLimbStunTrigger; }
+            get { return EntityComponentType.ECT_CreatureLimbStunTrigger; }
         }
 
         public override void Init(EntityID id, int tickID)

@@ -1,18 +1,17 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ECS;
 
 namespace Biped
 {
-    [StatusComponent(ECS.EntityComponentType.ECT_CreatureLimbTriggerChecker, StatusType.SimpleInt)]
+    [StatusComponent(EntityComponentType.ECT_CreatureLimbTriggerChecker, StatusType.SimpleInt)]
     public class CreatureLimbTriggerChecker : CreatureLimbChecker
     {
         [NonSerialized]
         public TriggerCollector triggerCollector;
-        public override ECS.EntityComponentType ComponentType
+        public override EntityComponentType ComponentType
         {
-            get { return ECS.EntityComponentType.ECT_CreatureLimbTriggerChecker; }
+            get { return EntityComponentType.ECT_CreatureLimbTriggerChecker; }
         }
 
         /// <summary>

@@ -321,31 +321,31 @@ namespace Biped
         {
 
             //init globalComponent container
-            globalComponents = new GlobalComponent[(int)GlobalComponentType._Count];
+            globalComponents = new GlobalComponent[(int)GlobalComponentType.GCT_COUNT];
 
             //init component sys data
             entities = new SortedDictionary<EntityID, Entity>();
 
             // There is one map per component type, indexed by the enum value cast to int.
-            components = new SortedComponentMap[(int)EntityComponentType._Count];
-            for (int i = 0; i < (int)EntityComponentType._Count; ++i)
+            components = new SortedComponentMap[(int)EntityComponentType.ECT_COUNT];
+            for (int i = 0; i < (int)EntityComponentType.ECT_COUNT; ++i)
             {
                 components[i] = new SortedComponentMap();
             }
 
             //init system sys data
-            entitySystems = new EntitySystem[(int)EntitySystemType._Count];
+            entitySystems = new EntitySystem[(int)EntitySystemType.EST_COUNT];
 
             //init temp data
             freshEntities = new List<Entity>();
-            pendingAddComponents = new SortedDictionary<EntityID, EntityComponent>[(int)EntityComponentType._Count];
-            for (int i = 0; i < (int)EntityComponentType._Count; ++i)
+            pendingAddComponents = new SortedDictionary<EntityID, EntityComponent>[(int)EntityComponentType.ECT_COUNT];
+            for (int i = 0; i < (int)EntityComponentType.ECT_COUNT; ++i)
             {
                 pendingAddComponents[i] = new SortedDictionary<EntityID, EntityComponent>();
             }
 
-            pendingDestroyComponents = new SortedDictionary<EntityID, EntityComponent>[(int)EntityComponentType._Count];
-            for (int i = 0; i < (int)EntityComponentType._Count; ++i)
+            pendingDestroyComponents = new SortedDictionary<EntityID, EntityComponent>[(int)EntityComponentType.ECT_COUNT];
+            for (int i = 0; i < (int)EntityComponentType.ECT_COUNT; ++i)
             {
                 pendingDestroyComponents[i] = new SortedDictionary<EntityID, EntityComponent>();
             }
@@ -356,7 +356,7 @@ namespace Biped
 
             // recentChangeComponents is static, so each Init replaces every entry with an empty
             // RecentChange.
-            for (int i = 0; i < (int)EntityComponentType._Count; ++i)
+            for (int i = 0; i < (int)EntityComponentType.ECT_COUNT; ++i)
             {
                 recentChangeComponents[i] = new RecentChange();
             }
@@ -379,12 +379,12 @@ namespace Biped
             GenEnsureGlobalConfig();
 
 
-            profileSystemName = new string[(int)EntitySystemType._Count];
+            profileSystemName = new string[(int)EntitySystemType.EST_COUNT];
             for (int i = 0; i < profileSystemName.Length; ++i)
             {
                 profileSystemName[i] = ((EntitySystemType)i).ToString();
             }
-            profileComponentName = new string[(int)EntityComponentType._Count];
+            profileComponentName = new string[(int)EntityComponentType.ECT_COUNT];
             for (int i = 0; i < profileComponentName.Length; ++i)
             {
                 profileComponentName[i] = ((EntityComponentType)i).ToString();
@@ -507,7 +507,7 @@ namespace Biped
 
 
             entitySystems[(int)EntitySystemType.EST_SpawnSystem] = new EntitySpawnSystem();
-            entitySystems[(int)EntitySystemType.EST_StaticIDGenSystem] = new IDGeneratorSystem();
+            entitySystems[(int)EntitySystemType.EST_IDGeneratorSystem] = new IDGeneratorSystem();
 
             entitySystems[(int)EntitySystemType.EST_AOISystem] = new AOISystem();
 
@@ -534,7 +534,7 @@ namespace Biped
 
             entitySystems[(int)EntitySystemType.EST_ParticleSystem] = new EntityParticleSystem();
 
-            entitySystems[(int)EntitySystemType.EST_FlyPathManager] = new FlyPathManager();
+            entitySystems[(int)EntitySystemType.EST_FlyPathSystem] = new FlyPathManager();
 
             entitySystems[(int)EntitySystemType.EST_InterpolateBehaviourSystem] = new InterpolateBehaviourSystem();
             entitySystems[(int)EntitySystemType.EST_InterpolateLogicSystem] = new InterpolateLogicSystem();
@@ -645,7 +645,7 @@ namespace Biped
             Logger.Assert(level);
 
             //Reset
-            for (int i = 0; i < (int)EntityComponentType._Count; ++i)
+            for (int i = 0; i < (int)EntityComponentType.ECT_COUNT; ++i)
             {
                 // The per-type maps are replaced, not cleared, so references held from the
                 // previous level keep the old contents.
@@ -1506,7 +1506,7 @@ namespace Biped
         /// <summary>
         /// The array is indexed by component type, and its entries are created in Init.
         /// </summary>
-        public static RecentChange[] recentChangeComponents = new RecentChange[(int)EntityComponentType._Count];
+        public static RecentChange[] recentChangeComponents = new RecentChange[(int)EntityComponentType.ECT_COUNT];
 
         public static EntityComponentType[] behaviourComponentsInitOrder = {
             EntityComponentType.ECT_CreatureUI,
@@ -1533,9 +1533,9 @@ namespace Biped
         /// <summary>
         /// These arrays are indexed by the component-type integer and sized to the enum's _Count.
         /// </summary>
-        public static int[] ComponentNetStatusIdx = new int[(int)EntityComponentType._Count];
+        public static int[] ComponentNetStatusIdx = new int[(int)EntityComponentType.ECT_COUNT];
 
-        public static int[] GComponentNetStatusIdx = new int[(int)GlobalComponentType._Count];
+        public static int[] GComponentNetStatusIdx = new int[(int)GlobalComponentType.GCT_COUNT];
         #endregion
 
         #region SYSTEM
@@ -1662,7 +1662,7 @@ namespace Biped
         {
             entities.Clear();
 
-            for (int i = 0; i < (int)EntityComponentType._Count; ++i)
+            for (int i = 0; i < (int)EntityComponentType.ECT_COUNT; ++i)
             {
                 components[i].Clear();
             }
@@ -1695,7 +1695,7 @@ namespace Biped
         {
             entities.Remove(entityID);
 
-            for (int i = 0; i < (int)EntityComponentType._Count; ++i)
+            for (int i = 0; i < (int)EntityComponentType.ECT_COUNT; ++i)
             {
                 components[i].Remove(entityID);
             }
@@ -1708,7 +1708,7 @@ namespace Biped
         public void ProcessPendingAddComponents(int tickID)
         {
             //1.sys first
-            for (int i = 0; i < (int)EntitySystemType._Count; ++i)
+            for (int i = 0; i < (int)EntitySystemType.EST_COUNT; ++i)
             {
                 // Systems see the pending components before any of them is initialised or enters
                 // the live maps.
@@ -1828,7 +1828,7 @@ namespace Biped
             entities[e.entityID] = e;
             freshEntities.Add(e);
 
-            for (int i = 0; i < (int)EntityComponentType._Count; ++i)
+            for (int i = 0; i < (int)EntityComponentType.ECT_COUNT; ++i)
             {
                 // Every component type is probed, and each component present is queued for the
                 // next PreTick. None is live yet.

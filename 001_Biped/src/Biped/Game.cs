@@ -1,9 +1,4 @@
-using Biped.AI;
-using Biped.Game;
-using Biped.Menu;
 using Biped.Multiplayer.Photon;
-using Biped.NetState;
-using Biped.Utils;
 using DG.Tweening;
 using Newtonsoft.Json;
 using System;
@@ -526,7 +521,7 @@ namespace Biped
             GameMenuManager.GetInstance().SetNodeState(MenuUINodeState.Game_NodeState_Welcome);
         }
 
-        public void EnterFacebookUI(string strName)
+        public void EnterFacebookUI(string strName = "")
         {
             GameMenuManager.GetInstance().RefreshUINode();
             GameMenuManager.GetInstance().SetGameMenuState(GameMenuStateType.Game_MenuState_MainMenu);

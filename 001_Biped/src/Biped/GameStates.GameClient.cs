@@ -5,7 +5,6 @@ using Room = Photon.Realtime.Room;
 using Biped;
 
 using Biped.Multiplayer;
-using Biped.Steam;
 using Steamworks;
 
 namespace Biped

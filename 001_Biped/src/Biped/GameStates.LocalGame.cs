@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Biped;
 
-using Biped.Steam;
 using Steamworks;
 
 namespace Biped

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using BipedTool;
 using Biped;
 using UnityEngine.Serialization;
 using DG.Tweening;

@@ -13,6 +13,12 @@ namespace Biped
             get;
             set;
         }
+
+        // Nothing calls the parsers, so no link format is known: the match is left unhandled.
+        public bool ParsetContent(InlineText text, System.Text.StringBuilder textfiller, System.Text.RegularExpressions.Match data, int matchindex)
+        {
+            return false;
+        }
         #endregion
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BipedGameDefine;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

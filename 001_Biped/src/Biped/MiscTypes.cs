@@ -39,27 +39,6 @@ namespace Biped
     }
 
     /// <summary>
-    /// MM_IDLE restarts the count at 0, so the last four names alias the first four by value: IDLE
-    /// = ZERO, RIGHT_SUPPORT = LEFT_LIMB (1), LEFT_SUPPORT = RIGHT_LIMB (2), ALL_MOTION = TWO_LIMB
-    /// (3).
-    /// </summary>
-    public enum MotionMode
-    {
-        MM_ZERO = 0,
-        MM_LEFT_LIMB,
-        MM_RIGHT_LIMB,
-        MM_TWO_LIMB,
-        /// <summary>
-        /// Because of these aliases, a switch cannot list both names of a pair, and ToString may
-        /// return either name.
-        /// </summary>
-        MM_IDLE = 0,
-        MM_RIGHT_SUPPORT,
-        MM_LEFT_SUPPORT,
-        MM_ALL_MOTION,
-    }
-
-    /// <summary>
     /// Values rise from VERYLOW = 0 to VERYHIGH = 4, so comparing values compares priority.
     /// </summary>
     public enum PhysicsColliderPriority
@@ -91,14 +70,6 @@ namespace Biped
     }
 
     public delegate void SaveLoadDelegate(bool flag, UserSaveData data);
-
-    public struct SenseInfo
-    {
-        public bool validTag;
-        public float dist;
-        public UnityEngine.Vector3 dir;
-        public UnityEngine.Collider collider;
-    }
 
     [System.Serializable]
     public struct ShadowConfig

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Biped;
 using UnityEngine.Networking;
-using Biped.AreaSystem;
 using GAudio;
 using Lorlenix.Runtime.Unity;
 

@@ -100,6 +100,7 @@ namespace Biped
                 body.isKinematic = true;
         }
 
+        public bool SelfControl { get { return true; } }
         public Vector3 GetPos()
         {
             return body.position;

@@ -4,7 +4,6 @@ using openlr.p2sp;
 using UnityEngine;
 using Steamworks;
 using System.Runtime.InteropServices;
-using Biped.Network;
 using Biped.Lobby;
 
 namespace Biped

@@ -1,9 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
-using Biped.AreaSystem;
 using Biped;
 using UnityEngine.Networking;
-using Biped.Synchronize;
 
 namespace Biped
 {

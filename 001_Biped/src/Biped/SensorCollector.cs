@@ -2,7 +2,6 @@ using Unity.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 using GAudio;
-using Biped.AreaSystem;
 using Lorlenix.Runtime.Unity;
 
 namespace Biped

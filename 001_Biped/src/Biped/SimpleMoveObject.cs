@@ -496,6 +496,7 @@ namespace Biped
 				RecordInfo();
 			}
 		}
+		public bool SelfControl { get { return true; } }
 		public void Resume()
 		{
 			AOICulling = false;

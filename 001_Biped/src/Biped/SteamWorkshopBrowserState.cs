@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Biped.UI;
 using Well;
 
 namespace Biped

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Biped.UI;
 using UnityEngine.EventSystems;
-using Game;
 
 namespace Biped
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Biped.Game;
-using Biped.UI;
 using TMPro;
 
 namespace Biped

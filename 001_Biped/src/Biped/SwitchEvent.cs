@@ -7,7 +7,6 @@ using UnityEngine.Events;
 
 using bs;
 
-using Biped.Gameplay;
 
 namespace Biped
 {

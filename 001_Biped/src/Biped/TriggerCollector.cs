@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Biped.AreaSystem;
 using Biped;
 
 namespace Biped

@@ -1,4 +1,3 @@
-using Biped.Logic;
 
 namespace Biped.GameCmd
 {

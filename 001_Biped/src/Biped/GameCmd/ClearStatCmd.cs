@@ -1,5 +1,3 @@
-using Biped.Logic;
-using Biped.Serializer;
 
 namespace Biped.GameCmd
 {

@@ -1,4 +1,3 @@
-using Biped.Serializer;
 
 namespace Biped.GameCmd
 {

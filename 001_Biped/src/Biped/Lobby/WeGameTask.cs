@@ -1,7 +1,6 @@
 using rail;
 using System.Collections.Generic;
 using Biped.Lobby;
-using Biped.Co;
 
 namespace Biped.Lobby
 {

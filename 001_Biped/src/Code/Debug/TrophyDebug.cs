@@ -1,9 +1,3 @@
-using Code.Gameplay.Shared;
-using Code.Meta.Features.ConfigDatas;
-using Code.Meta.Features.ConfigDatas.Scripts;
-using Code.Meta.Features.Inventory.Scripts.Player;
-using Code.Meta.Features.Rewards.Scripts;
-using Code.Mission;
 using DG.Tweening;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Biped.Co;
 using Biped.Lobby;
 using Biped.PlatformInterface.Steam;
 using Steamworks;

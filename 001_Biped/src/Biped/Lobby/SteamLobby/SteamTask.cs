@@ -1,4 +1,3 @@
-using Biped.Co;
 
 namespace Biped.Lobby.SteamLobby
 {
