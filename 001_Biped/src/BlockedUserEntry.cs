@@ -1,4 +1,3 @@
-using ELDAVEL.SkyBoxes.LevelEditor;
 using LevelEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using ELDAVEL.SkyBoxes.LevelEditor;
 using Biped;
 using LevelEditor;
 using LevelEditor.Events;

@@ -1,4 +1,3 @@
-using ELDAVEL.SkyBoxes.LevelEditor;
 using Biped;
 using Photon.Realtime;
 

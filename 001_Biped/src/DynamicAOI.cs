@@ -1,5 +1,4 @@
 using Biped;
-using Horizon;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Biped;
-using Facebook.Unity;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleES;
 using System.Collections.Generic;
 using Biped;
 using UnityEngine.UI;

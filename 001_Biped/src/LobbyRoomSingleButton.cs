@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleES;
 using Biped;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Biped;
-using SimpleES;
 
 /// <summary>
 /// Shows one lobby slot by polling GameRoomInfo every frame rather than reacting to events.

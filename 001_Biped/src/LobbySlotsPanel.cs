@@ -1,6 +1,5 @@
 using UnityEngine;
 using Biped;
-using SimpleES;
 using UnityEngine.UI;
 
 /// <summary>

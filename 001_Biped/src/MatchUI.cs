@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleES;
 /// <summary>
 /// Component whose EndMatch method can be bound to a UI event.
 /// </summary>

@@ -1,6 +1,4 @@
 using Biped;
-using Horizon;
-using Horizon.SyncCollection;
 using TMPro;
 using UnityEngine;
 

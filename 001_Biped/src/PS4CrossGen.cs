@@ -1,5 +1,4 @@
 using Biped;
-using MonsterLove.Collections;
 using UnityEngine;
 
 /// <summary>

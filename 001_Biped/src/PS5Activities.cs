@@ -1,5 +1,3 @@
-using Sony.NP;
-using Sony.NP.Activities;
 using UnityEngine;
 
 /// <summary>

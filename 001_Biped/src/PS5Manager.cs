@@ -1,12 +1,7 @@
-using Sony.NP;
-using Sony.NP.SessionInvitation;
-using Sony.NP.SessionInvitation.Manager;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Photon.Pun;
 using Biped;
 using Photon.Realtime;
-using Chronos;
 using UnityEngine.UI;
 
 /// <summary>

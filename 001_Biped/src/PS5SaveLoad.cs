@@ -1,7 +1,5 @@
 using Unity.Collections;
 using Biped;
-using Sony.NP;
-using Sony.NP.Core;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine;

@@ -1,16 +1,9 @@
 using System;
 using Unity.Collections;
-using Sony.NP;
-using Sony.NP.Core;
-using Sony.NP.Notifications;
 using Newtonsoft.Json;
 using Photon.Realtime;
 using UnityEngine;
-using Sony.NP.PushNotification;
-using Sony.NP.SessionInvitation;
-using Sony.NP.SessionInvitation.Manager;
 using Biped;
-using Photon.Pun;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using BehaviorDesigner.Runtime;

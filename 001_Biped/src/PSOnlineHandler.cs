@@ -2,19 +2,11 @@ using UnityEngine;
 
 using Unity.Collections;
 
-using Resolve.RTM.Types;
-using Resolve.RTM;
 
-using Resolve.VoiceChat;
-using Resolve.VoiceChat.Types;
 
-using Transceive.GS2;
-using Transceive.GS2.Types;
 
 using BehaviorDesigner.Runtime.Tasks;
 using Biped;
-using Photon.Pun;
-using Slate;
 
 
 /// <summary>

@@ -1,7 +1,4 @@
 using Biped;
-using ELDAVEL.LevelEditor;
-using ELDAVEL.LevelEditor.EventsHandler;
-using ELDAVEL.LevelEditor.ScriptableObjects;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,4 @@
 using Biped;
-using ELDAVEL.SkyBoxes.LevelEditor;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using Biped;
-using SimpleES;
 using System.Collections;
 
 public class UIManager : MonoBehaviour

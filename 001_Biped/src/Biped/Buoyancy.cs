@@ -1,4 +1,3 @@
-using CustomPhysics;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PathologicalGames;
 
 namespace Biped {
 public class CheckMarkBubbleDialog : AnchorBubble

@@ -1,4 +1,3 @@
-using Matchmaking;
 
 namespace Biped
 {

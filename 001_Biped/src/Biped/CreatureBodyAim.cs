@@ -1,4 +1,3 @@
-using CcBase;
 using SRF;
 using UnityEngine;
 using System.Collections.Generic;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using EntitasStreamGenerate;
-using static FXCurveAnimation;
-using AnimationState = PET.AnimationState;
 using Biped;
 
 namespace Biped

@@ -1,4 +1,3 @@
-using AB.Table;
 using UnityEngine;
 
 namespace Biped

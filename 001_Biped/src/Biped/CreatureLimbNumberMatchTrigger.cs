@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using Bolt;
 using DG.Tweening;
 using Newtonsoft.Json;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
 using Rewired;
-using Photon.Pun;
 using Photon.Realtime;
 using ExitGames.Client.Photon;
 using Newtonsoft.Json.Linq;

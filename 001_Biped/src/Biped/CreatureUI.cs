@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.AI;
 using Rewired;
-using Photon.Pun;
 using Photon.Realtime;
 using ExitGames.Client.Photon;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rewired;
-using Photon.Pun;
 using Photon.Realtime;
 using ExitGames.Client.Photon;
 using Newtonsoft.Json.Linq;

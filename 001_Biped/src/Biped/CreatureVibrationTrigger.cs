@@ -1,4 +1,3 @@
-using Horizon;
 using UnityEngine;
 
 namespace Biped

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BH24;
 using UnityEngine.Video;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BH24;
 using DG.Tweening;
 
 namespace Biped {

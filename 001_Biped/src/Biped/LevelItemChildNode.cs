@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using I2.Loc;
-using I2.Loc.SimpleJSON;
 using Rewired;
 using SRDebugger;
 using SRF;

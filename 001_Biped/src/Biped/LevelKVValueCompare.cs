@@ -4,7 +4,6 @@ using Rewired;
 using BehaviorDesigner.Runtime.Tasks;
 using BehaviorDesigner.Runtime;
 using UnityEngine.Timeline;
-using ExcelData;
 
 namespace Biped
 {

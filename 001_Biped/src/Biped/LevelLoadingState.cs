@@ -1,4 +1,3 @@
-using Lean.Pool;
 using dorbero;
 using System;
 using Biped;

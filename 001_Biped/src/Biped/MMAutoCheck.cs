@@ -1,4 +1,3 @@
-using MagicLibV2;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

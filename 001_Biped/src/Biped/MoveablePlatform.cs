@@ -1,8 +1,6 @@
 using UnityEngine;
 using Biped;
 using UnityEngine.Networking;
-using GAudio;
-using Lorlenix.Runtime.Unity;
 
 namespace Biped
 {

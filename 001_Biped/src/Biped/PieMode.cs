@@ -1,5 +1,4 @@
 using DG.Tweening;
-using RootMotion.Dynamics;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Biped;
-using GAudio;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Well.Data.Excel;
-using Well.UI;
 using TMPro;
 using Biped.Util;
 

@@ -1,4 +1,3 @@
-using DOTweenFix;
 using DG.Tweening;
 
 namespace Biped

@@ -1,8 +1,6 @@
 using Unity.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using GAudio;
-using Lorlenix.Runtime.Unity;
 
 namespace Biped
 {

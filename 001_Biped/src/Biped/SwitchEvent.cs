@@ -5,7 +5,6 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 
-using bs;
 
 
 namespace Biped

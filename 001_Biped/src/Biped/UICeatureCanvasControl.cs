@@ -1,4 +1,3 @@
-using BH24;
 using Biped;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Framework.ED;
 using UnityEngine;
 
 namespace Biped

@@ -1,4 +1,3 @@
-using Framework.ED;
 using UnityEngine;
 
 namespace Biped

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MagicLibV2;
 using UnityEngine.SceneManagement;
 
 public enum VirtualSceneType

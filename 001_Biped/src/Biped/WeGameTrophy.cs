@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using rail;
-using MagicLibV2;
 
 namespace Biped
 {

@@ -1,4 +1,3 @@
-using PF;
 using tsf4g_tdr_csharp;
 
 namespace dorbero{

@@ -1,4 +1,3 @@
-using Tordatra.ExcelData;
 
 namespace Biped.GameCmd
 {

@@ -5,8 +5,6 @@ using Rewired;
 using DG.Tweening;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using HighlightingSystem;
-using RapidGUI;
 using SRF.Service;
 using SRF;
 using UnityEngine.SceneManagement;

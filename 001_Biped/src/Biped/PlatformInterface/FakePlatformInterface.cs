@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Util;
 
 namespace Biped.PlatformInterface {
  public class FakePlatformInterface : IPlatformInterface {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DD;
 
 namespace Biped.Multiplayer.Photon
 {
