@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
+using Action = BehaviorDesigner.Runtime.Tasks.Action;
 
 namespace Biped
 {
