@@ -7,6 +7,6 @@ public class ButtonClickAudio : MonoBehaviour
 	/// Meant to be wired to a button's onClick in the Inspector; it always plays the cancel sound.
 	/// </summary>
 	public void PlayAudio() {
-		Biped.MonoSingleton<Biped.SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Cancel", gameObject);
+		MonoSingleton<Biped.SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Cancel", gameObject);
 	}
 }

@@ -11,12 +11,12 @@ public class GamepadDisconnectedView : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-	    m_DescriptionText.font = Biped.SimpleSingleton<Biped.LocalizationManager>.GetInstance().GetLocalizedTMPFont(false);
+	    m_DescriptionText.font = SimpleSingleton<Biped.LocalizationManager>.GetInstance().GetLocalizedTMPFont(false);
         m_DescriptionText.text = GetGamepadDisconnectedDescription();
 	}
 
     private string GetGamepadDisconnectedDescription()
     {
-        return Biped.SimpleSingleton<Biped.LocalizationManager>.GetInstance().GetLocalizedString("disconnected_key");
+        return SimpleSingleton<Biped.LocalizationManager>.GetInstance().GetLocalizedString("disconnected_key");
     }
 }

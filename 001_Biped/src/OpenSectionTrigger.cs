@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Biped;
 
 [MonoHeader("If there is no camera trigger in a level, collision resolution is used\r(This script should be mounted under the Checkpoint Collection node sub-object)")]
 public class OpenSectionTrigger : MonoBehaviour

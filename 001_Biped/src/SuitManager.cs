@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Biped;
 
 /// <summary>
 /// Keeps the two default outfits (keys 1 and 2, one per gender value) and the avatar preview

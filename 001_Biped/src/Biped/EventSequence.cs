@@ -117,7 +117,7 @@ namespace Biped
 			{
 				// Elapsed ticks since Do; with doTick 100 and tickCount 5, the event fires on tick
 				// 105 or later.
-				if (global::Biped.TimeCounter.TickID - doTick >= doPendingProcessEvents[i].tickCount)
+				if (global::TimeCounter.TickID - doTick >= doPendingProcessEvents[i].tickCount)
 				{
 					eventNeedProcessImmediately.Add(doPendingProcessEvents[i]);
 					clearStack.Push(i);
@@ -126,7 +126,7 @@ namespace Biped
 			int undoClearCount = 0;
 			for (int j = 0; j < undoPendingProcessEvents.Count; j++)
 			{
-				if (global::Biped.TimeCounter.TickID - undoTick >= undoPendingProcessEvents[j].tickCount)
+				if (global::TimeCounter.TickID - undoTick >= undoPendingProcessEvents[j].tickCount)
 				{
 					eventNeedProcessImmediately.Add(undoPendingProcessEvents[j]);
 					// Undo indices are pushed last, so they sit on top of the stack and are popped
@@ -161,7 +161,7 @@ namespace Biped
 			if (gameAuthority && doPendingProcessEvents.Count <= 0 && undoPendingProcessEvents.Count <= 0)
 			{
 				doTag = true;
-				doTick = global::Biped.TimeCounter.TickID;
+				doTick = global::TimeCounter.TickID;
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace Biped
 			if (gameAuthority && doPendingProcessEvents.Count <= 0 && undoPendingProcessEvents.Count <= 0)
 			{
 				undoTag = true;
-				undoTick = global::Biped.TimeCounter.TickID;
+				undoTick = global::TimeCounter.TickID;
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace Biped
 			if (gameAuthority)
 			{
 				stopTag = true;
-				stopTick = global::Biped.TimeCounter.TickID;
+				stopTick = global::TimeCounter.TickID;
 			}
 		}
 
@@ -206,19 +206,19 @@ namespace Biped
 			{
 				remoteDoTick = eventSequenceNetState.doTick;
 				doTag = true;
-				doTick = global::Biped.TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.doTick);
+				doTick = global::TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.doTick);
 			}
 			if (eventSequenceNetState.undoTick != remoteUndoTick)
 			{
 				remoteUndoTick = eventSequenceNetState.undoTick;
 				undoTag = true;
-				undoTick = global::Biped.TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.undoTick);
+				undoTick = global::TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.undoTick);
 			}
 			if (eventSequenceNetState.stopTick != remoteStopTick)
 			{
 				remoteStopTick = eventSequenceNetState.stopTick;
 				stopTag = true;
-				stopTick = global::Biped.TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.stopTick);
+				stopTick = global::TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.stopTick);
 			}
 		}
 
@@ -233,19 +233,19 @@ namespace Biped
 			{
 				remoteDoTick = eventSequenceNetState.doTick;
 				doTag = true;
-				doTick = global::Biped.TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.doTick);
+				doTick = global::TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.doTick);
 			}
 			if (eventSequenceNetState.undoTick != remoteUndoTick)
 			{
 				remoteUndoTick = eventSequenceNetState.undoTick;
 				undoTag = true;
-				undoTick = global::Biped.TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.undoTick);
+				undoTick = global::TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.undoTick);
 			}
 			if (eventSequenceNetState.stopTick != remoteStopTick)
 			{
 				remoteStopTick = eventSequenceNetState.stopTick;
 				stopTag = true;
-				stopTick = global::Biped.TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.stopTick);
+				stopTick = global::TimeCounter.LastTick - (targetRemoteTick - eventSequenceNetState.stopTick);
 			}
 		}
 	}

@@ -29,7 +29,7 @@ namespace Biped
 		public void Explode()
 		{
 			// With delay 1 and TickID 40, exploreFrame becomes 41.
-			exploreFrame = global::Biped.TimeCounter.TickID + delay;
+			exploreFrame = global::TimeCounter.TickID + delay;
 		}
 	}
 }

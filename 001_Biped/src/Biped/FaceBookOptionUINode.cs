@@ -155,7 +155,7 @@ namespace Biped
 		public int GetNetworkIndex()
 		{
 			// A curP2PType of 1 maps to index 0; any other value maps to 1.
-			if (Biped.Multiplayer.Photon.GameNetWorkSystem.curP2PType != 1)
+			if (GameNetWorkSystem.curP2PType != 1)
 			{
 				return 1;
 			}

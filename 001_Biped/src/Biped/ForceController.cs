@@ -209,7 +209,7 @@ namespace Biped
 				{
 					zone = contactZoneList[num2];
 					// The switch tick is only updated when the zone actually changes.
-					zoneSwitchTick = global::Biped.TimeCounter.TickID;
+					zoneSwitchTick = global::TimeCounter.TickID;
 				}
 			}
 			else if (!contactZoneList.Contains(zone))

@@ -114,7 +114,7 @@ namespace Biped
 			}
 			// With interval 4, a controller senses on one tick in four. On the other ticks force
 			// keeps its last value.
-			if (fC.optimizationTag && (eC + global::Biped.TimeCounter.TickID) % fC.optimizationSenseInterval != 0)
+			if (fC.optimizationTag && (eC + global::TimeCounter.TickID) % fC.optimizationSenseInterval != 0)
 			{
 				return;
 			}
@@ -216,7 +216,7 @@ namespace Biped
 						if (fC.zone != fC.contactZoneList[num3])
 						{
 							fC.zone = fC.contactZoneList[num3];
-							fC.zoneSwitchTick = global::Biped.TimeCounter.TickID;
+							fC.zoneSwitchTick = global::TimeCounter.TickID;
 						}
 					}
 					else if (!fC.contactZoneList.Contains(fC.zone))
