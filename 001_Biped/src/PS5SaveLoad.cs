@@ -1,4 +1,3 @@
-using Unity.Collections;
 using Biped;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System;
-using Unity.Collections;
 using Newtonsoft.Json;
 using Photon.Realtime;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DG.Tweening;
 using PelbeRa.Decals;
-using PelbeRa.ExtensionMethods;
 
 namespace Biped
 {

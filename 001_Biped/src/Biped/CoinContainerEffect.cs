@@ -1,7 +1,6 @@
 using System;
 using ExitGames.Client.Photon;
 using Newtonsoft.Json.Linq;
-using Rewired.Demos;
 using UnityEngine;
 
 namespace Biped

@@ -1,4 +1,3 @@
-using PelbeRa.MeshDeformation;
 using UnityEngine;
 
 namespace Biped;

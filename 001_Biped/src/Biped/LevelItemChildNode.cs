@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using Rewired;
-using SRDebugger;
 using SRF;
 using SRF.Components;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using PelbeRa.Decals;
-using PelbeRa.Tools;
 using System;
 using System.Collections.Generic;
 using TMPro;

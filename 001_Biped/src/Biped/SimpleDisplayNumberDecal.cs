@@ -1,5 +1,4 @@
 using System;
-using AK.Wwise;
 using SRF;
 using UnityEngine;
 using UnityEngine.UI;
