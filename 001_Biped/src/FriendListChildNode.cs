@@ -8,7 +8,6 @@ using UnityEngine.SocialPlatforms;
 using System;
 using System.Linq;
 using System.Diagnostics;
-using Biped.PlatformServices;
 
 /// <summary>
 /// Menu node that lists friends, moves a highlight with up/down and, on submit, creates a

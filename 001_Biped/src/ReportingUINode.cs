@@ -1,6 +1,5 @@
 using Biped;
 using Biped.Multiplayer.Photon;
-using Biped.PlatformServices;
 using Photon.Realtime;
 using System;
 using System.Collections;

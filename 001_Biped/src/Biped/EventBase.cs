@@ -1,5 +1,4 @@
 using System;
-using GameLobby;
 
 namespace Biped
 {
