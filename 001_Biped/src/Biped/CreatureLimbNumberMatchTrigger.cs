@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using Bolt;
 using DG.Tweening;
 using Newtonsoft.Json;
-using ECS;
 
 namespace Biped
 {
@@ -13,7 +11,7 @@ namespace Biped
     /// The networked status is a single int, the valid limb count; state, status and frame counters
     /// are not captured.
     /// </summary>
-    [StatusComponent(ECS.EntityComponentType.ECT_CreatureLimbMatchTrigger, StatusType.SimpleInt)]
+    [StatusComponent(EntityComponentType.ECT_CreatureLimbMatchTrigger, StatusType.SimpleInt)]
     public class CreatureLimbNumberMatchTrigger : EntityLogicComponent, INetComponent
     {
         public CreatureLimbChecker limbChecker;
@@ -79,7 +77,7 @@ namespace Biped
             set { validLimbCountHistoryProperty.Value = value; }
         }
 
-        public override ECS.EntityComponentType ComponentType => EntityComponentType.ECT_CreatureLimbMatchTrigger;
+        public override EntityComponentType ComponentType => EntityComponentType.ECT_CreatureLimbMatchTrigger;
 
         public void ChangeRequirement(int newNum)
         {

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using I2.Loc;
-using I2.Loc.SimpleJSON;
 using Rewired;
-using SRDebugger;
 using SRF;
 using SRF.Components;
 using UnityEngine;
