@@ -61,7 +61,7 @@ public class SuitManager : SimpleSingleton<SuitManager>
 
     public SuitDataTableItem GetSuitInfoByID(int id)
     {
-        SuitDataTable suitTable = ExcelDataManager.GetInstance().GetSuitDataTableReader();
+        SuitDataTableReader suitTable = ExcelDataManager.GetInstance().GetSuitDataTableReader();
         return (suitTable.GetSheetRecord(id));
     }
 

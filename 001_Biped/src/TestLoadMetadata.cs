@@ -11,7 +11,7 @@ public class TestLoadMetadata : MonoBehaviour
         string path = @"C:\Program Files (x86)\Steam\steamapps\workshop\content\1247080\2519893504\DemoLevelV1.txt";
         EditorLevelLoader levelLoader = new EditorLevelLoader();
 
-        LevelDataSaveStruct levelData = levelLoader.LoadMetaData(path);
+        LevelEditor.Core.LE_SaveLoad.LevelMetaData levelData = levelLoader.LoadMetaData(path);
 
         if (levelData.MetaData.ContainsKey("CoopMode"))
         {

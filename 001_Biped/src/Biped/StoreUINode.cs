@@ -112,7 +112,7 @@ namespace Biped
 
 		public void UpdateGold()
 		{
-			ArchiveDataCollect collect = ArchiveManager.data.collectData;
+			UserCollectData collect = ArchiveManager.data.collectData;
 			goldTxt.text = collect.GetItemCollectCount(ItemType.Item_Type_Coin).ToString();
 		}
 
@@ -324,7 +324,7 @@ namespace Biped
 		/// </summary>
 		public void OnConfirmPurchase()
 		{
-			ArchiveDataCollect collect = ArchiveManager.data.collectData;
+			UserCollectData collect = ArchiveManager.data.collectData;
 			collect.ConsumeCollect(ItemType.Item_Type_Coin, itemDataList[selectItemIndex].nPrice);
 			ArchiveManager.GetInstance().UnlockOutfit(itemDataList[selectItemIndex].nSubItemID);
 			SoundManager.GetInstance().PlaySoundEffect("Play_UI_Purchase_Confirm", gameObject);
@@ -369,7 +369,7 @@ namespace Biped
 			}
 			else
 			{
-				ArchiveDataCollect collect = ArchiveManager.data.collectData;
+				UserCollectData collect = ArchiveManager.data.collectData;
 				int iNumOfCurrency = collect.GetItemCollectCount(ItemType.Item_Type_Coin);
 				if (itemDataList[selectItemIndex].nPrice <= iNumOfCurrency)
 				{
@@ -419,7 +419,7 @@ namespace Biped
 			{	
 				int equipedSuitID = SuitManager.GetInstance().GetEquipedSuitID(activeGender);
 				equipedSuitID = (equipedSuitID < 0)? 0:equipedSuitID;
-				Suit equipedSuit = SuitManager.GetInstance().GetDefaultSuit(activeGender);
+				GameObject equipedSuit = SuitManager.GetInstance().GetDefaultSuit(activeGender);
 				GameMenuManager.GetInstance().GetAvatarPreview().Preview(equipedSuit);
 			}
 		}
