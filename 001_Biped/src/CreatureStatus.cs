@@ -165,8 +165,8 @@ public class CreatureStatus : EntityStatus
             {
                 // While either limb is attached to something, the creature counts as supported;
                 // letting go marks the history for a reset.
-                if (creature.attach && ((creature.rightLimb.attach != null && creature.rightLimb.attach.state != CreatureAttach.AttachState.Separate)
-                       || (creature.leftLimb.attach != null && creature.leftLimb.attach.state != CreatureAttach.AttachState.Separate)))
+                if (creature.attach && ((creature.rightLimb.attach != null && creature.rightLimb.attach.state != CreatureLimbAttachState.NONE)
+                       || (creature.leftLimb.attach != null && creature.leftLimb.attach.state != CreatureLimbAttachState.NONE)))
                 {
                     isSupport = true;
                 }
@@ -188,8 +188,8 @@ public class CreatureStatus : EntityStatus
                 {
                     // A new position is recorded only when a foot is off the ground and the core
                     // has moved at least 1 unit from the last recorded point.
-                    if ((!isSupport && creature.leftLimb.groundChecker.contactType == GroundChecker.ContactType.Null)
-                      || creature.rightLimb.groundChecker.contactType == GroundChecker.ContactType.Null)
+                    if ((!isSupport && creature.leftLimb.groundChecker.contactType == GroundCheckerContactType.NONE)
+                      || creature.rightLimb.groundChecker.contactType == GroundCheckerContactType.NONE)
                     {
                         if (Vector3.Distance(positionHistory.Value, creature.core.coreRig.transform.position) >= 1)
                         {

@@ -14,7 +14,7 @@ namespace Biped
         [Header("Basic")]
         public int                     subLv;
         public int                     triggerCreatureCount = 2;
-        public PointType               pointType;
+        public CheckPointType          pointType;
         public CheckPointAreaTriggerMode triggerMode = CheckPointAreaTriggerMode.ALL;
 
         [Header("Player")]

@@ -374,7 +374,7 @@ namespace Biped
                 foreach (var limb in outMat.limbList)
                 {
                     // 接触中
-                    if (limb.motion.state != CreatureLimbMotionState.INVALID)
+                    if (limb.motion.state != CreatureLimbGoodMotionState.INVALID)
                     {
                         // Without the warm-up condition limbs add no stress and are not counted as
                         // pullers.
@@ -400,7 +400,7 @@ namespace Biped
                 foreach (var limb in inMat.limbList)
                 {
                     // 接触中
-                    if (limb.motion.state != CreatureLimbMotionState.INVALID)
+                    if (limb.motion.state != CreatureLimbGoodMotionState.INVALID)
                     {
                         if (startAccumulation)
                         {

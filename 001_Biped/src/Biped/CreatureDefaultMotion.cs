@@ -246,7 +246,7 @@ namespace Biped
             for (int i = 0; i < partList.Count; i++)
             {
                 CreaturePartDefaultMotion part = partList[i];
-                CreaturePassiveColliderList colliderList = part.ragdoll.colliderList;
+                List<Collider> colliderList = part.ragdoll.colliderList;
                 for (int j = 0; j < colliderList.Count; j++)
                 {
                     Collider collider = colliderList[j];
@@ -701,7 +701,7 @@ namespace Biped
                     Quaternion.LookRotation(alignForwardDirection, alignUpDirection *  Mathf.Cos(part.alignAngle * Mathf.Deg2Rad) + -alignRightDirection * Mathf.Sin(part.alignAngle * Mathf.Deg2Rad)) * part.alignLocalRotation;
             }
 
-            CreaturePartSkeleton alignPart = skeleton.localSkeleton.GetPart(body.alignPartId);
+            SkeletonPart alignPart = skeleton.localSkeleton.GetPart(body.alignPartId);
             // The skeleton anchor is moved to the ragdoll part's position before Align, so the
             // target pose hangs from where the anchor really is.
             alignPart.transformInfo.position = ragdoll.localRagdoll.GetPart(body.alignPartId).position;

@@ -374,7 +374,7 @@ namespace Biped
                             // A REACH limb is let go once motion has moved to another active limb
                             // for at least detachReleaseFrame ticks, if the material is
                             // detachable.
-                            if (motionState != li && motionState != (int)CreatureLimbMotionState.INACTIVE && goodMotion.body.stateInactivateFrames[limb.limbIndex] >= limb.attachMaterial.detachReleaseFrame) {
+                            if (motionState != li && motionState != (int)CreatureGoodMotionState.IDLE && goodMotion.body.stateInactivateFrames[limb.limbIndex] >= limb.attachMaterial.detachReleaseFrame) {
                                 if (limb.attachMaterial.detachableTag) {
                                     detachTag = true;
                                 }

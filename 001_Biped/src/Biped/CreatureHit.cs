@@ -159,7 +159,7 @@ namespace Biped
                 if (cLGM.inputStickShiftAccumulation < body.swingHitIntensionStickShiftAccumulationThreshold) continue;
 
                 // 支撑脚不明确
-                if (cLGMother.groundChecker.contactTypeInactiveFrames[(int)CreatureLimbContactPointType.FOOT_A] > 2) continue;
+                if (cLGMother.groundChecker.contactTypeInactiveFrames[(int)GroundCheckerContactType.FOOT] > 2) continue;
 
                 // 身体附着时不能被甩击
                 if (cCGM.coreAttachMat && cCGM.coreAttachMat.limbCount > 0) continue;
@@ -250,7 +250,7 @@ namespace Biped
                 if (bodyStateIndex != 2) continue;
 
                 // 动作幅度过小
-                if (goodMotion.body.stateActivateFrames[(int)CreatureBodyState.SWING_IN_AIR] < body.bumpHitIntensionFrameThresholdMin) continue;
+                if (goodMotion.body.stateActivateFrames[(int)CreatureGoodMotionState.SQUAT] < body.bumpHitIntensionFrameThresholdMin) continue;
 
                 // 身体附着时不能被撞击
                 if (goodMotion.core.coreAttachMat && goodMotion.core.coreAttachMat.limbCount > 0) continue;
@@ -283,7 +283,7 @@ namespace Biped
                         // 计算强度比率
                         float groundRatio = Mathf.Clamp01((speed - body.bumpHitSpeedMin) / (body.bumpHitSpeedMax - body.bumpHitSpeedMin));
                         // Frames in SWING_IN_AIR mapped from 8..16 to 0..1; 12 frames gives 0.5.
-                        float intensionRatio = Mathf.Clamp01((goodMotion.body.stateActivateFrames[(int)CreatureBodyState.SWING_IN_AIR] - body.bumpHitIntensionFrameThresholdMin) / (float)(body.bumpHitIntensionFrameThresholdMax - body.bumpHitIntensionFrameThresholdMin));
+                        float intensionRatio = Mathf.Clamp01((goodMotion.body.stateActivateFrames[(int)CreatureGoodMotionState.SQUAT] - body.bumpHitIntensionFrameThresholdMin) / (float)(body.bumpHitIntensionFrameThresholdMax - body.bumpHitIntensionFrameThresholdMin));
                         float ratio = Mathf.Min(groundRatio, intensionRatio);
 
                         // 创建碰撞信息

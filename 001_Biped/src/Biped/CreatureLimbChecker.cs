@@ -159,7 +159,7 @@ namespace Biped
                             continue;
                         }
                         // A limb counts only while its ground checker reports contact by foot.
-                        if(tmpLimb.groundChecker.contactType != CreatureLimb.ContactType.Foot)
+                        if(tmpLimb.groundChecker.contactType != GroundCheckerContactType.FOOT)
                         {
                             continue;
                         }

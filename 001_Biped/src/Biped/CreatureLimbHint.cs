@@ -247,8 +247,8 @@ namespace Biped
         /// </summary>
         void TickJoint() {
             if (creature.input.inputEnable
-                && creature.leftLimb.singleLeash != null && creature.leftLimb.singleLeash.state == CreatureLimbSingleLeashState.ACTIVE
-                && creature.rightLimb.singleLeash != null && creature.rightLimb.singleLeash.state != CreatureLimbSingleLeashState.ACTIVE
+                && creature.leftLimb.singleLeash != null && creature.leftLimb.singleLeash.state == SimpleSingleLeashState.CONNECT
+                && creature.rightLimb.singleLeash != null && creature.rightLimb.singleLeash.state != SimpleSingleLeashState.CONNECT
                 ) {
 
                 leftHint.Show();
@@ -257,8 +257,8 @@ namespace Biped
             }
 
             if (creature.input.inputEnable
-                && creature.rightLimb.singleLeash != null && creature.rightLimb.singleLeash.state == CreatureLimbSingleLeashState.ACTIVE
-                && creature.leftLimb.singleLeash != null && creature.leftLimb.singleLeash.state != CreatureLimbSingleLeashState.ACTIVE
+                && creature.rightLimb.singleLeash != null && creature.rightLimb.singleLeash.state == SimpleSingleLeashState.CONNECT
+                && creature.leftLimb.singleLeash != null && creature.leftLimb.singleLeash.state != SimpleSingleLeashState.CONNECT
                 ) {
 
                 rightHint.Show();

@@ -60,7 +60,7 @@ namespace Biped
             {
                 // Index 0 is the left limb and 1 is the right. A trail is created only on the
                 // first frame without contact and then follows the foot.
-                if (creature.limbs[i].groundChecker.contactType == CreatureGroundChecker.ContactType.NONE)
+                if (creature.limbs[i].groundChecker.contactType == GroundCheckerContactType.NONE)
                 {
                     // 做TrailFootA出来
                     if (activeTrails[i] == null)

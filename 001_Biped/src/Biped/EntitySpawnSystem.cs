@@ -48,7 +48,7 @@ public class EntitySpawnSystem : EntityLogicSystem
     public void SpawnPlayer(CreatureInfo info, int postionIndex, GameObject prefab)
     {
         // Read before instantiating so it comes from the prefab asset itself.
-        Creature.GenderType gender = prefab.GetComponent<Creature>().playerGender;
+        PlayerGender gender = prefab.GetComponent<Creature>().playerGender;
         GameObject go = GameObject.Instantiate(prefab);
 
         /// instantiate the entity containing the creature-script

@@ -14,6 +14,10 @@ namespace Biped
         WALL,
         CEIL,
         NONE,
-        COUNT
+        COUNT,
+        // Names the foot users give the ground contact.
+        GROUND = LAND,
+        FOOT = LAND,
+        BALANCE = LAND,
     }   
 }

@@ -98,7 +98,7 @@ namespace Biped
             Vector3 pullDir = Vector3.zero;
             // An idle limb keeps its last pull only when touching something and after moving
             // longer than minPullTime; otherwise the pull is cleared to zero.
-            if ((limb.groundChecker.contactType != GroundChecker.ContactType.AIR) && (limb.moveTimerList[0] > this.minPullTime))
+            if ((limb.groundChecker.contactType != GroundCheckerContactType.NONE) && (limb.moveTimerList[0] > this.minPullTime))
             {
                 this.FadeInIdleForce(limb, ref pullForce, ref pullDir);
             }

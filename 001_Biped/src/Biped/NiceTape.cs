@@ -94,7 +94,7 @@ namespace Biped
 			foreach (var attach in attachLimbList)
 			{
 				bool stickAccumulationTagPiece = 
-					attach.state != CreatureLimbGoodAttachState.None &&
+					attach.state != CreatureLimbAttachState.None &&
 					attach.attachForceController.zone &&
 					attach.input.info.StickIsActive &&
 					Vector3.Angle(

@@ -114,7 +114,7 @@ namespace Biped
                 // If the other limb of the standing creature has left the ground, the attempt is
                 // abandoned.
                 var other = limb.creature.leftLimb == limb ? limb.creature.rightLimb : limb.creature.leftLimb;
-                if (other.groundChecker.contactType == GroundChecker.ContactType.NONE)
+                if (other.groundChecker.contactType == GroundCheckerContactType.NONE)
                 {
                     Reset();
                     return;

@@ -42,7 +42,7 @@ namespace Biped
 
             // Fires only on a true to false edge of senseTag while the package is in SENSED,
             // passing the sensed part count.
-            if (!package.senseTag && package.state == SparepartPackageState.SENSED)
+            if (!package.senseTag && package.state == ESparepartPackageState.SENSED)
             {
                 senseEvent.Invoke(package.senseSparepartList.Count);
             }

@@ -1,0 +1,53 @@
+using UnityEngine;
+
+namespace Biped
+{
+    /// <summary>
+    /// Drag and angular drag of a rigidbody.
+    /// </summary>
+    [System.Serializable]
+    public struct DragParam
+    {
+        public float drag;
+        public float angularDrag;
+    }
+
+    /// <summary>
+    /// Rigidbody and PhysicsState settings kept while the rigidbody is destroyed.
+    /// </summary>
+    public struct RigidbodyInfo
+    {
+        public GameObject o;
+        public float mass;
+        public float drag;
+        public float angularDrag;
+        public bool useGravity;
+        public bool isKinematic;
+        public float limitAngVel;
+        public bool systemDrag;
+        public float customDrag;
+        public float customAngDrag;
+        public PhysicsColliderPriority colliderPriority;
+    }
+
+    /// <summary>
+    /// The creature's ragdoll parts; CP_NUM is their count.
+    /// </summary>
+    public enum CreaturePart
+    {
+        CP_CORE,
+        CP_LEFT_LEG,
+        CP_LEFT_FOOT,
+        CP_RIGHT_LEG,
+        CP_RIGHT_FOOT,
+        CP_NUM,
+    }
+
+    /// <summary>
+    /// Bone index of a creature part; CORE is 0.
+    /// </summary>
+    public enum CreatureBone
+    {
+        CORE,
+    }
+}
