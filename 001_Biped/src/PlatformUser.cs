@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Biped.Multiplayer.Photon;
 
 [Serializable]
 public class PlatformUser

@@ -1,3 +1,4 @@
+using Biped.Multiplayer.Photon;
 using System;
 using GameLobby;
 

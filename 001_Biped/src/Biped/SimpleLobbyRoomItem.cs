@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Biped;
 using Biped.Lobby;
+using Biped.Multiplayer.Photon;
 
 namespace Biped
 {

@@ -66,7 +66,7 @@ namespace Biped
 				}
 				SteamMatchmaking.SetLobbyJoinable(Biped.Lobby.SteamLobby.SteamLobby.currentRoom, true);	
 			}
-            NotifyRet(createdT.m_eResult, createdT.m_ulSteamIDLobby, LobbySystem.GetInstance().LocalUID());
+            NotifyRet((CreateResponse)createdT.m_eResult, createdT.m_ulSteamIDLobby, LobbySystem.GetInstance().LocalUID());
         }
 
         /// <summary>

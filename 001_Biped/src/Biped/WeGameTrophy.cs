@@ -5,6 +5,8 @@ using MagicLibV2;
 
 namespace Biped
 {
+    using EventBase = rail.EventBase;
+
     /// <summary>
     /// Bridges game progress to Rail SDK achievements; nothing is unlocked or stored until the
     /// platform reports the player's achievements loaded.

@@ -1,6 +1,7 @@
 using System;
 using ExitGames.Client.Photon;
 using Photon.Realtime;
+using Biped.Multiplayer.Photon;
 
 namespace Biped.Lobby
 {

@@ -16,7 +16,6 @@ using DG.Tweening.Core.Easing;
 using System.Threading.Tasks;
 using Biped.Lobby;
 
-#if WEGAME_LOBBY
 namespace Biped.Lobby
 {
     public class WeGameLobby : ILobby
@@ -901,4 +900,3 @@ namespace Biped.Lobby
 
 }
 
-#endif

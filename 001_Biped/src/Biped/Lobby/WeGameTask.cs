@@ -5,6 +5,8 @@ using Biped.Co;
 
 namespace Biped.Lobby
 {
+    using EventBase = rail.EventBase;
+
     public partial class JoinRoomTask : IWeGameTask
     {
         private IRailRoomHelper roomHelper;
