@@ -335,9 +335,8 @@ namespace Biped.Lobby
                         if (network.ReadData(localPeer, remoteId, rpackBuffer, outPackSize) == rail.RailResult.kSuccess
                             && localPeer.id_ == local_.id_)
                         {
-                            NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0);
+                            NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0, outPackSize);
                             cur.data = decoder_.DeCodeMessage(ref rpackBuffer, (int)outPackSize);
-                            cur.size = outPackSize;
                             ev.Add(cur);
                         }
                     }
@@ -363,9 +362,8 @@ namespace Biped.Lobby
                 if (network.ReadData(localPeer, remoteId, rpackBuffer, outPackSize) == rail.RailResult.kSuccess
                     && localPeer.id_ == local_.id_)
                 {
-                    NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0);
+                    NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0, outPackSize);
                     cur.data = decoder_.DeCodeMessage(ref rpackBuffer, (int)outPackSize);
-                    cur.size = outPackSize;
                     ev.Add(cur);
                 }
 
