@@ -4,6 +4,8 @@ using rail;
 
 namespace Biped
 {
+    using EventBase = rail.EventBase;
+
     /// <summary>
     /// Bridges game progress to Rail SDK achievements; nothing is unlocked or stored until the
     /// platform reports the player's achievements loaded.

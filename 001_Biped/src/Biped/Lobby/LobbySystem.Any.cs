@@ -14,7 +14,6 @@ using DG.Tweening.Core.Easing;
 using System.Threading.Tasks;
 using Biped.Lobby;
 
-#if WEGAME_LOBBY
 namespace Biped.Lobby
 {
     public class WeGameLobby : ILobby
@@ -334,9 +333,8 @@ namespace Biped.Lobby
                         if (network.ReadData(localPeer, remoteId, rpackBuffer, outPackSize) == rail.RailResult.kSuccess
                             && localPeer.id_ == local_.id_)
                         {
-                            NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0);
+                            NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0, outPackSize);
                             cur.data = decoder_.DeCodeMessage(ref rpackBuffer, (int)outPackSize);
-                            cur.size = outPackSize;
                             ev.Add(cur);
                         }
                     }
@@ -362,9 +360,8 @@ namespace Biped.Lobby
                 if (network.ReadData(localPeer, remoteId, rpackBuffer, outPackSize) == rail.RailResult.kSuccess
                     && localPeer.id_ == local_.id_)
                 {
-                    NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0);
+                    NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0, outPackSize);
                     cur.data = decoder_.DeCodeMessage(ref rpackBuffer, (int)outPackSize);
-                    cur.size = outPackSize;
                     ev.Add(cur);
                 }
 
@@ -899,4 +896,3 @@ namespace Biped.Lobby
 
 }
 
-#endif

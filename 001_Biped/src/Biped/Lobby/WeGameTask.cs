@@ -4,6 +4,8 @@ using Biped.Lobby;
 
 namespace Biped.Lobby
 {
+    using EventBase = rail.EventBase;
+
     public partial class JoinRoomTask : IWeGameTask
     {
         private IRailRoomHelper roomHelper;
