@@ -73,7 +73,7 @@ public class DebugUI : MonoSingleton<DebugUI>
 
     private void Start()
     {
-        MonoSingleton<GameCommandUI>.Instance.gameObject.SetActive(false);
+        MonoSingleton<GameCommandUI>.Instance.gameObject.SetActive(showGameCommand);
         MonoSingleton<ScrenLogger>.Instance.gameObject.SetActive(false);
         if (NetWorkDebug.Instance != null)
             NetWorkDebug.Instance.gameObject.SetActive(false);
