@@ -31,10 +31,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -90,25 +86,13 @@ namespace UnityEngine
         internal int m_StartFrame = Time.frameCount;
         bool m_Loaded;
         bool m_IsDone;
-        Action<AsyncOperation> m_Completed;
 
         public bool isDone => m_IsDone;
 
         public float progress => m_IsDone ? 1f : m_Loaded ? 0.9f : 0f;
 
-        public int priority { get; set; }
 
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (m_IsDone) value(this);
-                else m_Completed += value;
-            }
-            remove { m_Completed -= value; }
-        }
 
         // called by the frame loop: loads on a later frame than the request, finishes once activation is allowed
         internal bool Tick()
@@ -118,7 +102,6 @@ namespace UnityEngine
             if (!m_Loaded || !allowSceneActivation) return false;
             m_IsDone = true;
             m_Complete?.Invoke();
-            m_Completed?.Invoke(this);
             return true;
         }
     }
@@ -178,7 +161,6 @@ namespace UnityEngine
         {
             object w = co.m_Wait;
             if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-            if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
             if (phase != Phase.Update) return false;
             if (w is WaitForSeconds) return Time.time >= co.m_ResumeAt && Time.frameCount > co.m_WaitFrame;
             if (w is Coroutine other) return other.m_Done;
@@ -225,7 +207,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
 
@@ -241,14 +222,13 @@ namespace UnityEngine
         internal static void BeginFixedStep()
         {
             s_InFixed = true;
-            fixedTime += fixedDeltaTime;
         }
 
         internal static void EndFixedSteps() { s_InFixed = false; }
 
         internal static void Reset()
         {
-            time = unscaledTime = fixedTime = 0f;
+            time = unscaledTime = 0f;
             s_DeltaTime = s_UnscaledDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;

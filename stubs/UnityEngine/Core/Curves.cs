@@ -28,7 +28,6 @@ namespace UnityEngine
             return s_Names.Count - 1;
         }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Count ? s_Names[layer] : "";
 
         public static int GetMask(params string[] layerNames)
         {

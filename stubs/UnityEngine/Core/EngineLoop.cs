@@ -17,7 +17,8 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit; the host ends its loop when it sees it.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Sends OnApplicationQuit to every live behaviour (the host calls it once when it stops).</summary>
+        /// <summary>Sends OnApplicationQuit to every live behaviour once (RunFrame does it after Application.Quit; the host
+        /// calls it when it stops for another reason).</summary>
         public static void Quit() { EngineLoop.SendQuit(); }
 
         /// <summary>Destroys every object and clears scenes, time, input and pending work (for tests).</summary>
@@ -131,6 +132,7 @@ namespace UnityEngine
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
             s_Context.Pump();
+            if (EngineHost.QuitRequested) SendQuit();
         }
 
         static void RunStarts()
@@ -166,8 +168,12 @@ namespace UnityEngine
             foreach (var d in due) d.obj.DestroyNow();
         }
 
+        static bool s_QuitSent;
+
         internal static void SendQuit()
         {
+            if (s_QuitSent) return;
+            s_QuitSent = true;
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
                 if (!mb.m_Destroyed) Messages.Call(mb, "OnApplicationQuit", null);
         }
@@ -188,6 +194,7 @@ namespace UnityEngine
             Input.Reset();
             SceneManager.Reset();
             EngineHost.QuitRequested = false;
+            s_QuitSent = false;
         }
     }
 
@@ -291,7 +298,7 @@ namespace UnityEngine
             foreach (MethodInfo m in ms)
             {
                 ParameterInfo[] ps = m.GetParameters();
-                if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) { pick = m; break; }
+                if (ps.Length == 1 && value != null && ps[0].ParameterType.IsInstanceOfType(value)) { pick = m; break; }
                 if (ps.Length == 0 && pick == null) pick = m;
             }
             if (pick == null) return null;

@@ -137,13 +137,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-                if (c.GetType().Name == type) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var r = new List<T>();
@@ -156,14 +149,6 @@ namespace UnityEngine
             results.Clear();
             foreach (Component c in m_Components.ToArray())
                 if (c is T t) results.Add(t);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var r = new List<Component>();
-            foreach (Component c in m_Components.ToArray())
-                if (type.IsInstanceOfType(c)) r.Add(c);
-            return r.ToArray();
         }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -218,18 +203,6 @@ namespace UnityEngine
                     if (c is T t) return t;
             }
             return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var r = new List<T>();
-            for (Transform p = m_Transform; p != null; p = p.parent)
-            {
-                if (!includeInactive && !p.gameObject.activeInHierarchy) continue;
-                foreach (Component c in p.gameObject.m_Components)
-                    if (c is T t) r.Add(t);
-            }
-            return r.ToArray();
         }
 
         // this object and its descendants, depth first; inactive ones only when asked
@@ -292,16 +265,6 @@ namespace UnityEngine
             foreach (GameObject go in s_All.ToArray())
                 if (go.activeInHierarchy && go.m_Tag == tag) return go;
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var r = new List<GameObject>();
-            foreach (GameObject go in s_All.ToArray())
-                if (go.activeInHierarchy && go.m_Tag == tag) r.Add(go);
-            return r.ToArray();
         }
 
         internal override void DestroyNow()

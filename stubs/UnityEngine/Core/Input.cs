@@ -137,7 +137,6 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; }
 
         public static Resolution[] resolutions => new[] { new Resolution { width = 1920, height = 1080 } };
 
@@ -145,7 +144,6 @@ namespace UnityEngine
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 

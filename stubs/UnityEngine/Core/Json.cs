@@ -91,7 +91,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
         public string text => System.Text.Encoding.UTF8.GetString(m_Bytes);
-        public byte[] bytes => m_Bytes;
 
         public override string ToString() => text;
     }

@@ -54,14 +54,12 @@ namespace UnityEngine
 
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        public static Object Instantiate(Object original) => ObjectCloner.Clone(original, null, false, null);
-        public static Object Instantiate(Object original, Transform parent) => ObjectCloner.Clone(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => ObjectCloner.Clone(original, parent, instantiateInWorldSpace, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => ObjectCloner.Clone(original, null, false, (position, rotation));
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => ObjectCloner.Clone(original, parent, false, (position, rotation));
+        public static Object Instantiate(Object original) => ObjectCloner.Clone(original, null, null);
+        public static Object Instantiate(Object original, Transform parent) => ObjectCloner.Clone(original, parent, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => ObjectCloner.Clone(original, null, (position, rotation));
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => ObjectCloner.Clone(original, parent, (position, rotation));
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
@@ -92,12 +90,9 @@ namespace UnityEngine
         internal virtual void DestroyNow() { m_Destroyed = true; }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
-
-        public static Object FindObjectOfType(Type type, bool includeInactive)
+        public static Object FindObjectOfType(Type type)
         {
-            Object[] all = FindObjectsOfType(type, includeInactive);
+            Object[] all = FindObjectsOfType(type, false);
             return all.Length > 0 ? all[0] : null;
         }
 

@@ -30,8 +30,6 @@ namespace UnityEngine.SceneManagement
         public string path => m_Data?.m_Path ?? "";
         public int handle => m_Data?.m_Handle ?? 0;
         public bool isLoaded => m_Data != null && m_Data.m_Loaded;
-        public int buildIndex => m_Data == null ? -1 : SceneManager.BuildIndexOf(m_Data.m_Name);
-        public int rootCount => GetRootGameObjects().Length;
 
         public bool IsValid() => m_Data != null;
 
@@ -59,8 +57,6 @@ namespace UnityEngine.SceneManagement
         static int s_NextHandle;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         internal static SceneData ActiveSceneData
         {
@@ -88,13 +84,6 @@ namespace UnityEngine.SceneManagement
             return "Assets/Scenes/" + name + ".unity";
         }
 
-        internal static int BuildIndexOf(string name)
-        {
-            for (int i = 0; i < EngineHost.ScenesInBuild.Count; i++)
-                if (string.Equals(Path.GetFileNameWithoutExtension(EngineHost.ScenesInBuild[i]), name, StringComparison.OrdinalIgnoreCase)) return i;
-            return -1;
-        }
-
         public static int sceneCount => s_Loaded.Count == 0 ? 1 : s_Loaded.Count;
         public static int sceneCountInBuildSettings => EngineHost.ScenesInBuild.Count;
 
@@ -103,9 +92,7 @@ namespace UnityEngine.SceneManagement
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.IsValid() || !scene.isLoaded) return false;
-            SceneData old = ActiveSceneData;
             s_Active = FindData(scene.name);
-            if (old != s_Active) activeSceneChanged?.Invoke(new Scene(old), scene);
             return true;
         }
 
@@ -175,7 +162,6 @@ namespace UnityEngine.SceneManagement
             d.m_Loaded = false;
             s_Loaded.Remove(d);
             if (s_Active == d) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : null;
-            sceneUnloaded?.Invoke(new Scene(d));
         }
 
         internal static void Tick()

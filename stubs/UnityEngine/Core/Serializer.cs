@@ -25,12 +25,16 @@ namespace UnityEngine
 
         static bool IsSerializableClass(Type t)
             => t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
-               && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-               && (!t.IsGenericType || typeof(Events.UnityEventBase).IsAssignableFrom(t));
+               && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
         static bool IsElementType(Type t)
             => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
                || (t.IsValueType && (t.Namespace == "UnityEngine" || t.IsDefined(typeof(SerializableAttribute), false))) || IsSerializableClass(t);
+
+        // a field type the engine writes: a value, an engine object reference, a serializable object, or an array or list of them
+        static bool IsSerializedType(Type t)
+            => IsElementType(t) || (t.IsArray && t.GetArrayRank() == 1 && IsElementType(t.GetElementType()))
+               || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && IsElementType(t.GetGenericArguments()[0]));
 
         /// <summary>Gives null serialized fields the empty values that the engine's deserializer leaves in them.</summary>
         internal static void FillDefaults(object obj) { Fill(obj, 0); }
@@ -65,7 +69,8 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Copies the serialized fields of one object onto another, mapping references to cloned engine objects.</summary>
+        /// <summary>Copies the serialized fields of one object onto another, mapping references to cloned engine objects;
+        /// fields of types the engine does not write keep the clone's own initial values.</summary>
         internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             if (from.GetType().Assembly == typeof(Object).Assembly)
@@ -73,50 +78,48 @@ namespace UnityEngine
                 // an engine component: the engine copies all of its state
                 for (Type t = from.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(ScriptableObject); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.IsInitOnly) f.SetValue(to, CloneValue(f.GetValue(from), f.FieldType, map, 0) ?? f.GetValue(from));
+                        if (!f.IsInitOnly) f.SetValue(to, IsSerializedType(f.FieldType) ? CloneValue(f.GetValue(from), map, 0) : f.GetValue(from));
                 return;
             }
-            foreach (FieldInfo f in Fields(from.GetType()))
-                f.SetValue(to, CloneValue(f.GetValue(from), f.FieldType, map, 0));
+            CopySerialized(from, to, map, 0);
         }
 
-        static object CloneValue(object v, Type declared, Dictionary<Object, Object> map, int depth)
+        static void CopySerialized(object from, object to, Dictionary<Object, Object> map, int depth)
+        {
+            foreach (FieldInfo f in Fields(from.GetType()))
+                if (IsSerializedType(f.FieldType)) f.SetValue(to, CloneValue(f.GetValue(from), map, depth));
+        }
+
+        static object CloneValue(object v, Dictionary<Object, Object> map, int depth)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out Object c) ? c : o;
             Type t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string) return v;
+            if (t.IsPrimitive || t.IsEnum || v is string || (t.IsValueType && t.Namespace == "UnityEngine")) return v;
             if (v is Events.UnityEventBase ev) return ev.CloneEvent();
             if (depth > MaxDepth) return null;
             if (v is Array a)
             {
                 Array r = Array.CreateInstance(t.GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) r.SetValue(CloneValue(a.GetValue(i), t.GetElementType(), map, depth + 1), i);
+                for (int i = 0; i < a.Length; i++) r.SetValue(CloneValue(a.GetValue(i), map, depth + 1), i);
                 return r;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (v is IList list)
             {
                 var r = (IList)Activator.CreateInstance(t);
-                foreach (object e in (IList)v) r.Add(CloneValue(e, t.GetGenericArguments()[0], map, depth + 1));
+                foreach (object e in list) r.Add(CloneValue(e, map, depth + 1));
                 return r;
             }
-            if (t.IsValueType && t.Namespace == "UnityEngine") return v;
-            if (t.IsDefined(typeof(SerializableAttribute), false) && (t.IsValueType || IsSerializableClass(t)))
-            {
-                object r = t.IsValueType ? v : Activator.CreateInstance(t, true);
-                foreach (FieldInfo f in Fields(t))
-                    f.SetValue(r, CloneValue(f.GetValue(v), f.FieldType, map, depth + 1));
-                return r;
-            }
-            // not serialized by the engine: the clone gets the field initializer's value
-            return null;
+            object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
+            CopySerialized(v, copy, map, depth + 1);
+            return copy;
         }
     }
 
     /// <summary>Object.Instantiate: clones a game object hierarchy (or a scriptable object) with its components' serialized fields.</summary>
     static class ObjectCloner
     {
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, (Vector3 pos, Quaternion rot)? place)
+        internal static Object Clone(Object original, Transform parent, (Vector3 pos, Quaternion rot)? place)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
@@ -144,18 +147,7 @@ namespace UnityEngine
                 rt.position = place.Value.pos;
                 rt.rotation = place.Value.rot;
             }
-            else if (parent != null)
-            {
-                if (worldSpace)
-                {
-                    Vector3 pos = src.transform.position;
-                    Quaternion rot = src.transform.rotation;
-                    rt.SetParentRaw(parent);
-                    rt.position = pos;
-                    rt.rotation = rot;
-                }
-                else rt.SetParentRaw(parent);
-            }
+            else if (parent != null) rt.SetParentRaw(parent);
             if (parent == null) root.m_Scene = SceneManagement.SceneManager.ActiveSceneData;
 
             // the clones wake up together, once all fields are in place
