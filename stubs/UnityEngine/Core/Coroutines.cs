@@ -2,6 +2,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -18,6 +20,7 @@ namespace UnityEngine
         internal int m_WaitFrame;
         internal float m_ResumeAt;
         internal bool m_Done;
+        internal Action m_Continuation;
     }
 
     public sealed class WaitForSeconds : YieldInstruction
@@ -87,7 +90,7 @@ namespace UnityEngine
         bool m_Loaded;
         bool m_IsDone;
 
-        public bool isDone => m_IsDone;
+        public virtual bool isDone => m_IsDone;
 
         public float progress => m_IsDone ? 1f : m_Loaded ? 0.9f : 0f;
 
@@ -106,6 +109,30 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Stands in for the awaiter extensions that scripts use to await a yield instruction in an async method.</summary>
+    public static class YieldInstructionAwaitExtensions
+    {
+        public static YieldAwaiter GetAwaiter(this WaitForSeconds instruction) => new YieldAwaiter(instruction);
+    }
+
+    public sealed class YieldAwaiter : INotifyCompletion
+    {
+        readonly object m_Wait;
+
+        internal YieldAwaiter(object wait) { m_Wait = wait; }
+
+        public bool IsCompleted => false;
+
+        public void OnCompleted(Action continuation)
+        {
+            // the continuation goes to the main thread's frame loop, whichever thread awaited
+            if (SynchronizationContext.Current == EngineLoop.Context) Coroutines.Await(m_Wait, continuation);
+            else EngineLoop.Context.Post(_ => Coroutines.Await(m_Wait, continuation), null);
+        }
+
+        public void GetResult() { }
+    }
+
     static class Coroutines
     {
         internal enum Phase { Update, Fixed, EndOfFrame }
@@ -121,8 +148,22 @@ namespace UnityEngine
             return co;
         }
 
+        // an async method awaiting a yield instruction: it goes on in the frame loop once the wait is over
+        internal static void Await(object wait, Action continuation)
+        {
+            var co = new Coroutine { m_Continuation = continuation, m_Wait = wait, m_WaitFrame = Time.frameCount };
+            if (wait is WaitForSeconds w) co.m_ResumeAt = Time.time + w.m_Seconds;
+            s_All.Add(co);
+        }
+
         static void Step(Coroutine co)
         {
+            if (co.m_Continuation != null)
+            {
+                Finish(co);
+                co.m_Continuation();
+                return;
+            }
             while (!co.m_Done)
             {
                 IEnumerator top = co.m_Stack.Peek();

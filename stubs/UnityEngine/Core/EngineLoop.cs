@@ -81,6 +81,7 @@ namespace UnityEngine
         static readonly List<(Object obj, float time)> s_Destroys = new List<(Object, float)>();
         static readonly List<(MonoBehaviour owner, string method, float time)> s_Invokes = new List<(MonoBehaviour, string, float)>();
         static readonly MainThreadContext s_Context = new MainThreadContext();
+        internal static SynchronizationContext Context => s_Context;
         static float s_FixedAccumulator;
 
         internal static void EnsureContext()

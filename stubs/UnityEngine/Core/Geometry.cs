@@ -147,6 +147,12 @@ namespace UnityEngine
         Vector3 m_Normal;
         float m_Distance;
 
+        public Plane(Vector3 inNormal, Vector3 inPoint)
+        {
+            m_Normal = inNormal.normalized;
+            m_Distance = -Vector3.Dot(m_Normal, inPoint);
+        }
+
         public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
 
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
