@@ -50,6 +50,9 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; internal set; }
         public new bool isDone => task.IsCompleted;
         public TaskAwaiter GetAwaiter() { return task.GetAwaiter(); }
+
+        // A coroutine waiting on this operation goes on in the frame after the request has finished.
+        internal bool Poll() { return !(task.IsCompleted && Tick()); }
     }
 
     public static class UnityWebRequestTexture
@@ -102,7 +105,9 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            return new UnityWebRequestAsyncOperation { webRequest = this, task = Task.Run(Send) };
+            var op = new UnityWebRequestAsyncOperation { webRequest = this, task = Task.Run(Send) };
+            ModuleLoop.Add(op.Poll);
+            return op;
         }
 
         private async Task Send()
