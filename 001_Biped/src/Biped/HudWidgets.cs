@@ -1,4 +1,3 @@
-using TMPro;
 using UnityEngine;
 
 namespace Biped
@@ -18,41 +17,6 @@ namespace Biped
         public void Show()
         {
             gameObject.SetActive(true);
-        }
-    }
-
-    /// <summary>
-    /// In-game HUD part that is shown while a challenge runs.
-    /// </summary>
-    public class ChallengeModeUI : MonoBehaviour
-    {
-        public GameObject panel;
-
-        public void StartUI()
-        {
-            if (panel)
-                panel.SetActive(false);
-        }
-
-        public void UpdateMenu()
-        {
-            if (panel)
-                panel.SetActive(ChallengeAreaSystem.currentChallenge != null);
-        }
-    }
-
-    /// <summary>
-    /// Colours a text with its normal colour or its highlight colour.
-    /// </summary>
-    public class SwicthTMProTextToText : MonoBehaviour
-    {
-        public TextMeshProUGUI text;
-        public Color defaultColor = Color.white;
-        public Color highlightColor = Color.white;
-
-        public void SetDefaultColor(bool isDefault)
-        {
-            text.color = isDefault ? defaultColor : highlightColor;
         }
     }
 }

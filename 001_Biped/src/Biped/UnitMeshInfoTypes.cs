@@ -57,13 +57,6 @@ namespace Biped
     }
 
     /// <summary>
-    /// Text that shows sprites inline; its tags are read by the IParser implementations.
-    /// </summary>
-    public class InlineText : UnityEngine.UI.Text
-    {
-    }
-
-    /// <summary>
     /// A group of sprites in a SpriteAsset.
     /// </summary>
     [System.Serializable]

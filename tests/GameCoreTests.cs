@@ -1,0 +1,58 @@
+using System.IO;
+using Biped;
+using Xunit;
+
+public class GameCoreTests
+{
+    static string TempFile()
+    {
+        return Path.Combine(Path.GetTempPath(), "gamecore-" + Path.GetRandomFileName() + ".cfg");
+    }
+
+    [Fact]
+    public void ConfigVarSavedValueIsLoadedBack()
+    {
+        string file = TempFile();
+        new ConfigVar("test.saved", 2.5f, "", ConfigVar.Flags.Save | ConfigVar.Flags.Level);
+        ConfigVar.Save(file);
+        ConfigVar.ClearConfigVar(ConfigVar.Flags.Level);
+        ConfigVar.Load(TempFile());
+        var again = new ConfigVar("test.saved", 1f, "", ConfigVar.Flags.Save | ConfigVar.Flags.Level);
+        Assert.Equal(1f, again.FloatValue);
+
+        ConfigVar.Load(file);
+
+        Assert.Equal(2.5f, again.FloatValue);
+    }
+
+    [Fact]
+    public void ConfigVarSaveNotExistKeepsTheValueInTheFile()
+    {
+        string file = TempFile();
+        File.WriteAllText(file, "test.kept=7\n");
+        var kept = new ConfigVar("test.kept", 3, "", ConfigVar.Flags.Save | ConfigVar.Flags.Level);
+        new ConfigVar("test.added", 4, "", ConfigVar.Flags.Save | ConfigVar.Flags.Level);
+
+        ConfigVar.SaveNotExist(file);
+        ConfigVar.Load(file);
+
+        Assert.Equal(7, kept.IntValue);
+        Assert.Contains("test.added=4", File.ReadAllLines(file));
+    }
+
+    [Fact]
+    public void TimerCallsBackWhenItsTimeIsUp()
+    {
+        var timer = new Timer();
+        timer.Awake();
+        int calls = 0;
+        timer.AddTimer(() => calls++, 0.2f);
+
+        timer.Update();
+        Assert.Equal(0, calls);
+        System.Threading.Thread.Sleep(300);
+        timer.Update();
+
+        Assert.Equal(1, calls);
+    }
+}
