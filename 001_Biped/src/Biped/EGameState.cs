@@ -31,11 +31,12 @@ namespace Biped
     }
 
     /// <summary>
-    /// Another name of the state of waiting in an online lobby.
+    /// Another name of the state outside any room, where a failed join (LobbyConnectState's P2P
+    /// time-out) leaves the game.
     /// </summary>
     public static class CloudVolatileState
     {
-        public const EGameState Lobby = EGameState.LobbyConnect;
+        public const EGameState Lobby = EGameState.Idle;
     }
 
     /// <summary>
