@@ -214,4 +214,25 @@ namespace Biped
         AMT_LEFT_POINT_TO,
         AMT_RIGHT_POINT_TO,
     }
+
+    /// <summary>
+    /// The creature's ragdoll parts; CP_NUM is their count.
+    /// </summary>
+    public enum CreaturePart
+    {
+        CP_CORE,
+        CP_LEFT_LEG,
+        CP_LEFT_FOOT,
+        CP_RIGHT_LEG,
+        CP_RIGHT_FOOT,
+        CP_NUM,
+    }
+
+    /// <summary>
+    /// Bone index of a creature part; CORE is 0.
+    /// </summary>
+    public enum CreatureBone
+    {
+        CORE,
+    }
 }

@@ -29,25 +29,4 @@ namespace Biped
         public float customAngDrag;
         public PhysicsColliderPriority colliderPriority;
     }
-
-    /// <summary>
-    /// The creature's ragdoll parts; CP_NUM is their count.
-    /// </summary>
-    public enum CreaturePart
-    {
-        CP_CORE,
-        CP_LEFT_LEG,
-        CP_LEFT_FOOT,
-        CP_RIGHT_LEG,
-        CP_RIGHT_FOOT,
-        CP_NUM,
-    }
-
-    /// <summary>
-    /// Bone index of a creature part; CORE is 0.
-    /// </summary>
-    public enum CreatureBone
-    {
-        CORE,
-    }
 }
