@@ -158,13 +158,13 @@ namespace Biped
     }
 
     /// <summary>
-    /// Sent as an int in the status net state.
+    /// Sent as an int in the status net state. NONE (no special status) is NORMAL.
     /// </summary>
     public enum CreaturePlayStatus
     {
-        NONE = 0,
-        NORMAL = 1,
-        STUNNED = 2,
+        NORMAL = 0,
+        STUNNED = 1,
+        NONE = NORMAL,
     }
 
     public enum CreatureHitType

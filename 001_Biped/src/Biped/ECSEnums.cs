@@ -262,7 +262,11 @@ namespace Biped
     {
         NORMAL,
         DEAD,
-        COUNT
+        COUNT,
+        // Names other files give the living state.
+        ALIVE = NORMAL,
+        LIVING = NORMAL,
+        NIL = NORMAL,
     }
 
     /// <summary>

@@ -177,7 +177,7 @@ namespace Biped
             }
 
             // Swing voice and its RTPC are driven only for the local player's creature.
-            if (leash.info.creature.playerType != CreatureType.LOCAL_PLAYER)
+            if (!leash.info.creature.IsLocalPlayer)
             {
                 return;
             }
