@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Biped
@@ -239,7 +238,7 @@ namespace Biped
         void SetMaxAngularVelocity(float maxAngularVelocityValue)
         {
             Ragdoll localRagdoll = this.motion.creature.localRagdoll;
-            List<RagdollPart> localRagdollAllParts = localRagdoll.GetAllParts();
+            RagdollPart[] localRagdollAllParts = localRagdoll.GetAllParts();
 
             foreach (RagdollPart part in localRagdollAllParts)
             {

@@ -37,8 +37,17 @@ namespace Biped
         public override void Tick(int tickID)
         {
             float angle = screwRig.transform.localEulerAngles.y;
-            float turn = Mathf.DeltaAngle(lastAngle, angle);
+            float turn = angle - lastAngle;
             lastAngle = angle;
+            // The shorter way round, e.g. from 350 to 10 is a turn of 20.
+            if (turn > 180f)
+            {
+                turn -= 360f;
+            }
+            else if (turn < -180f)
+            {
+                turn += 360f;
+            }
             if (IsInteractive())
             {
                 if (turn != 0f)
