@@ -158,13 +158,13 @@ namespace Biped
     }
 
     /// <summary>
-    /// Sent as an int in the status net state.
+    /// Sent as an int in the status net state. NONE (no special status) is NORMAL.
     /// </summary>
     public enum CreaturePlayStatus
     {
-        NONE = 0,
-        NORMAL = 1,
-        STUNNED = 2,
+        NORMAL = 0,
+        STUNNED = 1,
+        NONE = NORMAL,
     }
 
     public enum CreatureHitType
@@ -213,5 +213,26 @@ namespace Biped
         AMT_STEP_FACE_TO,
         AMT_LEFT_POINT_TO,
         AMT_RIGHT_POINT_TO,
+    }
+
+    /// <summary>
+    /// The creature's ragdoll parts; CP_NUM is their count.
+    /// </summary>
+    public enum CreaturePart
+    {
+        CP_CORE,
+        CP_LEFT_LEG,
+        CP_LEFT_FOOT,
+        CP_RIGHT_LEG,
+        CP_RIGHT_FOOT,
+        CP_NUM,
+    }
+
+    /// <summary>
+    /// Bone index of a creature part; CORE is 0.
+    /// </summary>
+    public enum CreatureBone
+    {
+        CORE,
     }
 }
