@@ -80,6 +80,23 @@ namespace Cinemachine
         public LensSettings m_Lens = LensSettings.Default;
 
         private CameraState state;
+        private LensSettings startLens;
+        private bool started;
+
+        private void Start()
+        {
+            startLens = m_Lens;
+            started = true;
+        }
+
+        // Puts the lens back as it was when the camera started.
+        public void ResetCameraSettings()
+        {
+            if (started)
+            {
+                m_Lens = startLens;
+            }
+        }
 
         public override Transform LookAt
         {
