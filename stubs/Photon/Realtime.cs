@@ -150,6 +150,8 @@ namespace Photon.Realtime
         /// <summary>Sets (a null value removes) the given properties; every client in the room is told.</summary>
         public bool SetCustomProperties(Hashtable propertiesToSet)
         {
+            if (propertiesToSet == null)
+                return false;
             lock (Cloud.gate)
             {
                 Cloud.Merge(data.properties, propertiesToSet);
@@ -244,6 +246,8 @@ namespace Photon.Realtime
         /// <summary>Sets (a null value removes) the given properties; every client in the room is told.</summary>
         public bool SetCustomProperties(Hashtable propertiesToSet)
         {
+            if (propertiesToSet == null)
+                return false;
             lock (Cloud.gate)
             {
                 Cloud.Merge(cloud.properties, propertiesToSet);
