@@ -37,7 +37,7 @@ public class DecalSystem : MonoBehaviour
     void Awake()
     {
         m_Instance = this;
-        decals = new List<Decal>();
+        this.decals = new List<Decal>();
         diffuseDecalBatches = new List<DecalDiffuseBatch>();
         wetDecalBatches = new List<DecalWetBatch>();
         box = MeshUtil.CreateBox(1, 1, 1);

@@ -320,7 +320,7 @@ public class NewLobbyPanelNode : GameUIChildNode
         {
             string title = SimpleSingleton<LocalizationManager>.GetInstance().GetLocalizedString("CantPlayWithThisUser");
 
-            GameMenuManager.GetInstance().Popup(PopupType.Dialog, "", title, new System.Action[] { HideOnlinePanel }, new string[] { "Button_Yes" });
+            GameMenuManager.GetInstance().Popup(PopupType.Dialog, "", title, new System.Action[] { HideOnlinePanel }, new string[] { "Button_Yes" }, new JoystickIcon[1]);
         }
 
         else if (searchResult.ret_ == SearchRet.NoSlot)

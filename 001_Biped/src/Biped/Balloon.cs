@@ -31,7 +31,7 @@ namespace Biped
         /// change rather than every tick. Starts DEAD so the first live state counts as a
         /// transition.
         /// </summary>
-        public HistoryProperty<BalloonState> stateHistoryProperty = new HistoryProperty<BalloonState>(autoFlushFrame: 3, defaultValue: BalloonState.DEAD);
+        public HistoryProperty<BalloonState> stateHistoryProperty = new HistoryProperty<BalloonState>(count: 3, defaultValue: BalloonState.DEAD);
         [System.NonSerialized] public EntityStatus status;
         [System.NonSerialized] public EntityRespawn respawn;
         [System.NonSerialized] public SplineMoveObject splineMove;

@@ -11,7 +11,7 @@ namespace Biped
     {
         [System.NonSerialized] public int detachReleaseFrame = 8;
 
-        public HistoryProperty<BeaconState> stateHistoryProperty = new HistoryProperty<BeaconState>(autoFlushFrame: 3, defaultValue: BeaconState.DEACTIVATE);
+        public HistoryProperty<BeaconState> stateHistoryProperty = new HistoryProperty<BeaconState>(count: 3, defaultValue: BeaconState.DEACTIVATE);
         [System.NonSerialized] public List<SupportPad> padList;
         /// <summary>
         /// Indexed by (int)BeaconState. Two slots cover its two values.

@@ -26,10 +26,10 @@ namespace Biped
         [ReadOnly]
         public int subLevelCompleteIndex = -1;
 
-        public TickTimer welcomeTimer = null;    
-        public TickTimer cinematicTimer = null;
+        public TickTimer welcomeTimer;    
+        public TickTimer cinematicTimer;
         [ReadOnly]
-        public TickTimer countDownTimer = null;
+        public TickTimer countDownTimer;
 
         public override bool Initialize(Level l)
         {

@@ -77,7 +77,7 @@ public class CreatureBodyBehaviour : CreatureBehaviourComponent
 		if (foots.Length <= index || foots[index] == null) return;
 		
 		Transform foot = foots[index];
-		CreatureLimb limbCore = creature.ragdoll.limbs[index];
+		CreatureLimbRagdoll limbCore = creature.ragdoll.limbs[index];
         
 		var corePart = limbCore.footPart.transform;
 

@@ -239,7 +239,7 @@ namespace Biped
         void SetMaxAngularVelocity(float maxAngularVelocityValue)
         {
             Ragdoll localRagdoll = this.motion.creature.localRagdoll;
-            List<RagdollPart> localRagdollAllParts = localRagdoll.GetAllParts();
+            RagdollPart[] localRagdollAllParts = localRagdoll.GetAllParts();
 
             foreach (RagdollPart part in localRagdollAllParts)
             {

@@ -421,7 +421,7 @@ namespace Biped
 			float targetWalkAwakeDistance,
 			float targetStepSleepDistance,
 			float targetStepAwakeDistance,
-			int targetCommandId
+			int targetCommandId = -1
 		) {
 			commandRuntimeId = targetCommandId;
 			commandType = CreatureGoodInputAICommandType.POINTTO;
@@ -534,7 +534,7 @@ namespace Biped
 			int targetLimbSwitchFrame,
 			float targetSleepDistance,
 			float targetAwakeDistance,
-			int targetCommandId
+			int targetCommandId = -1
 		) {
 			commandRuntimeId = targetCommandId;
 			commandType = CreatureGoodInputAICommandType.WALKTO;
@@ -623,8 +623,8 @@ namespace Biped
 			float targetSquatAngle,
 			float targetSleepDistance,
 			float targetAwakeDistance,
-			float targetPredictionTime,
-			int targetCommandId
+			float targetPredictionTime = 0.05f,
+			int targetCommandId = -1
 		) {
 			commandRuntimeId = targetCommandId;
 			commandType = CreatureGoodInputAICommandType.SLIDETO;

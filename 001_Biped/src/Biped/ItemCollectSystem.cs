@@ -47,7 +47,7 @@ namespace Biped
         {
             // A coin taken from the track is pended straight into save data rather than going
             // through an ItemArea.
-            ArchiveManager.data.collectData.PendCollect(ItemType.Item_Type_Coin, 1u);
+            ArchiveManager.data.collectData.PendCollect(ItemType.Item_Type_Coin, 1);
         }
 
         public override EntitySystemType GetEntitySystemType()

@@ -377,7 +377,7 @@ namespace Biped
             HideChildNodeByChildType(ChildMenuType.ChildMenu_Pause_ComfirmPanel);
             HideChildNodeByChildType(ChildMenuType.ChildMenu_Pause_LoadSavePoint);
 
-            uint cliIndex = GameUIDataUtil.GetInstance().GetPausedByPlayerIndex();
+            int cliIndex = GameUIDataUtil.GetInstance().GetPausedByPlayerIndex();
             _confirmType = EConfirmType.NONE;
             lastLoadSavePoint = false;
             inSyncMask.gameObject.SetActive(false);

@@ -167,8 +167,8 @@ namespace Biped
                 // Alpha steps toward 0 each render, so the ring fades over several frames instead
                 // of vanishing at once.
                 float fadedAlpha = Step.CastFloat(ringRenderer.Properties[0].color.a, 0.0f, rhythmEffect.beatRingAlphaFade);
-                Color lerpedColor = Color.Lerp(ringRenderer.Properties[0].color, rhythmEffect.beatNormalColor, rhythmEffect.colorLerp);
-                Color finalColor = new Color(lerpedColor.r, lerpedColor.g, lerpedColor.b, fadedAlpha);
+                Color ringLerpedColor = Color.Lerp(ringRenderer.Properties[0].color, rhythmEffect.beatNormalColor, rhythmEffect.colorLerp);
+                Color finalColor = new Color(ringLerpedColor.r, ringLerpedColor.g, ringLerpedColor.b, fadedAlpha);
                 ringRenderer.SetColor(0, finalColor);
                 ringRenderer.UpdateProperties();
             }

@@ -149,7 +149,7 @@ namespace Biped
 			SwitchEvent onAttachCB = this.OnAttachCB;
 			if (onAttachCB != null)
 			{
-				onAttachCB(1);
+				onAttachCB.Invoke(1);
 			}
 		}
 
@@ -168,7 +168,7 @@ namespace Biped
 			SwitchEvent onDeattachCB = this.OnDeattachCB;
 			if (onDeattachCB != null)
 			{
-				onDeattachCB(1);
+				onDeattachCB.Invoke(1);
 			}
 		}
 

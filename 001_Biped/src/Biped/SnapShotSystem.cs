@@ -79,7 +79,7 @@ namespace Biped
                 snap.prevframe = prevTick;
             } else
             {
-                int cntAll = ECS.Current.iterator;
+                ECS.EntityComponentIterator cntAll = ECS.Current.iterator;
                 for (int j = 0; j < ECS.entityNetStatusComponentList.Length; ++j)
                 {
                     ComponentStateList stateList = snap.allComponentState[j];
@@ -100,7 +100,7 @@ namespace Biped
             // one tick captures against this tick's value.
             prevTick = tickID;
 
-            ComponentStateList statList = snap.globalCompontState;
+            GComponentStateList statList = snap.globalCompontState;
             for (int j = 0; j < ECS.globalNetStatusComponentList.Length; ++j)
             {
                 GlobalComponentType ctype = ECS.globalNetStatusComponentList[j];

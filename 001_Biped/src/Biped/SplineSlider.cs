@@ -216,7 +216,7 @@ namespace Biped
                         }
                         // limbs holds two entries, so 1 - limbIndex selects the other limb of the
                         // same creature.
-                        CreatureLimb anotherLimb = track.attachLimb.attach.limbs[1 - track.attachLimb.limbIndex];
+                        CreatureLimbGoodAttach anotherLimb = track.attachLimb.attach.limbs[1 - track.attachLimb.limbIndex];
                         if(anotherLimb.state == CreatureLimbAttachState.REACH)
                         {
                             foreach(Rigidbody holdRig in anotherLimb.attachRigList)
@@ -326,7 +326,7 @@ namespace Biped
                         {
                             if(!isNextInvisible)
                             {
-                                CreatureLimb anotherLimb = track.attachLimb.attach.limbs[1 - track.attachLimb.limbIndex];
+                                CreatureLimbGoodAttach anotherLimb = track.attachLimb.attach.limbs[1 - track.attachLimb.limbIndex];
                                 if(anotherLimb.state == CreatureLimbAttachState.REACH)
                                 {
                                     int holdMatNum = 0;

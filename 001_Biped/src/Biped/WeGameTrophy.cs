@@ -4,8 +4,6 @@ using rail;
 
 namespace Biped
 {
-    using EventBase = rail.EventBase;
-
     /// <summary>
     /// Bridges game progress to Rail SDK achievements; nothing is unlocked or stored until the
     /// platform reports the player's achievements loaded.
@@ -59,7 +57,7 @@ namespace Biped
             }
         }
 
-        void ONInitCallBack(RAILEventID id, EventBase data)
+        void ONInitCallBack(RAILEventID id, rail.EventBase data)
         {
             // The cast yields null if another event type arrives under this id, and the next line
             // would then throw.
@@ -81,7 +79,7 @@ namespace Biped
             }
         }
 
-        void OnStoreCB(RAILEventID id, EventBase data)
+        void OnStoreCB(RAILEventID id, rail.EventBase data)
         {
             PlayerAchievementStored tmp = data as PlayerAchievementStored;
 
