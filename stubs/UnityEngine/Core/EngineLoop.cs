@@ -194,6 +194,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             SceneManager.Reset();
+            Resources.Reset();
             EngineHost.QuitRequested = false;
             s_QuitSent = false;
         }

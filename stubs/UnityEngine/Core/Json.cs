@@ -25,7 +25,7 @@ namespace UnityEngine
                 foreach (Type t in chain)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
-                            && !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                            && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                             r.Add(f);
                 return r;
             }
@@ -34,6 +34,7 @@ namespace UnityEngine
             {
                 JsonProperty p = base.CreateProperty(member, memberSerialization);
                 p.Readable = p.Writable = true;
+                if (typeof(Object).IsAssignableFrom(p.PropertyType)) p.Converter = s_ObjectRef;
                 return p;
             }
 
@@ -45,6 +46,30 @@ namespace UnityEngine
                 return c;
             }
         }
+
+        // A reference to an engine object is written as its instance id; read back, an object stands for an asset that
+        // is not shipped, so it becomes a blank one of the field's type.
+        sealed class ObjectRef : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Null) return null;
+                reader.Skip();
+                return Resources.Blank(objectType, objectType.Name);
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                writer.WriteStartObject();
+                writer.WritePropertyName("instanceID");
+                writer.WriteValue(value is Object o && o ? o.GetInstanceID() : 0);
+                writer.WriteEndObject();
+            }
+        }
+
+        static readonly ObjectRef s_ObjectRef = new ObjectRef();
 
         static readonly JsonSerializerSettings s_Settings = new JsonSerializerSettings
         {
@@ -151,17 +176,30 @@ namespace UnityEngine
             string file = FindFile(path);
             if (type == typeof(TextAsset) || type == typeof(Object) && file != null)
                 return file == null ? null : new TextAsset(File.ReadAllBytes(file));
-            if (type == typeof(GameObject)) return GameObject.CreateAsset(Path.GetFileName(path));
-            if (typeof(Component).IsAssignableFrom(type)) return GameObject.CreateAsset(Path.GetFileName(path)).AddComponent(type);
-            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            Object o = Blank(type, Path.GetFileName(path));
+            // settings that a resource object holds ship as a JSON file of its serialized fields
+            if (file != null && file.EndsWith(".json") && (o is ScriptableObject || o is MonoBehaviour))
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), o);
+            return o;
+        }
+
+        internal static void Reset() { s_Loaded.Clear(); }
+
+        /// <summary>A blank asset of the asked type (a prefab is an inactive-in-scene asset object).</summary>
+        internal static Object Blank(Type type, string name)
+        {
+            Object o;
+            if (type == typeof(GameObject) || type == typeof(Object)) o = GameObject.CreateAsset(name);
+            else if (typeof(Component).IsAssignableFrom(type)) o = GameObject.CreateAsset(name).AddComponent(type);
+            else if (typeof(ScriptableObject).IsAssignableFrom(type)) o = ScriptableObject.CreateInstance(type);
+            else if (type.IsAbstract) return null;
+            else
             {
-                ScriptableObject so = ScriptableObject.CreateInstance(type);
-                if (file != null && file.EndsWith(".json")) JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
-                return so;
+                ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                o = (Object)(ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type));
             }
-            if (type.IsAbstract) return null;
-            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            return (Object)(ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type));
+            o.name = name;
+            return o;
         }
     }
 }
