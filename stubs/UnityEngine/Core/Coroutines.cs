@@ -2,6 +2,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -18,6 +20,7 @@ namespace UnityEngine
         internal int m_WaitFrame;
         internal float m_ResumeAt;
         internal bool m_Done;
+        internal Action m_Continuation;
     }
 
     public sealed class WaitForSeconds : YieldInstruction
@@ -28,10 +31,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -90,25 +89,13 @@ namespace UnityEngine
         internal int m_StartFrame = Time.frameCount;
         bool m_Loaded;
         bool m_IsDone;
-        Action<AsyncOperation> m_Completed;
 
-        public bool isDone => m_IsDone;
+        public virtual bool isDone => m_IsDone;
 
         public float progress => m_IsDone ? 1f : m_Loaded ? 0.9f : 0f;
 
-        public int priority { get; set; }
 
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (m_IsDone) value(this);
-                else m_Completed += value;
-            }
-            remove { m_Completed -= value; }
-        }
 
         // called by the frame loop: loads on a later frame than the request, finishes once activation is allowed
         internal bool Tick()
@@ -118,9 +105,32 @@ namespace UnityEngine
             if (!m_Loaded || !allowSceneActivation) return false;
             m_IsDone = true;
             m_Complete?.Invoke();
-            m_Completed?.Invoke(this);
             return true;
         }
+    }
+
+    /// <summary>Stands in for the awaiter extensions that scripts use to await a yield instruction in an async method.</summary>
+    public static class YieldInstructionAwaitExtensions
+    {
+        public static YieldAwaiter GetAwaiter(this WaitForSeconds instruction) => new YieldAwaiter(instruction);
+    }
+
+    public sealed class YieldAwaiter : INotifyCompletion
+    {
+        readonly object m_Wait;
+
+        internal YieldAwaiter(object wait) { m_Wait = wait; }
+
+        public bool IsCompleted => false;
+
+        public void OnCompleted(Action continuation)
+        {
+            // the continuation goes to the main thread's frame loop, whichever thread awaited
+            if (SynchronizationContext.Current == EngineLoop.Context) Coroutines.Await(m_Wait, continuation);
+            else EngineLoop.Context.Post(_ => Coroutines.Await(m_Wait, continuation), null);
+        }
+
+        public void GetResult() { }
     }
 
     static class Coroutines
@@ -138,8 +148,22 @@ namespace UnityEngine
             return co;
         }
 
+        // an async method awaiting a yield instruction: it goes on in the frame loop once the wait is over
+        internal static void Await(object wait, Action continuation)
+        {
+            var co = new Coroutine { m_Continuation = continuation, m_Wait = wait, m_WaitFrame = Time.frameCount };
+            if (wait is WaitForSeconds w) co.m_ResumeAt = Time.time + w.m_Seconds;
+            s_All.Add(co);
+        }
+
         static void Step(Coroutine co)
         {
+            if (co.m_Continuation != null)
+            {
+                Finish(co);
+                co.m_Continuation();
+                return;
+            }
             while (!co.m_Done)
             {
                 IEnumerator top = co.m_Stack.Peek();
@@ -178,7 +202,6 @@ namespace UnityEngine
         {
             object w = co.m_Wait;
             if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-            if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
             if (phase != Phase.Update) return false;
             if (w is WaitForSeconds) return Time.time >= co.m_ResumeAt && Time.frameCount > co.m_WaitFrame;
             if (w is Coroutine other) return other.m_Done;
@@ -225,7 +248,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
 
@@ -241,14 +263,13 @@ namespace UnityEngine
         internal static void BeginFixedStep()
         {
             s_InFixed = true;
-            fixedTime += fixedDeltaTime;
         }
 
         internal static void EndFixedSteps() { s_InFixed = false; }
 
         internal static void Reset()
         {
-            time = unscaledTime = fixedTime = 0f;
+            time = unscaledTime = 0f;
             s_DeltaTime = s_UnscaledDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;

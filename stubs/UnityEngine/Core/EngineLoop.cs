@@ -17,7 +17,8 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit; the host ends its loop when it sees it.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Sends OnApplicationQuit to every live behaviour (the host calls it once when it stops).</summary>
+        /// <summary>Sends OnApplicationQuit to every live behaviour once (RunFrame does it after Application.Quit; the host
+        /// calls it when it stops for another reason).</summary>
         public static void Quit() { EngineLoop.SendQuit(); }
 
         /// <summary>Destroys every object and clears scenes, time, input and pending work (for tests).</summary>
@@ -80,6 +81,7 @@ namespace UnityEngine
         static readonly List<(Object obj, float time)> s_Destroys = new List<(Object, float)>();
         static readonly List<(MonoBehaviour owner, string method, float time)> s_Invokes = new List<(MonoBehaviour, string, float)>();
         static readonly MainThreadContext s_Context = new MainThreadContext();
+        internal static SynchronizationContext Context => s_Context;
         static float s_FixedAccumulator;
 
         internal static void EnsureContext()
@@ -131,6 +133,7 @@ namespace UnityEngine
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
             s_Context.Pump();
+            if (EngineHost.QuitRequested) SendQuit();
         }
 
         static void RunStarts()
@@ -166,8 +169,12 @@ namespace UnityEngine
             foreach (var d in due) d.obj.DestroyNow();
         }
 
+        static bool s_QuitSent;
+
         internal static void SendQuit()
         {
+            if (s_QuitSent) return;
+            s_QuitSent = true;
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
                 if (!mb.m_Destroyed) Messages.Call(mb, "OnApplicationQuit", null);
         }
@@ -187,7 +194,9 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             SceneManager.Reset();
+            Resources.Reset();
             EngineHost.QuitRequested = false;
+            s_QuitSent = false;
         }
     }
 
@@ -291,7 +300,7 @@ namespace UnityEngine
             foreach (MethodInfo m in ms)
             {
                 ParameterInfo[] ps = m.GetParameters();
-                if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) { pick = m; break; }
+                if (ps.Length == 1 && value != null && ps[0].ParameterType.IsInstanceOfType(value)) { pick = m; break; }
                 if (ps.Length == 0 && pick == null) pick = m;
             }
             if (pick == null) return null;
