@@ -89,7 +89,6 @@ namespace BehaviorDesigner.Runtime
 
     public class ExternalBehaviorTree : ScriptableObject
     {
-        public List<Task> Tasks = new List<Task>();
     }
 
     public class BehaviorManager : MonoBehaviour

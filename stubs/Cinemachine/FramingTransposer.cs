@@ -1,6 +1,7 @@
 // Stand-in for Cinemachine (Unity), namespace Cinemachine: CinemachineFramingTransposer, the Body stage that
 // the game's group framer derives from, with the settings and helpers it reads; and the position predictor.
-// On its own it keeps the camera m_CameraDistance behind the follow target along the camera's forward.
+// On its own it keeps the camera m_CameraDistance behind the follow target along the camera's forward and
+// feeds the target's position to the predictor.
 using UnityEngine;
 
 namespace Cinemachine
@@ -71,6 +72,7 @@ namespace Cinemachine
             if (IsValid)
             {
                 TrackedPoint = FollowTarget.position;
+                m_Predictor.AddPosition(TrackedPoint, deltaTime);
                 curState.RawPosition = TrackedPoint - curState.RawOrientation * Vector3.forward * m_CameraDistance;
                 m_PreviousCameraPosition = curState.RawPosition;
             }
