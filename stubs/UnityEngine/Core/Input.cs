@@ -164,6 +164,9 @@ namespace UnityEngine
     {
         public static CursorLockMode lockState { get; set; }
         public static bool visible { get; set; } = true;
+
+        // takes the cursor image (a texture) as an engine object, so the core does not depend on the texture module
+        public static void SetCursor(Object texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 
     public enum ShadowResolution
