@@ -48,11 +48,8 @@ namespace UnityEngine.Networking
     {
         internal Task task;
         public UnityWebRequest webRequest { get; internal set; }
-        public new bool isDone => task.IsCompleted;
+        public override bool isDone => task.IsCompleted;
         public TaskAwaiter GetAwaiter() { return task.GetAwaiter(); }
-
-        // A coroutine waiting on this operation goes on in the frame after the request has finished.
-        internal bool Poll() { return !(task.IsCompleted && Tick()); }
     }
 
     public static class UnityWebRequestTexture
@@ -105,9 +102,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this, task = Task.Run(Send) };
-            ModuleLoop.Add(op.Poll);
-            return op;
+            return new UnityWebRequestAsyncOperation { webRequest = this, task = Task.Run(Send) };
         }
 
         private async Task Send()

@@ -399,6 +399,13 @@ namespace UnityEngine
             public MinMaxCurve rateOverDistance { get { return ps.m_RateOverDistance; } set { ps.m_RateOverDistance = value; } }
         }
 
+        public struct ShapeModule
+        {
+            internal ParticleSystem ps;
+            public Vector3 scale { get { return ps.m_ShapeScale; } set { ps.m_ShapeScale = value; } }
+        }
+
+        private Vector3 m_ShapeScale = Vector3.one;
         private MinMaxCurve m_StartSize = 1f, m_StartSpeed = 5f, m_StartLifetime = 5f, m_RateOverTime = 10f, m_RateOverDistance;
         private Color m_StartColor = Color.white;
         private float m_Duration = 5f, m_SimulationSpeed = 1f;
@@ -407,6 +414,7 @@ namespace UnityEngine
 
         public MainModule main => new MainModule { ps = this };
         public EmissionModule emission => new EmissionModule { ps = this };
+        public ShapeModule shape => new ShapeModule { ps = this };
         public bool isPlaying => m_Playing;
         public bool isStopped => !m_Playing;
         // No particles are ever made: a system is alive only while it plays.
