@@ -1,4 +1,3 @@
-using LevelEditor.Events.Behavior;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Rewired;
 using SRF;
-using SRF.Components;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;

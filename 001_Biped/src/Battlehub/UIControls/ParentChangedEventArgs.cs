@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Battlehub.Utils;
 
 namespace Battlehub.UIControls
 {

@@ -5,7 +5,6 @@ using Rewired;
 using DG.Tweening;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using SRF.Service;
 using SRF;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
