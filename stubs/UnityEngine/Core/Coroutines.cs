@@ -243,7 +243,6 @@ namespace UnityEngine
         static bool s_InFixed;
 
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float deltaTime => s_InFixed ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
         public static float timeScale { get; set; } = 1f;
@@ -257,7 +256,6 @@ namespace UnityEngine
             s_UnscaledDeltaTime = dt;
             s_DeltaTime = dt * timeScale;
             time += s_DeltaTime;
-            unscaledTime += dt;
         }
 
         internal static void BeginFixedStep()
@@ -269,7 +267,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = unscaledTime = 0f;
+            time = 0f;
             s_DeltaTime = s_UnscaledDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;

@@ -48,26 +48,12 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         [SerializeField] List<Keyframe> m_Keys = new List<Keyframe>();
-
-        public AnimationCurve() { }
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            m_Keys.AddRange(keys);
-            m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
-        }
 
         public int length => m_Keys.Count;
 

@@ -183,7 +183,6 @@ namespace UnityEngine
 
         public static int GetQualityLevel() => s_Level;
         public static void SetQualityLevel(int index) { s_Level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
         public static int vSyncCount { get; set; } = 1;
         public static ShadowResolution shadowResolution { get; set; } = ShadowResolution.High;
         public static float shadowDistance { get; set; } = 150f;
