@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using UnityEngine.SceneManagement;
@@ -24,12 +25,21 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears scenes, time, input and pending work (for tests).</summary>
         public static void Reset() { EngineLoop.Reset(); }
 
-        public static string DataPath { get; set; } = System.IO.Path.GetFullPath("001_Biped");
-        public static string StreamingAssetsPath { get; set; } = System.IO.Path.GetFullPath("001_Biped/StreamingAssets");
-        public static string PersistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-persistent");
+        // The paths default to the project's folders found above the running program (the host sets its own); the
+        // persistent folder defaults to one of this process's own under the temp folder.
+        public static string DataPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped");
+        public static string StreamingAssetsPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped", "StreamingAssets");
+        public static string PersistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-persistent-" + Environment.ProcessId);
 
         /// <summary>Folder that Resources.Load reads (text assets and JSON settings files).</summary>
-        public static string ResourcesPath { get; set; } = System.IO.Path.GetFullPath("001_Biped/Resources");
+        public static string ResourcesPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped", "Resources");
+
+        static string ProjectRoot()
+        {
+            for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
+                if (Directory.Exists(Path.Combine(dir, "001_Biped"))) return dir;
+            return Directory.GetCurrentDirectory();
+        }
 
         /// <summary>The scene paths of the build settings (e.g. "Assets/Scenes/Level1.unity"), in build order.</summary>
         public static List<string> ScenesInBuild { get; } = new List<string>();
