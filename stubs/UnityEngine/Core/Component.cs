@@ -91,17 +91,8 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            object r = Messages.Call(this, methodName, value);
-            return r is IEnumerator e ? StartCoroutine(e) : null;
-        }
-
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine, null, null); }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, null, routine, null); }
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, null, null, methodName); }
+        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine, null); }
+        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, null, routine); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
         public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time); }

@@ -215,11 +215,10 @@ namespace UnityEngine
                 if (!co.m_Done && Ready(co, phase)) Step(co);
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine co, IEnumerator routine, string method)
+        internal static void Stop(MonoBehaviour owner, Coroutine co, IEnumerator routine)
         {
             foreach (Coroutine c in s_All.ToArray())
-                if (c.m_Owner == owner && (c == co || (routine != null && c.m_Routine == routine)
-                    || (method != null && c.m_Routine.GetType().Name.Contains("<" + method + ">"))))
+                if (c.m_Owner == owner && (c == co || (routine != null && c.m_Routine == routine)))
                     Finish(c);
         }
 

@@ -18,6 +18,7 @@ namespace UnityEngine
 
         internal readonly List<Component> m_Components = new List<Component>();
         internal SceneData m_Scene;
+        internal bool m_IsAsset;
         Transform m_Transform;
         bool m_ActiveSelf = true;
         string m_Tag = "Untagged";
@@ -37,7 +38,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public Transform transform => m_Transform;
         public int layer { get; set; }
-        public bool isStatic { get; set; }
 
         public string tag
         {
@@ -62,8 +62,6 @@ namespace UnityEngine
         }
 
         internal void SetActiveRaw(bool value) { m_ActiveSelf = value; }
-
-        internal bool m_IsAsset;
 
         /// <summary>An asset object (a loaded prefab): kept out of the scene, never active, cloned by Instantiate.</summary>
         internal static GameObject CreateAsset(string name)

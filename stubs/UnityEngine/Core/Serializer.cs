@@ -158,7 +158,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var go = new GameObject(src.name) { layer = src.layer, tag = src.tag, isStatic = src.isStatic };
+            var go = new GameObject(src.name) { layer = src.layer, tag = src.tag };
             go.SetActiveRaw(src.activeSelf);
             map[src] = go;
             Transform st = src.transform;
