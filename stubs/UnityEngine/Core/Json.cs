@@ -185,6 +185,19 @@ namespace UnityEngine
 
         internal static void Reset() { s_Loaded.Clear(); }
 
+        // built with the fewest arguments that it takes (all left empty), so that its own initial values are set
+        static Object Construct(Type type)
+        {
+            foreach (ConstructorInfo c in type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .OrderBy(c => c.GetParameters().Length))
+            {
+                object[] args = c.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+                try { return (Object)c.Invoke(args); }
+                catch (TargetInvocationException) { }
+            }
+            return (Object)RuntimeHelpers.GetUninitializedObject(type);
+        }
+
         /// <summary>A blank asset of the asked type (a prefab is an inactive-in-scene asset object).</summary>
         internal static Object Blank(Type type, string name)
         {
@@ -193,11 +206,7 @@ namespace UnityEngine
             else if (typeof(Component).IsAssignableFrom(type)) o = GameObject.CreateAsset(name).AddComponent(type);
             else if (typeof(ScriptableObject).IsAssignableFrom(type)) o = ScriptableObject.CreateInstance(type);
             else if (type.IsAbstract) return null;
-            else
-            {
-                ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                o = (Object)(ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type));
-            }
+            else o = Construct(type);
             o.name = name;
             return o;
         }
