@@ -90,7 +90,12 @@ namespace UnityEngine
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
+            if (logMessageReceived == null) return;
+            foreach (LogCallback handler in logMessageReceived.GetInvocationList())
+            {
+                try { handler(condition, stackTrace, type); }
+                catch (Exception e) { Console.Error.WriteLine(e); }
+            }
         }
     }
 

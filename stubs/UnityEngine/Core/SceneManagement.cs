@@ -153,7 +153,13 @@ namespace UnityEngine.SceneManagement
                 foreach (SceneData d in s_Loaded.ToArray()) Unload(d);
             SceneData scene = Create(name);
             if (mode == LoadSceneMode.Single) s_Active = scene;
-            sceneLoaded?.Invoke(new Scene(scene), mode);
+            if (sceneLoaded == null) return;
+            // like the engine, a handler that throws is logged and the others still run
+            foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+            {
+                try { handler(new Scene(scene), mode); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         static void Unload(SceneData d)
