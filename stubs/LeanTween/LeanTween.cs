@@ -1,5 +1,5 @@
 // Stands in for LeanTween: a value tween does no in-between steps; once its time has passed on the frame loop it
-// hands its end value to the update callback and then calls its completion callback.
+// hands its end value to the update callback.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,9 +9,6 @@ public class LTDescr
     internal GameObject target;
     internal float time, passed;
     internal Action end;
-    internal Action onComplete;
-
-    public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
 }
 
 public class LeanTween
@@ -57,7 +54,6 @@ public class LeanTween
             if (d.passed < d.time) continue;
             s_Tweens.Remove(d);
             d.end();
-            d.onComplete?.Invoke();
         }
         return true;
     }

@@ -34,8 +34,6 @@ namespace TMPro
 
     public struct TMP_MeshInfo
     {
-        public Mesh mesh;
-        public int vertexCount;
         public void ClearUnusedVertices() { }
     }
 

@@ -7,13 +7,9 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-
     public class AnimatorControllerParameter
     {
         public string name { get; set; }
-        public AnimatorControllerParameterType type { get; set; }
-        public int nameHash => Animator.StringToHash(name);
     }
 
     /// <summary>One state of a controller: what the controller asset would hold.</summary>
@@ -41,7 +37,6 @@ namespace UnityEngine
     {
         internal string m_Name;
         public int fullPathHash { get; internal set; }
-        public int shortNameHash { get; internal set; }
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public bool loop { get; internal set; }
@@ -54,7 +49,6 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
@@ -89,11 +83,7 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public float GetFloat(string name) { return m_Floats.TryGetValue(name, out float v) ? v : 0f; }
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
-        public bool GetBool(string name) { return m_Bools.TryGetValue(name, out bool v) && v; }
-        public void SetInteger(string name, int value) { m_Floats[name] = value; }
-        public int GetInteger(string name) { return (int)GetFloat(name); }
 
         public void SetTrigger(string name)
         {
@@ -127,7 +117,7 @@ namespace UnityEngine
             if (s == null) return default;
             return new AnimatorStateInfo
             {
-                m_Name = s.name, fullPathHash = StringToHash("Base Layer." + s.name), shortNameHash = StringToHash(s.name),
+                m_Name = s.name, fullPathHash = StringToHash("Base Layer." + s.name),
                 length = s.length, loop = s.loop, normalizedTime = s.length > 0f ? m_StateTime / s.length : 1f
             };
         }
@@ -156,8 +146,7 @@ namespace UnityEngine
             if (m_State == null || !isActiveAndEnabled) return true;
             m_StateTime += Time.deltaTime * speed;
             AnimatorState s = m_State;
-            foreach (var b in s.behaviours.ToArray()) b.OnStateUpdate(this, Info(s), 0);
-            if (s == m_State && s.length >= 0f && m_StateTime >= s.length && !string.IsNullOrEmpty(s.next))
+            if (s.length >= 0f && m_StateTime >= s.length && !string.IsNullOrEmpty(s.next))
             {
                 AnimatorState to = Find(x => x.name == s.next);
                 if (to != null) Enter(to);

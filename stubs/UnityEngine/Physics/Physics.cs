@@ -64,7 +64,6 @@ namespace UnityEngine
         public float staticFriction { get; set; } = 0.6f;
         public float bounciness { get; set; }
         public PhysicMaterialCombine frictionCombine { get; set; }
-        public PhysicMaterialCombine bounceCombine { get; set; }
     }
 
     public class Collider : Component
@@ -132,11 +131,8 @@ namespace UnityEngine
         public bool autoConfigureConnectedAnchor { get; set; } = true;
         public bool enableCollision { get; set; }
         public float breakForce { get; set; } = float.PositiveInfinity;
-        public float breakTorque { get; set; } = float.PositiveInfinity;
-        public float massScale { get; set; } = 1f;
         public float connectedMassScale { get; set; } = 1f;
         public Vector3 currentForce => Vector3.zero;
-        public Vector3 currentTorque => Vector3.zero;
     }
 
     public class FixedJoint : Joint { }

@@ -17,8 +17,6 @@ namespace UnityEngine.PostProcessing
         public struct Settings
         {
             public float focusDistance;
-            public float aperture;
-            public float focalLength;
         }
         public Settings settings { get; set; }
     }

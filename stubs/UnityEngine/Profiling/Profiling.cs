@@ -5,17 +5,13 @@ namespace UnityEngine.Profiling
     public static class Profiler
     {
         public static long GetTotalAllocatedMemoryLong() { return System.GC.GetTotalMemory(false); }
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
     }
 }
 
 namespace Unity.Profiling
 {
-    public struct ProfilerRecorder : System.IDisposable
+    public struct ProfilerRecorder
     {
         public long LastValue { get; }
-        public bool Valid => false;
-        public void Dispose() { }
     }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine
         public static void SetGlobalVector(string name, Vector4 value) { }
         public static void SetGlobalTexture(int nameID, Texture value) { }
         public static void SetGlobalTexture(string name, Texture value) { }
-        public static void SetGlobalColor(string name, Color value) { }
         public static void EnableKeyword(string keyword) { }
         public static void DisableKeyword(string keyword) { }
     }
@@ -66,9 +65,8 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public bool enableInstancing { get; set; }
-        public int renderQueue { get; set; } = -1;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Texture mainTexture { get { return GetTexture(Shader.PropertyToID("_MainTex")); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
         public Vector2 mainTextureOffset { get; set; }
 
@@ -76,8 +74,6 @@ namespace UnityEngine
 
         public void SetFloat(int nameID, float value) { m_Values[nameID] = value; }
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-        public float GetFloat(int nameID) { return Get<float>(nameID); }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
         public void SetInt(string name, int value) { SetFloat(name, value); }
         public void SetColor(int nameID, Color value) { m_Values[nameID] = value; }
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
@@ -90,13 +86,9 @@ namespace UnityEngine
         public void SetTexture(int nameID, Texture value) { m_Values[nameID] = value; }
         public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
         public Texture GetTexture(int nameID) { return Get<Texture>(nameID); }
-        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-        public void SetMatrix(int nameID, Matrix4x4 value) { m_Values[nameID] = value; }
-        public void SetMatrix(string name, Matrix4x4 value) { SetMatrix(Shader.PropertyToID(name), value); }
         public bool HasProperty(string name) { return m_Values.ContainsKey(Shader.PropertyToID(name)); }
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
     }
 
     public sealed class MaterialPropertyBlock
@@ -111,7 +103,6 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
         public void SetTexture(int nameID, Texture value) { m_Values[nameID] = value; }
         public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-        public bool isEmpty => m_Values.Count == 0;
     }
 
     public class Texture : Object
@@ -146,7 +137,6 @@ namespace UnityEngine
                 for (int i = 0; i < blockWidth; i++) block[j * blockWidth + i] = GetPixel(x + i, y + j);
             return block;
         }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
         public void Apply() { }
 
         // RGBA32 bytes, four per pixel, row by row.
@@ -212,10 +202,8 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public bool IsCreated() { return m_Created; }
-        private bool m_Created;
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
+        public bool Create() { return true; }
+        public void Release() { }
         public static RenderTexture active { get; set; }
     }
 
@@ -224,11 +212,10 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { texture = texture, rect = rect, pivot = pivot };
         }
     }
 
@@ -239,11 +226,8 @@ namespace UnityEngine
 
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Vector4[] tangents { get; set; } = new Vector4[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
-        public int vertexCount => vertices.Length;
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
         public Bounds bounds { get; set; }
         public int[] triangles { get { return m_Indices[0]; } set { SetIndices(value, MeshTopology.Triangles, 0); } }
@@ -266,13 +250,10 @@ namespace UnityEngine
             m_Topology[submesh] = topology;
         }
 
-        public int[] GetIndices(int submesh) { return m_Indices[submesh]; }
-        public MeshTopology GetTopology(int submesh) { return m_Topology[submesh]; }
 
         public void Clear()
         {
-            vertices = new Vector3[0]; normals = new Vector3[0]; tangents = new Vector4[0];
-            uv = new Vector2[0]; uv2 = new Vector2[0]; colors = new Color[0];
+            vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0];
             m_Indices = new[] { new int[0] };
             m_Topology = new[] { MeshTopology.Triangles };
             bounds = default;
@@ -340,7 +321,6 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
         public Transform rootBone { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
     }
 
     public sealed class LineRenderer : Renderer
@@ -382,13 +362,8 @@ namespace UnityEngine
         {
             internal ParticleSystem ps;
             public MinMaxCurve startSize { get { return ps.m_StartSize; } set { ps.m_StartSize = value; } }
-            public MinMaxCurve startSpeed { get { return ps.m_StartSpeed; } set { ps.m_StartSpeed = value; } }
-            public MinMaxCurve startLifetime { get { return ps.m_StartLifetime; } set { ps.m_StartLifetime = value; } }
-            public Color startColor { get { return ps.m_StartColor; } set { ps.m_StartColor = value; } }
-            public float duration { get { return ps.m_Duration; } set { ps.m_Duration = value; } }
             public bool loop { get { return ps.m_Loop; } set { ps.m_Loop = value; } }
             public int maxParticles { get { return ps.m_MaxParticles; } set { ps.m_MaxParticles = value; } }
-            public float simulationSpeed { get { return ps.m_SimulationSpeed; } set { ps.m_SimulationSpeed = value; } }
         }
 
         public struct EmissionModule
@@ -396,7 +371,6 @@ namespace UnityEngine
             internal ParticleSystem ps;
             public bool enabled { get { return ps.m_EmissionEnabled; } set { ps.m_EmissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return ps.m_RateOverTime; } set { ps.m_RateOverTime = value; } }
-            public MinMaxCurve rateOverDistance { get { return ps.m_RateOverDistance; } set { ps.m_RateOverDistance = value; } }
         }
 
         public struct ShapeModule
@@ -406,9 +380,7 @@ namespace UnityEngine
         }
 
         private Vector3 m_ShapeScale = Vector3.one;
-        private MinMaxCurve m_StartSize = 1f, m_StartSpeed = 5f, m_StartLifetime = 5f, m_RateOverTime = 10f, m_RateOverDistance;
-        private Color m_StartColor = Color.white;
-        private float m_Duration = 5f, m_SimulationSpeed = 1f;
+        private MinMaxCurve m_StartSize = 1f, m_RateOverTime = 10f;
         private int m_MaxParticles = 1000;
         private bool m_Loop = true, m_EmissionEnabled = true, m_Playing;
 
@@ -416,7 +388,6 @@ namespace UnityEngine
         public EmissionModule emission => new EmissionModule { ps = this };
         public ShapeModule shape => new ShapeModule { ps = this };
         public bool isPlaying => m_Playing;
-        public bool isStopped => !m_Playing;
         // No particles are ever made: a system is alive only while it plays.
         public bool IsAlive(bool withChildren = true) { return m_Playing; }
 
@@ -457,9 +428,6 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float aspect { get; set; } = 16f / 9f;
-        public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
@@ -467,7 +435,6 @@ namespace UnityEngine
         public Matrix4x4 projectionMatrix { get; set; } = Matrix4x4.identity;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public void SetReplacementShader(Shader shader, string replacementTag) { }
-        public void ResetReplacementShader() { }
 
         // Half the view's height at one unit in front (perspective), or the half height (orthographic).
         private float HalfHeight(float z) => orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
@@ -522,12 +489,10 @@ namespace UnityEngine
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
     }
 
     public sealed class LightProbeGroup : Behaviour
     {
-        public Vector3[] probePositions { get; set; } = new Vector3[0];
     }
 
     public sealed class LightProbes : Object { }
@@ -543,8 +508,6 @@ namespace UnityEngine
         public static Color ambientSkyColor { get; set; }
         public static Color ambientEquatorColor { get; set; }
         public static Color ambientGroundColor { get; set; }
-        public static Color ambientLight { get; set; }
-        public static bool fog { get; set; }
         public static Color fogColor { get; set; }
         public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
         public static float fogDensity { get; set; } = 0.01f;
@@ -561,7 +524,6 @@ namespace UnityEngine
     {
         public string text { get; set; } = "";
         public Color color { get; set; } = Color.white;
-        public int fontSize { get; set; }
     }
 
     public static class Graphics
@@ -606,7 +568,6 @@ namespace UnityEngine
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 
     public static class DynamicGI
@@ -667,7 +628,6 @@ namespace UnityEngine.Rendering
     public class CommandBuffer : IDisposable
     {
         public string name { get; set; }
-        public int sizeInBytes => 0;
         public void Clear() { }
         public void Release() { }
         public void Dispose() { }
@@ -675,7 +635,6 @@ namespace UnityEngine.Rendering
         public void SetRenderTarget(RenderTargetIdentifier color, RenderTargetIdentifier depth) { }
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { }
         public void GetTemporaryRT(int nameID, int width, int height, int depthBuffer = 0, FilterMode filter = FilterMode.Point, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default, int antiAliasing = 1) { }
-        public void ReleaseTemporaryRT(int nameID) { }
         public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest) { }
         public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest, Material mat, int pass = -1) { }
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex = 0, int shaderPass = -1, MaterialPropertyBlock properties = null) { }

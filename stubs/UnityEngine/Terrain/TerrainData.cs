@@ -1,9 +1,5 @@
-// Stands in for Unity's terrain module: terrain data holds its size.
+// Stands in for Unity's terrain module: the game only passes terrain data along.
 namespace UnityEngine
 {
-    public sealed class TerrainData : Object
-    {
-        public Vector3 size { get; set; }
-        public int heightmapResolution { get; set; } = 33;
-    }
+    public sealed class TerrainData : Object { }
 }

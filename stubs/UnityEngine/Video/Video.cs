@@ -9,7 +9,6 @@ namespace UnityEngine.Video
     public sealed class VideoClip : Object
     {
         public double length { get; set; }
-        public string originalPath { get; set; }
     }
 
     public sealed class VideoPlayer : Behaviour
