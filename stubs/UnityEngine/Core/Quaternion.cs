@@ -44,13 +44,12 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        public static Quaternion Normalize(Quaternion q)
+        internal static Quaternion Normalize(Quaternion q)
         {
             float m = (float)Math.Sqrt(Dot(q, q));
             return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
-        public Quaternion normalized => Normalize(this);
 
         public static float Angle(Quaternion a, Quaternion b)
         {
@@ -315,7 +314,7 @@ namespace UnityEngine
             return m;
         }
 
-        public static Matrix4x4 Rotate(Quaternion q)
+        static Matrix4x4 Rotate(Quaternion q)
         {
             Matrix4x4 m = identity;
             Vector3 c0 = q * Vector3.right, c1 = q * Vector3.up, c2 = q * Vector3.forward;
