@@ -1,0 +1,14 @@
+using Biped;
+using UnityEngine;
+using Xunit;
+
+public class NetMessageTests
+{
+    [Fact]
+    public void NetQuaternionKeepsRotationWithinItsPrecision()
+    {
+        Quaternion q = Quaternion.Euler(30f, -140f, 75f);
+        Quaternion back = NetQuaternion.Quantize(q).Dequantize();
+        Assert.True(1f - Mathf.Abs(Quaternion.Dot(q, back)) < 1e-6f);
+    }
+}
