@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using UnityEngine.SceneManagement;
@@ -17,18 +18,28 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit; the host ends its loop when it sees it.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Sends OnApplicationQuit to every live behaviour (the host calls it once when it stops).</summary>
+        /// <summary>Sends OnApplicationQuit to every live behaviour once (RunFrame does it after Application.Quit; the host
+        /// calls it when it stops for another reason).</summary>
         public static void Quit() { EngineLoop.SendQuit(); }
 
         /// <summary>Destroys every object and clears scenes, time, input and pending work (for tests).</summary>
         public static void Reset() { EngineLoop.Reset(); }
 
-        public static string DataPath { get; set; } = System.IO.Path.GetFullPath("001_Biped");
-        public static string StreamingAssetsPath { get; set; } = System.IO.Path.GetFullPath("001_Biped/StreamingAssets");
-        public static string PersistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-persistent");
+        // The paths default to the project's folders found above the running program (the host sets its own); the
+        // persistent folder defaults to one of this process's own under the temp folder.
+        public static string DataPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped");
+        public static string StreamingAssetsPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped", "StreamingAssets");
+        public static string PersistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-persistent-" + Environment.ProcessId);
 
         /// <summary>Folder that Resources.Load reads (text assets and JSON settings files).</summary>
-        public static string ResourcesPath { get; set; } = System.IO.Path.GetFullPath("001_Biped/Resources");
+        public static string ResourcesPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped", "Resources");
+
+        static string ProjectRoot()
+        {
+            for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
+                if (Directory.Exists(Path.Combine(dir, "001_Biped"))) return dir;
+            return Directory.GetCurrentDirectory();
+        }
 
         /// <summary>The scene paths of the build settings (e.g. "Assets/Scenes/Level1.unity"), in build order.</summary>
         public static List<string> ScenesInBuild { get; } = new List<string>();
@@ -80,6 +91,7 @@ namespace UnityEngine
         static readonly List<(Object obj, float time)> s_Destroys = new List<(Object, float)>();
         static readonly List<(MonoBehaviour owner, string method, float time)> s_Invokes = new List<(MonoBehaviour, string, float)>();
         static readonly MainThreadContext s_Context = new MainThreadContext();
+        internal static SynchronizationContext Context => s_Context;
         static float s_FixedAccumulator;
 
         internal static void EnsureContext()
@@ -131,6 +143,7 @@ namespace UnityEngine
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
             s_Context.Pump();
+            if (EngineHost.QuitRequested) SendQuit();
         }
 
         static void RunStarts()
@@ -166,8 +179,12 @@ namespace UnityEngine
             foreach (var d in due) d.obj.DestroyNow();
         }
 
+        static bool s_QuitSent;
+
         internal static void SendQuit()
         {
+            if (s_QuitSent) return;
+            s_QuitSent = true;
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
                 if (!mb.m_Destroyed) Messages.Call(mb, "OnApplicationQuit", null);
         }
@@ -187,7 +204,9 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             SceneManager.Reset();
+            Resources.Reset();
             EngineHost.QuitRequested = false;
+            s_QuitSent = false;
         }
     }
 
@@ -291,7 +310,7 @@ namespace UnityEngine
             foreach (MethodInfo m in ms)
             {
                 ParameterInfo[] ps = m.GetParameters();
-                if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) { pick = m; break; }
+                if (ps.Length == 1 && value != null && ps[0].ParameterType.IsInstanceOfType(value)) { pick = m; break; }
                 if (ps.Length == 0 && pick == null) pick = m;
             }
             if (pick == null) return null;

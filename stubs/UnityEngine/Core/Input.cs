@@ -137,7 +137,6 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; }
 
         public static Resolution[] resolutions => new[] { new Resolution { width = 1920, height = 1080 } };
 
@@ -145,7 +144,6 @@ namespace UnityEngine
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 
@@ -166,6 +164,9 @@ namespace UnityEngine
     {
         public static CursorLockMode lockState { get; set; }
         public static bool visible { get; set; } = true;
+
+        // takes the cursor image (a texture) as an engine object, so the core does not depend on the texture module
+        public static void SetCursor(Object texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 
     public enum ShadowResolution
@@ -182,7 +183,6 @@ namespace UnityEngine
 
         public static int GetQualityLevel() => s_Level;
         public static void SetQualityLevel(int index) { s_Level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
         public static int vSyncCount { get; set; } = 1;
         public static ShadowResolution shadowResolution { get; set; } = ShadowResolution.High;
         public static float shadowDistance { get; set; } = 150f;
