@@ -9,6 +9,6 @@ public class NetMessageTests
     {
         Quaternion q = Quaternion.Euler(30f, -140f, 75f);
         Quaternion back = NetQuaternion.Quantize(q).Dequantize();
-        Assert.True(1f - Mathf.Abs(Quaternion.Dot(q, back)) < 1e-6f);
+        Assert.True(Quaternion.Angle(q, back) < 0.1f);
     }
 }
