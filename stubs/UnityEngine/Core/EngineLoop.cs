@@ -81,6 +81,7 @@ namespace UnityEngine
         static readonly List<(Object obj, float time)> s_Destroys = new List<(Object, float)>();
         static readonly List<(MonoBehaviour owner, string method, float time)> s_Invokes = new List<(MonoBehaviour, string, float)>();
         static readonly MainThreadContext s_Context = new MainThreadContext();
+        internal static SynchronizationContext Context => s_Context;
         static float s_FixedAccumulator;
 
         internal static void EnsureContext()
@@ -193,6 +194,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             SceneManager.Reset();
+            Resources.Reset();
             EngineHost.QuitRequested = false;
             s_QuitSent = false;
         }
