@@ -87,17 +87,17 @@ namespace Biped
     }
 
     /// <summary>
-    /// NONE, REACH and SUPPORT have frame counters (three slots); FEET and LIFT are sent as
-    /// syncStateInt. None is the same value as NONE.
+    /// NONE, REACH (the foot grabs) and SUPPORT (the foot stands on the material) have frame
+    /// counters (three slots). The limb hints name standing FEET and grabbing LIFT; None is NONE.
     /// </summary>
     public enum CreatureLimbAttachState
     {
         NONE = 0,
         REACH = 1,
         SUPPORT = 2,
-        FEET = 3,
-        LIFT = 4,
         None = NONE,
+        LIFT = REACH,
+        FEET = SUPPORT,
     }
 
     /// <summary>
@@ -204,15 +204,15 @@ namespace Biped
     {
         AMT_IDLE,
         AMT_MOVE,
-        AMT_STEP,
         AMT_SPIN,
-        AMT_LEFT_SPIN,
-        AMT_RIGHT_SPIN,
-        AMT_STEP_SPIN,
         AMT_FACE_TO,
+        AMT_STEP,
         AMT_STEP_FACE_TO,
+        AMT_STEP_SPIN,
         AMT_LEFT_POINT_TO,
         AMT_RIGHT_POINT_TO,
+        AMT_LEFT_SPIN,
+        AMT_RIGHT_SPIN,
     }
 
     /// <summary>
