@@ -69,7 +69,6 @@ namespace Biped
 
     public enum DeadType
     {
-        NORMAL,
     }
 
     [System.Flags]
@@ -114,13 +113,10 @@ namespace Biped
     public enum CreatureAreaState
     {
         Creature_OutArea,
-        Creature_InArea,
     }
 
     public enum CreatureChallengeState
     {
-        Creature_NoChallenge,
-        Creature_InChallenge,
     }
 
     /// <summary>
