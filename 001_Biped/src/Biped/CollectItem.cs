@@ -1,5 +1,3 @@
-using UnityEngine.Events;
-
 namespace Biped
 {
     /// <summary>
@@ -7,7 +5,7 @@ namespace Biped
     /// </summary>
     public class CollectItem : EntityLogicComponent
     {
-        public UnityEvent<int> OnTaken = new UnityEvent<int>();
+        public SwitchEvent OnTaken = new SwitchEvent();
 
         public override EntityComponentType ComponentType { get { return EntityComponentType.ECT_CollectItem; } }
     }

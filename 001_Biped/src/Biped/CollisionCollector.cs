@@ -47,6 +47,37 @@ namespace Biped
         }
 
         /// <summary>
+        /// Number of colliders touched in the last step.
+        /// </summary>
+        public int CollectCount { get { return collisionInfoDict.Count; } }
+
+        /// <summary>
+        /// Means over the contacts of the last step, in this object's local space: the contact
+        /// normal scaled by the impact speed, and the relative velocity. Left as given when there
+        /// is no contact.
+        /// </summary>
+        public void GetAverageCollisionInfo(ref Vector3 averageNormal, ref Vector3 averageVelocity)
+        {
+            Vector3 normalSum = Vector3.zero;
+            Vector3 velocitySum = Vector3.zero;
+            int count = 0;
+            foreach (var pair in collisionInfoDict)
+            {
+                foreach (var info in pair.Value)
+                {
+                    normalSum += info.normal * info.relativeVelocity.magnitude;
+                    velocitySum += info.relativeVelocity;
+                    count++;
+                }
+            }
+            if (count > 0)
+            {
+                averageNormal = transform.InverseTransformDirection(normalSum / count);
+                averageVelocity = transform.InverseTransformDirection(velocitySum / count);
+            }
+        }
+
+        /// <summary>
         /// True when the given collider of this object touched something in the last step.
         /// </summary>
         public bool IsSubPartCollided(Collider subPart)
