@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Biped;
-using Facebook.Unity;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,7 +8,6 @@ using UnityEngine.SocialPlatforms;
 using System;
 using System.Linq;
 using System.Diagnostics;
-using Biped.PlatformServices;
 
 /// <summary>
 /// Menu node that lists friends, moves a highlight with up/down and, on submit, creates a

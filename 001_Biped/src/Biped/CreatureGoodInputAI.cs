@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Character.CharLogic.Input;
 
 namespace Biped
 {
@@ -422,7 +421,7 @@ namespace Biped
 			float targetWalkAwakeDistance,
 			float targetStepSleepDistance,
 			float targetStepAwakeDistance,
-			int targetCommandId
+			int targetCommandId = -1
 		) {
 			commandRuntimeId = targetCommandId;
 			commandType = CreatureGoodInputAICommandType.POINTTO;
@@ -535,7 +534,7 @@ namespace Biped
 			int targetLimbSwitchFrame,
 			float targetSleepDistance,
 			float targetAwakeDistance,
-			int targetCommandId
+			int targetCommandId = -1
 		) {
 			commandRuntimeId = targetCommandId;
 			commandType = CreatureGoodInputAICommandType.WALKTO;
@@ -624,8 +623,8 @@ namespace Biped
 			float targetSquatAngle,
 			float targetSleepDistance,
 			float targetAwakeDistance,
-			float targetPredictionTime,
-			int targetCommandId
+			float targetPredictionTime = 0.05f,
+			int targetCommandId = -1
 		) {
 			commandRuntimeId = targetCommandId;
 			commandType = CreatureGoodInputAICommandType.SLIDETO;

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using I2.Loc;
-using I2.Loc.SimpleJSON;
 using Rewired;
-using SRDebugger;
 using SRF;
-using SRF.Components;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;

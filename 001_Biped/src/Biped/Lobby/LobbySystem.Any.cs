@@ -5,9 +5,6 @@ using Rewired;
 using DG.Tweening;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using HighlightingSystem;
-using RapidGUI;
-using SRF.Service;
 using SRF;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
@@ -16,7 +13,6 @@ using DG.Tweening.Core.Easing;
 using System.Threading.Tasks;
 using Biped.Lobby;
 
-#if WEGAME_LOBBY
 namespace Biped.Lobby
 {
     public class WeGameLobby : ILobby
@@ -336,9 +332,8 @@ namespace Biped.Lobby
                         if (network.ReadData(localPeer, remoteId, rpackBuffer, outPackSize) == rail.RailResult.kSuccess
                             && localPeer.id_ == local_.id_)
                         {
-                            NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0);
+                            NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0, outPackSize);
                             cur.data = decoder_.DeCodeMessage(ref rpackBuffer, (int)outPackSize);
-                            cur.size = outPackSize;
                             ev.Add(cur);
                         }
                     }
@@ -364,9 +359,8 @@ namespace Biped.Lobby
                 if (network.ReadData(localPeer, remoteId, rpackBuffer, outPackSize) == rail.RailResult.kSuccess
                     && localPeer.id_ == local_.id_)
                 {
-                    NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0);
+                    NetWorkEvent cur = new NetWorkEvent(NetEventType.NewMsg, remoteId.id_, 0, outPackSize);
                     cur.data = decoder_.DeCodeMessage(ref rpackBuffer, (int)outPackSize);
-                    cur.size = outPackSize;
                     ev.Add(cur);
                 }
 
@@ -901,4 +895,3 @@ namespace Biped.Lobby
 
 }
 
-#endif

@@ -1,10 +1,11 @@
 using rail;
 using System.Collections.Generic;
 using Biped.Lobby;
-using Biped.Co;
 
 namespace Biped.Lobby
 {
+    using EventBase = rail.EventBase;
+
     public partial class JoinRoomTask : IWeGameTask
     {
         private IRailRoomHelper roomHelper;
