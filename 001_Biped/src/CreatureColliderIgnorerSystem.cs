@@ -35,7 +35,7 @@ public class CreatureColliderIgnorerSystem : EntityLogicSystem
                         if (creature.playerType == colliderIgnorer.creatureType)
                         {
 						    // PlayerDEFAULT matches creatures of any gender.
-						    if(colliderIgnorer.creatureGender == PlayerGender.PlayerDEFAULT || colliderIgnorer.creatureGender == creature.playerGender)
+						    if(colliderIgnorer.creatureGender == PlayerGender.PG_Null || colliderIgnorer.creatureGender == creature.playerGender)
                             {
 							
                                 // Only colliders of the core, leg and foot parts are paired with

@@ -304,7 +304,7 @@ public class NewLobbyPanelNode : GameUIChildNode
         inSearching = false;
 
         LobbyRoomSearchResult searchResult = evt as LobbyRoomSearchResult;
-        if (searchResult.ret_ == SearchRet.Ok)
+        if (searchResult.ret_ == SearchRet.SearchSucc)
         {
             SimpleSingleton<LobbySystem>.Instance.JoinRoom(searchResult.roomID, false);
         }

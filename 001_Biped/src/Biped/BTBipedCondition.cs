@@ -164,7 +164,7 @@ namespace Biped
         public override TaskStatus OnUpdate()
         {
             // A checkType other than these two always fails.
-            if (checkType == StatusCheckType.IsSwitchedOn)
+            if (checkType == StatusCheckType.isOn)
             {
                 if (switcher.IsOn != compareWith)
                     return TaskStatus.Failure;

@@ -229,7 +229,7 @@ namespace Biped
                     return;
                 }
             }
-            else if (status.liveType == EntityLiveType.ALIVE)
+            else if (status.liveType == EntityLiveType.NORMAL)
             {
                 state = supportPad ? BalloonState.DEACTIVATE : BalloonState.INFLATE;
             }

@@ -267,7 +267,7 @@ namespace Biped
         public override void UpdateState()
         {
             base.UpdateState();
-            if (state == RhythmBeatState.NONE)
+            if (state == RhythmBeatState.SLEEP)
             {
                 // The beat becomes visible countdownFrame frames before its inputFrame.
                 if (groove.startFrame == inputFrame - countdownFrame)
@@ -328,7 +328,7 @@ namespace Biped
         public override void Render()
         {
             base.Render();
-            if (state == RhythmBeatState.NONE)
+            if (state == RhythmBeatState.SLEEP)
             {
             }
             else if (state == RhythmBeatState.QUEUE)

@@ -41,7 +41,7 @@ namespace Biped
         public override void UpdateState()
         {
             base.UpdateState();
-            if (state == RhythmBeatState.NONE)
+            if (state == RhythmBeatState.SLEEP)
             {
                 if (groove.startFrame == inputFrame - countdownFrame)
                 {
@@ -187,7 +187,7 @@ namespace Biped
         public override void Render()
         {
             base.Render();
-            if (state == RhythmBeatState.NONE)
+            if (state == RhythmBeatState.SLEEP)
             {
             }
             else if (state == RhythmBeatState.QUEUE)

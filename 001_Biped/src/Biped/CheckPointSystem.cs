@@ -129,7 +129,7 @@ namespace Biped
                         // detection, so they cannot count towards a trigger.
                         if (crt.creatureStatus.isDead)
                         {
-                            if (crt.playerType == PlayerType.PT_SELF)
+                            if (crt.playerType == PlayerType.PT_Player)
                             {
                                 clearPlayerList.Add(crt);
                             }
@@ -147,7 +147,7 @@ namespace Biped
                             if (area1 && area1.aoiActive)
                             {
                                 area = area1 as CheckPointArea;
-                                if (crt.playerType == PlayerType.PT_SELF
+                                if (crt.playerType == PlayerType.PT_Player
                                     && (area.accessMode & (CheckPointAreaAccessMode.PLAYER_BOY | CheckPointAreaAccessMode.PLAYER_GIRL)) != 0)
                                 {
                                     // Players stay in the access list while inside; the area is

@@ -113,7 +113,7 @@ namespace Biped
             // Only an NPC follows a local-input player with the same flag; flag 0 or below means
             // no team.
             if (dect != null && creature.playerType == PlayerType.PT_NPC &&
-                dect.playerType == PlayerType.PT_INPUT_LOCAL && dect.FlagId == creature.FlagId && creature.FlagId > 0)
+                dect.playerType == PlayerType.PT_Player && dect.FlagId == creature.FlagId && creature.FlagId > 0)
             {
                 return true;
             }

@@ -11,6 +11,7 @@ namespace Biped
     /// </summary>
     public class CreatureGoodMotion : CreatureMotion
     {
+        public const int LIMB_NUM = Creature.COUNT_LIMB;
         public override CreatureComponentType ComponentType => CreatureComponentType.CCT_GoodMotion;
 
         [Header("Basic")]

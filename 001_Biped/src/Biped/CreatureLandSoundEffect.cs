@@ -133,7 +133,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 	/// </summary>
 	private void BumpSoundFixedUpdate()
 	{
-		if (creature.playerType == PlayerType.AI)
+		if (creature.playerType == PlayerType.PT_NPC)
 		{
 			return;
 		}
@@ -145,7 +145,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 
 	private void DeathSoundFixedUpdate()
 	{
-		if (creature.playerType == PlayerType.AI)
+		if (creature.playerType == PlayerType.PT_NPC)
 		{
 			return;
 		}
@@ -159,7 +159,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 
 	private void SpinSingleSoundFixedUpdate()
 	{
-		if (creature.playerType == PlayerType.AI)
+		if (creature.playerType == PlayerType.PT_NPC)
 		{
 			return;
 		}
@@ -210,7 +210,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 			// Plays when more than 4 ticks have passed since the last land, the creature is alive
 			// and in no special status, and the foot was not in contact last tick or has just
 			// stopped being the body's sync limb.
-			if (landFrameRuntimes[i] > 4 && creature.creatureStatus.liveType == EntityLiveType.LIVING && creature.creatureStatus.playStatus == CreaturePlayStatus.NONE && (contactTypeRecords[i] == GroundCheckerContactType.NONE || (creature.motion.body.syncStateInt != i && creature.motion.body.syncStateIntHistoryProperty.Prev == i)))
+			if (landFrameRuntimes[i] > 4 && creature.creatureStatus.liveType == EntityLiveType.NORMAL && creature.creatureStatus.playStatus == CreaturePlayStatus.NONE && (contactTypeRecords[i] == GroundCheckerContactType.NONE || (creature.motion.body.syncStateInt != i && creature.motion.body.syncStateIntHistoryProperty.Prev == i)))
 			{
 				landFrameRuntimes[i] = 0;
 				Vector3 constDir = Vector3.up;
@@ -407,7 +407,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 	/// </summary>
 	public void PlaySoundEffectManual(string effect)
 	{
-		if (creature.playerType == PlayerType.AI)
+		if (creature.playerType == PlayerType.PT_NPC)
 		{
 			return;
 		}

@@ -78,7 +78,7 @@ namespace Biped
                 {
                     _typeVisualStick = creature.input.inputDevice.creatureJoystickActions.isSingleStick
                         ? LimbHintBubbleDialog.TypeVisualOneStick.OneStick
-                        : LimbHintBubbleDialog.TypeVisualOneStick.AlignmentSticker;
+                        : LimbHintBubbleDialog.TypeVisualOneStick.Off;
                 
                     // A Constant hint on a single-stick setup gets its own visual that leaves out
                     // the alignment.

@@ -35,7 +35,7 @@ namespace Biped
 
             // Init only re-assembles once a gender is set; the NONE case is left to the event
             // path.
-            if (creature.playerGender != PlayerGender.NONE) {
+            if (creature.playerGender != PlayerGender.PG_Null) {
                 RefreshOutfit(null);
             }
         }

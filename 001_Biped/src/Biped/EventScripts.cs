@@ -62,7 +62,7 @@ namespace Biped
                     Creature tCreature = null;
                     if (PhysicsGlobalContext.Instance.ColliderCreatureMap.TryGetValue(triggerCollector.currentTriggerInfoList[i].triggerCol, out tCreature))
                     {
-                        if ((tCreature.playerType != PlayerType.PT_User || ((accessMode & CreatureCountCheckerAccessMode.PLAYER) != 0)) &&
+                        if ((tCreature.playerType != PlayerType.PT_Player || ((accessMode & CreatureCountCheckerAccessMode.PLAYER) != 0)) &&
                             (tCreature.playerType != PlayerType.PT_NPC || (((accessMode & CreatureCountCheckerAccessMode.NPC) != 0) &&
                              accessibleNPCList.Contains(tCreature))))
                         {

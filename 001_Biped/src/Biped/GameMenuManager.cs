@@ -954,7 +954,7 @@ namespace Biped
 
         private List<GameMenuType> listShowNode = new List<GameMenuType>();
         private List<MenuEventData> listEventData = new List<MenuEventData>();
-        private LevelListPlayMode plyMode = LevelListPlayMode.Invalid;
+        private LevelListPlayMode plyMode = LevelListPlayMode.Level_None_Mode;
         public void SetPlayerMode(LevelListPlayMode mode)
         {
             plyMode = mode;

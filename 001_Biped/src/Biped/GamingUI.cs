@@ -728,7 +728,7 @@ namespace Biped {
                         txtMeshPro.text = SimpleSingleton<LocalizationManager>.GetInstance().GetLocalizedString(labels[i]);
                     }
                     icon.sprite = SimpleSingleton<JoystickAltas>.GetInstance().GetSprite(icons[i]);
-                    if (align == JoystickAlign.RIGHT)
+                    if (align == JoystickAlign.RightToLeft)
                     {
                         // anchorX grows by icon width, the inner gap, text width and the outer
                         // gap. For example, 40 + 12 + 100 + 10 shifts the next item 162 to the

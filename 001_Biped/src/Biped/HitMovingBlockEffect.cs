@@ -58,7 +58,7 @@ namespace Biped
                 {
                     // Only local players are voiced. Each gender plays once per entry, even if
                     // several creatures of that gender are present.
-                    if (countChecker.creatureList[i].playerType == PlayerType.OurPlayer)
+                    if (countChecker.creatureList[i].playerType == PlayerType.PT_Player)
                     {
                         if (countChecker.creatureList[i].playerGender == PlayerGender.PG_Boy)
                         {

@@ -241,7 +241,7 @@ namespace Biped
             // On the first show, or after the player mode changes, the group list starts at index
             // 0. Otherwise the previous index is kept, provided it is still valid under the
             // rebuilt mask.
-            if (prePlyerMode == LevelListPlayMode.Default_Mode || playerMode != prePlyerMode)
+            if (prePlyerMode == LevelListPlayMode.Level_None_Mode || playerMode != prePlyerMode)
             {
                 nLevelIndicatorIndex = 0;
                 ResetButtonsGroups();

@@ -127,11 +127,11 @@ namespace Biped
             }
 
             //左脚
-            creature.localRagdoll.AddTorque(RagdollPart.Type.LeftFoot, leftFootRot * footLeftTorqueMultiplier, ForceMode.Force);
+            creature.localRagdoll.AddTorque((int)ECreaturePartId.ECPI_LEFT_FOOT, leftFootRot * footLeftTorqueMultiplier, ForceMode.Force);
             //右脚
-            creature.localRagdoll.AddTorque(RagdollPart.Type.RightFoot, rightFootRot * footRightTorqueMultiplier, ForceMode.Force);
+            creature.localRagdoll.AddTorque((int)ECreaturePartId.ECPI_RIGHT_FOOT, rightFootRot * footRightTorqueMultiplier, ForceMode.Force);
             //身体
-            creature.localRagdoll.AddTorque(RagdollPart.Type.Core, coreRot * coreTorqueMultiplier, ForceMode.Force);
+            creature.localRagdoll.AddTorque((int)ECreaturePartId.ECPI_CORE, coreRot * coreTorqueMultiplier, ForceMode.Force);
         }
         #endregion
     }

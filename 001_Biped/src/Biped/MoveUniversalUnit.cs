@@ -162,7 +162,7 @@ namespace Biped
         {
             // Every surface type except GROUND; balance and acceleration are skipped whenever the
             // left limb is attached to any of them.
-            PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.GROUND;
+            PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.NORMAL;
             if (((PhysicsSurfaceMaterialType) creature.leftLimb.attachSurfaceType & attachSurfaceType) != PhysicsSurfaceMaterialType.NONE)
             {
                 return;
@@ -175,7 +175,7 @@ namespace Biped
 
         public virtual void AddAcc(Creature creature, MotionMode motionMode)
         {
-            PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.GROUND;
+            PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.NORMAL;
             if (((PhysicsSurfaceMaterialType) creature.leftLimb.attachSurfaceType & attachSurfaceType) != PhysicsSurfaceMaterialType.NONE)
             {
                 return;

@@ -104,7 +104,7 @@ namespace Biped
 
             // Each type fills its own slot, so one button per slot is current and the last hovered
             // wins.
-            if (naviType == NavigationType.Interact)
+            if (naviType == NavigationType.None)
             {
                 BipedInputControl.interactButton = obj;
             }

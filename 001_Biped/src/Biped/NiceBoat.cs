@@ -321,7 +321,7 @@ namespace Biped
             {
                 // The boat respawns only on the tick the rider goes from DEAD to NIL. This ties
                 // the boat's respawn to the rider's.
-                if (senseCreature.creatureStatus.liveType == EntityLiveType.NIL && senseCreature.creatureStatus.liveTypeHistoryProperty.Prev == EntityLiveType.DEAD)
+                if (senseCreature.creatureStatus.liveType == EntityLiveType.NORMAL && senseCreature.creatureStatus.liveTypeHistoryProperty.Prev == EntityLiveType.DEAD)
                 {
                     status.Respawn();
                     return;
@@ -370,7 +370,7 @@ namespace Biped
             }
             else
             {
-                if (status.liveType == EntityLiveType.NIL)
+                if (status.liveType == EntityLiveType.NORMAL)
                 {
                     state = NiceBoatState.DEACTIVATE;
                     return;
@@ -774,7 +774,7 @@ namespace Biped
             if (!senseCreature)
                 return;
             // 玩家对象
-            if (senseCreature.playerType != PlayerType.PT_Usr_0)
+            if (senseCreature.playerType != PlayerType.PT_Player)
                 return;
             // 活体状态
             if (state == NiceBoatState.DEAD)

@@ -229,7 +229,7 @@ public class OnlineModelPanelNode : GameUIChildNode
         inSearching = false;
         LobbyRoomSearchResult srchRsl = evt as LobbyRoomSearchResult;
 
-        if (srchRsl.ret_ == SearchRet.Match)
+        if (srchRsl.ret_ == SearchRet.SearchSucc)
         {
             SimpleSingleton<LobbySystem>.Instance.JoinRoom(srchRsl.roomID, false);
         }

@@ -48,7 +48,7 @@ public class PopupDialogNode : GameUIChildNode, IPopup
       {
         this.mouseButtons[index].GetComponentInChildren<TextMeshProUGUI>(true).text = SimpleSingleton<LocalizationManager>.GetInstance().GetLocalizedString(data.labels[index]);
         // ButtonA maps to Confirm with the confirm icon, and every other icon maps to Cancel.
-        this.mouseButtons[index].GetComponentInChildren<NavigationButton>(true).naviType = data.icons[index] == JoystickIcon.ButtonA ? NavigationType.Confirm : NavigationType.Cancel;
+        this.mouseButtons[index].GetComponentInChildren<NavigationButton>(true).naviType = data.icons[index] == JoystickIcon.ButtonA ? NavigationType.None : NavigationType.Cancel;
         this.mouseButtons[index].GetComponentInChildren<Image>(true).sprite = data.icons[index] == JoystickIcon.ButtonA ? this.confirmIcon : this.cancelIcon;
         this.mouseButtons[index].display = true;
       }

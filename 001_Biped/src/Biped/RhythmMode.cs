@@ -326,7 +326,7 @@ namespace Biped
         {
             switch (celebrationRhythmControllerState)
             {
-                case RhythmControllerState.COUNTDOWN:
+                case RhythmControllerState.PREPARATION:
                     if (countDownCounter)
                         countDownCounter.Set(timeLoop.phaseTickCount / 60 - Mathf.FloorToInt(timeLoop.GetTime(tickID)));
 

@@ -74,7 +74,7 @@ namespace Biped
                     if (this.status.liveType == EntityLiveType.DEAD) { state = RollingRockState.DEAD; }
                     break;
                 case RollingRockState.DEAD:
-                    if (this.status.liveType == EntityLiveType.ALIVE) { state = RollingRockState.ALIVE; }
+                    if (this.status.liveType == EntityLiveType.NORMAL) { state = RollingRockState.ALIVE; }
                     break;
             }
         }

@@ -94,7 +94,7 @@ namespace Biped {
             if(!scaleTrans) {
                 return;
             }
-            if(rollingRock.syncState == RollingRockState.NORMAL) {
+            if(rollingRock.syncState == RollingRockState.ALIVE) {
                 scaleTrans.localScale = Vector3.MoveTowards(scaleTrans.localScale, Vector3.one, scaleStep);
                 return;
             }
@@ -111,7 +111,7 @@ namespace Biped {
             // Plays once, on the frame the state becomes NORMAL, not every frame while it stays
             // NORMAL.
             if(rollingRockStateRecord != rollingRock.syncState) {
-                if(rollingRock.syncState == RollingRockState.NORMAL) {
+                if(rollingRock.syncState == RollingRockState.ALIVE) {
                     SoundManager.Instance.PlaySoundEffect(respawnSampleName, respawnSampleObj);
                 }
             }

@@ -139,7 +139,7 @@ namespace Biped
             LeashLength = 0f;
             for (int i = 0; i < nodeList.Length; ++i)
             {
-                if (nodeList[i].nodeJoint && nodeList[i].type == NodeType.CAN_MOVE)
+                if (nodeList[i].nodeJoint && nodeList[i].type == NodeType.Normal)
                 {
                     var anchor = nodeList[i].nodeJoint.connectedBody.transform.TransformPoint(nodeList[i].nodeJoint.connectedAnchor);
                     var self = nodeList[i].nodeRig.transform.TransformPoint(nodeList[i].nodeJoint.anchor);

@@ -295,7 +295,7 @@ namespace Biped
 					// Whole cycles beyond the first are dropped, but one extra cycle is kept. With
 					// a cycle of 100, an elapsed count of 250 becomes 50 + 100 = 150, which is
 					// enough for the walk below to wrap once.
-					if (move.structureType == SimpleMoveRouteStructureType.CIRCLE) { deltaFrame = (deltaFrame % cycleFrame) + (deltaFrame >= cycleFrame ? cycleFrame : 0); }
+					if (move.structureType == SimpleMoveRouteStructureType.LOOP) { deltaFrame = (deltaFrame % cycleFrame) + (deltaFrame >= cycleFrame ? cycleFrame : 0); }
 					else if (move.structureType == SimpleMoveRouteStructureType.PINGPONG) { deltaFrame = (deltaFrame % (2 * cycleFrame)) + (deltaFrame >= 2 * cycleFrame ? 2 * cycleFrame : 0); }
 					else if (move.structureType == SimpleMoveRouteStructureType.ONEWAY) { deltaFrame = (deltaFrame % (cycleFrame)) + (deltaFrame >= cycleFrame ? cycleFrame : 0); }
 				}
@@ -319,7 +319,7 @@ namespace Biped
 						bool segmentEndTag = (direction >0) ? (segmentIndex == move.segmentList.Count - 1) : (segmentIndex == 0);
 
 						//跳到新周期且首位衔接
-						if (move.structureType == SimpleMoveRouteStructureType.CIRCLE)
+						if (move.structureType == SimpleMoveRouteStructureType.LOOP)
 						{
 							segmentIndex = (segmentIndex + direction + move.segmentList.Count) % move.segmentList.Count;
 						}
@@ -342,7 +342,7 @@ namespace Biped
 						}
 
 						//正常切换片段
-						if (move.motionType != SimpleMoveRouteMotionType.NONE)
+						if (move.motionType != SimpleMoveRouteMotionType.NONSTOP)
 						{
 							//当前段达到周期
 							if (move.motionType == SimpleMoveRouteMotionType.PERCYCLE)

@@ -295,12 +295,12 @@ namespace Biped
                     // anchorCount.
                     if (count > 1)
                     {
-                        if (this.saw.state != SawState.IDLE)
+                        if (this.saw.state != SawState.FREE)
                         {
                             this.saw.Free();
                         }
 
-                        if (this.saw.state == SawState.IDLE || this.saw.state == SawState.GRAB)
+                        if (this.saw.state == SawState.FREE || this.saw.state == SawState.GRAB)
                         {
                             this.anchorList[sawAnchorIndex].state = SparepartAnchorState.SAW;
                         }

@@ -230,7 +230,7 @@ namespace Biped
             inSearching = false;
 
             var retEvent = evt as LobbyRoomSearchResult;
-            if (retEvent.ret_ == SearchRet.Success)
+            if (retEvent.ret_ == SearchRet.SearchSucc)
             {
                 SimpleSingleton<LobbySystem>.Instance.JoinRoom(retEvent.roomID, false);
             }

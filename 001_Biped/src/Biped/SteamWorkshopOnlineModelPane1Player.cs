@@ -100,7 +100,7 @@ namespace Biped
             if (!backButton.display && readyButton.display)
             {
                 // Ready alone shows no controller icon.
-                hint.SetHint(new string[1] { "Room_Get_Ready" }, new JoystickIcon[1] { JoystickIcon.None });
+                hint.SetHint(new string[1] { "Room_Get_Ready" }, new JoystickIcon[1] { JoystickIcon.ButtonA });
                 return;
             }
 
