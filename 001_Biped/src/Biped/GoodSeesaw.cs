@@ -280,7 +280,7 @@ namespace Biped
             }
             // torqueSpringRuntime is passed as the spring strength, so during the ramp the
             // platform is pulled back gently at first.
-            var torque = PhysicsUtility.CalculateAlignmentDirection(rig.transform.up, torqueAlignDir, rig.angularVelocity, torqueSpringRuntime, degreeDeltaThreshold: 0.05f);
+            var torque = PhysicsUtility.CalculateAlignmentDirection(rig.transform.up, torqueAlignDir, rig.angularVelocity, torqueSpringRuntime, predictTime: 0.05f);
             rig.AddTorque(torque, ForceMode.Force);
         }
         

@@ -4,7 +4,6 @@ using UnityEngine;
 using Rewired;
 using DG.Tweening;
 using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks;
 using SRF.Service;
 using SRF;
 using UnityEngine.SceneManagement;
