@@ -360,7 +360,7 @@ namespace Biped
 
             if (creature.limbs[0].groundChecker.contactType == External.CollisionMask.Type.PlayerWalk &&
                 creature.limbs[1].groundChecker.contactType == External.CollisionMask.Type.PlayerWalk &&
-                creature.motion.body.syncStateInt == (int)CreatureMotion.State.RUN)
+                creature.motion.body.syncStateInt == (int)CreatureGoodMotionState.SQUAT)
             {
                 runEffect.transform.position = (creature.limbs[0].footPart.transform.position + creature.limbs[1].footPart.transform.position) / 2;
                 // Speed is normalised and capped at 1, e.g. speed 3 with speedThrehold 6 gives
