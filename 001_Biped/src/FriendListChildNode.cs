@@ -1,10 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using Biped;
+using Biped.Multiplayer.Photon;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 using System;
 using System.Linq;
 using System.Diagnostics;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Collectible that spins, shrinks over shrinkFrame fixed steps once a player touches it, and then

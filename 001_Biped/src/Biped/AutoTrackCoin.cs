@@ -1,7 +1,6 @@
 using UnityEngine;
 using Biped;
 using DG.Tweening;
-using UnityEngine.U2D;
 using System;
 using Random = System.Random;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Biped;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace Biped
 {

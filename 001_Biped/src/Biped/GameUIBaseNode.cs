@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Biped;
-using UnityEngine.Serialization;
 using DG.Tweening;
 
 namespace Biped

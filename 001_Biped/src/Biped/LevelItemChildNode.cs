@@ -3,7 +3,6 @@ using DG.Tweening;
 using Rewired;
 using SRF;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Object = UnityEngine.Object;

@@ -3,7 +3,6 @@ using DG.Tweening;
 using Rewired;
 using BehaviorDesigner.Runtime.Tasks;
 using BehaviorDesigner.Runtime;
-using UnityEngine.Timeline;
 
 namespace Biped
 {

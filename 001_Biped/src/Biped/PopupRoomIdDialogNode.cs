@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using UnityEngine;
-using UnityEngine.Timeline;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SRF;
 using UnityEngine;
-using static UnityEngine.GraphicsBuffer;
 
 namespace Biped
 {

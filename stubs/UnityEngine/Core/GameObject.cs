@@ -135,6 +135,14 @@ namespace UnityEngine
             return null;
         }
 
+        // by the class name, without its namespace
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_Components)
+                if (c.GetType().Name == type) return c;
+            return null;
+        }
+
         public T[] GetComponents<T>()
         {
             var r = new List<T>();

@@ -30,6 +30,7 @@ namespace UnityEngine
             return m;
         }
         public static int Min(int a, int b) => a < b ? a : b;
+        public static int Min(params int[] values) => values.Length == 0 ? 0 : System.Linq.Enumerable.Min(values);
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Max(params float[] values)
         {

@@ -6,9 +6,7 @@ using DG.Tweening;
 using BehaviorDesigner.Runtime;
 using SRF;
 using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 using System.Linq;
-using DG.Tweening.Core.Easing;
 using System.Threading.Tasks;
 using Biped.Lobby;
 
