@@ -62,7 +62,9 @@ namespace UnityEngine.SceneManagement
         {
             get
             {
-                if (s_Active == null) s_Active = Create("SampleScene");
+                // the player starts in the first scene of the build settings
+                if (s_Active == null)
+                    s_Active = Create(EngineHost.ScenesInBuild.Count > 0 ? Path.GetFileNameWithoutExtension(EngineHost.ScenesInBuild[0]) : "SampleScene");
                 return s_Active;
             }
         }
