@@ -1,3 +1,4 @@
+using Biped;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +25,37 @@ public class UnityCoreTests
         EngineHost.RunFrame(0.02f);
 
         Assert.Equal(8f, follower.transform.position.x, 4);
+    }
+
+    [Fact]
+    public void FixedStepsCountAndDestroyTakesEffectAtEndOfFrame()
+    {
+        var go = new GameObject("Debris");
+        go.AddComponent<SelfDestroy>().destructionFrame = 2;
+
+        EngineHost.RunFrame(0.05f);  // two fixed steps: counts 0 -> 2
+        Assert.True(go != null);
+        EngineHost.RunFrame(0.05f);  // the next step asks for the destroy; the object goes at the end of the frame
+        Assert.True(go == null);
+        Assert.False(go);
+    }
+
+    [Fact]
+    public void ReachingTargetClonesEffectAndDestroysItselfAndSource()
+    {
+        var target = new GameObject("Target");
+        var source = new GameObject("Source");
+        var particle = new GameObject("Particle");
+        particle.transform.position = new Vector3(0.1f, 0, 0);
+        var absorb = particle.AddComponent<AbsorbEffect>();  // its curves are filled as serialized fields
+        absorb.absorbFX = new GameObject("FX");
+        absorb.threshold = 0.5f;
+        absorb.Initialize(target.transform, source);
+
+        EngineHost.RunFrame(0.02f);
+
+        Assert.NotNull(GameObject.Find("FX(Clone)"));
+        Assert.True(particle == null && source == null);
     }
 
     [Fact]
