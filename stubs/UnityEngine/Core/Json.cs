@@ -25,7 +25,7 @@ namespace UnityEngine
                 foreach (Type t in chain)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
-                            && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                            && Serializer.IsSerializedType(f.FieldType))
                             r.Add(f);
                 return r;
             }

@@ -32,7 +32,7 @@ namespace UnityEngine
                || (t.IsValueType && (t.Namespace == "UnityEngine" || t.IsDefined(typeof(SerializableAttribute), false))) || IsSerializableClass(t);
 
         // a field type the engine writes: a value, an engine object reference, a serializable object, or an array or list of them
-        static bool IsSerializedType(Type t)
+        internal static bool IsSerializedType(Type t)
             => IsElementType(t) || (t.IsArray && t.GetArrayRank() == 1 && IsElementType(t.GetElementType()))
                || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && IsElementType(t.GetGenericArguments()[0]));
 
