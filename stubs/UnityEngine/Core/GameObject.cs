@@ -135,6 +135,13 @@ namespace UnityEngine
             return null;
         }
 
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_Components)
+                if (c.GetType().Name == type) return c;
+            return null;
+        }
+
         public T[] GetComponents<T>()
         {
             var r = new List<T>();
