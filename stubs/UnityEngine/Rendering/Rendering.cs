@@ -54,7 +54,6 @@ namespace UnityEngine
         private readonly Dictionary<int, object> m_Values = new Dictionary<int, object>();
         private readonly HashSet<string> m_Keywords = new HashSet<string>();
 
-        private Material() { }  // a blank placeholder (asset not shipped)
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
@@ -118,7 +117,6 @@ namespace UnityEngine
     {
         private Color[] m_Pixels;
 
-        private Texture2D() : this(0, 0) { }  // a blank placeholder (asset not shipped)
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
