@@ -7,18 +7,15 @@ using UnityEngine.Events;
 
 namespace DG.Tweening
 {
-    public delegate void TweenCallback();
-
     public abstract class Tween
     {
         internal object target;
         internal object id;
         internal float delay, duration, elapsed;
         internal Action setEndValue;
-        public TweenCallback onComplete;
+        internal Action onComplete;
 
-        public bool IsActive() { return DOTween.s_Tweens.Contains(this); }
-        public void Kill(bool complete = false)
+        internal void Kill(bool complete = false)
         {
             if (!DOTween.s_Tweens.Remove(this)) return;
             if (complete) Complete();
@@ -58,7 +55,7 @@ namespace DG.Tweening
             return true;
         }
 
-        public static int Kill(object targetOrId, bool complete = false)
+        internal static int Kill(object targetOrId, bool complete = false)
         {
             var hit = s_Tweens.FindAll(t => Equals(t.target, targetOrId) || Equals(t.id, targetOrId));
             foreach (Tween t in hit) t.Kill(complete);
