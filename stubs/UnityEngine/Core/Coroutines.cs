@@ -215,11 +215,10 @@ namespace UnityEngine
                 if (!co.m_Done && Ready(co, phase)) Step(co);
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine co, IEnumerator routine, string method)
+        internal static void Stop(MonoBehaviour owner, Coroutine co, IEnumerator routine)
         {
             foreach (Coroutine c in s_All.ToArray())
-                if (c.m_Owner == owner && (c == co || (routine != null && c.m_Routine == routine)
-                    || (method != null && c.m_Routine.GetType().Name.Contains("<" + method + ">"))))
+                if (c.m_Owner == owner && (c == co || (routine != null && c.m_Routine == routine)))
                     Finish(c);
         }
 
@@ -243,7 +242,6 @@ namespace UnityEngine
         static bool s_InFixed;
 
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float deltaTime => s_InFixed ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
         public static float timeScale { get; set; } = 1f;
@@ -257,7 +255,6 @@ namespace UnityEngine
             s_UnscaledDeltaTime = dt;
             s_DeltaTime = dt * timeScale;
             time += s_DeltaTime;
-            unscaledTime += dt;
         }
 
         internal static void BeginFixedStep()
@@ -269,7 +266,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = unscaledTime = 0f;
+            time = 0f;
             s_DeltaTime = s_UnscaledDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;
