@@ -1,15 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
 using Biped;
-using Facebook.Unity;
+using Biped.Multiplayer.Photon;
 using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 using System;
 using System.Linq;
 using System.Diagnostics;
-using Biped.PlatformServices;
 
 /// <summary>
 /// Menu node that lists friends, moves a highlight with up/down and, on submit, creates a

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DG.Tweening;
 using PelbeRa.Decals;
-using PelbeRa.ExtensionMethods;
 
 namespace Biped
 {
@@ -42,7 +41,7 @@ namespace Biped
         public override void UpdateState()
         {
             base.UpdateState();
-            if (state == RhythmBeatState.NONE)
+            if (state == RhythmBeatState.SLEEP)
             {
                 if (groove.startFrame == inputFrame - countdownFrame)
                 {
@@ -188,7 +187,7 @@ namespace Biped
         public override void Render()
         {
             base.Render();
-            if (state == RhythmBeatState.NONE)
+            if (state == RhythmBeatState.SLEEP)
             {
             }
             else if (state == RhythmBeatState.QUEUE)

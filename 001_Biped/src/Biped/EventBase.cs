@@ -1,5 +1,5 @@
+using Biped.Multiplayer.Photon;
 using System;
-using GameLobby;
 
 namespace Biped
 {

@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using I2.Loc;
-using I2.Loc.SimpleJSON;
 using Rewired;
-using SRDebugger;
 using SRF;
-using SRF.Components;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Object = UnityEngine.Object;

@@ -98,7 +98,7 @@ namespace Biped
             Vector3 pullDir = Vector3.zero;
             // An idle limb keeps its last pull only when touching something and after moving
             // longer than minPullTime; otherwise the pull is cleared to zero.
-            if ((limb.groundChecker.contactType != GroundChecker.ContactType.AIR) && (limb.moveTimerList[0] > this.minPullTime))
+            if ((limb.groundChecker.contactType != GroundCheckerContactType.NONE) && (limb.moveTimerList[0] > this.minPullTime))
             {
                 this.FadeInIdleForce(limb, ref pullForce, ref pullDir);
             }
@@ -162,7 +162,7 @@ namespace Biped
         {
             // Every surface type except GROUND; balance and acceleration are skipped whenever the
             // left limb is attached to any of them.
-            PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.GROUND;
+            PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.NORMAL;
             if (((PhysicsSurfaceMaterialType) creature.leftLimb.attachSurfaceType & attachSurfaceType) != PhysicsSurfaceMaterialType.NONE)
             {
                 return;
@@ -175,7 +175,7 @@ namespace Biped
 
         public virtual void AddAcc(Creature creature, MotionMode motionMode)
         {
-            PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.GROUND;
+            PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.NORMAL;
             if (((PhysicsSurfaceMaterialType) creature.leftLimb.attachSurfaceType & attachSurfaceType) != PhysicsSurfaceMaterialType.NONE)
             {
                 return;

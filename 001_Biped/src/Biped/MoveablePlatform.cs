@@ -1,9 +1,6 @@
 using UnityEngine;
 using Biped;
 using UnityEngine.Networking;
-using Biped.AreaSystem;
-using GAudio;
-using Lorlenix.Runtime.Unity;
 
 namespace Biped
 {

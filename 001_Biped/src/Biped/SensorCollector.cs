@@ -1,9 +1,5 @@
-using Unity.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using GAudio;
-using Biped.AreaSystem;
-using Lorlenix.Runtime.Unity;
 
 namespace Biped
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using rail;
-using MagicLibV2;
 
 namespace Biped
 {
@@ -58,7 +57,7 @@ namespace Biped
             }
         }
 
-        void ONInitCallBack(RAILEventID id, EventBase data)
+        void ONInitCallBack(RAILEventID id, rail.EventBase data)
         {
             // The cast yields null if another event type arrives under this id, and the next line
             // would then throw.
@@ -80,7 +79,7 @@ namespace Biped
             }
         }
 
-        void OnStoreCB(RAILEventID id, EventBase data)
+        void OnStoreCB(RAILEventID id, rail.EventBase data)
         {
             PlayerAchievementStored tmp = data as PlayerAchievementStored;
 
