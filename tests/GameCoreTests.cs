@@ -55,4 +55,16 @@ public class GameCoreTests
 
         Assert.Equal(1, calls);
     }
+
+    [Fact]
+    public void EventReachesRegisteredHandler()
+    {
+        var events = new EventManager();
+        object received = null;
+        events.RegisterEvent(EEvent.ELanguageChange, ev => received = ev);
+
+        events.SendEvent(EEvent.ELanguageChange, "fr");
+
+        Assert.Equal("fr", received);
+    }
 }
