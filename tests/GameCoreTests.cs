@@ -67,4 +67,17 @@ public class GameCoreTests
 
         Assert.Equal("fr", received);
     }
+
+    [Fact]
+    public void UnlockedLevelIsSavedAndLoadedBack()
+    {
+        var archive = new ArchiveManager();
+        archive.Init();
+        archive.UnLockLevel(4242);
+        ArchiveManager.data = new UserSaveData();
+
+        archive.Load();
+
+        Assert.True(archive.isLevelUnLock(4242));
+    }
 }
