@@ -80,4 +80,14 @@ public class GameCoreTests
 
         Assert.True(archive.isLevelUnLock(4242));
     }
+
+    [Fact]
+    public void CreatingALocalRoomLeavesIdle()
+    {
+        GameState.Init();
+
+        EventManager.Instance.SendEvent(EEvent.ECreateLocalOp, null);
+
+        Assert.Equal(EGameState.LocalRoom, GameState.CurState());
+    }
 }
