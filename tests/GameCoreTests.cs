@@ -55,4 +55,39 @@ public class GameCoreTests
 
         Assert.Equal(1, calls);
     }
+
+    [Fact]
+    public void EventReachesRegisteredHandler()
+    {
+        var events = new EventManager();
+        object received = null;
+        events.RegisterEvent(EEvent.ELanguageChange, ev => received = ev);
+
+        events.SendEvent(EEvent.ELanguageChange, "fr");
+
+        Assert.Equal("fr", received);
+    }
+
+    [Fact]
+    public void UnlockedLevelIsSavedAndLoadedBack()
+    {
+        var archive = new ArchiveManager();
+        archive.Init();
+        archive.UnLockLevel(4242);
+        ArchiveManager.data = new UserSaveData();
+
+        archive.Load();
+
+        Assert.True(archive.isLevelUnLock(4242));
+    }
+
+    [Fact]
+    public void CreatingALocalRoomLeavesIdle()
+    {
+        GameState.Init();
+
+        EventManager.Instance.SendEvent(EEvent.ECreateLocalOp, null);
+
+        Assert.Equal(EGameState.LocalRoom, GameState.CurState());
+    }
 }
