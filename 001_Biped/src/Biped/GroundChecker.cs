@@ -6,7 +6,8 @@ namespace Biped
 {
     /// <summary>
     /// Sorts the contacts of the CollisionCollector on its object (a foot) by the angle of their
-    /// normal to up: LAND within landAngleMax, CEIL within landAngleMax of down, WALL between. The
+    /// normal to up, against the gravity of the creature above it (world up without one): LAND
+    /// within landAngleMax, CEIL within landAngleMax of down, WALL between. The
     /// contact of the tick is the first found of LAND, WALL, CEIL, else NONE. contactHistoryTypes
     /// holds the types of the ticks before this one (Current is the last tick's).
     /// </summary>
@@ -16,6 +17,7 @@ namespace Biped
         public float landAngleMax = 60f;
 
         [NonSerialized] public CollisionCollector collisionCollector;
+        Creature creature;
         [NonSerialized] public List<CollisionInfo>[] contactCollisionInfoLists;
         [NonSerialized] public GroundCheckerContactType contactType = GroundCheckerContactType.NONE;
         public HistoryProperty<GroundCheckerContactType> contactHistoryTypes = new HistoryProperty<GroundCheckerContactType>(3, GroundCheckerContactType.NONE);
@@ -37,6 +39,7 @@ namespace Biped
         {
             base.Init(id, tickID);
             collisionCollector = GetComponent<CollisionCollector>();
+            creature = GetComponentInParent<Creature>();
             contactCollisionInfoLists = new List<CollisionInfo>[(int)GroundCheckerContactType.COUNT];
             for (int i = 0; i < contactCollisionInfoLists.Length; i++)
             {
@@ -100,7 +103,8 @@ namespace Biped
 
         GroundCheckerContactType Classify(Vector3 normal)
         {
-            float angle = Vector3.Angle(normal, Vector3.up);
+            Vector3 up = creature != null && creature.gravityForceController != null ? -creature.gravityForceController.forceDirection : Vector3.up;
+            float angle = Vector3.Angle(normal, up);
             if (angle <= landAngleMax)
             {
                 return GroundCheckerContactType.LAND;
