@@ -26,6 +26,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
+        public Component GetComponent(string type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
@@ -91,17 +92,8 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            object r = Messages.Call(this, methodName, value);
-            return r is IEnumerator e ? StartCoroutine(e) : null;
-        }
-
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine, null, null); }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, null, routine, null); }
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, null, null, methodName); }
+        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine, null); }
+        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, null, routine); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
         public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time); }

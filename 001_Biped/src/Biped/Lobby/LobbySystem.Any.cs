@@ -4,12 +4,9 @@ using UnityEngine;
 using Rewired;
 using DG.Tweening;
 using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks;
 using SRF;
 using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 using System.Linq;
-using DG.Tweening.Core.Easing;
 using System.Threading.Tasks;
 using Biped.Lobby;
 
