@@ -62,7 +62,9 @@ namespace UnityEngine.SceneManagement
         {
             get
             {
-                if (s_Active == null) s_Active = Create("SampleScene");
+                // the player starts in the first scene of the build settings
+                if (s_Active == null)
+                    s_Active = Create(EngineHost.ScenesInBuild.Count > 0 ? Path.GetFileNameWithoutExtension(EngineHost.ScenesInBuild[0]) : "SampleScene");
                 return s_Active;
             }
         }
@@ -153,7 +155,13 @@ namespace UnityEngine.SceneManagement
                 foreach (SceneData d in s_Loaded.ToArray()) Unload(d);
             SceneData scene = Create(name);
             if (mode == LoadSceneMode.Single) s_Active = scene;
-            sceneLoaded?.Invoke(new Scene(scene), mode);
+            if (sceneLoaded == null) return;
+            // like the engine, a handler that throws is logged and the others still run
+            foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+            {
+                try { handler(new Scene(scene), mode); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         static void Unload(SceneData d)
