@@ -24,6 +24,8 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { m_Listeners.Clear(); }
 
+        protected System.Reflection.MethodInfo FindMethod_Impl(string name, object targetObj) => targetObj?.GetType().GetMethod(name);
+
         // listeners added at run time are not serialized: a cloned object starts with an empty event
         internal UnityEventBase CloneEvent() => (UnityEventBase)Activator.CreateInstance(GetType(), true);
     }

@@ -80,6 +80,7 @@ namespace UnityEngine
         }
 
         public static void DestroyObject(Object obj) { Destroy(obj); }
+        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
         public static void DontDestroyOnLoad(Object target)
         {
