@@ -19,10 +19,14 @@ public static class Program
         EngineHost.DataPath = Path.Combine(root, "001_Biped");
         EngineHost.StreamingAssetsPath = Path.Combine(root, "001_Biped", "StreamingAssets");
         EngineHost.ResourcesPath = Path.Combine(root, "001_Biped", "Resources");
-        // BIPED_PERSISTENT_DATA: where saves, prefs and settings are kept.
-        EngineHost.PersistentDataPath = Environment.GetEnvironmentVariable("BIPED_PERSISTENT_DATA")
-            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Biped");
+        // GAME_PERSISTENT_DATA: where saves, prefs and settings are kept.
+        EngineHost.PersistentDataPath = Environment.GetEnvironmentVariable("GAME_PERSISTENT_DATA")
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-data");
         Directory.CreateDirectory(EngineHost.PersistentDataPath);
+        // The build settings: the boot scene, the UI scene, the editor's scenes and the levels of the shipped table.
+        // No scene holds data here, so each loads empty.
+        foreach (string scene in new[] { "Boot", "BipedGameUI", "LevelEditorScene", "LevelBaseSingle", "Level_01", "Level_02" })
+            EngineHost.ScenesInBuild.Add("Assets/Scenes/" + scene + ".unity");
 
         var lines = new BlockingCollection<string>();
         new Thread(() =>
