@@ -135,7 +135,6 @@ namespace UnityEngine
             return null;
         }
 
-        // by the class name, without its namespace
         public Component GetComponent(string type)
         {
             foreach (Component c in m_Components)
