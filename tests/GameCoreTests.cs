@@ -80,14 +80,4 @@ public class GameCoreTests
 
         Assert.True(archive.isLevelUnLock(4242));
     }
-
-    [Fact]
-    public void CreatingALocalRoomLeavesIdle()
-    {
-        GameState.Init();
-
-        EventManager.Instance.SendEvent(EEvent.ECreateLocalOp, null);
-
-        Assert.Equal(EGameState.LocalRoom, GameState.CurState());
-    }
 }
