@@ -28,7 +28,8 @@ public enum DecalType
 }
 
 /// <summary>
-/// Report cause that a toggle of the report form stands for; its name is sent in the report.
+/// Report cause that a toggle of the report form stands for; its name is sent in the report. The
+/// causes are set on the toggles in the UI scene; the code names none.
 /// </summary>
 public enum ReportingField
 {
@@ -51,13 +52,11 @@ public static class StoreItemEnums
     public enum StoreType
     {
         Cloth = 0,
-        Outfit = 1,
     }
 
     public enum GenderType
     {
         Boy = 1,
-        Girl = 2,
     }
 }
 
