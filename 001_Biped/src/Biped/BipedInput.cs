@@ -11,8 +11,8 @@ namespace Biped
     /// </summary>
     public class BipedInputControl : MonoSingleton<BipedInputControl>
     {
-        public int[] activeJoystickIndexRecords;
-        public int[] activeJoystickIndices;
+        public int[] activeJoystickIndexRecords = new int[Constants.MaxTypePlayers];
+        public int[] activeJoystickIndices = new int[Constants.MaxTypePlayers];
         public double[] activeJoystickTimes;
         public bool hasKeyboardTagRecord;
         public bool hasMouseTagRecord;
@@ -42,15 +42,15 @@ namespace Biped
 
         public static float Threshold = 0.1f;
 
-        private (int, System.Guid)[] actualizeJoysticks;
+        private (int, System.Guid)[] actualizeJoysticks = new (int, System.Guid)[Constants.MaxTypePlayers];
 
-        private List<int> numNewSticks;
+        private List<int> numNewSticks = new List<int>();
 
-        private List<string> dualshock_guids;
+        private List<string> dualshock_guids = new List<string>();
 
         public GameObject virtualGamepad;
 
-        private HashSet<string> joyCon_guids;
+        private HashSet<string> joyCon_guids = new HashSet<string>();
 
         public Rewired.Player lastActivePlayer;
 
@@ -367,10 +367,10 @@ namespace Biped
         }
 
 
-        float[] UIAxisButtonsTime;
-        float[] UIAxisDeadZoneTimes;
+        float[] UIAxisButtonsTime = new float[4];
+        float[] UIAxisDeadZoneTimes = new float[4];
 
-        bool[] UIAxisButtons;
+        bool[] UIAxisButtons = new bool[4];
         float axisPressCD = 0.5f;
 
         public void CalcUIAXis(float horiz, float vertic, float deltaTime)
