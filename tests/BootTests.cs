@@ -1,12 +1,13 @@
 using System.IO;
 using Biped;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-public class BootTests
+// Boots the game once, as the host does: the game's singletons are made once per process.
+public class BootedGame
 {
-    [Fact]
-    public void GameBootLoadsTheShippedTablesAndLocalization()
+    public BootedGame()
     {
         EngineHost.Reset();
         string root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));
@@ -14,13 +15,40 @@ public class BootTests
         EngineHost.ResourcesPath = Path.Combine(root, "001_Biped", "Resources");
         EngineHost.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
 
+        new GameObject("DebugUI").AddComponent<DebugUI>().showGameCommand = true;
         new GameObject("Biped.Game").AddComponent<Game>();
-        string settings = Path.Combine(Application.persistentDataPath, ConfigVar.SettingFileName);
-        for (int i = 0; i < 600 && !File.Exists(settings); i++)
+        for (int i = 0; i < 600 && !File.Exists(SettingsFile); i++)
             EngineHost.RunFrame(1f / 60f);
+    }
 
-        Assert.True(File.Exists(settings), "Game.Awake did not run to its end");
+    public string SettingsFile => Path.Combine(Application.persistentDataPath, ConfigVar.SettingFileName);
+}
+
+public class BootTests : IClassFixture<BootedGame>
+{
+    readonly BootedGame game;
+
+    public BootTests(BootedGame game) { this.game = game; }
+
+    [Fact]
+    public void GameBootLoadsTheShippedTablesAndLocalization()
+    {
+        Assert.True(File.Exists(game.SettingsFile), "Game.Awake did not run to its end");
         Assert.Equal("Level_01", Game.excelDataMgr.GetLevelDataTableReader().GetLevelSheetData_byID(1).strLevelSceneName);
         Assert.Equal("Yes", SimpleSingleton<LocalizationManager>.Instance.GetLocalizedString("Button_Yes"));
+    }
+
+    [Fact]
+    public void ALineTypedIntoTheConsoleIsAnswered()
+    {
+        Input.SetKeyDown(KeyCode.BackQuote);
+        EngineHost.RunFrame(1f / 60f);
+        Input.SetKeyUp(KeyCode.BackQuote);
+        Input.AddInputString("nothing here\n");
+        EngineHost.RunFrame(1f / 60f);
+        EngineHost.RunFrame(1f / 60f);
+
+        Text history = MonoSingleton<GameCommandUI>.Instance.GetComponentInChildren<Text>(true);
+        Assert.StartsWith("<color=yellow>Not Find Command</color>", history.text);
     }
 }
