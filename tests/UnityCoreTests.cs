@@ -71,4 +71,21 @@ public class UnityCoreTests
         Assert.Equal(2, reader.GetLevelDataLength());
         Assert.Equal(1, reader.GetDisplayLevelDataLength());
     }
+
+    [Fact]
+    public void ActivationWakesComponentAndCoroutineResumesAfterWaitForSeconds()
+    {
+        QualitySettings.SetQualityLevel(0);
+        var wall = new GameObject("Wall");
+        var holder = new GameObject("Challenge");
+        holder.SetActive(false);
+        var challenge = holder.AddComponent<OpenSectionChallenge>();
+        challenge.hideObjectName = new[] { "Wall" };
+
+        holder.SetActive(true);  // Awake (its lists were filled as serialized fields) and OnEnable start the wait
+        EngineHost.RunFrame(0.5f);
+        Assert.True(wall.activeSelf);
+        EngineHost.RunFrame(0.6f);
+        Assert.False(wall.activeSelf);
+    }
 }
