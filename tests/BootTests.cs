@@ -4,7 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Boots the game once, as the host does: the game's singletons are made once per process.
+// Boots the game once, as the host does: the game's singletons are made once per process, so every test that
+// needs them joins the "Game" collection and none of them resets the engine.
 public class BootedGame
 {
     public BootedGame()
@@ -24,7 +25,11 @@ public class BootedGame
     public string SettingsFile => Path.Combine(Application.persistentDataPath, ConfigVar.SettingFileName);
 }
 
-public class BootTests : IClassFixture<BootedGame>
+[CollectionDefinition("Game")]
+public class GameCollection : ICollectionFixture<BootedGame> { }
+
+[Collection("Game")]
+public class BootTests
 {
     readonly BootedGame game;
 
