@@ -1,0 +1,166 @@
+using Biped;
+using UnityEngine;
+using Xunit;
+
+[Collection("Game")]
+public class GameplayJobsTests
+{
+    public GameplayJobsTests(BootedGame game) { }
+
+    // What the level's dialog prefabs hold (the prefabs themselves are art data, not shipped).
+    static void DialogPrefab<T>(string name) where T : Component
+    {
+        var prefab = Resources.Load<GameObject>("Prefab/UI/Dialog/" + name);
+        if (!prefab.GetComponent<T>())
+            prefab.AddComponent<T>();
+    }
+
+    static Level BuildLevel()
+    {
+        foreach (var left in Object.FindObjectsOfType<Level>()) // a failed test's level
+            Destroy(left);
+        DialogPrefab<OverlayBubbleDialogHandler>("DialogCanvas");
+        DialogPrefab<HintBubbleDialogHandler>("DialogCanvas");
+        DialogPrefab<IconBubbleDialog>("IconBubbleDialog");
+        DialogPrefab<ObjectBubbleDialog>("ObjectBubbleDialog");
+        DialogPrefab<ChatBubbleDialog>("ExpressBubbleDialog");
+        DialogPrefab<LimbHintBubbleDialog>("LimbHintDialog");
+        DialogPrefab<LimbCountBubbleDialog>("LimbCountBubbleDialog");
+        DialogPrefab<CheckMarkBubbleDialog>("CheckMarkBubbleDialog");
+        LevelLoadingState.targetState = EGameState.LocalGame; // as when the game loads a local level
+        var root = new GameObject("Biped.Level");
+        root.SetActive(false);
+        var level = root.AddComponent<Level>();
+        root.AddComponent<CreatureRegister>();
+        root.AddComponent<CameraConfig>();
+        return level;
+    }
+
+    static T Child<T>(Level level, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(level.transform);
+        go.AddComponent<Entity>();
+        return go.AddComponent<T>();
+    }
+
+    static void Run(int frames)
+    {
+        for (int i = 0; i < frames; i++)
+            EngineHost.RunFrame(1f / 60f);
+    }
+
+    static void Destroy(Level level)
+    {
+        Object.Destroy(level.gameObject);
+        Run(1);
+    }
+
+    // Jobs 1 and 9: the level's fixed tick drives a timer switch, whose event counts a counter up until the
+    // counter's switch matches.
+    [Fact]
+    public void LevelTickDrivesATimerSwitchIntoACounterMatch()
+    {
+        var level = BuildLevel();
+        var timer = Child<TimerSwitch>(level, "timer");
+        var counter = Child<Counter>(level, "counter");
+        counter.maxCount = 10;
+        var match = counter.gameObject.AddComponent<CounterSwitch>();
+        match.referenceCount = 2;
+        timer.intervalFrame = 5;
+        timer.eventList.Add(new SwitchEvent());
+        timer.eventList[0].AddListener(n => counter.Increment(1));
+        int matchedAt = 0;
+        match.matchEvent.AddListener(n => matchedAt = TimeCounter.TickID);
+        level.gameObject.SetActive(true);
+
+        Run(20);
+
+        Assert.True(TimeCounter.TickID > 12, "the level ticked " + TimeCounter.TickID);
+        Assert.Equal(1, match.matchSeq);
+        Assert.Equal(2 + (TimeCounter.TickID - 10) / 5, counter.count);
+        Assert.InRange(matchedAt, 10, 11);
+        Destroy(level);
+    }
+
+    // Job 10: a switch's Do starts a platform's looper; each tick moves its kinematic body along the curve.
+    [Fact]
+    public void PlatformMovesToItsEndOffsetAfterDo()
+    {
+        var level = BuildLevel();
+        var platform = Child<MoveablePlatform>(level, "platform");
+        var body = platform.gameObject.AddComponent<Rigidbody>();
+        platform.endOffset = new Vector3(3, 0, 0);
+        JsonUtility.FromJsonOverwrite("{\"m_Keys\":[{\"time\":0,\"value\":0,\"outTangent\":1},{\"time\":1,\"value\":1,\"inTangent\":1}]}", platform.moveCurve);
+        platform.timeLooper = new TimeLooper { loopType = LooperType.LT_STOP, phaseTickCount = 30, phaseRatio = 1 };
+        level.gameObject.SetActive(true);
+        Run(2);
+
+        platform.Do();
+        Run(16);
+        Assert.True(platform.isMoving);
+        Assert.InRange(body.position.x, 0.5f, 2.5f);
+        Run(30);
+
+        Assert.False(platform.isMoving);
+        Assert.Equal(new Vector3(3, 0, 0), body.position);
+        Destroy(level);
+    }
+
+    // Job 16: a challenge started and ended by its switches' calls is scored by the challenge area system.
+    [Fact]
+    public void ChallengeStartedAndEndedIsScoredAndRecorded()
+    {
+        var level = BuildLevel();
+        var challenge = Child<Challenge>(level, "challenge");
+        challenge.groupID = 7;
+        level.gameObject.SetActive(true);
+        Run(2);
+
+        challenge.DoStartChallenge();
+        Run(30);
+        Assert.Equal(ChallengeState.CS_START, challenge.state);
+        Assert.InRange(challenge.fProcessTime, 0.4f, 0.6f);
+        challenge.DoEndChallenge();
+
+        var areas = (ChallengeAreaSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_ChallengeAreaSystem);
+        Assert.Equal(ChallengeState.CS_COMPLETE, challenge.state);
+        Assert.Equal(100f, challenge.fScore);
+        Assert.Equal(100, areas.CalcAverageScore());
+        Destroy(level);
+    }
+
+    // Job 5: a body's trigger collector enters a plane zone; the force controller system turns its gravity
+    // toward the zone's floor, and back to world gravity when it leaves.
+    [Fact]
+    public void ForceZoneEnteredTurnsTheBodysGravity()
+    {
+        var level = BuildLevel();
+        var control = Child<ForceController>(level, "ball");
+        control.rigidbodyList.Add(control.gameObject.AddComponent<Rigidbody>());
+        var sense = new GameObject("sense");
+        sense.transform.SetParent(control.transform);
+        sense.AddComponent<SphereCollider>().isTrigger = true;
+        control.triggerCollectorList.Add(sense.AddComponent<TriggerCollector>());
+        var wall = new GameObject("wall");
+        wall.transform.SetParent(level.transform);
+        wall.transform.rotation = Quaternion.Euler(0, 0, 90); // its up is -x: it pulls toward +x
+        var zoneTrigger = wall.AddComponent<BoxCollider>();
+        zoneTrigger.isTrigger = true;
+        var zone = wall.AddComponent<ForcePlaneZone>();
+        zone.colliderFilterTag = false;
+        level.gameObject.SetActive(true);
+        Run(2);
+
+        sense.SendMessage("OnTriggerEnter", zoneTrigger);
+        Run(4); // the zones are sensed every 4th tick
+        Assert.Same(zone, control.zone);
+        Assert.True(Vector3.Distance(new Vector3(9.81f, 0, 0), control.force) < 1e-3f, control.force.ToString());
+
+        sense.SendMessage("OnTriggerExit", zoneTrigger);
+        Run(4);
+        Assert.Null(control.zone);
+        Assert.Equal(new Vector3(0, -9.81f, 0), control.force);
+        Destroy(level);
+    }
+}
