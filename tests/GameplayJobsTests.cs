@@ -28,11 +28,18 @@ public class GameplayJobsTests
         DialogPrefab<LimbCountBubbleDialog>("LimbCountBubbleDialog");
         DialogPrefab<CheckMarkBubbleDialog>("CheckMarkBubbleDialog");
         LevelLoadingState.targetState = EGameState.LocalGame; // as when the game loads a local level
+        var shelf = new GameObject("scene");
+        shelf.SetActive(false);
         var root = new GameObject("Biped.Level");
-        root.SetActive(false);
+        root.transform.SetParent(shelf.transform);
         var level = root.AddComponent<Level>();
         root.AddComponent<CreatureRegister>();
-        root.AddComponent<CameraConfig>();
+        var camera = new GameObject("PlayerCamera");
+        camera.SetActive(false);
+        camera.transform.SetParent(root.transform);
+        camera.AddComponent<Camera>();
+        camera.AddComponent<BaseCamera>();
+        root.AddComponent<CameraConfig>().playerCameraPrefab = camera;
         return level;
     }
 
@@ -48,6 +55,13 @@ public class GameplayJobsTests
     {
         for (int i = 0; i < frames; i++)
             EngineHost.RunFrame(1f / 60f);
+    }
+
+    static void Start(Level level)
+    {
+        var shelf = level.transform.parent;
+        level.transform.SetParent(null);
+        shelf.gameObject.SetActive(true);
     }
 
     static void Destroy(Level level)
@@ -72,7 +86,7 @@ public class GameplayJobsTests
         timer.eventList[0].AddListener(n => counter.Increment(1));
         int matchedAt = 0;
         match.matchEvent.AddListener(n => matchedAt = TimeCounter.TickID);
-        level.gameObject.SetActive(true);
+        Start(level);
 
         Run(20);
 
@@ -93,7 +107,7 @@ public class GameplayJobsTests
         platform.endOffset = new Vector3(3, 0, 0);
         JsonUtility.FromJsonOverwrite("{\"m_Keys\":[{\"time\":0,\"value\":0,\"outTangent\":1},{\"time\":1,\"value\":1,\"inTangent\":1}]}", platform.moveCurve);
         platform.timeLooper = new TimeLooper { loopType = LooperType.LT_STOP, phaseTickCount = 30, phaseRatio = 1 };
-        level.gameObject.SetActive(true);
+        Start(level);
         Run(2);
 
         platform.Do();
@@ -114,7 +128,7 @@ public class GameplayJobsTests
         var level = BuildLevel();
         var challenge = Child<Challenge>(level, "challenge");
         challenge.groupID = 7;
-        level.gameObject.SetActive(true);
+        Start(level);
         Run(2);
 
         challenge.DoStartChallenge();
@@ -149,7 +163,7 @@ public class GameplayJobsTests
         zoneTrigger.isTrigger = true;
         var zone = wall.AddComponent<ForcePlaneZone>();
         zone.colliderFilterTag = false;
-        level.gameObject.SetActive(true);
+        Start(level);
         Run(2);
 
         sense.SendMessage("OnTriggerEnter", zoneTrigger);
@@ -161,6 +175,127 @@ public class GameplayJobsTests
         Run(4);
         Assert.Null(control.zone);
         Assert.Equal(new Vector3(0, -9.81f, 0), control.force);
+        Destroy(level);
+    }
+
+    // A creature as its prefab holds it: the root's parts, and a ragdoll of five named bodies jointed together.
+    static GameObject CreaturePrefab(Transform shelf)
+    {
+        var root = new GameObject("Creature");
+        root.transform.SetParent(shelf);
+        root.AddComponent<Entity>();
+        root.AddComponent<Creature>().playerType = PlayerType.PT_Player;
+        root.AddComponent<CreatureRagdoll>();
+        root.AddComponent<CreatureSkeleton>();
+        root.AddComponent<CreatureInput>();
+        root.AddComponent<CreatureStatus>();
+        root.AddComponent<CreatureRespawn>();
+        root.AddComponent<InputVibration>();
+        var gravity = root.AddComponent<ForceController>();
+        root.AddComponent<CreatureGoodMotion>();
+        root.AddComponent<CreatureGoodAttach>();
+        root.AddComponent<CreatureSensor>();
+        var ragdoll = new GameObject("Ragdoll");
+        ragdoll.transform.SetParent(root.transform);
+        ragdoll.AddComponent<Entity>();
+        ragdoll.AddComponent<Ragdoll>();
+        ragdoll.AddComponent<Skeleton>();
+        Rigidbody core = null, leg = null;
+        foreach (string name in new[] { "CoreBody", "LeftLeg", "LeftFoot", "RightLeg", "RightFoot" })
+        {
+            var part = new GameObject(name);
+            part.transform.SetParent(ragdoll.transform);
+            part.AddComponent<Entity>();
+            var body = part.AddComponent<Rigidbody>();
+            part.AddComponent<BoxCollider>();
+            part.AddComponent<CollisionCollector>();
+            gravity.rigidbodyList.Add(body);
+            if (name == "CoreBody")
+            {
+                core = body;
+                part.AddComponent<AreaSensor>();
+                continue;
+            }
+            part.AddComponent<ConfigurableJoint>().connectedBody = name.EndsWith("Leg") ? core : leg;
+            if (name.EndsWith("Leg"))
+                leg = body;
+            else
+            {
+                part.AddComponent<GroundChecker>();
+                part.AddComponent<ForceController>();
+            }
+        }
+        return root;
+    }
+
+    // Starts a level whose room holds one player; returns that player once it registered.
+    static Creature StartWithPlayer(Level level)
+    {
+        level.playerPrefab.Add(CreaturePrefab(level.transform.parent));
+        var born = new GameObject("born");
+        born.transform.position = new Vector3(5, 1, 0);
+        level.bornPoint.Add(born.transform);
+        var players = SimpleSingleton<GameRoomInfo>.Instance.creatureInfos;
+        players.Add(new CreatureInfo(0, "p1", 0) { creatureIdx = 1 });
+        try
+        {
+            Start(level);
+            Run(3);
+        }
+        finally { players.Clear(); }
+        return Assert.Single(Register.players);
+    }
+
+    static CreatureRegister Register => (CreatureRegister)ECS.Current.GetGlobalComponent(GlobalComponentType.GCT_CreatureRegister);
+
+    // Job 2: the level spawns the room's players from its prefab at the born point; they register on the first tick.
+    [Fact]
+    public void PlayerIsSpawnedAtTheBornPointAndRegistered()
+    {
+        var level = BuildLevel();
+        var creature = StartWithPlayer(level);
+        Assert.Equal(1u, creature.creatureIdx);
+        Assert.Equal(new Vector3(5, 1, 0), creature.transform.position);
+        Assert.Contains(creature, level.creatures);
+        Assert.NotNull(creature.attachedCamera);
+        Destroy(level);
+    }
+
+    static Collider AreaChild<T>(Level level, Vector3 at) where T : Area
+    {
+        var area = Child<T>(level, typeof(T).Name);
+        area.transform.position = at;
+        var trigger = area.gameObject.AddComponent<BoxCollider>();
+        trigger.isTrigger = true;
+        return trigger;
+    }
+
+    // Job 7: a player who reached a checkpoint and then falls into a dead area dies, is counted, and
+    // respawns at the checkpoint.
+    [Fact]
+    public void PlayerDyingInADeadAreaRespawnsAtTheCheckpoint()
+    {
+        var level = BuildLevel();
+        var checkpoint = AreaChild<CheckPointArea>(level, new Vector3(10, 0, 0));
+        var point = checkpoint.GetComponent<CheckPointArea>();
+        point.subLv = point.triggerCreatureCount = 1;
+        point.pointType = CheckPointType.BIRTH_POINT;
+        var pit = AreaChild<DeadArea>(level, new Vector3(20, -5, 0));
+        var creature = StartWithPlayer(level);
+        var core = creature.core.coreSensor.GetComponent<TriggerCollector>();
+
+        core.SendMessage("OnTriggerEnter", checkpoint);
+        Run(10);
+        core.SendMessage("OnTriggerExit", checkpoint);
+        core.SendMessage("OnTriggerEnter", pit);
+        Run(15);
+        Assert.Equal(EntityLiveType.DEAD, creature.creatureStatus.liveType);
+        Assert.Equal(1, Register.curDeadCnt);
+
+        core.SendMessage("OnTriggerExit", pit);
+        Run(130);
+        Assert.Equal(EntityLiveType.NORMAL, creature.creatureStatus.liveType);
+        Assert.True(Vector3.Distance(new Vector3(10, 0, 0), creature.core.corePart.rigidbody.position) < 1f, creature.core.corePart.rigidbody.position.ToString());
         Destroy(level);
     }
 }
