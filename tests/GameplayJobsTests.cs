@@ -229,14 +229,16 @@ public class GameplayJobsTests
     }
 
     // Starts a level whose room holds one player; returns that player once it registered.
-    static Creature StartWithPlayer(Level level)
+    static Creature StartWithPlayer(Level level, bool aiInput = false, bool local = false)
     {
         level.playerPrefab.Add(CreaturePrefab(level.transform.parent));
+        if (aiInput)
+            level.playerPrefab[0].AddComponent<CreatureAIInput>();
         var born = new GameObject("born");
         born.transform.position = new Vector3(5, 1, 0);
         level.bornPoint.Add(born.transform);
         var players = SimpleSingleton<GameRoomInfo>.Instance.creatureInfos;
-        players.Add(new CreatureInfo(0, "p1", 0) { creatureIdx = 1 });
+        players.Add(new CreatureInfo(local ? LobbySystem.Instance.LocalUID() : 0, "p1", 0) { creatureIdx = 1 });
         try
         {
             Start(level);
@@ -297,5 +299,55 @@ public class GameplayJobsTests
         Assert.Equal(EntityLiveType.NORMAL, creature.creatureStatus.liveType);
         Assert.True(Vector3.Distance(new Vector3(10, 0, 0), creature.core.corePart.rigidbody.position) < 1f, creature.core.corePart.rigidbody.position.ToString());
         Destroy(level);
+    }
+
+    // Jobs 4 and 18: sticks written on the creature's AI input reach its input each tick, and the motion steps
+    // with the leg whose stick is held.
+    [Fact]
+    public void HeldStickMakesTheBodyStepWithThatLeg()
+    {
+        var level = BuildLevel();
+        var creature = StartWithPlayer(level, aiInput: true);
+        var sticks = creature.GetComponent<CreatureAIInput>();
+
+        sticks.leftStick = Vector2.up;
+        Run(20);
+        Assert.Equal(CreatureGoodMotionState.STEPLEFT, creature.motion.body.state);
+
+        sticks.leftStick = Vector2.zero;
+        sticks.rightStick = Vector2.up;
+        Run(20);
+        Assert.Equal(CreatureGoodMotionState.STEPRIGHT, creature.motion.body.state);
+        Destroy(level);
+    }
+
+    // Jobs 3 and 23: a local player's stick on the game pad reaches its creature's leg input through the input
+    // device, and a rumble asked of the creature reaches the pad.
+    [Fact]
+    public void GamePadStickReachesTheLocalPlayersLeg()
+    {
+        var pad = new Rewired.Joystick();
+        var player = new Rewired.Player(0, "Player0"); // as the input manager's settings hold it
+        Rewired.ReInput.players.Players.Add(player);
+        Rewired.ReInput.Connect(pad);
+        try
+        {
+            var level = BuildLevel();
+            var creature = StartWithPlayer(level, local: true);
+            player.SetAxis("LeftStick_Y", 1);
+            Run(5);
+            Assert.True(creature.input.leftLimb.info.stick.y > 0.9f, creature.input.leftLimb.info.stick.ToString());
+            Assert.Equal(Vector2.zero, creature.input.rightLimb.info.stick);
+
+            creature.vibration.Vibrate(10, 0.5f);
+            Run(2);
+            Assert.Equal(0.5f, player.GetVibration(0));
+            Destroy(level);
+        }
+        finally
+        {
+            Rewired.ReInput.Disconnect(pad);
+            Rewired.ReInput.players.Players.Remove(player);
+        }
     }
 }
