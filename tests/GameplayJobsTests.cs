@@ -214,6 +214,7 @@ public class GameplayJobsTests
             {
                 core = body;
                 part.AddComponent<AreaSensor>();
+                part.AddComponent<ItemCollector>();
                 continue;
             }
             part.AddComponent<ConfigurableJoint>().connectedBody = name.EndsWith("Leg") ? core : leg;
@@ -267,7 +268,7 @@ public class GameplayJobsTests
     {
         var area = Child<T>(level, typeof(T).Name);
         area.transform.position = at;
-        var trigger = area.gameObject.AddComponent<BoxCollider>();
+        var trigger = area.GetComponent<Collider>(); // added as the area requires one
         trigger.isTrigger = true;
         return trigger;
     }
@@ -349,5 +350,24 @@ public class GameplayJobsTests
             Rewired.ReInput.Disconnect(pad);
             Rewired.ReInput.players.Players.Remove(player);
         }
+    }
+
+    // Job 14: a player whose core enters a coin's area takes it; the coins count in the player's items.
+    [Fact]
+    public void PlayerTakesTheCoinWhoseAreaItEnters()
+    {
+        var level = BuildLevel();
+        var coin = AreaChild<ItemArea>(level, new Vector3(2, 0, 0));
+        var item = coin.GetComponent<ItemArea>();
+        item.itemType = ItemType.Item_Type_Coin;
+        item.takenCount = 3;
+        var creature = StartWithPlayer(level);
+
+        creature.core.coreSensor.SendMessage("OnTriggerEnter", coin);
+        Run(6);
+
+        Assert.True(item.IsTaken());
+        Assert.Equal(3, Assert.Single(creature.listItem, c => c.type == ItemType.Item_Type_Coin).collectCount);
+        Destroy(level);
     }
 }
