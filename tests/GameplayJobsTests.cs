@@ -370,4 +370,39 @@ public class GameplayJobsTests
         Assert.Equal(3, Assert.Single(creature.listItem, c => c.type == ItemType.Item_Type_Coin).collectCount);
         Destroy(level);
     }
+
+    // Job 15: a player reaching the goal sub-level's checkpoint, and the goal's call to SetLevelComplete,
+    // finish the level after its closing delay.
+    [Fact]
+    public void LevelIsCompleteAfterThePlayerReachedTheGoal()
+    {
+        var level = BuildLevel();
+        level.goalSublLevelIndex = 2;
+        var goal = AreaChild<CheckPointArea>(level, new Vector3(10, 0, 0));
+        goal.GetComponent<CheckPointArea>().subLv = 2;
+        goal.GetComponent<CheckPointArea>().triggerCreatureCount = 1;
+        var creature = StartWithPlayer(level);
+        var subLevels = (SubLevelSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_SubLevelSystem);
+        creature.core.coreSensor.SendMessage("OnTriggerEnter", goal);
+        Run(10);
+        Assert.True(subLevels.IsLevelToEnd());
+        Assert.False(subLevels.IsLevelComplete());
+
+        var room = SimpleSingleton<GameRoomInfo>.Instance;
+        room.curLevelSelected = 1; // as chosen in the lobby
+        try
+        {
+            level.SetLevelComplete(0.5f);
+            Run(4 * 60);
+            Assert.False(subLevels.IsLevelComplete());
+            Run(40);
+            Assert.True(subLevels.IsLevelComplete());
+        }
+        finally
+        {
+            GameState.isLevelComplete = false;
+            room.curLevelSelected = 0;
+        }
+        Destroy(level);
+    }
 }
