@@ -204,6 +204,7 @@ public class GameplayJobsTests
         foreach (string name in new[] { "CoreBody", "LeftLeg", "LeftFoot", "RightLeg", "RightFoot" })
         {
             var part = new GameObject(name);
+            part.layer = LayerMask.NameToLayer("Creature");
             part.transform.SetParent(ragdoll.transform);
             part.AddComponent<Entity>();
             var body = part.AddComponent<Rigidbody>();
@@ -403,6 +404,42 @@ public class GameplayJobsTests
             GameState.isLevelComplete = false;
             room.curLevelSelected = 0;
         }
+        Destroy(level);
+    }
+
+    static Collision Touch(Collider own, Collider other, Vector3 normal)
+    {
+        return new Collision { collider = other, relativeVelocity = Vector3.down, contacts = new[] { new ContactPoint { thisCollider = own, otherCollider = other, point = own.transform.position, normal = normal } } };
+    }
+
+    // Job 11: a plate counts the feet standing on it (contacts of both sides, fed each physics step); its count
+    // switch turns on while a foot stands there and off when it leaves.
+    [Fact]
+    public void FootOnAPlateTurnsItsLimbCountSwitchOn()
+    {
+        var level = BuildLevel();
+        var plate = Child<CollisionCollector>(level, "plate");
+        var plateCollider = plate.gameObject.AddComponent<BoxCollider>();
+        plate.gameObject.AddComponent<CreatureLimbChecker>();
+        var sw = plate.gameObject.AddComponent<CreatureLimbCountSwitch>();
+        sw.condType = CondType.CondMoreEq;
+        int on = 0, off = 0;
+        sw.switchIsOn.AddListener(v => on++);
+        sw.switchIsOff.AddListener(v => off++);
+        var creature = StartWithPlayer(level);
+        var foot = creature.leftLimb.footPart.rigidbody.GetComponent<Collider>();
+
+        for (int i = 0; i < 6; i++)
+        {
+            foot.SendMessage("OnCollisionStay", Touch(foot, plateCollider, Vector3.up));
+            plate.SendMessage("OnCollisionStay", Touch(plateCollider, foot, Vector3.down));
+            Run(1);
+        }
+        Assert.Equal(1, sw.value);
+        Assert.Equal(1, on);
+        Run(3);
+        Assert.Equal(0, sw.value);
+        Assert.Equal(1, off);
         Destroy(level);
     }
 }
