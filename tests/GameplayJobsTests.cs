@@ -195,6 +195,8 @@ public class GameplayJobsTests
         root.AddComponent<CreatureGoodMotion>();
         root.AddComponent<CreatureGoodAttach>();
         root.AddComponent<CreatureSensor>();
+        root.AddComponent<CreatureHit>();
+        root.AddComponent<CreatureHitReceiver>();
         var ragdoll = new GameObject("Ragdoll");
         ragdoll.transform.SetParent(root.transform);
         ragdoll.AddComponent<Entity>();
@@ -233,6 +235,11 @@ public class GameplayJobsTests
     // Starts a level whose room holds one player; returns that player once it registered.
     static Creature StartWithPlayer(Level level, bool aiInput = false, bool local = false)
     {
+        return StartWithPlayers(level, 1, aiInput, local)[0];
+    }
+
+    static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false)
+    {
         level.playerPrefab.Add(CreaturePrefab(level.transform.parent));
         if (aiInput)
             level.playerPrefab[0].AddComponent<CreatureAIInput>();
@@ -240,14 +247,16 @@ public class GameplayJobsTests
         born.transform.position = new Vector3(5, 1, 0);
         level.bornPoint.Add(born.transform);
         var players = SimpleSingleton<GameRoomInfo>.Instance.creatureInfos;
-        players.Add(new CreatureInfo(local ? LobbySystem.Instance.LocalUID() : 0, "p1", 0) { creatureIdx = 1 });
+        for (uint i = 1; i <= count; i++)
+            players.Add(new CreatureInfo(local ? LobbySystem.Instance.LocalUID() : 0, "p" + i, 0) { creatureIdx = i });
         try
         {
             Start(level);
             Run(3);
         }
         finally { players.Clear(); }
-        return Assert.Single(Register.players);
+        Assert.Equal(count, Register.players.Count);
+        return Register.players;
     }
 
     static CreatureRegister Register => (CreatureRegister)ECS.Current.GetGlobalComponent(GlobalComponentType.GCT_CreatureRegister);
@@ -409,7 +418,12 @@ public class GameplayJobsTests
 
     static Collision Touch(Collider own, Collider other, Vector3 normal)
     {
-        return new Collision { collider = other, relativeVelocity = Vector3.down, contacts = new[] { new ContactPoint { thisCollider = own, otherCollider = other, point = own.transform.position, normal = normal } } };
+        return Touch(own, other, normal, Vector3.down);
+    }
+
+    static Collision Touch(Collider own, Collider other, Vector3 normal, Vector3 velocity)
+    {
+        return new Collision { collider = other, relativeVelocity = velocity, contacts = new[] { new ContactPoint { thisCollider = own, otherCollider = other, point = own.transform.position, normal = normal } } };
     }
 
     // Job 11: a plate counts the feet standing on it (contacts of both sides, fed each physics step); its count
@@ -440,6 +454,27 @@ public class GameplayJobsTests
         Run(3);
         Assert.Equal(0, sw.value);
         Assert.Equal(1, off);
+        Destroy(level);
+    }
+
+    // Job 8: a squatting player whose core bumps into another player fast enough knocks it and stuns it.
+    [Fact]
+    public void SquattingBumpStunsTheOtherPlayer()
+    {
+        var level = BuildLevel();
+        var pair = StartWithPlayers(level, 2, aiInput: true);
+        Creature a = pair[0], b = pair[1];
+        var sticks = a.GetComponent<CreatureAIInput>();
+        sticks.leftStick = sticks.rightStick = new Vector2(0, -1);
+        Run(30);
+        Assert.Equal(CreatureGoodMotionState.SQUAT, a.motion.body.state);
+        Assert.Equal(0, b.creatureStatus.stunFrameCountDown);
+
+        Collider core = a.core.corePart.rigidbody.GetComponent<Collider>(), other = b.core.corePart.rigidbody.GetComponent<Collider>();
+        core.SendMessage("OnCollisionEnter", Touch(core, other, Vector3.left, new Vector3(-5, 0, 0)));
+        Run(1);
+        Assert.True(b.creatureStatus.stunFrameCountDown > 0);
+        Assert.Equal(0, a.creatureStatus.stunFrameCountDown);
         Destroy(level);
     }
 }
