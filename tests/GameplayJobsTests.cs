@@ -477,4 +477,37 @@ public class GameplayJobsTests
         Assert.Equal(0, a.creatureStatus.stunFrameCountDown);
         Destroy(level);
     }
+
+    // Job 12: a rolling rock records a hard bump, dies in a dead area and comes back alive at its start.
+    [Fact]
+    public void RollingRockBumpsDiesAndRespawns()
+    {
+        var level = BuildLevel();
+        var rock = Child<RollingRock>(level, "rock");
+        rock.transform.position = new Vector3(0, 5, 0);
+        var body = rock.gameObject.AddComponent<Rigidbody>();
+        var shell = rock.gameObject.AddComponent<SphereCollider>();
+        rock.gameObject.AddComponent<CollisionCollector>();
+        rock.gameObject.AddComponent<EntityStatus>();
+        rock.gameObject.AddComponent<EntityRespawn>();
+        rock.gameObject.AddComponent<AreaSensor>();
+        var pit = AreaChild<DeadArea>(level, new Vector3(30, -10, 0));
+        var ground = new GameObject("ground").AddComponent<BoxCollider>();
+        Start(level);
+        Run(15);
+
+        rock.SendMessage("OnCollisionEnter", Touch(shell, ground, Vector3.up, new Vector3(0, -6, 0)));
+        Run(2);
+        Assert.True(rock.bumpTick > 0);
+        rock.transform.position = new Vector3(30, -10, 0);
+        rock.SendMessage("OnTriggerEnter", pit);
+        Run(3);
+        Assert.Equal(RollingRockState.DEAD, rock.state);
+
+        rock.SendMessage("OnTriggerExit", pit);
+        Run(130);
+        Assert.Equal(RollingRockState.ALIVE, rock.state);
+        Assert.Equal(new Vector3(0, 5, 0), rock.transform.position);
+        Destroy(level);
+    }
 }
