@@ -510,4 +510,30 @@ public class GameplayJobsTests
         Assert.Equal(new Vector3(0, 5, 0), rock.transform.position);
         Destroy(level);
     }
+
+    // The intro's timeline asset (asset data, not shipped).
+    class IntroAsset : UnityEngine.Playables.PlayableAsset { }
+
+    // Job 19: the level plays its intro camera timeline on tick 2, and the timeline switches itself off once played.
+    [Fact]
+    public void IntroTimelinePlaysOnTickTwoAndSwitchesOff()
+    {
+        var level = BuildLevel();
+        var intro = new GameObject("intro");
+        intro.transform.SetParent(level.transform);
+        var asset = ScriptableObject.CreateInstance<IntroAsset>();
+        asset.duration = 0.5;
+        intro.AddComponent<UnityEngine.Playables.PlayableDirector>().playableAsset = asset;
+        intro.AddComponent<Entity>();
+        level.initCamreaView = intro.AddComponent<Timeline>();
+        level.initCamreaView.deactiveAfterPlayed = true;
+        Start(level);
+        Run(4);
+        Assert.Equal(1, level.initCamreaView.playRef);
+        Assert.Equal(UnityEngine.Playables.PlayState.Playing, level.initCamreaView.playableDirector.state);
+
+        Run(40);
+        Assert.False(intro.activeSelf);
+        Destroy(level);
+    }
 }

@@ -68,6 +68,7 @@ namespace Biped
             {
                 playRef = 1;
                 startTick = TimeCounter.TickID;
+                activated = true;
 
                 playableDirector.enabled = true;
                 playableDirector.timeUpdateMode = DirectorUpdateMode.GameTime;
