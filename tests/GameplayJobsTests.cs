@@ -197,6 +197,7 @@ public class GameplayJobsTests
         root.AddComponent<CreatureSensor>();
         root.AddComponent<CreatureHit>();
         root.AddComponent<CreatureHitReceiver>();
+        root.AddComponent<CreatureAvatar>();
         var ragdoll = new GameObject("Ragdoll");
         ragdoll.transform.SetParent(root.transform);
         ragdoll.AddComponent<Entity>();
@@ -212,6 +213,7 @@ public class GameplayJobsTests
             var body = part.AddComponent<Rigidbody>();
             part.AddComponent<BoxCollider>();
             part.AddComponent<CollisionCollector>();
+            new GameObject("Graphics").transform.SetParent(part.transform);
             gravity.rigidbodyList.Add(body);
             if (name == "CoreBody")
             {
@@ -240,9 +242,12 @@ public class GameplayJobsTests
 
     static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false)
     {
-        level.playerPrefab.Add(CreaturePrefab(level.transform.parent));
-        if (aiInput)
-            level.playerPrefab[0].AddComponent<CreatureAIInput>();
+        for (int i = 0; i < count; i++) // one prefab per player, as the boy and the girl
+        {
+            level.playerPrefab.Add(CreaturePrefab(level.transform.parent));
+            if (aiInput)
+                level.playerPrefab[i].AddComponent<CreatureAIInput>();
+        }
         var born = new GameObject("born");
         born.transform.position = new Vector3(5, 1, 0);
         level.bornPoint.Add(born.transform);
@@ -534,6 +539,44 @@ public class GameplayJobsTests
 
         Run(40);
         Assert.False(intro.activeSelf);
+        Destroy(level);
+    }
+
+    static T Part<T>(Component parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go.AddComponent<T>();
+    }
+
+    // Job 13: the leash between the two players lies between their cores, and a reactor its trigger keeps
+    // touching turns on and runs its event sequence.
+    [Fact]
+    public void LeashBetweenThePlayersTurnsOnTheReactorItTouches()
+    {
+        var level = BuildLevel();
+        level.bornPoint.Add(new GameObject("born0").transform);
+        level.bornPoint[0].position = new Vector3(4, 0, 0);
+        var leash = Child<LeashController>(level, "leash");
+        leash.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        leash.leashColider_ = Part<BoxCollider>(leash, "rope");
+        leash.itemColider_ = Part<BoxCollider>(leash, "items");
+        leash.itemCollector = Part<BoxCollider>(leash, "collector").gameObject.AddComponent<ItemCollector>();
+        var touch = leash.itemCollector.GetComponent<TriggerCollector>();
+        var reactor = Child<LeashReactor>(level, "reactor");
+        var reactorTrigger = reactor.gameObject.AddComponent<BoxCollider>();
+        int acted = 0;
+        reactor.LeaveKeep.AddListener(() => acted++);
+        StartWithPlayers(level, 2);
+
+        Run(2);
+        Assert.Equal(new Vector3(4.5f, 0.5f, 0), leash.leashColider_.transform.position); // between (4,0,0) and (5,1,0)
+        touch.SendMessage("OnTriggerEnter", reactorTrigger);
+        Run(3);
+        Assert.Equal(ReactorStatus.KEEP, reactor.status);
+        Run(6);
+        Assert.Equal(ReactorStatus.ON, reactor.status);
+        Assert.Equal(1, acted);
         Destroy(level);
     }
 }
