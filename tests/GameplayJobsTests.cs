@@ -35,10 +35,9 @@ public class GameplayJobsTests
         var level = root.AddComponent<Level>();
         root.AddComponent<CreatureRegister>();
         var camera = new GameObject("PlayerCamera");
-        camera.SetActive(false);
         camera.transform.SetParent(root.transform);
         camera.AddComponent<Camera>();
-        camera.AddComponent<BaseCamera>();
+        camera.AddComponent<AllRoundCamera>();
         root.AddComponent<CameraConfig>().playerCameraPrefab = camera;
         return level;
     }
@@ -240,7 +239,7 @@ public class GameplayJobsTests
         return StartWithPlayers(level, 1, aiInput, local)[0];
     }
 
-    static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false)
+    static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false, bool goodAI = false)
     {
         for (int i = 0; i < count; i++) // one prefab per player, as the boy and the girl
         {
@@ -248,6 +247,8 @@ public class GameplayJobsTests
             if (aiInput)
                 level.playerPrefab[i].AddComponent<CreatureAIInput>();
         }
+        if (goodAI)
+            level.playerPrefab[0].AddComponent<CreatureGoodInputAI>();
         var born = new GameObject("born");
         born.transform.position = new Vector3(5, 1, 0);
         level.bornPoint.Add(born.transform);
@@ -577,6 +578,25 @@ public class GameplayJobsTests
         Run(6);
         Assert.Equal(ReactorStatus.ON, reactor.status);
         Assert.Equal(1, acted);
+        Destroy(level);
+    }
+
+    // Job 18: a walk-to command turns into virtual sticks on the creature's AI input, and the creature steps.
+    [Fact]
+    public void WalkToCommandDrivesTheSticks()
+    {
+        var level = BuildLevel();
+        var creature = StartWithPlayers(level, 1, aiInput: true, goodAI: true)[0];
+        var ai = creature.GetComponent<CreatureGoodInputAI>();
+        var sticks = creature.GetComponent<CreatureAIInput>();
+        Run(2);
+        Assert.Equal(Vector2.zero, sticks.leftStick + sticks.rightStick);
+
+        ai.WalkToCommand(creature.transform.position + new Vector3(0, 0, 20), 20, 0.5f, 1f);
+        Run(30);
+        Assert.NotEqual(Vector2.zero, sticks.leftStick + sticks.rightStick);
+        Assert.NotEqual(CreatureGoodMotionState.IDLE, creature.motion.body.state);
+        Assert.False(ai.commandRuntimeCompleteTag);
         Destroy(level);
     }
 }
