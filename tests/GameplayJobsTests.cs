@@ -599,4 +599,25 @@ public class GameplayJobsTests
         Assert.False(ai.commandRuntimeCompleteTag);
         Destroy(level);
     }
+
+    // Job 21: between ticks the avatar's graphics are placed between the previous and the current pose of
+    // each ragdoll part, and settle on the current one.
+    [Fact]
+    public void AvatarGraphicsFollowTheRagdollPose()
+    {
+        var level = BuildLevel();
+        var creature = StartWithPlayer(level);
+        var core = creature.core.corePart.rigidbody;
+        var graphics = creature.avatar_.GetPart(0);
+        Run(2);
+        Assert.Equal(core.position, graphics.position);
+
+        Vector3 from = core.position;
+        core.position = from + new Vector3(0.9f, 0, 0);
+        Run(1);
+        Assert.InRange(graphics.position.x, from.x, from.x + 0.9f);
+        Run(3);
+        Assert.Equal(core.position, graphics.position);
+        Destroy(level);
+    }
 }
