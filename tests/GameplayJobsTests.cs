@@ -267,7 +267,8 @@ public class GameplayJobsTests
 
     static CreatureRegister Register => (CreatureRegister)ECS.Current.GetGlobalComponent(GlobalComponentType.GCT_CreatureRegister);
 
-    // Job 2: the level spawns the room's players from its prefab at the born point; they register on the first tick.
+    // Jobs 2 and 20: the level spawns the room's players from its prefab at the born point; they register on the
+    // first tick and get the level's camera, whose view turns a stick pushed up into a step away from it.
     [Fact]
     public void PlayerIsSpawnedAtTheBornPointAndRegistered()
     {
@@ -276,7 +277,9 @@ public class GameplayJobsTests
         Assert.Equal(1u, creature.creatureIdx);
         Assert.Equal(new Vector3(5, 1, 0), creature.transform.position);
         Assert.Contains(creature, level.creatures);
-        Assert.NotNull(creature.attachedCamera);
+        Assert.Same(level.GetComponent<CameraConfig>().playerCameraPrefab, creature.attachedCamera.gameObject);
+        Run(1);
+        Assert.True(Vector3.Distance(Vector3.forward, creature.motion.body.inputStickCamRotation * Vector3.up) < 1e-3f);
         Destroy(level);
     }
 
