@@ -151,12 +151,10 @@ public class GameplayJobsTests
         var level = BuildLevel();
         var control = Child<ForceController>(level, "ball");
         control.rigidbodyList.Add(control.gameObject.AddComponent<Rigidbody>());
-        var sense = new GameObject("sense");
-        sense.transform.SetParent(control.transform);
-        sense.AddComponent<SphereCollider>().isTrigger = true;
+        var sense = Part<SphereCollider>(control, "sense").gameObject;
+        sense.GetComponent<Collider>().isTrigger = true;
         control.triggerCollectorList.Add(sense.AddComponent<TriggerCollector>());
-        var wall = new GameObject("wall");
-        wall.transform.SetParent(level.transform);
+        var wall = Part<Transform>(level, "wall").gameObject;
         wall.transform.rotation = Quaternion.Euler(0, 0, 90); // its up is -x: it pulls toward +x
         var zoneTrigger = wall.AddComponent<BoxCollider>();
         zoneTrigger.isTrigger = true;
@@ -182,37 +180,25 @@ public class GameplayJobsTests
     {
         var root = new GameObject("Creature");
         root.transform.SetParent(shelf);
-        root.AddComponent<Entity>();
-        root.AddComponent<Creature>().playerType = PlayerType.PT_Player;
-        root.AddComponent<CreatureRagdoll>();
-        root.AddComponent<CreatureSkeleton>();
-        root.AddComponent<CreatureInput>();
-        root.AddComponent<CreatureStatus>();
-        root.AddComponent<CreatureRespawn>();
-        root.AddComponent<InputVibration>();
-        var gravity = root.AddComponent<ForceController>();
-        root.AddComponent<CreatureGoodMotion>();
-        root.AddComponent<CreatureGoodAttach>();
-        root.AddComponent<CreatureSensor>();
-        root.AddComponent<CreatureHit>();
-        root.AddComponent<CreatureHitReceiver>();
-        root.AddComponent<CreatureAvatar>();
-        var ragdoll = new GameObject("Ragdoll");
-        ragdoll.transform.SetParent(root.transform);
-        ragdoll.AddComponent<Entity>();
+        foreach (var type in new[] { typeof(Entity), typeof(Creature), typeof(CreatureRagdoll), typeof(CreatureSkeleton),
+            typeof(CreatureInput), typeof(CreatureStatus), typeof(CreatureRespawn), typeof(InputVibration), typeof(ForceController),
+            typeof(CreatureGoodMotion), typeof(CreatureGoodAttach), typeof(CreatureSensor), typeof(CreatureHit),
+            typeof(CreatureHitReceiver), typeof(CreatureAvatar) })
+            root.AddComponent(type);
+        root.GetComponent<Creature>().playerType = PlayerType.PT_Player;
+        var gravity = root.GetComponent<ForceController>();
+        var ragdoll = Part<Entity>(root.transform, "Ragdoll").gameObject;
         ragdoll.AddComponent<Ragdoll>();
         ragdoll.AddComponent<Skeleton>();
         Rigidbody core = null, leg = null;
         foreach (string name in new[] { "CoreBody", "LeftLeg", "LeftFoot", "RightLeg", "RightFoot" })
         {
-            var part = new GameObject(name);
+            var part = Part<Entity>(ragdoll.transform, name).gameObject;
             part.layer = LayerMask.NameToLayer("Creature");
-            part.transform.SetParent(ragdoll.transform);
-            part.AddComponent<Entity>();
             var body = part.AddComponent<Rigidbody>();
             part.AddComponent<BoxCollider>();
             part.AddComponent<CollisionCollector>();
-            new GameObject("Graphics").transform.SetParent(part.transform);
+            Part<Transform>(part.transform, "Graphics");
             gravity.rigidbodyList.Add(body);
             if (name == "CoreBody")
             {
@@ -528,8 +514,7 @@ public class GameplayJobsTests
     public void IntroTimelinePlaysOnTickTwoAndSwitchesOff()
     {
         var level = BuildLevel();
-        var intro = new GameObject("intro");
-        intro.transform.SetParent(level.transform);
+        var intro = Part<Transform>(level, "intro").gameObject;
         var asset = ScriptableObject.CreateInstance<IntroAsset>();
         asset.duration = 0.5;
         intro.AddComponent<UnityEngine.Playables.PlayableDirector>().playableAsset = asset;
@@ -550,7 +535,7 @@ public class GameplayJobsTests
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform);
-        return go.AddComponent<T>();
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
     // Job 13: the leash between the two players lies between their cores, and a reactor its trigger keeps
