@@ -34,7 +34,7 @@ public class CreatureColliderIgnorerSystem : EntityLogicSystem
                     {
                         if (creature.playerType == colliderIgnorer.creatureType)
                         {
-						    // PlayerDEFAULT matches creatures of any gender.
+						    // PG_Null matches creatures of any gender.
 						    if(colliderIgnorer.creatureGender == PlayerGender.PG_Null || colliderIgnorer.creatureGender == creature.playerGender)
                             {
 							

@@ -351,7 +351,7 @@ namespace Biped
         }
 
         /// <summary>
-        /// Emits only while both feet touch PlayerWalk ground and the synced body state is RUN.
+        /// Emits only while both feet touch PlayerWalk ground and the synced body state is SQUAT.
         /// </summary>
         public void SkateEffectRender()
         {

@@ -282,7 +282,7 @@ namespace Biped
 
                         // 计算强度比率
                         float groundRatio = Mathf.Clamp01((speed - body.bumpHitSpeedMin) / (body.bumpHitSpeedMax - body.bumpHitSpeedMin));
-                        // Frames in SWING_IN_AIR mapped from 8..16 to 0..1; 12 frames gives 0.5.
+                        // Frames in SQUAT mapped from 8..16 to 0..1; 12 frames gives 0.5.
                         float intensionRatio = Mathf.Clamp01((goodMotion.body.stateActivateFrames[(int)CreatureGoodMotionState.SQUAT] - body.bumpHitIntensionFrameThresholdMin) / (float)(body.bumpHitIntensionFrameThresholdMax - body.bumpHitIntensionFrameThresholdMin));
                         float ratio = Mathf.Min(groundRatio, intensionRatio);
 

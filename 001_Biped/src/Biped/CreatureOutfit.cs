@@ -33,7 +33,7 @@ namespace Biped
         public override void Init(EntityID id, int tickID) {
             base.Init(id, tickID);
 
-            // Init only re-assembles once a gender is set; the NONE case is left to the event
+            // Init only re-assembles once a gender is set; the PG_Null case is left to the event
             // path.
             if (creature.playerGender != PlayerGender.PG_Null) {
                 RefreshOutfit(null);

@@ -1531,7 +1531,7 @@ namespace Biped
         };
 
         /// <summary>
-        /// These arrays are indexed by the component-type integer and sized to the enum's _Count.
+        /// These arrays are indexed by the component-type integer and sized to the enum's _COUNT.
         /// </summary>
         public static int[] ComponentNetStatusIdx = new int[(int)EntityComponentType.ECT_COUNT];
 

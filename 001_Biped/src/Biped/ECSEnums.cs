@@ -262,11 +262,7 @@ namespace Biped
     {
         NORMAL,
         DEAD,
-        COUNT,
-        // Names other files give the living state.
-        ALIVE = NORMAL,
-        LIVING = NORMAL,
-        NIL = NORMAL,
+        COUNT
     }
 
     /// <summary>

@@ -559,7 +559,7 @@ namespace Biped {
         public bool autoHideMouseConfirm = true;
 
         /// <summary>
-        /// RIGHT lays the items out leftward from the anchor, with the icon before the text. Any
+        /// RightToLeft lays the items out leftward from the anchor, with the icon before the text. Any
         /// other value lays them out rightward, with the text before the icon.
         /// </summary>
         public JoystickAlign align;
@@ -706,7 +706,7 @@ namespace Biped {
                 textGen = new TextGenerator();
             }
             // Assumes a layout that is 1920 wide. At a screen width of 1280 the scale is 1.5. Only
-            // the RIGHT branch applies this scale to the legacy Text width.
+            // the RightToLeft branch applies this scale to the legacy Text width.
             float vertexScale = 1920f / Screen.width;
 
             float anchorX = 0f;

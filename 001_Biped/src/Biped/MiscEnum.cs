@@ -4,13 +4,6 @@ namespace Biped
     {
         PT_Player = 0,
         PT_NPC = 1,
-        // Names other files give the same two kinds.
-        PT_User = PT_Player,
-        PT_Usr_0 = PT_Player,
-        PT_SELF = PT_Player,
-        PT_INPUT_LOCAL = PT_Player,
-        OurPlayer = PT_Player,
-        AI = PT_NPC,
     }
 
     public enum PlayerGender

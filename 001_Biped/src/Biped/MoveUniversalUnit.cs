@@ -160,7 +160,7 @@ namespace Biped
 
         public void AddBalance(Creature creature)
         {
-            // Every surface type except GROUND; balance and acceleration are skipped whenever the
+            // Every surface type except NORMAL; balance and acceleration are skipped whenever the
             // left limb is attached to any of them.
             PhysicsSurfaceMaterialType attachSurfaceType = ~PhysicsSurfaceMaterialType.NORMAL;
             if (((PhysicsSurfaceMaterialType) creature.leftLimb.attachSurfaceType & attachSurfaceType) != PhysicsSurfaceMaterialType.NONE)

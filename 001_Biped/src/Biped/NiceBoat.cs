@@ -319,7 +319,7 @@ namespace Biped
             }
             else if (this.state == NiceBoatState.DEAD)
             {
-                // The boat respawns only on the tick the rider goes from DEAD to NIL. This ties
+                // The boat respawns only on the tick the rider goes from DEAD to NORMAL. This ties
                 // the boat's respawn to the rider's.
                 if (senseCreature.creatureStatus.liveType == EntityLiveType.NORMAL && senseCreature.creatureStatus.liveTypeHistoryProperty.Prev == EntityLiveType.DEAD)
                 {

@@ -221,7 +221,7 @@ public class OnlineModelPanelNode : GameUIChildNode
     }
 
     /// <summary>
-    /// Any result clears inSearching, so a later confirm can search again; a Match joins the room
+    /// Any result clears inSearching, so a later confirm can search again; a SearchSucc joins the room
     /// straight away with no message.
     /// </summary>
     void OnSearchResult(object evt)

@@ -47,7 +47,7 @@ public class PopupDialogNode : GameUIChildNode, IPopup
       else
       {
         this.mouseButtons[index].GetComponentInChildren<TextMeshProUGUI>(true).text = SimpleSingleton<LocalizationManager>.GetInstance().GetLocalizedString(data.labels[index]);
-        // ButtonA maps to Confirm with the confirm icon, and every other icon maps to Cancel.
+        // ButtonA maps to None with the confirm icon, and every other icon maps to Cancel.
         this.mouseButtons[index].GetComponentInChildren<NavigationButton>(true).naviType = data.icons[index] == JoystickIcon.ButtonA ? NavigationType.None : NavigationType.Cancel;
         this.mouseButtons[index].GetComponentInChildren<Image>(true).sprite = data.icons[index] == JoystickIcon.ButtonA ? this.confirmIcon : this.cancelIcon;
         this.mouseButtons[index].display = true;

@@ -84,7 +84,7 @@ namespace Biped {
         }
 
         /// <summary>
-        /// Grows toward full size while NORMAL and shrinks toward zero in any other state, at most
+        /// Grows toward full size while ALIVE and shrinks toward zero in any other state, at most
         /// scaleStep per frame, so a rock from zero needs 13 frames at 0.08 to reach 1.
         /// </summary>
         private void ScaleUpdate() {
@@ -108,8 +108,8 @@ namespace Biped {
             if(!respawnSampleObj) {
                 return;
             }
-            // Plays once, on the frame the state becomes NORMAL, not every frame while it stays
-            // NORMAL.
+            // Plays once, on the frame the state becomes ALIVE, not every frame while it stays
+            // ALIVE.
             if(rollingRockStateRecord != rollingRock.syncState) {
                 if(rollingRock.syncState == RollingRockState.ALIVE) {
                     SoundManager.Instance.PlaySoundEffect(respawnSampleName, respawnSampleObj);

@@ -347,7 +347,7 @@ namespace Biped
 							if (move.motionType == SimpleMoveRouteMotionType.PERCYCLE)
 							{
 								// PERCYCLE stops at the route's end and PERSEGMENT stops after
-								// every segment boundary. NONE keeps whatever the structure
+								// every segment boundary. NONSTOP keeps whatever the structure
 								// decided.
 								if (segmentEndTag) { pendingUpdateTag = false; }
 							}
