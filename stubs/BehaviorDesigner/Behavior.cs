@@ -27,11 +27,6 @@ namespace BehaviorDesigner.Runtime
         private bool awoken;
         private TaskStatus status = TaskStatus.Running;
 
-        public TaskStatus ExecutionStatus
-        {
-            get { return status; }
-        }
-
         public void Restart()
         {
             if (entered && current < Tasks.Count)

@@ -123,7 +123,6 @@ namespace Cinemachine
         {
             public Vector3 position;
             public Vector3 tangent;
-            public float roll;
         }
 
         public bool m_Looped;

@@ -57,25 +57,7 @@ namespace Cinemachine
 
         public Bounds BoundingBox
         {
-            get
-            {
-                bool first = true;
-                Bounds b = new Bounds(transform.position, Vector3.zero);
-                foreach (Target t in Live())
-                {
-                    Bounds tb = new Bounds(t.target.position, Vector3.one * (t.radius * 2f));
-                    if (first)
-                    {
-                        b = tb;
-                        first = false;
-                    }
-                    else
-                    {
-                        b.Encapsulate(tb);
-                    }
-                }
-                return b;
-            }
+            get { return IsEmpty ? new Bounds(transform.position, Vector3.zero) : GetViewBounds(Matrix4x4.identity); }
         }
 
         public void AddTarget(Target target)

@@ -1,9 +1,7 @@
 // Stand-in for Rewired (Guavaman), namespace Rewired: Player, its controller list, its actions and vibration.
-// Buttons and axes return what the host or a test sets with SetButton/SetAxis; a press or release counts as
-// "down"/"up" during the frame it was set. Vibration levels are kept per motor.
+// No device is read: every button reads as not pressed and every axis as 0. Vibration levels are kept per motor.
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 
 namespace Rewired
 {
@@ -13,9 +11,6 @@ namespace Rewired
         public readonly string name;
         public readonly ControllerHelper controllers;
 
-        private readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        private readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>();
-        private readonly Dictionary<string, int> buttonFrames = new Dictionary<string, int>();
         private readonly Dictionary<int, float> vibration = new Dictionary<int, float>();
 
         public Player(int id, string name)
@@ -25,57 +20,29 @@ namespace Rewired
             controllers = new ControllerHelper(this);
         }
 
-        public void SetAxis(string action, float value)
-        {
-            axes[action] = value;
-        }
-
-        public void SetButton(string action, bool pressed)
-        {
-            if (GetButton(action) != pressed)
-            {
-                buttonFrames[action] = Time.frameCount;
-            }
-            buttons[action] = pressed;
-        }
-
         public float GetAxis(string action)
         {
-            float value;
-            return axes.TryGetValue(action, out value) ? value : 0f;
+            return 0f;
         }
 
         public bool GetButton(string action)
         {
-            bool value;
-            return buttons.TryGetValue(action, out value) && value;
+            return false;
         }
 
         public bool GetButtonDown(string action)
         {
-            return GetButton(action) && ChangedThisFrame(action);
+            return false;
         }
 
         public bool GetButtonUp(string action)
         {
-            return !GetButton(action) && ChangedThisFrame(action);
-        }
-
-        private bool ChangedThisFrame(string action)
-        {
-            int frame;
-            return buttonFrames.TryGetValue(action, out frame) && frame == Time.frameCount;
+            return false;
         }
 
         public void SetVibration(int motorIndex, float motorLevel)
         {
             vibration[motorIndex] = motorLevel;
-        }
-
-        public float GetVibration(int motorIndex)
-        {
-            float value;
-            return vibration.TryGetValue(motorIndex, out value) ? value : 0f;
         }
 
         public void StopVibration()

@@ -34,7 +34,6 @@ public class AkAudioListener : MonoBehaviour
 
 public class AkBank : MonoBehaviour
 {
-    public string bankName;
     public bool loaded;
 
     public void HandleEvent(GameObject in_gameObject)

@@ -1,7 +1,8 @@
 // Stand-in for the uMyGUI popup library, which the game's files name both BZ.uMyGUI and ELDAVEL.uMyGUI (two
-// copies of it under two vendor names): the popup manager and the text popup with its buttons. Nothing is
-// drawn. ShowPopup shows the popup of that name, making a text popup when there is none yet; a popup holds
-// its texts, localisation keys and button callbacks as they are set.
+// copies of it under two vendor names; here the ELDAVEL types are thin subclasses of the BZ ones): the popup
+// manager and the text popup with its buttons. Nothing is drawn. ShowPopup shows the popup of that name,
+// making a text popup when there is none yet; a popup holds its texts, localisation keys and button callbacks
+// as they are set.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -53,19 +54,22 @@ namespace BZ.uMyGUI
         }
     }
 
-    public class uMyGUI_PopupManager : MonoBehaviour
+    // The popup manager of both namespaces: TPopup is the text popup that ShowPopup makes.
+    public class uMyGUI_PopupManager<TManager, TPopup> : MonoBehaviour
+        where TManager : uMyGUI_PopupManager<TManager, TPopup>
+        where TPopup : uMyGUI_PopupBase
     {
-        private static uMyGUI_PopupManager s_instance;
+        private static TManager s_instance;
 
         private readonly Dictionary<string, uMyGUI_PopupBase> popups = new Dictionary<string, uMyGUI_PopupBase>();
 
-        public static uMyGUI_PopupManager Instance
+        public static TManager Instance
         {
             get
             {
                 if (s_instance == null)
                 {
-                    s_instance = new GameObject("uMyGUI_PopupManager").AddComponent<uMyGUI_PopupManager>();
+                    s_instance = new GameObject("uMyGUI_PopupManager").AddComponent<TManager>();
                 }
                 return s_instance;
             }
@@ -76,7 +80,7 @@ namespace BZ.uMyGUI
             uMyGUI_PopupBase popup;
             if (!popups.TryGetValue(p_name, out popup) || popup == null)
             {
-                popup = new GameObject(p_name).AddComponent<uMyGUI_PopupText>();
+                popup = new GameObject(p_name).AddComponent<TPopup>();
                 popup.transform.SetParent(transform, false);
                 popups[p_name] = popup;
             }
@@ -84,30 +88,16 @@ namespace BZ.uMyGUI
             return popup;
         }
     }
+
+    public class uMyGUI_PopupManager : uMyGUI_PopupManager<uMyGUI_PopupManager, uMyGUI_PopupText>
+    {
+    }
 }
 
 namespace ELDAVEL.uMyGUI
 {
-    public class uMyGUI_PopupBase : MonoBehaviour
+    public class uMyGUI_PopupText : BZ.uMyGUI.uMyGUI_PopupText
     {
-        public bool IsShown { get; private set; }
-
-        public virtual void Show()
-        {
-            IsShown = true;
-        }
-
-        public virtual void Hide()
-        {
-            IsShown = false;
-        }
-    }
-
-    public class uMyGUI_PopupText : uMyGUI_PopupBase
-    {
-        public string titleText;
-        public string bodyText;
-
         public uMyGUI_PopupText SetText(string p_title, string p_body)
         {
             titleText = p_title;
@@ -116,35 +106,7 @@ namespace ELDAVEL.uMyGUI
         }
     }
 
-    public class uMyGUI_PopupManager : MonoBehaviour
+    public class uMyGUI_PopupManager : BZ.uMyGUI.uMyGUI_PopupManager<uMyGUI_PopupManager, uMyGUI_PopupText>
     {
-        private static uMyGUI_PopupManager s_instance;
-
-        private readonly Dictionary<string, uMyGUI_PopupBase> popups = new Dictionary<string, uMyGUI_PopupBase>();
-
-        public static uMyGUI_PopupManager Instance
-        {
-            get
-            {
-                if (s_instance == null)
-                {
-                    s_instance = new GameObject("uMyGUI_PopupManager").AddComponent<uMyGUI_PopupManager>();
-                }
-                return s_instance;
-            }
-        }
-
-        public uMyGUI_PopupBase ShowPopup(string p_name)
-        {
-            uMyGUI_PopupBase popup;
-            if (!popups.TryGetValue(p_name, out popup) || popup == null)
-            {
-                popup = new GameObject(p_name).AddComponent<uMyGUI_PopupText>();
-                popup.transform.SetParent(transform, false);
-                popups[p_name] = popup;
-            }
-            popup.Show();
-            return popup;
-        }
     }
 }
