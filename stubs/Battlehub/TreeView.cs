@@ -18,7 +18,6 @@ namespace Battlehub.UIControls
 
     public class TreeViewItem : MonoBehaviour
     {
-        public object Item;
     }
 
     public class ItemArgs : EventArgs
@@ -87,7 +86,6 @@ namespace Battlehub.UIControls
 
     public class ItemDropCancelArgs : ItemDropArgs
     {
-        public bool Cancel { get; set; }
 
         public ItemDropCancelArgs(object[] dragItems, object dropTarget, ItemDropAction action)
             : base(dragItems, dropTarget, action)

@@ -6,7 +6,6 @@ namespace BehaviorDesigner.Runtime
 {
     public abstract class SharedVariable
     {
-        public string Name;
 
         public abstract object GetValue();
 
@@ -41,18 +40,10 @@ namespace BehaviorDesigner.Runtime
 
     public class SharedTransform : SharedVariable<Transform>
     {
-        public static implicit operator SharedTransform(Transform value)
-        {
-            return new SharedTransform { mValue = value };
-        }
     }
 
     public class SharedString : SharedVariable<string>
     {
-        public static implicit operator SharedString(string value)
-        {
-            return new SharedString { mValue = value };
-        }
     }
 
     public class SharedInt : SharedVariable<int>

@@ -33,16 +33,6 @@ namespace BehaviorDesigner.Runtime.Tasks
             get { return Owner != null ? Owner.gameObject : null; }
         }
 
-        public Transform transform
-        {
-            get { return Owner != null ? Owner.transform : null; }
-        }
-
-        public T GetComponent<T>() where T : Component
-        {
-            return gameObject.GetComponent<T>();
-        }
-
         public virtual void OnAwake() { }
 
         public virtual void OnStart() { }

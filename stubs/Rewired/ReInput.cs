@@ -1,6 +1,6 @@
 // Stand-in for Rewired (Guavaman), namespace Rewired: ReInput, the entry point that lists players and
-// controllers and raises the controller connection events. The host or a test adds players and joysticks and
-// raises the events; the keyboard and the mouse are always there.
+// controllers and holds the controller connection events. No joystick connects, so the events are never
+// raised; the keyboard and the mouse are always there.
 using System;
 using System.Collections.Generic;
 
@@ -16,25 +16,6 @@ namespace Rewired
         public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
-
-        public static void Connect(Joystick joystick)
-        {
-            controllers.Joysticks.Add(joystick);
-            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick));
-        }
-
-        public static void Disconnect(Joystick joystick)
-        {
-            var args = new ControllerStatusChangedEventArgs(joystick);
-            ControllerPreDisconnectEvent?.Invoke(args);
-            controllers.Joysticks.Remove(joystick);
-            foreach (Player player in players.AllPlayers)
-            {
-                player.controllers.Controllers.Remove(joystick);
-            }
-            joystick.isConnected = false;
-            ControllerDisconnectedEvent?.Invoke(args);
-        }
 
         public class PlayerHelper
         {

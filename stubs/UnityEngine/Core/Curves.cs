@@ -55,8 +55,6 @@ namespace UnityEngine
     {
         [SerializeField] List<Keyframe> m_Keys = new List<Keyframe>();
 
-        public int length => m_Keys.Count;
-
         // Hermite interpolation between the keys; clamped outside them
         public float Evaluate(float time)
         {

@@ -42,7 +42,6 @@ namespace UnityEngine
     public struct Touch
     {
         public TouchPhase phase { get; set; }
-        public Vector2 position { get; set; }
     }
 
     public static class Input
@@ -64,7 +63,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
         public static bool GetKey(string name) => GetKey(KeyOf(name));
         public static bool GetKeyDown(string name) => GetKeyDown(KeyOf(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyOf(name));
 
         // the engine's key names: "a", "1", "f1", "space", "left shift", "up", "`", ...
         static KeyCode KeyOf(string name)

@@ -79,7 +79,6 @@ namespace UnityEngine
             obj.DestroyNow();
         }
 
-        public static void DestroyObject(Object obj) { Destroy(obj); }
         public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
         public static void DontDestroyOnLoad(Object target)

@@ -119,15 +119,11 @@ namespace UnityEngine.SceneManagement
             if (d != null && go.transform.parent == null) go.MoveToScene(d);
         }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             // the engine loads it at the end of the frame; with no scene data, that is at once
             Load(sceneName, mode);
         }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -146,8 +142,6 @@ namespace UnityEngine.SceneManagement
             s_Pending.Add((op, null));
             return op;
         }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
 
         static void Load(string name, LoadSceneMode mode)
         {
