@@ -3,7 +3,6 @@
 // in path units (waypoint index plus fraction) or in distance, measured by sampling each segment
 // m_Resolution times.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Cinemachine
