@@ -151,7 +151,7 @@ namespace UnityEngine
                 .Where(a => a != null).ToArray();
         }
 
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); UnityEngine.SceneManagement.SceneManager.AddPending(op); return op; }
 
         static string FindFile(string path)
         {

@@ -166,6 +166,7 @@ namespace UnityEngine.SceneManagement
             if (s_Active == d) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : null;
         }
 
+        internal static void AddPending(AsyncOperation op) { s_Pending.Add((op, null)); }
         internal static void Tick()
         {
             foreach (var p in s_Pending.ToArray())
