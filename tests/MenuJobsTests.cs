@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using Biped;
+using Biped.GameCmd;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs of the boot/menus/saves area, run on the booted game as the menus would run them.
+[Collection("Game")]
+public class MenuJobsTests
+{
+    static EventManager Events => SimpleSingleton<EventManager>.Instance;
+    static ArchiveManager Archive => SimpleSingleton<ArchiveManager>.Instance;
+
+    static void Command(string line) { SimpleSingleton<GameCommandSystem>.Instance.ExecuteGameCommand(line); }
+
+    [Fact]
+    public void LocalPlayOpensARoomAndLoadsTheChosenLevel()
+    {
+        if (!EngineHost.ScenesInBuild.Contains("Assets/Scenes/Level_01.unity"))
+            EngineHost.ScenesInBuild.Add("Assets/Scenes/Level_01.unity");
+
+        Events.SendEvent(EEvent.ECreateLocalOp, null);
+        Assert.Equal(EGameState.LocalRoom, GameState.CurState());
+        Events.SendEvent(EEvent.EChangeLevelOp, 1u);
+        Events.SendEvent(EEvent.EStartGameOp, 1u);
+        for (int i = 0; i < 300 && GameState.CurState() != EGameState.LocalGame; i++)
+            EngineHost.RunFrame(1f / 60f);
+
+        Assert.Equal(EGameState.LocalGame, GameState.CurState());
+        Assert.True(SceneManager.GetSceneByName("Level_01").isLoaded);
+    }
+
+    [Fact]
+    public void FinishingALevelUnlocksTheLevelsThatReliedOnIt()
+    {
+        Command("clear");
+        ArchiveManager.data.EnterLevelStat(1);
+        ArchiveManager.data.FinishLevelStat(1, 0, 60, 0);
+
+        Events.SendEvent(EEvent.ELevelFinish, 1);
+        Archive.Load();
+
+        Assert.True(Archive.isLevelUnLock(2));
+        Assert.True(SimpleSingleton<LevelUnlockMgr>.Instance.isLevelUnlock(2));
+    }
+
+    [Fact]
+    public void ConsoleCommandsChangeTheSavedArchive()
+    {
+        Command("clear");
+        string uuid = ArchiveManager.data.UUID;
+        Command("addcoin 30");
+        Command("unlock 2");
+        Command("lock 2");
+        Archive.Load();
+        Assert.Equal(30, ArchiveManager.data.collectData.GetItemCollectCount(ItemType.Item_Type_Coin));
+        Assert.False(Archive.isLevelUnLock(2));
+
+        Command("clear");
+
+        Assert.Equal(0, ArchiveManager.data.collectData.GetItemCollectCount(ItemType.Item_Type_Coin));
+        Assert.Equal(uuid, ArchiveManager.data.UUID);
+    }
+
+    [Fact]
+    public void ALanguageChangeRefreshesLocalizedText()
+    {
+        var label = new GameObject("label");
+        Text text = label.AddComponent<Text>();
+        label.AddComponent<Localization>().localizedKey = "Button_Yes";
+
+        SimpleSingleton<LocalizationManager>.Instance.SetLanguage("en", true);
+
+        Assert.Equal("Yes", text.text);
+        Object.Destroy(label);
+    }
+
+    [Fact]
+    public void AStoreOutfitIsUnlockedAndEquipped()
+    {
+        Command("clear");
+        var items = new List<StoreDataTableItem>();
+        SimpleSingleton<StoreManager>.Instance.FetchStoreItemListByType(1, ref items);
+
+        SimpleSingleton<StoreManager>.Instance.PurchaseStoreItem(items[0].nItemId);
+        SimpleSingleton<OutfitManager>.Instance.EquipOutfit(items[0].nSubItemID, 1);
+
+        Assert.True(SimpleSingleton<StoreManager>.Instance.isStoreItemPurchased(items[0].nItemId));
+        Assert.True(SimpleSingleton<OutfitManager>.Instance.isOutfitEquiped(items[0].nSubItemID, 1));
+    }
+}
