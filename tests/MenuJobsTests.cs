@@ -65,6 +65,23 @@ public class MenuJobsTests
     }
 
     [Fact]
+    public void AHotkeyOfTheCommandTableRunsItsCommand()
+    {
+        MonoSingleton<GameCommandUI>.Instance.ShowUI(true);
+        Input.SetKeyDown(KeyCode.LeftControl);
+        EngineHost.RunFrame(1f / 60f);
+        Input.SetKeyDown(KeyCode.H);
+        EngineHost.RunFrame(1f / 60f);
+        Input.SetKeyUp(KeyCode.H);
+        Input.SetKeyUp(KeyCode.LeftControl);
+        EngineHost.RunFrame(1f / 60f);
+
+        Text history = MonoSingleton<GameCommandUI>.Instance.GetComponentInChildren<Text>(true);
+        Assert.StartsWith("<color=blue>You will get some info", history.text);
+        MonoSingleton<GameCommandUI>.Instance.ShowUI(false);
+    }
+
+    [Fact]
     public void ALanguageChangeRefreshesLocalizedText()
     {
         var label = new GameObject("label");
