@@ -25,8 +25,12 @@ public class MenuJobsTests
         Assert.Equal(EGameState.LocalRoom, GameState.CurState());
         Events.SendEvent(EEvent.EChangeLevelOp, 1u);
         Events.SendEvent(EEvent.EStartGameOp, 1u);
+        // the game's Timer runs on real time: frames are spread over up to 3 s
         for (int i = 0; i < 300 && GameState.CurState() != EGameState.LocalGame; i++)
+        {
             EngineHost.RunFrame(1f / 60f);
+            System.Threading.Thread.Sleep(10);
+        }
 
         Assert.Equal(EGameState.LocalGame, GameState.CurState());
         Assert.True(SceneManager.GetSceneByName("Level_01").isLoaded);
