@@ -22,6 +22,9 @@ public class MenuJobsTests
             EngineHost.ScenesInBuild.Add("Assets/Scenes/Level_01.unity");
 
         Events.SendEvent(EEvent.ECreateLocalOp, null);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        Assert.Equal(EGameState.Idle, GameState.CurState());
+        Events.SendEvent(EEvent.ECreateLocalOp, null);
         Assert.Equal(EGameState.LocalRoom, GameState.CurState());
         Events.SendEvent(EEvent.EChangeLevelOp, 1u);
         Events.SendEvent(EEvent.EStartGameOp, 1u);
@@ -57,6 +60,7 @@ public class MenuJobsTests
         string uuid = ArchiveManager.data.UUID;
         Command("addcoin 30");
         Command("unlock 2");
+        Command("reloadjson");
         Command("lock 2");
         Archive.Load();
         Assert.Equal(30, ArchiveManager.data.collectData.GetItemCollectCount(ItemType.Item_Type_Coin));
