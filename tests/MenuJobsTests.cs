@@ -43,6 +43,8 @@ public class MenuJobsTests
     public void FinishingALevelUnlocksTheLevelsThatReliedOnIt()
     {
         Command("clear");
+        SimpleSingleton<LevelUnlockMgr>.Instance.CalcUnlockFlag();
+        Assert.True(GameUIDataUtil.GetInstance().IsLevelLock(2));
         ArchiveManager.data.EnterLevelStat(1);
         ArchiveManager.data.FinishLevelStat(1, 0, 60, 0);
 
@@ -50,7 +52,7 @@ public class MenuJobsTests
         Archive.Load();
 
         Assert.True(Archive.isLevelUnLock(2));
-        Assert.True(SimpleSingleton<LevelUnlockMgr>.Instance.isLevelUnlock(2));
+        Assert.False(GameUIDataUtil.GetInstance().IsLevelLock(2));
     }
 
     [Fact]
