@@ -1,4 +1,4 @@
-// Stand-in for the Tencent GCloud voice SDK (gcloud_voice.IGCloudVoice): holds the microphone and
+// Stand-in for the GCloud voice SDK (gcloud_voice.IGCloudVoice): holds the microphone and
 // speaker switches and the room joined; no audio is captured or sent. Calls answer 0 (success).
 namespace gcloud_voice
 {

@@ -1,4 +1,4 @@
-// Stands in for Tencent's tsf4g TDR C# runtime (namespace tsf4g_tdr_csharp): the read and write buffers,
+// Stands in for the tsf4g TDR C# runtime (namespace tsf4g_tdr_csharp): the read and write buffers,
 // TLV tags, error codes and text dump that the generated room protocol (dorbero/) and
 // Biped.ReadStream/WriteStream pack and unpack with. Written from those callers: fixed-width numbers in
 // network byte order, var-ints as LEB128 (signed ones zigzagged), strings as raw UTF-8 bytes.
