@@ -304,7 +304,7 @@ public class NewLobbyPanelNode : GameUIChildNode
         inSearching = false;
 
         LobbyRoomSearchResult searchResult = evt as LobbyRoomSearchResult;
-        if (searchResult.ret_ == SearchRet.Ok)
+        if (searchResult.ret_ == SearchRet.SearchSucc)
         {
             SimpleSingleton<LobbySystem>.Instance.JoinRoom(searchResult.roomID, false);
         }
@@ -320,7 +320,7 @@ public class NewLobbyPanelNode : GameUIChildNode
         {
             string title = SimpleSingleton<LocalizationManager>.GetInstance().GetLocalizedString("CantPlayWithThisUser");
 
-            GameMenuManager.GetInstance().Popup(PopupType.Dialog, "", title, new System.Action[] { HideOnlinePanel }, new string[] { "Button_Yes" });
+            GameMenuManager.GetInstance().Popup(PopupType.Dialog, "", title, new System.Action[] { HideOnlinePanel }, new string[] { "Button_Yes" }, new JoystickIcon[1]);
         }
 
         else if (searchResult.ret_ == SearchRet.NoSlot)

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using BipedTool;
 using Biped;
-using UnityEngine.Serialization;
 using DG.Tweening;
 
 namespace Biped

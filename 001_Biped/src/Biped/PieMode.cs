@@ -1,9 +1,7 @@
 using DG.Tweening;
-using RootMotion.Dynamics;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 

@@ -5,9 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 
-using bs;
 
-using Biped.Gameplay;
 
 namespace Biped
 {

@@ -4,15 +4,9 @@ using UnityEngine;
 using Rewired;
 using DG.Tweening;
 using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks;
-using HighlightingSystem;
-using RapidGUI;
-using SRF.Service;
 using SRF;
 using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 using System.Linq;
-using DG.Tweening.Core.Easing;
 using System.Threading.Tasks;
 using Biped.Lobby;
 
