@@ -26,6 +26,10 @@ namespace Biped.Multiplayer.Photon
         private Queue<NetWorkEvent> RelaibleProc = new Queue<NetWorkEvent>();
         private Queue<NetWorkEvent> UnRelaibleProc = new Queue<NetWorkEvent>();
         private MessageDecoder decoder = new MessageDecoder();
+        /// <summary>
+        /// Kept from Init, so that sends from the snapshot thread need no singleton lookup.
+        /// </summary>
+        private LoadBalancingClient client;
 
         public bool serverStarted = false;
 
@@ -33,15 +37,15 @@ namespace Biped.Multiplayer.Photon
         {
             SimpleSingleton<EventManager>.GetInstance().RegisterEvent(EEvent.EAddPeer, OnAddPeer);
             SimpleSingleton<EventManager>.GetInstance().RegisterEvent(EEvent.ERemovePeer, OnRemovePeer);
-            MonoSingleton<PhotonClient>.Instance.Client.AddCallbackTarget(this);
+            client = MonoSingleton<PhotonClient>.Instance.Client;
+            client.AddCallbackTarget(this);
         }
 
         void OnDestroy()
         {
-            var photon = MonoSingleton<PhotonClient>.Instance;
-            if (photon != null)
+            if (client != null)
             {
-                photon.Client.RemoveCallbackTarget(this);
+                client.RemoveCallbackTarget(this);
             }
         }
 
@@ -91,7 +95,7 @@ namespace Biped.Multiplayer.Photon
 
         private ulong SenderId(int actorNumber)
         {
-            var room = MonoSingleton<PhotonClient>.Instance.Client.CurrentRoom;
+            var room = client.CurrentRoom;
             Player player;
             ulong id;
             if (room == null || !room.Players.TryGetValue(actorNumber, out player) || !ulong.TryParse(player.UserId, out id))
@@ -101,7 +105,7 @@ namespace Biped.Multiplayer.Photon
 
         private int ActorOf(ulong peerID)
         {
-            var room = MonoSingleton<PhotonClient>.Instance.Client.CurrentRoom;
+            var room = client.CurrentRoom;
             if (room != null)
             {
                 string userId = peerID.ToString();
@@ -125,7 +129,7 @@ namespace Biped.Multiplayer.Photon
             byte[] copy = new byte[len];
             System.Array.Copy(data, copy, len);
             var options = new RaiseEventOptions { TargetActors = new int[] { actor } };
-            MonoSingleton<PhotonClient>.Instance.Client.OpRaiseEvent(DATA_EVENT, copy, options, reliable ? SendOptions.SendReliable : SendOptions.SendUnreliable);
+            client.OpRaiseEvent(DATA_EVENT, copy, options, reliable ? SendOptions.SendReliable : SendOptions.SendUnreliable);
         }
 
         public void Update()
