@@ -11,4 +11,18 @@ public class NetMessageTests
         Quaternion back = NetQuaternion.Quantize(q).Dequantize();
         Assert.True(Quaternion.Angle(q, back) < 0.1f);
     }
+
+    [Fact]
+    public void MessageEncoderOutputDecodesToEqualFields()
+    {
+        CameraChangeMessage msg = Message.CreateMessage(NetMsgId.CameraSync) as CameraChangeMessage;
+        msg.head.sendSeq = 9;
+        msg.changeList.Add(new CameraChange { entityId = 42, Priority = -3, time = 1.5f });
+        byte[] buf = new byte[4096];
+        int len = new MessageEncoder().EncodeMessage(msg, ref buf);
+        CameraChangeMessage back = new MessageDecoder().DeCodeMessage(ref buf, len) as CameraChangeMessage;
+        Assert.Equal(9u, back.head.sendSeq);
+        CameraChange c = Assert.Single(back.changeList);
+        Assert.Equal((42u, -3, 1.5f), (c.entityId, c.Priority, c.time));
+    }
 }

@@ -1,5 +1,7 @@
+using Biped;
 using dorbero;
 using tsf4g_tdr_csharp;
+using UnityEngine;
 using Xunit;
 
 public class TdrTests
@@ -61,5 +63,22 @@ public class TdrTests
         buf[1] = (byte)(cut >> 24); buf[2] = (byte)(cut >> 16); buf[3] = (byte)(cut >> 8); buf[4] = (byte)cut;
         Assert.NotEqual(TdrError.ErrorType.TDR_NO_ERROR, new CsPkg().unpackTLV(ref buf, cut, ref read));
         Assert.Equal(TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ, new CsPkg().unpackTLV(ref buf, cut - 1, ref read));
+    }
+
+    [Fact]
+    public void WriteStreamMessageReadsBackWithReadStream()
+    {
+        WriteStream ws = new WriteStream();
+        ws.Start(new byte[256], 256);
+        Vector3 v = new Vector3(1.5f, -2f, 0.25f);
+        ws.WriteMsgId(NetMsgId.QuickChat); ws.WriteBool(true); ws.WriteInt(-70000); ws.WriteUInt64(ulong.MaxValue);
+        ws.WriteString("grüß"); ws.WriteFloat(-3.75f, 100); ws.WriteVector3(ref v);
+        ReadStream rs = new ReadStream();
+        byte[] data = ws.Data();
+        rs.Start(ref data, ws.DataLen());
+        NetMsgId id = 0; bool b = false; int i = 0; ulong u = 0; string s = null; float f = 0; Vector3 v2 = default;
+        rs.ReadMsgId(ref id); rs.ReadBool(ref b); rs.ReadInt(ref i); rs.ReadUInt64(ref u);
+        rs.ReadString(ref s); rs.ReadFloat(ref f, 100); rs.ReadVector3(ref v2);
+        Assert.Equal((NetMsgId.QuickChat, true, -70000, ulong.MaxValue, "grüß", -3.75f, v), (id, b, i, u, s, f, v2));
     }
 }
