@@ -119,15 +119,11 @@ namespace UnityEngine.SceneManagement
             if (d != null && go.transform.parent == null) go.MoveToScene(d);
         }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             // the engine loads it at the end of the frame; with no scene data, that is at once
             Load(sceneName, mode);
         }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -146,8 +142,6 @@ namespace UnityEngine.SceneManagement
             s_Pending.Add((op, null));
             return op;
         }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
 
         static void Load(string name, LoadSceneMode mode)
         {
@@ -172,6 +166,7 @@ namespace UnityEngine.SceneManagement
             if (s_Active == d) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : null;
         }
 
+        internal static void AddPending(AsyncOperation op) { s_Pending.Add((op, null)); }
         internal static void Tick()
         {
             foreach (var p in s_Pending.ToArray())
