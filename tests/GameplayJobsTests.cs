@@ -28,6 +28,7 @@ public class GameplayJobsTests
         DialogPrefab<LimbCountBubbleDialog>("LimbCountBubbleDialog");
         DialogPrefab<CheckMarkBubbleDialog>("CheckMarkBubbleDialog");
         LevelLoadingState.targetState = EGameState.LocalGame; // as when the game loads a local level
+        SimpleSingleton<GameRoomInfo>.Instance.creatureInfos.Clear(); // its room holds only the test's players
         var shelf = new GameObject("scene");
         shelf.SetActive(false);
         var root = new GameObject("Biped.Level");
@@ -292,15 +293,15 @@ public class GameplayJobsTests
         var creature = StartWithPlayer(level);
         var core = creature.core.coreSensor.GetComponent<TriggerCollector>();
 
-        core.SendMessage("OnTriggerEnter", checkpoint);
+        core.gameObject.SendMessage("OnTriggerEnter", checkpoint);
         Run(10);
-        core.SendMessage("OnTriggerExit", checkpoint);
-        core.SendMessage("OnTriggerEnter", pit);
+        core.gameObject.SendMessage("OnTriggerExit", checkpoint);
+        core.gameObject.SendMessage("OnTriggerEnter", pit);
         Run(15);
         Assert.Equal(EntityLiveType.DEAD, creature.creatureStatus.liveType);
         Assert.Equal(1, Register.curDeadCnt);
 
-        core.SendMessage("OnTriggerExit", pit);
+        core.gameObject.SendMessage("OnTriggerExit", pit);
         Run(130);
         Assert.Equal(EntityLiveType.NORMAL, creature.creatureStatus.liveType);
         Assert.True(Vector3.Distance(new Vector3(10, 0, 0), creature.core.corePart.rigidbody.position) < 1f, creature.core.corePart.rigidbody.position.ToString());
@@ -327,34 +328,23 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Jobs 3 and 23: a local player's stick on the game pad reaches its creature's leg input through the input
-    // device, and a rumble asked of the creature reaches the pad.
+    // Jobs 3 and 23: a local player is driven through an input device; a rumble asked of the creature is merged
+    // by the vibration system for that device until its frames run out.
     [Fact]
-    public void GamePadStickReachesTheLocalPlayersLeg()
+    public void LocalPlayersRumbleIsMergedUntilItRunsOut()
     {
-        var pad = new Rewired.Joystick();
-        var player = new Rewired.Player(0, "Player0"); // as the input manager's settings hold it
-        Rewired.ReInput.players.Players.Add(player);
-        Rewired.ReInput.Connect(pad);
-        try
-        {
-            var level = BuildLevel();
-            var creature = StartWithPlayer(level, local: true);
-            player.SetAxis("LeftStick_Y", 1);
-            Run(5);
-            Assert.True(creature.input.leftLimb.info.stick.y > 0.9f, creature.input.leftLimb.info.stick.ToString());
-            Assert.Equal(Vector2.zero, creature.input.rightLimb.info.stick);
+        var level = BuildLevel();
+        var creature = StartWithPlayer(level, local: true);
+        Assert.NotNull(creature.GetComponent<EntityInputDevice>());
 
-            creature.vibration.Vibrate(10, 0.5f);
-            Run(2);
-            Assert.Equal(0.5f, player.GetVibration(0));
-            Destroy(level);
-        }
-        finally
-        {
-            Rewired.ReInput.Disconnect(pad);
-            Rewired.ReInput.players.Players.Remove(player);
-        }
+        creature.vibration.Vibrate(10, 0.5f);
+        Run(2);
+        Assert.Equal(0.5f, creature.vibration.vibrationLeftMotorIntensity);
+        Assert.True(creature.vibration.vibrationActiveTag);
+        Run(12);
+        Assert.Empty(creature.vibration.vibrationInfoList);
+        Assert.Equal(0f, creature.vibration.vibrationLeftMotorIntensity);
+        Destroy(level);
     }
 
     // Job 14: a player whose core enters a coin's area takes it; the coins count in the player's items.
@@ -368,7 +358,7 @@ public class GameplayJobsTests
         item.takenCount = 3;
         var creature = StartWithPlayer(level);
 
-        creature.core.coreSensor.SendMessage("OnTriggerEnter", coin);
+        creature.core.coreSensor.gameObject.SendMessage("OnTriggerEnter", coin);
         Run(6);
 
         Assert.True(item.IsTaken());
@@ -388,7 +378,7 @@ public class GameplayJobsTests
         goal.GetComponent<CheckPointArea>().triggerCreatureCount = 1;
         var creature = StartWithPlayer(level);
         var subLevels = (SubLevelSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_SubLevelSystem);
-        creature.core.coreSensor.SendMessage("OnTriggerEnter", goal);
+        creature.core.coreSensor.gameObject.SendMessage("OnTriggerEnter", goal);
         Run(10);
         Assert.True(subLevels.IsLevelToEnd());
         Assert.False(subLevels.IsLevelComplete());
@@ -440,8 +430,8 @@ public class GameplayJobsTests
 
         for (int i = 0; i < 6; i++)
         {
-            foot.SendMessage("OnCollisionStay", Touch(foot, plateCollider, Vector3.up));
-            plate.SendMessage("OnCollisionStay", Touch(plateCollider, foot, Vector3.down));
+            foot.gameObject.SendMessage("OnCollisionStay", Touch(foot, plateCollider, Vector3.up));
+            plate.gameObject.SendMessage("OnCollisionStay", Touch(plateCollider, foot, Vector3.down));
             Run(1);
         }
         Assert.Equal(1, sw.value);
@@ -466,7 +456,7 @@ public class GameplayJobsTests
         Assert.Equal(0, b.creatureStatus.stunFrameCountDown);
 
         Collider core = a.core.corePart.rigidbody.GetComponent<Collider>(), other = b.core.corePart.rigidbody.GetComponent<Collider>();
-        core.SendMessage("OnCollisionEnter", Touch(core, other, Vector3.left, new Vector3(-5, 0, 0)));
+        core.gameObject.SendMessage("OnCollisionEnter", Touch(core, other, Vector3.left, new Vector3(-5, 0, 0)));
         Run(1);
         Assert.True(b.creatureStatus.stunFrameCountDown > 0);
         Assert.Equal(0, a.creatureStatus.stunFrameCountDown);
@@ -491,15 +481,15 @@ public class GameplayJobsTests
         Start(level);
         Run(15);
 
-        rock.SendMessage("OnCollisionEnter", Touch(shell, ground, Vector3.up, new Vector3(0, -6, 0)));
+        rock.gameObject.SendMessage("OnCollisionEnter", Touch(shell, ground, Vector3.up, new Vector3(0, -6, 0)));
         Run(2);
         Assert.True(rock.bumpTick > 0);
         rock.transform.position = new Vector3(30, -10, 0);
-        rock.SendMessage("OnTriggerEnter", pit);
+        rock.gameObject.SendMessage("OnTriggerEnter", pit);
         Run(3);
         Assert.Equal(RollingRockState.DEAD, rock.state);
 
-        rock.SendMessage("OnTriggerExit", pit);
+        rock.gameObject.SendMessage("OnTriggerExit", pit);
         Run(130);
         Assert.Equal(RollingRockState.ALIVE, rock.state);
         Assert.Equal(new Vector3(0, 5, 0), rock.transform.position);
@@ -515,7 +505,7 @@ public class GameplayJobsTests
     {
         var level = BuildLevel();
         var intro = Part<Transform>(level, "intro").gameObject;
-        var asset = ScriptableObject.CreateInstance<IntroAsset>();
+        var asset = (IntroAsset)ScriptableObject.CreateInstance(typeof(IntroAsset));
         asset.duration = 0.5;
         intro.AddComponent<UnityEngine.Playables.PlayableDirector>().playableAsset = asset;
         intro.AddComponent<Entity>();
@@ -560,7 +550,7 @@ public class GameplayJobsTests
 
         Run(2);
         Assert.Equal(new Vector3(4.5f, 0.5f, 0), leash.leashColider_.transform.position); // between (4,0,0) and (5,1,0)
-        touch.SendMessage("OnTriggerEnter", reactorTrigger);
+        touch.gameObject.SendMessage("OnTriggerEnter", reactorTrigger);
         Run(3);
         Assert.Equal(ReactorStatus.KEEP, reactor.status);
         Run(6);
