@@ -374,8 +374,9 @@ public class GameplayJobsTests
         var level = BuildLevel();
         level.goalSublLevelIndex = 2;
         var goal = AreaChild<CheckPointArea>(level, new Vector3(10, 0, 0));
-        goal.GetComponent<CheckPointArea>().subLv = 2;
-        goal.GetComponent<CheckPointArea>().triggerCreatureCount = 1;
+        var point = goal.GetComponent<CheckPointArea>();
+        point.subLv = 2;
+        point.triggerCreatureCount = 1;
         var creature = StartWithPlayer(level);
         var subLevels = (SubLevelSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_SubLevelSystem);
         creature.core.coreSensor.gameObject.SendMessage("OnTriggerEnter", goal);
@@ -384,6 +385,7 @@ public class GameplayJobsTests
         Assert.False(subLevels.IsLevelComplete());
 
         var room = SimpleSingleton<GameRoomInfo>.Instance;
+        uint selected = room.curLevelSelected;
         room.curLevelSelected = 1; // as chosen in the lobby
         try
         {
@@ -396,19 +398,14 @@ public class GameplayJobsTests
         finally
         {
             GameState.isLevelComplete = false;
-            room.curLevelSelected = 0;
+            room.curLevelSelected = selected;
         }
         Destroy(level);
     }
 
-    static Collision Touch(Collider own, Collider other, Vector3 normal)
+    static Collision Touch(Collider own, Collider other, Vector3 normal, Vector3? velocity = null)
     {
-        return Touch(own, other, normal, Vector3.down);
-    }
-
-    static Collision Touch(Collider own, Collider other, Vector3 normal, Vector3 velocity)
-    {
-        return new Collision { collider = other, relativeVelocity = velocity, contacts = new[] { new ContactPoint { thisCollider = own, otherCollider = other, point = own.transform.position, normal = normal } } };
+        return new Collision { collider = other, relativeVelocity = velocity ?? Vector3.down, contacts = new[] { new ContactPoint { thisCollider = own, otherCollider = other, point = own.transform.position, normal = normal } } };
     }
 
     // Job 11: a plate counts the feet standing on it (contacts of both sides, fed each physics step); its count
