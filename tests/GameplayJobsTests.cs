@@ -226,7 +226,7 @@ public class GameplayJobsTests
         return StartWithPlayers(level, 1, aiInput, local)[0];
     }
 
-    static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false, bool goodAI = false)
+    static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false, bool goodAI = false, bool creatureUI = false)
     {
         for (int i = 0; i < count; i++) // one prefab per player, as the boy and the girl
         {
@@ -236,6 +236,8 @@ public class GameplayJobsTests
         }
         if (goodAI)
             level.playerPrefab[0].AddComponent<CreatureGoodInputAI>();
+        if (creatureUI)
+            level.playerPrefab[0].AddComponent<CreatureUI>();
         var born = new GameObject("born");
         born.transform.position = new Vector3(5, 1, 0);
         level.bornPoint.Add(born.transform);
@@ -593,6 +595,24 @@ public class GameplayJobsTests
         Assert.InRange(graphics.position.x, from.x, from.x + 0.9f);
         Run(3);
         Assert.Equal(core.position, graphics.position);
+        Destroy(level);
+    }
+
+    // Job 17: the level's mode puts each registered player in a team and gives it the mode's creature UI.
+    [Fact]
+    public void LevelModeTakesThePlayerIntoATeamWithItsUI()
+    {
+        var level = BuildLevel();
+        var mode = level.levelMode = level.gameObject.AddComponent<LevelMode>();
+        mode.maxTeamCount = 1;
+        mode.maxPlayerPreTeam = 2;
+        var ui = Part<UICreatureCanvas>(level, "CreatureCanvas");
+        mode.creatureUIPrefabs = new[] { ui.gameObject };
+        var creature = StartWithPlayers(level, 1, creatureUI: true)[0];
+
+        Assert.Equal(creature, Assert.Single(mode.players));
+        Assert.Equal(1, mode.TeamCount);
+        Assert.NotNull(creature.creatureUI.uiCreatureCanvas);
         Destroy(level);
     }
 }

@@ -137,6 +137,7 @@ namespace Biped
             motion = GetComponent<CreatureGoodMotion>();
             attach = GetComponent<CreatureGoodAttach>();
             avatar_ = this.GetComponent<CreatureAvatar>();
+            creatureUI = GetComponent<CreatureUI>();
             landRaycast = GetComponent<CreatureLandRaycast>();
             sensor = GetComponent<CreatureSensor>();
             if (!particleSys)
