@@ -527,8 +527,8 @@ public class GameplayJobsTests
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
-    // Job 13: the leash between the two players lies between their cores, and a reactor its trigger keeps
-    // touching turns on and runs its event sequence.
+    // Jobs 13 and 22: the leash between the two players lies between their cores, its buzz follows its stretch,
+    // and a reactor its trigger keeps touching turns on and runs its event sequence.
     [Fact]
     public void LeashBetweenThePlayersTurnsOnTheReactorItTouches()
     {
@@ -540,6 +540,8 @@ public class GameplayJobsTests
         leash.leashColider_ = Part<BoxCollider>(leash, "rope");
         leash.itemColider_ = Part<BoxCollider>(leash, "items");
         leash.itemCollector = Part<BoxCollider>(leash, "collector").gameObject.AddComponent<ItemCollector>();
+        leash.leashBuzzEv = "Play_Leash_Buzz";
+        leash.buzzRtpc = "Leash_Buzz";
         var touch = leash.itemCollector.GetComponent<TriggerCollector>();
         var reactor = Child<LeashReactor>(level, "reactor");
         var reactorTrigger = reactor.gameObject.AddComponent<BoxCollider>();
@@ -549,6 +551,7 @@ public class GameplayJobsTests
 
         Run(2);
         Assert.Equal(new Vector3(4.5f, 0.5f, 0), leash.leashColider_.transform.position); // between (4,0,0) and (5,1,0)
+        Assert.Equal(Mathf.Sqrt(2) / leash.maxDistance, AkSoundEngine.RTPCValues["Leash_Buzz"], 4);
         touch.gameObject.SendMessage("OnTriggerEnter", reactorTrigger);
         Run(3);
         Assert.Equal(ReactorStatus.KEEP, reactor.status);
