@@ -618,4 +618,35 @@ public class GameplayJobsTests
         Assert.NotNull(creature.creatureUI.uiCreatureCanvas);
         Destroy(level);
     }
+
+    // Job 25: a player's foot on a boat's plate wakes the boat up; it answers to that player.
+    [Fact]
+    public void PlayerSteppingOnTheBoatActivatesIt()
+    {
+        var level = BuildLevel();
+        var boat = Child<NiceBoat>(level, "boat");
+        boat.sensePlayerTag = true;
+        foreach (var type in new[] { typeof(EntityStatus), typeof(EntityRespawn), typeof(ForceController) })
+            boat.gameObject.AddComponent(type);
+        var plate = Part<Rigidbody>(boat, "Plate").gameObject;
+        var deck = plate.AddComponent<BoxCollider>();
+        plate.AddComponent<ConfigurableJoint>();
+        plate.AddComponent<CollisionCollector>();
+        plate.AddComponent<CreatureLimbChecker>();
+        plate.AddComponent<BouyancyBody>();
+        Part<Transform>(Part<Rigidbody>(boat, "Base"), "Hull");
+        var creature = StartWithPlayer(level);
+        var foot = creature.leftLimb.footPart.rigidbody.GetComponent<Collider>();
+        Assert.Equal(NiceBoatState.DEACTIVATE, boat.state);
+
+        for (int i = 0; i < 5; i++)
+        {
+            foot.gameObject.SendMessage("OnCollisionStay", Touch(foot, deck, Vector3.up));
+            plate.SendMessage("OnCollisionStay", Touch(deck, foot, Vector3.down));
+            Run(1);
+        }
+        Assert.Equal(NiceBoatState.ACTIVATE, boat.state);
+        Assert.Same(creature, boat.senseCreature);
+        Destroy(level);
+    }
 }
