@@ -649,4 +649,36 @@ public class GameplayJobsTests
         Assert.Same(creature, boat.senseCreature);
         Destroy(level);
     }
+
+    // Job 25: the vehicle system watches each vehicle; one left upside down for 240 ticks dies, and its seats
+    // and valves stop taking feet.
+    [Fact]
+    public void VehicleLeftUpsideDownDiesAndReleasesItsSeats()
+    {
+        var level = BuildLevel();
+        var vehicle = Child<Vehicle>(level, "vehicle");
+        vehicle.gameObject.AddComponent<EntityStatus>();
+        vehicle.frameRig = vehicle.gameObject.AddComponent<Rigidbody>().transform;
+        vehicle.steerSeat = Part<CreatureAttachMaterial>(vehicle, "steerSeat");
+        vehicle.motorSeat = Part<CreatureAttachMaterial>(vehicle, "motorSeat");
+        foreach (string name in new[] { "steerValve", "motorValve" })
+        {
+            var valve = Part<VehicleValve>(vehicle, name);
+            valve.attachMat = valve.gameObject.AddComponent<CreatureAttachMaterial>();
+            valve.valveRig = Part<Rigidbody>(valve, "handle");
+            valve.valveRig.gameObject.AddComponent<ConfigurableJoint>();
+            valve.valveReferenceTrans = valve.transform;
+            if (name == "steerValve") vehicle.steerValve = valve; else vehicle.motorValve = valve;
+        }
+        Start(level);
+        Run(10);
+        Assert.Equal(CreatureAttachMaterialType.SUPPORT, vehicle.steerSeat.type);
+
+        vehicle.transform.rotation = Quaternion.Euler(180, 0, 0);
+        Run(250);
+        Assert.Equal(EntityLiveType.DEAD, vehicle.GetComponent<EntityStatus>().liveType);
+        Assert.Equal(CreatureAttachMaterialType.NONE, vehicle.steerSeat.type);
+        Assert.Equal(CreatureAttachMaterialType.NONE, vehicle.motorValve.attachMat.type);
+        Destroy(level);
+    }
 }

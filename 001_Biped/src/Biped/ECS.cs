@@ -1623,7 +1623,7 @@ namespace Biped
 
 
             EntitySystemType.EST_InterpolateLogicSystem,
-
+            EntitySystemType.EST_VehicleSystem,
 
             EntitySystemType.EST_SpawnSystem,
          
