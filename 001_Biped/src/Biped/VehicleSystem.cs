@@ -31,11 +31,12 @@ namespace Biped
 		}
 
 		/// <summary>
-		/// hasVehicle is never cleared again, so once set the per-tick work keeps running.
+		/// Index 162 is taken as the vehicle component slot; hasVehicle is never cleared again, so
+		/// once set the per-tick work keeps running.
 		/// </summary>
 		public override void OnPendingComment(SortedDictionary<EntityID, EntityComponent>[] pendingComoents)
 		{
-			if (!hasVehicle && pendingComoents[(int)EntityComponentType.ECT_Vehicle].Count > 0)
+			if (!hasVehicle && pendingComoents[162].Count > 0)
 			{
 				hasVehicle = true;
 			}
