@@ -543,7 +543,7 @@ namespace Biped.Lobby
         public void InviteFriend(ulong friend)
         {
             Logger.LogInfo($"#### {GetType().Name} :: InviteFriend(friendId: {friend}), Room: {mCachedRoomSeq}");
-            SteamFriends.ActivateGameOverlayInviteDialogConnectString(mCachedRoomSeq);
+            SteamFriends.ActivateGameOverlayInviteDialogConnectString(mCachedRoomName);
         }
 
         public void PrivateRoom()
