@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Biped;
+using ExitGames.Client.Photon;
 using Biped.Lobby;
 using Biped.Multiplayer.Photon;
 using Photon.Realtime;
@@ -62,5 +64,52 @@ public class NetworkJobsTests
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
 
         Assert.Equal(room, request.m_LobbyID);
+    }
+
+    class Inbox : IOnEventCallback
+    {
+        public readonly List<Message> messages = new List<Message>();
+        public void OnEvent(EventData e) { var d = (byte[])e.CustomData; messages.Add(new MessageDecoder().DeCodeMessage(ref d, d.Length)); }
+    }
+
+    [Fact]
+    public void JoinerFindsARoomByCodeAndIsAdmittedByTheHostsHello()
+    {
+        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        var host = new LoadBalancingClient { UserId = "7" };
+        host.ConnectToRegionMaster("");
+        host.Service();
+        host.OpCreateRoom(new EnterRoomParams
+        {
+            RoomName = "51",
+            Lobby = new TypedLobby("bipedLobby", LobbyType.SqlLobby),
+            RoomOptions = new RoomOptions
+            {
+                MaxPlayers = 2,
+                CustomRoomProperties = new Hashtable { { "C0", "GH78" }, { "SEQ", "GH78" }, { "P2P", "2" }, { "C3", Platform.PC }, { "OWNER", "7" } },
+                CustomRoomPropertiesForLobby = new[] { "C0", "P2P", "C3", "OWNER" }
+            }
+        });
+        var inbox = new Inbox();
+        host.AddCallbackTarget(inbox);
+
+        Lobby.SearchRoom("gh78");
+        RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
+        Assert.Equal((51ul, 7ul), (GameState.RoomID, GameState.RoomOwner));
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
+        RunFramesUntil(() => { host.Service(); return inbox.messages.Count > 0; });
+        Assert.Equal(NetMsgId.C2SHello, inbox.messages[0].head.msgId);
+        var hello = (S2CHelloMessage)Message.CreateMessage(NetMsgId.S2CHello, false);
+        hello.head.RoomID = 51;
+        byte[] buf = new byte[4096];
+        int len = new MessageEncoder().EncodeMessage(hello, ref buf);
+        host.OpRaiseEvent(1, buf[..len], new RaiseEventOptions(), SendOptions.SendReliable);
+        RunFramesUntil(() => GameState.CurState() == EGameState.RoomClient);
+
+        Assert.Equal(EGameState.RoomClient, GameState.CurState());
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        host.Disconnect();
     }
 }
