@@ -72,6 +72,15 @@ public class NetworkJobsTests
         public void OnEvent(EventData e) { var d = (byte[])e.CustomData; messages.Add(new MessageDecoder().DeCodeMessage(ref d, d.Length)); }
     }
 
+    // What the other player's game would send: a message of the current room, as a Photon event.
+    static void Raise(LoadBalancingClient from, Message msg)
+    {
+        msg.head.RoomID = GameState.RoomID;
+        byte[] buf = new byte[4096];
+        int len = new MessageEncoder().EncodeMessage(msg, ref buf);
+        from.OpRaiseEvent(1, buf[..len], new RaiseEventOptions(), SendOptions.SendReliable);
+    }
+
     [Fact]
     public void JoinerFindsARoomByCodeAndIsAdmittedByTheHostsHello()
     {
@@ -101,15 +110,39 @@ public class NetworkJobsTests
         host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
         RunFramesUntil(() => { host.Service(); return inbox.messages.Count > 0; });
         Assert.Equal(NetMsgId.C2SHello, inbox.messages[0].head.msgId);
-        var hello = (S2CHelloMessage)Message.CreateMessage(NetMsgId.S2CHello, false);
-        hello.head.RoomID = 51;
-        byte[] buf = new byte[4096];
-        int len = new MessageEncoder().EncodeMessage(hello, ref buf);
-        host.OpRaiseEvent(1, buf[..len], new RaiseEventOptions(), SendOptions.SendReliable);
+        Raise(host, Message.CreateMessage(NetMsgId.S2CHello, false));
         RunFramesUntil(() => GameState.CurState() == EGameState.RoomClient);
 
         Assert.Equal(EGameState.RoomClient, GameState.CurState());
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         host.Disconnect();
+    }
+
+    [Fact]
+    public void HostAdmitsAJoinerAndBroadcastsItsReadyToggle()
+    {
+        HostAnOnlineRoom();
+        var guest = new LoadBalancingClient { UserId = "9", NickName = "Guest#9" };
+        guest.ConnectToRegionMaster("");
+        guest.Service();
+        guest.LocalPlayer.SetCustomProperties(new Hashtable { { "Platform", Platform.PC } });
+        var inbox = new Inbox();
+        guest.AddCallbackTarget(inbox);
+        guest.OpJoinRoom(new EnterRoomParams { RoomName = GameState.RoomID.ToString() });
+        RunFramesUntil(() => Lobby.GetRoomData(LobbySystem.ALLOW_CONN) == "9");
+        var hello = (C2SHelloMessage)Message.CreateMessage(NetMsgId.C2SHello, false);
+        hello.localUID = 9;
+        Raise(guest, hello);
+        RunFramesUntil(() => { guest.Service(); return inbox.messages.Count >= 2; });
+        var ready = (C2SReady)Message.CreateMessage(NetMsgId.C2SReady, false);
+        ready.ReadyUID = 9;
+        Raise(guest, ready);
+        RunFramesUntil(() => { guest.Service(); return inbox.messages.Count >= 3; });
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        guest.Disconnect();
+
+        Assert.Equal(new[] { NetMsgId.S2CHello, NetMsgId.LobbyInfo, NetMsgId.S2CReady }, inbox.messages.ConvertAll(m => m.head.msgId));
+        var broadcast = (S2CReady)inbox.messages[2];
+        Assert.Equal((9ul, true), (broadcast.ReadyUID, broadcast.ReadyFlag));
     }
 }
