@@ -118,31 +118,60 @@ public class NetworkJobsTests
         host.Disconnect();
     }
 
-    [Fact]
-    public void HostAdmitsAJoinerAndBroadcastsItsReadyToggle()
+    static Message Received(Inbox inbox, NetMsgId id) { return inbox.messages.Find(m => m.head.msgId == id); }
+
+    // A second player (Photon user 9) enters the game's room and says hello, as LobbyConnectState does.
+    static LoadBalancingClient AdmitGuest(Inbox inbox)
     {
         HostAnOnlineRoom();
         var guest = new LoadBalancingClient { UserId = "9", NickName = "Guest#9" };
         guest.ConnectToRegionMaster("");
         guest.Service();
         guest.LocalPlayer.SetCustomProperties(new Hashtable { { "Platform", Platform.PC } });
-        var inbox = new Inbox();
         guest.AddCallbackTarget(inbox);
         guest.OpJoinRoom(new EnterRoomParams { RoomName = GameState.RoomID.ToString() });
         RunFramesUntil(() => Lobby.GetRoomData(LobbySystem.ALLOW_CONN) == "9");
         var hello = (C2SHelloMessage)Message.CreateMessage(NetMsgId.C2SHello, false);
         hello.localUID = 9;
         Raise(guest, hello);
-        RunFramesUntil(() => { guest.Service(); return inbox.messages.Count >= 2; });
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.LobbyInfo) != null; });
+        return guest;
+    }
+
+    [Fact]
+    public void HostAdmitsAJoinerAndBroadcastsItsReadyToggle()
+    {
+        var inbox = new Inbox();
+        var guest = AdmitGuest(inbox);
         var ready = (C2SReady)Message.CreateMessage(NetMsgId.C2SReady, false);
         ready.ReadyUID = 9;
         Raise(guest, ready);
-        RunFramesUntil(() => { guest.Service(); return inbox.messages.Count >= 3; });
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.S2CReady) != null; });
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         guest.Disconnect();
 
-        Assert.Equal(new[] { NetMsgId.S2CHello, NetMsgId.LobbyInfo, NetMsgId.S2CReady }, inbox.messages.ConvertAll(m => m.head.msgId));
-        var broadcast = (S2CReady)inbox.messages[2];
+        Assert.NotNull(Received(inbox, NetMsgId.S2CHello));
+        var broadcast = (S2CReady)Received(inbox, NetMsgId.S2CReady);
         Assert.Equal((9ul, true), (broadcast.ReadyUID, broadcast.ReadyFlag));
+    }
+
+    [Fact]
+    public void HostKeepsAJoinerAliveAndDropsItOnItsStop()
+    {
+        var inbox = new Inbox();
+        var guest = AdmitGuest(inbox);
+        LostConnectionParams? lost = null;
+        OnEventDelegate seen = e => lost = (LostConnectionParams)e;
+        Events.RegisterEvent(EEvent.ELostConnect, seen);
+
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.KeepAlive) != null; });
+        Raise(guest, Message.CreateMessage(NetMsgId.Stop, false));
+        RunFramesUntil(() => lost != null);
+        Events.RemoveEvent(EEvent.ELostConnect, seen);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        guest.Disconnect();
+
+        Assert.NotNull(Received(inbox, NetMsgId.KeepAlive));
+        Assert.True(lost.Value.ConnectIdx > 0);
     }
 }
