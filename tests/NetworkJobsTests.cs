@@ -174,4 +174,17 @@ public class NetworkJobsTests
         Assert.NotNull(Received(inbox, NetMsgId.KeepAlive));
         Assert.True(lost.Value.ConnectIdx > 0);
     }
+
+    [Fact]
+    public void AnOutfitUnlockRaisesTheSteamStat()
+    {
+        RunFramesUntil(() => MonoSingleton<Trophy>.Instance.Impl != null);
+        for (int i = 0; i < 3; i++)
+            EngineHost.RunFrame(1f / 60f);
+
+        SimpleSingleton<ArchiveManager>.Instance.UnlockOutfit(9001);
+
+        Assert.True(SteamUserStats.GetStat(SteamTrophy.OUTFITUNLOCK_STAT, out int stat));
+        Assert.Equal(ArchiveManager.data.UnlockOutfitList.Count, stat);
+    }
 }
