@@ -139,7 +139,7 @@ public class NetworkJobsTests
     }
 
     [Fact]
-    public void HostAdmitsAJoinerAndBroadcastsItsReadyToggle()
+    public void HostAdmitsAJoinerBroadcastsItsReadyToggleAndItsCancel()
     {
         var inbox = new Inbox();
         var guest = AdmitGuest(inbox);
@@ -148,9 +148,10 @@ public class NetworkJobsTests
         Raise(guest, ready);
         RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.S2CReady) != null; });
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.RoomCancel) != null; });
         guest.Disconnect();
 
-        Assert.NotNull(Received(inbox, NetMsgId.S2CHello));
+        Assert.NotNull(Received(inbox, NetMsgId.RoomCancel));
         var broadcast = (S2CReady)Received(inbox, NetMsgId.S2CReady);
         Assert.Equal((9ul, true), (broadcast.ReadyUID, broadcast.ReadyFlag));
     }
