@@ -25,10 +25,10 @@ public class PoissonDiskGenerator
         /* Check neighboring eight cells */
         int xindex = (int)Mathf.Floor(p.x / cellsize);
         int yindex = (int)Mathf.Floor(p.y / cellsize);
-        int i0 = Mathf.Max(xindex - 1, 0);
-        int i1 = Mathf.Min(xindex + 1, gwidth - 1);
-        int j0 = Mathf.Max(yindex - 1, 0);
-        int j1 = Mathf.Min(yindex + 1, gheight - 1);
+        int i0 = Mathf.Max(xindex - 2, 0);
+        int i1 = Mathf.Min(xindex + 2, gwidth - 1);
+        int j0 = Mathf.Max(yindex - 2, 0);
+        int j1 = Mathf.Min(yindex + 2, gheight - 1);
 
         for (int i = i0; i <= i1; ++i)
             for (int j = j0; j <= j1; ++j)
