@@ -1,11 +1,21 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Biped.Util;
+using PelbeRa.Decals;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class ToolsJobsTests
 {
+    public ToolsJobsTests() { EngineHost.Reset(); }
+
+    static void Run(int frames, float dt)
+    {
+        for (int i = 0; i < frames; i++)
+            EngineHost.RunFrame(dt);
+    }
     // Job 19: the 60 Hz clock the level drives each frame, and the tick timers and loopers built on it.
     [Fact]
     public void ClockGivesDueTicksAndBlend()
@@ -97,5 +107,93 @@ public class ToolsJobsTests
         Assert.Equal(new byte[] { 3, 4 }, data[1]);
         EditorLevelLoader.LoadFromStr("not base64!#x", d => data = d);
         Assert.Null(data);
+    }
+
+    // Job 2: an atlas decal picks its cell; job 10: the leash rope's curve.
+    [Fact]
+    public void DecalAtlasCellAndBezierCurve()
+    {
+        var go = new GameObject("decal");
+        var projection = go.AddComponent<ProjectionRenderer>();
+        var atlas = go.AddComponent<DecalAtlas>();
+        atlas.gridSize = new Vector2Int(4, 2);
+        atlas.index = 5;
+        Run(1, 0.02f);
+        Assert.Equal(new Vector2(0.25f, 0.5f), projection.Tiling);
+        Assert.Equal(new Vector2(0.25f, 0f), projection.Offset);
+
+        var points = new BezierPoints();
+        Transform At(float x) { var t = new GameObject().transform; t.position = new Vector3(x, 0, 0); return t; }
+        points.point1 = At(0); points.controlPoint1 = At(8); points.controlPoint2 = At(16); points.point2 = At(24);
+        var bezier = go.AddComponent<Bezier>();
+        Assert.Equal(12f, bezier.CalculateCubicBezierPoint(points, 0.5f).x, 4);
+        Assert.Equal(Vector3.right, bezier.BezierTangent(points, 0.5f));
+    }
+
+    // Job 22: the vertical gradient on a UI graphic's vertices.
+    [Fact]
+    public void GradientColoursByHeight()
+    {
+        var gradient = new GameObject("label").AddComponent<Gradient_UI>();
+        var vh = new VertexHelper();
+        vh.AddUIVertexTriangleStream(new List<UIVertex> { Vert(0), Vert(5), Vert(10) });
+        gradient.ModifyMesh(vh);
+        var v = new UIVertex();
+        vh.PopulateUIVertex(ref v, 0);
+        Assert.Equal(Color.black, v.color);
+        vh.PopulateUIVertex(ref v, 1);
+        Assert.Equal(0.5f, v.color.r, 3);
+        vh.PopulateUIVertex(ref v, 2);
+        Assert.Equal(Color.white, v.color);
+    }
+
+    static UIVertex Vert(float y) { return new UIVertex { position = new Vector3(0, y, 0) }; }
+
+    // Job 23: the rhythm HUD's clock and score count-up, and the countdown.
+    [Fact]
+    public void CountersShowTimeAndSteps()
+    {
+        var clock = new GameObject("clock").AddComponent<TempTimeCounter>();
+        clock.text = clock.gameObject.AddComponent<Text>();
+        clock.time = 2f;
+        clock.tickTag = true;
+        Run(1, 0.5f);
+        Assert.Equal("01:30", clock.text.text);
+
+        var score = new GameObject("score");
+        var label = score.AddComponent<Text>();
+        var effect = score.AddComponent<TextChangeEffect>();
+        effect.anim = score.AddComponent<Animator>();
+        effect.changeScale = 10;
+        effect.changeTimeTick = 0.1f;
+        effect.text = 25;
+        var shown = new List<string>();
+        for (int i = 0; i < 10; i++) { Run(1, 0.05f); if (shown.LastOrDefault() != label.text) shown.Add(label.text); }
+        Assert.Equal(new[] { "10", "20", "25" }, shown);
+
+        var countdown = new GameObject("countdown").AddComponent<CountdownTimer>();
+        var tmp = countdown.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        typeof(CountdownTimer).GetField("m_TimeText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(countdown, tmp);
+        bool done = false;
+        countdown.Init(10f, () => done = true);
+        Run(1, 0.7f);
+        Assert.Equal("00:10", tmp.text);
+        Run(20, 0.7f);
+        Assert.True(done);
+        Assert.Equal("00:00", tmp.text);
+    }
+
+    // Job 25: light-probe points over the cells a box volume touches.
+    [Fact]
+    public void LightProbePointsCoverTouchedCells()
+    {
+        var go = new GameObject("probes");
+        go.AddComponent<LightProbeGroup>();
+        var group = go.AddComponent<SquareLightProbeGroup>();
+        group.volumes.Add(new LightVolume { size = new Vector3(10, 4, 10) });
+        group.Generate();
+        Assert.Equal(8 * 11 * 5 * 11, group.positions.Count);
+        Assert.Contains(new Vector3(20, 8, 20), group.positions);
+        Assert.False(group.lightProbe.enabled);
     }
 }
