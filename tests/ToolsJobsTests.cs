@@ -196,4 +196,61 @@ public class ToolsJobsTests
         Assert.Contains(new Vector3(20, 8, 20), group.positions);
         Assert.False(group.lightProbe.enabled);
     }
+
+    // Job 3: the decal texture-array registry read from StreamingAssets.
+    [Fact]
+    public void DecalTexArrayLooksUpSlices()
+    {
+        var keep = EngineHost.StreamingAssetsPath;
+        var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jtools_sa_" + System.Guid.NewGuid());
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "Texture2DArray"));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Texture2DArray", "MatRefInfoList.JSON"),
+            "{\"listMatData\":[{\"strMatRefProjName\":\"P\",\"strMatName\":\"Decal/Mud\",\"strShdName\":\"S\",\"listTex\":[{\"nIndex\":4,\"info\":{\"strTexName\":\"mud\"}}]}]}");
+        EngineHost.StreamingAssetsPath = dir;
+        try
+        {
+            var registry = DynamicDecalTexArray.GetInstance();
+            Assert.Equal(4, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", 0));
+            Assert.Equal(4, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", "mud"));
+            Assert.Equal(-1, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", 1));
+            Assert.Equal("Decal_Mud", registry.GetShaderTexArrayName(0));
+        }
+        finally { EngineHost.StreamingAssetsPath = keep; }
+    }
+
+    // Job 6: the top-down height camera's box; job 7: the pin-table's shared tile mesh.
+    [Fact]
+    public void HeightBoxAndPinTableMesh()
+    {
+        var go = new GameObject("height");
+        var cam = go.AddComponent<Camera>();
+        var height = go.AddComponent<HeightGenerator>();
+        Assert.True(cam.orthographic);
+        go.transform.position = new Vector3(0, 30, 0);
+        cam.orthographicSize = 10;
+        cam.farClipPlane = 20;
+        Assert.Equal(new Bounds(new Vector3(0, 20, 0), new Vector3(20, 20, 20)), height.HeightBox);
+
+        var pins = new GameObject("pins").AddComponent<PintableSystem>();
+        Assert.Equal(36993, pins.gridMesh.vertices.Length);
+        Assert.Equal(147456, pins.gridMesh.triangles.Length);
+    }
+
+    // Job 14: the FPS label; job 16: the level editor's save metadata.
+    [Fact]
+    public void FpsLabelAndSaveMetadata()
+    {
+        var label = new GameObject("fps").AddComponent<Text>();
+        label.gameObject.AddComponent<FPSCounter>();
+        Run(100, 0.02f);
+        Assert.Equal("fps 50", label.text);
+
+        new GameObject("collector").AddComponent<MetaDataCollector>();
+        var save = new LevelEditor.Events.LE_CollectMetaDataEvent();
+        var raise = (System.EventHandler<LevelEditor.Events.LE_CollectMetaDataEvent>)typeof(LevelEditor.Events.LE_EventInterface)
+            .GetField("OnCollectMetaDataBeforeSave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        raise(null, save);
+        Assert.Equal("Single", save.LevelMetaData["CoopMode"]);
+        Assert.Equal("31", save.LevelMetaData["LevelIndex"]);
+    }
 }
