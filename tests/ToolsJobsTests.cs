@@ -253,4 +253,35 @@ public class ToolsJobsTests
         Assert.Equal("Single", save.LevelMetaData["CoopMode"]);
         Assert.Equal("31", save.LevelMetaData["LevelIndex"]);
     }
+
+    // Job 5: one grass instance per cell that the terrain map marks, every fourth one casting shadows.
+    [Fact]
+    public void GrassFillsMarkedCells()
+    {
+        var prefab = new GameObject("grass");
+        prefab.AddComponent<MeshFilter>();
+        prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Grass"));
+        var terrain = new Texture2D(4, 4);
+        var height = new Texture2D(4, 4);
+        for (int x = 0; x < 4; x++)
+            for (int y = 0; y < 4; y++)
+            {
+                terrain.SetPixel(x, y, new Color(1, 1, 1, x < 2 ? 1 : 0));
+                height.SetPixel(x, y, Color.gray);
+            }
+        var field = new GameObject("field");
+        field.SetActive(false);
+        field.AddComponent<BoxCollider>().size = new Vector3(4, 1, 4);
+        field.transform.position = new Vector3(2, 0, 2);
+        var group = field.AddComponent<GrassGroup>();
+        group.grassPrefab = group.grassPrefabLow = prefab;
+        group.grassScale = 1;
+        group.shadow_factor = 0.25f;
+        group.terrainInfoMap = terrain;
+        group.heightMap = height;
+        field.SetActive(true);
+        Assert.Equal(8, group.grasses.Count);
+        Assert.All(group.grasses, g => Assert.True(g.transform.position.x < 2));
+        Assert.Equal(2, group.grasses.Count(g => g.GetComponent<MeshRenderer>().shadowCastingMode == UnityEngine.Rendering.ShadowCastingMode.On));
+    }
 }

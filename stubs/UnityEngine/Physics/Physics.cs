@@ -81,6 +81,17 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+        // The world box around the collider's eight corners (GrassGroup lays its grass over it).
+        public new Bounds bounds
+        {
+            get
+            {
+                var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+                for (int i = 0; i < 8; i++)
+                    b.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1))));
+                return b;
+            }
+        }
     }
 
     public class SphereCollider : Collider
