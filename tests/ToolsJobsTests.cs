@@ -284,4 +284,44 @@ public class ToolsJobsTests
         Assert.All(group.grasses, g => Assert.True(g.transform.position.x < 2));
         Assert.Equal(2, group.grasses.Count(g => g.GetComponent<MeshRenderer>().shadowCastingMode == UnityEngine.Rendering.ShadowCastingMode.On));
     }
+
+    static T Field<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+    }
+
+    // Job 13: low quality hides the listed objects and swaps shaders until the optimizer goes.
+    [Fact]
+    public void LowQualitySimplifiesScene()
+    {
+        QualitySettings.SetQualityLevel(1);
+        try
+        {
+            var optimizer = new GameObject("optimizer").AddComponent<Optimizer>();
+            var detail = new GameObject("detail");
+            var plain = new Material(Shader.Find("Standard")) { color = Color.white };
+            Field<List<GameObject>>(optimizer, "m_ObjectsToDisable").Add(detail);
+            Field<List<Material>>(optimizer, "m_StandardMaterials").Add(plain);
+            Run(1, 0.02f);
+            Assert.False(detail.activeSelf);
+            Assert.Equal("Mobile/Diffuse", plain.shader.name);
+            Object.Destroy(optimizer.gameObject);
+            Run(1, 0.02f);
+            Assert.Equal("Standard", plain.shader.name);
+        }
+        finally { QualitySettings.SetQualityLevel(5); }
+    }
+
+    // Job 12: a sound object inside an environment gets it as a send.
+    [Fact]
+    public void SoundObjectJoinsEnvironment()
+    {
+        var voice = new GameObject("voice");
+        voice.AddComponent<SphereCollider>();
+        var ak = voice.AddComponent<AkGameObj>();
+        var room = new GameObject("room");
+        var roomBox = room.AddComponent<BoxCollider>();
+        Biped.Ak.AkExtensions.RegisterToEnvironment(ak, room.AddComponent<AkEnvironment>());
+        Assert.Contains(roomBox, Field<AkGameObjEnvironmentData>(ak, "m_envData").environments);
+    }
 }
