@@ -107,6 +107,11 @@ public class ToolsJobsTests
         Assert.Equal(new byte[] { 3, 4 }, data[1]);
         EditorLevelLoader.LoadFromStr("not base64!#x", d => data = d);
         Assert.Null(data);
+        var file = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(file, "AAEC#AwQ=");
+        EditorLevelLoader.LoadByFullPath(file, d => data = d);
+        System.IO.File.Delete(file);
+        Assert.Equal(new byte[] { 3, 4 }, data[1]);
     }
 
     // Job 2: an atlas decal picks its cell; job 10: the leash rope's curve.
@@ -121,6 +126,17 @@ public class ToolsJobsTests
         Run(1, 0.02f);
         Assert.Equal(new Vector2(0.25f, 0.5f), projection.Tiling);
         Assert.Equal(new Vector2(0.25f, 0f), projection.Offset);
+
+        var area = new GameObject("area");
+        var sliced = area.AddComponent<Sliced9Projection>();
+        sliced.boxCollider = area.AddComponent<BoxCollider>();
+        sliced.boxCollider.size = new Vector3(4, 1, 4);
+        sliced.baseSize = 2;
+        sliced.left = sliced.top = 0.25f;
+        sliced.leftTop = new GameObject("corner").AddComponent<ProjectionRenderer>();
+        sliced.leftTop.transform.SetParent(area.transform);
+        Run(1, 0.02f);
+        Assert.Equal(new Vector3(-1.75f, 0, -1.75f), sliced.leftTop.transform.localPosition);
 
         var points = new BezierPoints();
         Transform At(float x) { var t = new GameObject().transform; t.position = new Vector3(x, 0, 0); return t; }
