@@ -340,4 +340,28 @@ public class ToolsJobsTests
         Biped.Ak.AkExtensions.RegisterToEnvironment(ak, room.AddComponent<AkEnvironment>());
         Assert.Contains(roomBox, Field<AkGameObjEnvironmentData>(ak, "m_envData").environments);
     }
+
+    // Job 1: decals are grouped into one draw batch per texture each frame.
+    [Fact]
+    public void DecalsBatchByTexture()
+    {
+        var mud = new Texture2D(2, 2);
+        Decal Make(DecalType type)
+        {
+            var d = new GameObject("decal").AddComponent<Decal>();
+            d.type = type;
+            d.diffuse = d.wetMask = mud;
+            return d;
+        }
+        Make(DecalType.DT_Diffuse);
+        var second = Make(DecalType.DT_Diffuse);
+        Make(DecalType.DT_Wet);
+        var system = new GameObject("decals").AddComponent<DecalSystem>();
+        Run(1, 0.02f);
+        Assert.Equal(2, Assert.Single(system.diffuseDecalBatches).decals.Count);
+        Assert.Single(Assert.Single(system.wetDecalBatches).decals);
+        second.enabled = false;
+        Run(1, 0.02f);
+        Assert.Single(Assert.Single(system.diffuseDecalBatches).decals);
+    }
 }
