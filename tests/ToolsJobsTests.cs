@@ -364,4 +364,18 @@ public class ToolsJobsTests
         Run(1, 0.02f);
         Assert.Single(Assert.Single(system.diffuseDecalBatches).decals);
     }
+
+    // Job 4: back-face renderers get one "SSS Buffer" on the main camera before transparent objects.
+    [Fact]
+    public void BackFaceBufferOnMainCamera()
+    {
+        var cam = new GameObject("cam") { tag = "MainCamera" }.AddComponent<Camera>();
+        for (int i = 0; i < 2; i++)
+        {
+            var go = new GameObject("skin");
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<BackFaceDrawer>();
+        }
+        Assert.Equal("SSS Buffer", Assert.Single(cam.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.BeforeForwardAlpha)).name);
+    }
 }
