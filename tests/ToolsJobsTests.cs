@@ -1,0 +1,381 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Biped.Util;
+using PelbeRa.Decals;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ToolsJobsTests
+{
+    public ToolsJobsTests() { EngineHost.Reset(); }
+
+    static void Run(int frames, float dt)
+    {
+        for (int i = 0; i < frames; i++)
+            EngineHost.RunFrame(dt);
+    }
+    // Job 19: the 60 Hz clock the level drives each frame, and the tick timers and loopers built on it.
+    [Fact]
+    public void ClockGivesDueTicksAndBlend()
+    {
+        TimeCounter.Init();
+        Assert.Equal(2, TimeCounter.Update(0.02f));
+        Assert.Equal(0.2f, TimeCounter.MixValue, 3);
+        Assert.Equal(0, TimeCounter.Update(0.01f));
+        Assert.Equal(0.8f, TimeCounter.MixValue, 3);
+        TimeCounter.ClientInit(600);
+        Assert.Equal(10f, TimeCounter.TotalTime, 3);
+        TimeCounter.Init();
+
+        var pingPong = new TimeLooper { loopType = LooperType.LT_PINGPANG, phaseTickCount = 10, phaseRatio = 1f };
+        Assert.Equal(7, pingPong.GetTickOffset(13));
+        var timer = new TickTimer();
+        timer.Reset(120);
+        for (int i = 0; i < 60; i++)
+            timer.Tick();
+        Assert.Equal(1f, timer.RemainTime, 3);
+    }
+
+    // Job 20: snapshot queue, pools, request signing and gzip.
+    [Fact]
+    public void BuffersKeepOrderAndOwners()
+    {
+        var ring = new RingBuffer<StringBuilder>(2);
+        var a = new StringBuilder("a");
+        Assert.True(ring.Write(a) && ring.Write(new StringBuilder("b")));
+        Assert.False(ring.Write(new StringBuilder("c")));
+        Assert.True(ring.Read(out var first));
+        Assert.Same(a, first);
+
+        var seq = new SequenceBuffer<int>(8);
+        Assert.Equal(3, seq.Insert(11));
+        Assert.Equal(-1, seq.Insert(3));
+        Assert.True(seq.Exists(11));
+        Assert.Equal(3, seq.Find(11));
+
+        var seq32 = new SequenceBuffer32<object>(16);
+        seq32.Insert(4);
+        seq32.Insert(9);
+        Assert.Equal(10u, seq32.GetSequence());
+        seq32.Insert(39);
+        Assert.Equal(-1, seq32.Insert(23));
+        Assert.Equal(8, seq32.Insert(24));
+    }
+
+    [Fact]
+    public void Md5AndGzipRoundTrip()
+    {
+        Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Helper.EncryptString("abc"));
+        var raw = Encoding.UTF8.GetBytes("level level level");
+        var packed = raw.Compress();
+        Assert.Equal(new byte[] { 0x1f, 0x8b }, packed.Take(2));
+        Assert.Equal(raw, packed.Decompress());
+    }
+
+    // Job 21: math and mesh helpers.
+    [Fact]
+    public void MathAndMeshHelpers()
+    {
+        Assert.Equal(-3f, MathUtils.WrapSigned(7f, 10f));
+        Assert.Equal(7f, MathUtils.Wrap(-3f, 10f));
+        Assert.Equal(3u, MathUtils.Clamp(1, 5, 3));
+
+        var box = MeshUtil.CreateBox(1, 1, 1);
+        Assert.Equal(24, box.vertices.Length);
+        Assert.Equal(36, box.triangles.Length);
+        var cone = MeshUtil.GenerateCone(1, 2, 128);
+        Assert.Equal(387, cone.vertices.Length);
+        Assert.Equal(1536, cone.triangles.Length);
+
+        var points = PoissonDiskGenerator.PoissonDiskSampling(0.2f, 30);
+        Assert.NotEmpty(points);
+        Assert.All(points, p => Assert.True(p.x >= 0 && p.x < 1 && p.y >= 0 && p.y < 1));
+        for (int i = 0; i < points.Count; i++)
+            for (int j = i + 1; j < points.Count; j++)
+                Assert.True(Vector2.Distance(points[i], points[j]) >= 0.2f);
+    }
+
+    // Job 15: a level-editor save file's '#'-separated Base64 sections.
+    [Fact]
+    public void EditorSaveSectionsAreSplit()
+    {
+        byte[][] data = null;
+        EditorLevelLoader.LoadFromStr("AAEC#AwQ=", d => data = d);
+        Assert.Equal(new byte[] { 0, 1, 2 }, data[0]);
+        Assert.Equal(new byte[] { 3, 4 }, data[1]);
+        EditorLevelLoader.LoadFromStr("not base64!#x", d => data = d);
+        Assert.Null(data);
+        var file = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(file, "AAEC#AwQ=");
+        EditorLevelLoader.LoadByFullPath(file, d => data = d);
+        System.IO.File.Delete(file);
+        Assert.Equal(new byte[] { 3, 4 }, data[1]);
+    }
+
+    // Job 2: an atlas decal picks its cell; job 10: the leash rope's curve.
+    [Fact]
+    public void DecalAtlasCellAndBezierCurve()
+    {
+        var go = new GameObject("decal");
+        var projection = go.AddComponent<ProjectionRenderer>();
+        var atlas = go.AddComponent<DecalAtlas>();
+        atlas.gridSize = new Vector2Int(4, 2);
+        atlas.index = 5;
+        Run(1, 0.02f);
+        Assert.Equal(new Vector2(0.25f, 0.5f), projection.Tiling);
+        Assert.Equal(new Vector2(0.25f, 0f), projection.Offset);
+
+        var area = new GameObject("area");
+        var sliced = area.AddComponent<Sliced9Projection>();
+        sliced.boxCollider = area.AddComponent<BoxCollider>();
+        sliced.boxCollider.size = new Vector3(4, 1, 4);
+        sliced.baseSize = 2;
+        sliced.left = sliced.top = 0.25f;
+        sliced.leftTop = new GameObject("corner").AddComponent<ProjectionRenderer>();
+        sliced.leftTop.transform.SetParent(area.transform);
+        Run(1, 0.02f);
+        Assert.Equal(new Vector3(-1.75f, 0, -1.75f), sliced.leftTop.transform.localPosition);
+
+        var points = new BezierPoints();
+        Transform At(float x) { var t = new GameObject().transform; t.position = new Vector3(x, 0, 0); return t; }
+        points.point1 = At(0); points.controlPoint1 = At(8); points.controlPoint2 = At(16); points.point2 = At(24);
+        var bezier = go.AddComponent<Bezier>();
+        Assert.Equal(12f, bezier.CalculateCubicBezierPoint(points, 0.5f).x, 4);
+        Assert.Equal(Vector3.right, bezier.BezierTangent(points, 0.5f));
+    }
+
+    // Job 22: the vertical gradient on a UI graphic's vertices.
+    [Fact]
+    public void GradientColoursByHeight()
+    {
+        var gradient = new GameObject("label").AddComponent<Gradient_UI>();
+        var vh = new VertexHelper();
+        vh.AddUIVertexTriangleStream(new List<UIVertex> { Vert(0), Vert(5), Vert(10) });
+        gradient.ModifyMesh(vh);
+        var v = new UIVertex();
+        vh.PopulateUIVertex(ref v, 0);
+        Assert.Equal(Color.black, v.color);
+        vh.PopulateUIVertex(ref v, 1);
+        Assert.Equal(0.5f, v.color.r, 3);
+        vh.PopulateUIVertex(ref v, 2);
+        Assert.Equal(Color.white, v.color);
+    }
+
+    static UIVertex Vert(float y) { return new UIVertex { position = new Vector3(0, y, 0) }; }
+
+    // Job 23: the rhythm HUD's clock and score count-up, and the countdown.
+    [Fact]
+    public void CountersShowTimeAndSteps()
+    {
+        var clock = new GameObject("clock").AddComponent<TempTimeCounter>();
+        clock.text = clock.gameObject.AddComponent<Text>();
+        clock.time = 2f;
+        clock.tickTag = true;
+        Run(1, 0.5f);
+        Assert.Equal("01:30", clock.text.text);
+
+        var score = new GameObject("score");
+        var label = score.AddComponent<Text>();
+        var effect = score.AddComponent<TextChangeEffect>();
+        effect.anim = score.AddComponent<Animator>();
+        effect.changeScale = 10;
+        effect.changeTimeTick = 0.1f;
+        effect.text = 25;
+        var shown = new List<string>();
+        for (int i = 0; i < 10; i++) { Run(1, 0.05f); if (shown.LastOrDefault() != label.text) shown.Add(label.text); }
+        Assert.Equal(new[] { "10", "20", "25" }, shown);
+
+        var countdown = new GameObject("countdown").AddComponent<CountdownTimer>();
+        var tmp = countdown.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        typeof(CountdownTimer).GetField("m_TimeText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(countdown, tmp);
+        bool done = false;
+        countdown.Init(10f, () => done = true);
+        Run(1, 0.7f);
+        Assert.Equal("00:10", tmp.text);
+        Run(20, 0.7f);
+        Assert.True(done);
+        Assert.Equal("00:00", tmp.text);
+    }
+
+    // Job 25: light-probe points over the cells a box volume touches.
+    [Fact]
+    public void LightProbePointsCoverTouchedCells()
+    {
+        var go = new GameObject("probes");
+        go.AddComponent<LightProbeGroup>();
+        var group = go.AddComponent<SquareLightProbeGroup>();
+        group.volumes.Add(new LightVolume { size = new Vector3(10, 4, 10) });
+        group.Generate();
+        Assert.Equal(8 * 11 * 5 * 11, group.positions.Count);
+        Assert.Contains(new Vector3(20, 8, 20), group.positions);
+        Assert.False(group.lightProbe.enabled);
+    }
+
+    // Job 3: the decal texture-array registry read from StreamingAssets.
+    [Fact]
+    public void DecalTexArrayLooksUpSlices()
+    {
+        var keep = EngineHost.StreamingAssetsPath;
+        var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jtools_sa_" + System.Guid.NewGuid());
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "Texture2DArray"));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Texture2DArray", "MatRefInfoList.JSON"),
+            "{\"listMatData\":[{\"strMatRefProjName\":\"P\",\"strMatName\":\"Decal/Mud\",\"strShdName\":\"S\",\"listTex\":[{\"nIndex\":4,\"info\":{\"strTexName\":\"mud\"}}]}]}");
+        EngineHost.StreamingAssetsPath = dir;
+        try
+        {
+            var registry = DynamicDecalTexArray.GetInstance();
+            Assert.Equal(4, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", 0));
+            Assert.Equal(4, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", "mud"));
+            Assert.Equal(-1, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", 1));
+            Assert.Equal("Decal_Mud", registry.GetShaderTexArrayName(0));
+        }
+        finally { EngineHost.StreamingAssetsPath = keep; }
+    }
+
+    // Job 6: the top-down height camera's box; job 7: the pin-table's shared tile mesh.
+    [Fact]
+    public void HeightBoxAndPinTableMesh()
+    {
+        var go = new GameObject("height");
+        var cam = go.AddComponent<Camera>();
+        var height = go.AddComponent<HeightGenerator>();
+        Assert.True(cam.orthographic);
+        go.transform.position = new Vector3(0, 30, 0);
+        cam.orthographicSize = 10;
+        cam.farClipPlane = 20;
+        Assert.Equal(new Bounds(new Vector3(0, 20, 0), new Vector3(20, 20, 20)), height.HeightBox);
+
+        var pins = new GameObject("pins").AddComponent<PintableSystem>();
+        Assert.Equal(36993, pins.gridMesh.vertices.Length);
+        Assert.Equal(147456, pins.gridMesh.triangles.Length);
+    }
+
+    // Job 14: the FPS label; job 16: the level editor's save metadata.
+    [Fact]
+    public void FpsLabelAndSaveMetadata()
+    {
+        var label = new GameObject("fps").AddComponent<Text>();
+        label.gameObject.AddComponent<FPSCounter>();
+        Run(100, 0.02f);
+        Assert.Equal("fps 50", label.text);
+
+        new GameObject("collector").AddComponent<MetaDataCollector>();
+        var save = new LevelEditor.Events.LE_CollectMetaDataEvent();
+        var raise = (System.EventHandler<LevelEditor.Events.LE_CollectMetaDataEvent>)typeof(LevelEditor.Events.LE_EventInterface)
+            .GetField("OnCollectMetaDataBeforeSave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        raise(null, save);
+        Assert.Equal("Single", save.LevelMetaData["CoopMode"]);
+        Assert.Equal("31", save.LevelMetaData["LevelIndex"]);
+    }
+
+    // Job 5: one grass instance per cell that the terrain map marks, every fourth one casting shadows.
+    [Fact]
+    public void GrassFillsMarkedCells()
+    {
+        var prefab = new GameObject("grass");
+        prefab.AddComponent<MeshFilter>();
+        prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Grass"));
+        var terrain = new Texture2D(4, 4);
+        var height = new Texture2D(4, 4);
+        for (int x = 0; x < 4; x++)
+            for (int y = 0; y < 4; y++)
+            {
+                terrain.SetPixel(x, y, new Color(1, 1, 1, x < 2 ? 1 : 0));
+                height.SetPixel(x, y, Color.gray);
+            }
+        var field = new GameObject("field");
+        field.SetActive(false);
+        field.AddComponent<BoxCollider>().size = new Vector3(4, 1, 4);
+        field.transform.position = new Vector3(2, 0, 2);
+        var group = field.AddComponent<GrassGroup>();
+        group.grassPrefab = group.grassPrefabLow = prefab;
+        group.grassScale = 1;
+        group.shadow_factor = 0.25f;
+        group.terrainInfoMap = terrain;
+        group.heightMap = height;
+        field.SetActive(true);
+        Assert.Equal(8, group.grasses.Count);
+        Assert.All(group.grasses, g => Assert.True(g.transform.position.x < 2));
+        Assert.Equal(2, group.grasses.Count(g => g.GetComponent<MeshRenderer>().shadowCastingMode == UnityEngine.Rendering.ShadowCastingMode.On));
+    }
+
+    static T Field<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+    }
+
+    // Job 13: low quality hides the listed objects and swaps shaders until the optimizer goes.
+    [Fact]
+    public void LowQualitySimplifiesScene()
+    {
+        QualitySettings.SetQualityLevel(1);
+        try
+        {
+            var optimizer = new GameObject("optimizer").AddComponent<Optimizer>();
+            var detail = new GameObject("detail");
+            var plain = new Material(Shader.Find("Standard")) { color = Color.white };
+            Field<List<GameObject>>(optimizer, "m_ObjectsToDisable").Add(detail);
+            Field<List<Material>>(optimizer, "m_StandardMaterials").Add(plain);
+            Run(1, 0.02f);
+            Assert.False(detail.activeSelf);
+            Assert.Equal("Mobile/Diffuse", plain.shader.name);
+            Object.Destroy(optimizer.gameObject);
+            Run(1, 0.02f);
+            Assert.Equal("Standard", plain.shader.name);
+        }
+        finally { QualitySettings.SetQualityLevel(5); }
+    }
+
+    // Job 12: a sound object inside an environment gets it as a send.
+    [Fact]
+    public void SoundObjectJoinsEnvironment()
+    {
+        var voice = new GameObject("voice");
+        voice.AddComponent<SphereCollider>();
+        var ak = voice.AddComponent<AkGameObj>();
+        var room = new GameObject("room");
+        var roomBox = room.AddComponent<BoxCollider>();
+        Biped.Ak.AkExtensions.RegisterToEnvironment(ak, room.AddComponent<AkEnvironment>());
+        Assert.Contains(roomBox, Field<AkGameObjEnvironmentData>(ak, "m_envData").environments);
+    }
+
+    // Job 1: decals are grouped into one draw batch per texture each frame.
+    [Fact]
+    public void DecalsBatchByTexture()
+    {
+        var mud = new Texture2D(2, 2);
+        Decal Make(DecalType type)
+        {
+            var d = new GameObject("decal").AddComponent<Decal>();
+            d.type = type;
+            d.diffuse = d.wetMask = mud;
+            return d;
+        }
+        Make(DecalType.DT_Diffuse);
+        var second = Make(DecalType.DT_Diffuse);
+        Make(DecalType.DT_Wet);
+        var system = new GameObject("decals").AddComponent<DecalSystem>();
+        Run(1, 0.02f);
+        Assert.Equal(2, Assert.Single(system.diffuseDecalBatches).decals.Count);
+        Assert.Single(Assert.Single(system.wetDecalBatches).decals);
+        second.enabled = false;
+        Run(1, 0.02f);
+        Assert.Single(Assert.Single(system.diffuseDecalBatches).decals);
+    }
+
+    // Job 4: back-face renderers get one "SSS Buffer" on the main camera before transparent objects.
+    [Fact]
+    public void BackFaceBufferOnMainCamera()
+    {
+        var cam = new GameObject("cam") { tag = "MainCamera" }.AddComponent<Camera>();
+        for (int i = 0; i < 2; i++)
+        {
+            var go = new GameObject("skin");
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<BackFaceDrawer>();
+        }
+        Assert.Equal("SSS Buffer", Assert.Single(cam.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.BeforeForwardAlpha)).name);
+    }
+}
