@@ -29,6 +29,7 @@ public class NetworkJobsTests
         RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        GameNetWorkSystem.Stop(); // as IdleState.Enter does: drops a peer that LobbyTests left in the statics
         Lobby.CreateRoom(BipedLobbyType.Public);
         RunFramesUntil(() => GameState.CurState() == EGameState.RoomSvr);
     }
@@ -187,5 +188,33 @@ public class NetworkJobsTests
 
         Assert.True(SteamUserStats.GetStat(SteamTrophy.OUTFITUNLOCK_STAT, out int stat));
         Assert.Equal(ArchiveManager.data.UnlockOutfitList.Count, stat);
+    }
+
+    [Fact]
+    public void HostStartsTheLevelAndRelaysTheJoinersLoadFinish()
+    {
+        if (!EngineHost.ScenesInBuild.Contains("Assets/Scenes/Level_01.unity"))
+            EngineHost.ScenesInBuild.Add("Assets/Scenes/Level_01.unity");
+        var inbox = new Inbox();
+        var guest = AdmitGuest(inbox);
+        SimpleSingleton<GameRoomInfo>.Instance.curLevelSelected = 1; // as the level picker does
+        Events.SendEvent(EEvent.EChangeLevelOp, 1u);
+        Events.SendEvent(EEvent.EStartGameOp, 1u);
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.StartGame) != null; });
+        var done = (CSLoadFinishMessage)Message.CreateMessage(NetMsgId.C2SLoadFinish, false);
+        done.finishUID = 9;
+        Raise(guest, done);
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.S2CLoadFinish) != null; });
+        EGameState state = GameState.CurState();
+        // the level scene is not shipped, so the host waits in loading until its guest stops
+        Raise(guest, Message.CreateMessage(NetMsgId.Stop, false));
+        RunFramesUntil(() => GameState.CurState() == EGameState.RoomSvr);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        guest.Disconnect();
+
+        Assert.Equal(EGameState.GameLoading, state);
+        Assert.Equal(1u, ((S2CChangeLevel)Received(inbox, NetMsgId.ChangeLevel)).level);
+        Assert.Equal(9ul, ((SCLoadFinishMessage)Received(inbox, NetMsgId.S2CLoadFinish)).finishUID);
+        Assert.Equal(EGameState.Idle, GameState.CurState());
     }
 }
