@@ -252,14 +252,28 @@ public class ToolsJobsTests
         Assert.Equal(147456, pins.gridMesh.triangles.Length);
     }
 
-    // Job 14: the FPS label; job 16: the level editor's save metadata.
+    // Job 14: the FPS label, object toggles and rock spawner; job 16: the level editor's save metadata.
     [Fact]
-    public void FpsLabelAndSaveMetadata()
+    public void DebugPanelsAndSaveMetadata()
     {
         var label = new GameObject("fps").AddComponent<Text>();
         label.gameObject.AddComponent<FPSCounter>();
         Run(100, 0.02f);
         Assert.Equal("fps 50", label.text);
+
+        var tree = new GameObject("tree");
+        var panel = new GameObject("perf");
+        new GameObject("buttons").transform.SetParent(panel.transform);
+        panel.AddComponent<PerfTest>().m_Objects = new[] { tree };
+        var rocks = panel.AddComponent<RockGenerator>();
+        rocks.objPrefab = new GameObject("rock").AddComponent<Rigidbody>();
+        Run(1, 0.02f);
+        panel.transform.GetChild(0).GetChild(0).GetComponent<ToggleButton>().isOn = false;
+        Assert.False(tree.activeSelf);
+        Input.SetKeyDown(KeyCode.Space);
+        Run(2, 0.02f);
+        Input.SetKeyUp(KeyCode.Space);
+        Assert.Equal(2, Object.FindObjectsOfType<Rigidbody>().Length);
 
         new GameObject("collector").AddComponent<MetaDataCollector>();
         var save = new LevelEditor.Events.LE_CollectMetaDataEvent();
