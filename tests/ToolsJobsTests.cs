@@ -146,9 +146,9 @@ public class ToolsJobsTests
         Assert.Equal(Vector3.right, bezier.BezierTangent(points, 0.5f));
     }
 
-    // Job 22: the vertical gradient on a UI graphic's vertices.
+    // Job 22: the vertical gradient and the four-way outline on a UI graphic's vertices.
     [Fact]
-    public void GradientColoursByHeight()
+    public void UiVertexEffects()
     {
         var gradient = new GameObject("label").AddComponent<Gradient_UI>();
         var vh = new VertexHelper();
@@ -161,6 +161,16 @@ public class ToolsJobsTests
         Assert.Equal(0.5f, v.color.r, 3);
         vh.PopulateUIVertex(ref v, 2);
         Assert.Equal(Color.white, v.color);
+
+        var outline = gradient.gameObject.AddComponent<ToJOutline>();
+        outline.effectDistance = new Vector2(2, 2);
+        vh.Clear();
+        vh.AddUIVertexTriangleStream(new List<UIVertex> { Vert(0), Vert(0), Vert(0) });
+        outline.ModifyMesh(vh);
+        var stream = new List<UIVertex>();
+        vh.GetUIVertexStream(stream);
+        Assert.Equal(new[] { new Vector3(2, 2, 0), new Vector3(2, -2, 0), new Vector3(-2, 2, 0), new Vector3(-2, -2, 0), Vector3.zero },
+            Enumerable.Range(0, 5).Select(i => stream[i * 3].position));
     }
 
     static UIVertex Vert(float y) { return new UIVertex { position = new Vector3(0, y, 0) }; }
