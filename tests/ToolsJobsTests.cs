@@ -260,6 +260,17 @@ public class ToolsJobsTests
         var pins = new GameObject("pins").AddComponent<PintableSystem>();
         Assert.Equal(36993, pins.gridMesh.vertices.Length);
         Assert.Equal(147456, pins.gridMesh.triangles.Length);
+
+        var pinArt = new GameObject("pin art").AddComponent<Pintable>();
+        pinArt.size = 2;
+        pinArt.maxHeight = 4;
+        pinArt.noiseScale = 1;
+        pinArt.prefab = new GameObject("pin");
+        Run(1, 0.02f);
+        Assert.Equal(4, pinArt.transform.childCount);
+        var pin = pinArt.transform.GetChild(3);
+        Assert.Equal(pin.localScale.y / 2, pin.localPosition.y, 4);
+        Assert.Equal(new Vector2(1, 1), new Vector2(pin.localPosition.x, pin.localPosition.z));
     }
 
     // Job 14: the FPS label, object toggles and rock spawner; job 16: the level editor's save metadata.
