@@ -413,4 +413,22 @@ public class ToolsJobsTests
         }
         Assert.Equal("SSS Buffer", Assert.Single(cam.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.BeforeForwardAlpha)).name);
     }
+
+    // Job 11: camera stages lock onto the follow target and look at the look-at target.
+    [Fact]
+    public void CameraStagesFollowAndLook()
+    {
+        var player = new GameObject("player").transform;
+        player.position = new Vector3(0, 0, -5);
+        var goal = new GameObject("goal").transform;
+        goal.position = new Vector3(10, 0, -5);
+        var vcam = new GameObject("vcam").AddComponent<Cinemachine.CinemachineVirtualCamera>();
+        vcam.Follow = player;
+        vcam.LookAt = goal;
+        vcam.gameObject.AddComponent<Cinemachine.CinemachineHardLockToTarget>();
+        vcam.gameObject.AddComponent<Cinemachine.CinemachineHardLookAt>();
+        vcam.UpdateCameraState(Vector3.up, 0.02f);
+        Assert.Equal(player.position, vcam.transform.position);
+        Assert.True(Vector3.Distance(Vector3.right, vcam.transform.forward) < 1e-4f);
+    }
 }
