@@ -414,7 +414,7 @@ public class ToolsJobsTests
         Assert.Equal("SSS Buffer", Assert.Single(cam.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.BeforeForwardAlpha)).name);
     }
 
-    // Job 11: camera stages lock onto the follow target and look at the look-at target.
+    // Job 11: camera stages lock onto the follow target, look at the look-at target, and dolly to frame a group.
     [Fact]
     public void CameraStagesFollowAndLook()
     {
@@ -430,5 +430,20 @@ public class ToolsJobsTests
         vcam.UpdateCameraState(Vector3.up, 0.02f);
         Assert.Equal(player.position, vcam.transform.position);
         Assert.True(Vector3.Distance(Vector3.right, vcam.transform.forward) < 1e-4f);
+
+        var group = new GameObject("group").AddComponent<Cinemachine.CinemachineTargetGroup>();
+        foreach (var y in new[] { -2f, 2f })
+        {
+            var t = new GameObject("target").transform;
+            t.position = new Vector3(0, y, 10);
+            group.AddTarget(new Cinemachine.CinemachineTargetGroup.Target { target = t, weight = 1 });
+        }
+        var framed = new GameObject("framed").AddComponent<Cinemachine.CinemachineVirtualCamera>();
+        framed.m_Lens.FieldOfView = 90;
+        framed.Follow = group.transform;
+        framed.gameObject.AddComponent<Cinemachine.CinemachineGroupFramingTransposer>();
+        framed.UpdateCameraState(Vector3.up, -1); // the framer reads the last frame's view, so two frames
+        framed.UpdateCameraState(Vector3.up, -1);
+        Assert.Equal(10f - 4f / 0.5f / 2f, framed.transform.position.z, 3); // the group fills half the view height
     }
 }
