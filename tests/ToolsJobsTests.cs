@@ -446,4 +446,15 @@ public class ToolsJobsTests
         framed.UpdateCameraState(Vector3.up, -1);
         Assert.Equal(10f - 4f / 0.5f / 2f, framed.transform.position.z, 3); // the group fills half the view height
     }
+
+    // Job 24: reading the gizmo attributes binds each area's own error check where it has one.
+    [Fact]
+    public void GizmoAttributesBindTheirChecks()
+    {
+        var gizmos = typeof(MD5Helper).Assembly.GetTypes()
+            .SelectMany(t => t.GetCustomAttributes(typeof(BipedGizmoAttribute), false)).Cast<BipedGizmoAttribute>().ToList();
+        Assert.Equal(4, gizmos.Count);
+        // Areas without a CheckError of their own only log it and draw without a check.
+        Assert.Equal(new[] { "SavePointArea", "SubLevel" }, gizmos.Where(g => g.checkFunc != null).Select(g => g.gizmoType.Name).OrderBy(n => n));
+    }
 }
