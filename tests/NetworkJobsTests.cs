@@ -1,0 +1,191 @@
+using System.Collections.Generic;
+using Biped;
+using ExitGames.Client.Photon;
+using Biped.Lobby;
+using Biped.Multiplayer.Photon;
+using Photon.Realtime;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+// Online jobs run on the booted game: its lobby talks to the in-process Photon cloud.
+[Collection("Game")]
+public class NetworkJobsTests
+{
+    static EventManager Events => SimpleSingleton<EventManager>.Instance;
+    static LobbySystem Lobby => SimpleSingleton<LobbySystem>.Instance;
+
+    static void RunFramesUntil(System.Func<bool> done)
+    {
+        for (int i = 0; i < 300 && !done(); i++)
+        {
+            EngineHost.RunFrame(1f / 60f);
+            System.Threading.Thread.Sleep(5);
+        }
+    }
+
+    static void HostAnOnlineRoom()
+    {
+        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        Lobby.CreateRoom(BipedLobbyType.Public);
+        RunFramesUntil(() => GameState.CurState() == EGameState.RoomSvr);
+    }
+
+    [Fact]
+    public void HostCreatesAnOnlineRoomAndServesIt()
+    {
+        HostAnOnlineRoom();
+
+        Assert.Equal(EGameState.RoomSvr, GameState.CurState());
+        Assert.Equal(Lobby.LocalUID(), GameState.RoomOwner);
+        Assert.Equal(GameState.RoomSeq, Lobby.GetRoomData(LobbySystem.ROOM_SEQ));
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => GameState.CurState() == EGameState.Idle);
+        Assert.Equal(EGameState.Idle, GameState.CurState());
+    }
+
+    [Fact]
+    public void SteamInviteCarriesTheRoomThatTheFriendJoins()
+    {
+        HostAnOnlineRoom();
+        LobbyJoinRequest request = null;
+        OnEventDelegate seen = e => request = (LobbyJoinRequest)e;
+        Events.RegisterEvent(EEvent.ELobbyJoinRequest, seen);
+
+        Lobby.InviteFriend(9);
+        var connect = (string)typeof(SteamFriends).GetField("lastInviteConnectString", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        typeof(SteamAPI).GetMethod("Post", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).MakeGenericMethod(typeof(GameRichPresenceJoinRequested_t))
+            .Invoke(null, new object[] { new GameRichPresenceJoinRequested_t { m_steamIDFriend = new CSteamID(9), m_rgchConnect = connect } });
+        RunFramesUntil(() => request != null);
+        Events.RemoveEvent(EEvent.ELobbyJoinRequest, seen);
+        ulong room = GameState.RoomID;
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+
+        Assert.Equal(room, request.m_LobbyID);
+    }
+
+    class Inbox : IOnEventCallback
+    {
+        public readonly List<Message> messages = new List<Message>();
+        public void OnEvent(EventData e) { var d = (byte[])e.CustomData; messages.Add(new MessageDecoder().DeCodeMessage(ref d, d.Length)); }
+    }
+
+    // What the other player's game would send: a message of the current room, as a Photon event.
+    static void Raise(LoadBalancingClient from, Message msg)
+    {
+        msg.head.RoomID = GameState.RoomID;
+        byte[] buf = new byte[4096];
+        int len = new MessageEncoder().EncodeMessage(msg, ref buf);
+        from.OpRaiseEvent(1, buf[..len], new RaiseEventOptions(), SendOptions.SendReliable);
+    }
+
+    [Fact]
+    public void JoinerFindsARoomByCodeAndIsAdmittedByTheHostsHello()
+    {
+        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        var host = new LoadBalancingClient { UserId = "7" };
+        host.ConnectToRegionMaster("");
+        host.Service();
+        host.OpCreateRoom(new EnterRoomParams
+        {
+            RoomName = "51",
+            Lobby = new TypedLobby("bipedLobby", LobbyType.SqlLobby),
+            RoomOptions = new RoomOptions
+            {
+                MaxPlayers = 2,
+                CustomRoomProperties = new Hashtable { { "C0", "GH78" }, { "SEQ", "GH78" }, { "P2P", "2" }, { "C3", Platform.PC }, { "OWNER", "7" } },
+                CustomRoomPropertiesForLobby = new[] { "C0", "P2P", "C3", "OWNER" }
+            }
+        });
+        var inbox = new Inbox();
+        host.AddCallbackTarget(inbox);
+
+        Lobby.SearchRoom("gh78");
+        RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
+        Assert.Equal((51ul, 7ul), (GameState.RoomID, GameState.RoomOwner));
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
+        RunFramesUntil(() => { host.Service(); return inbox.messages.Count > 0; });
+        Assert.Equal(NetMsgId.C2SHello, inbox.messages[0].head.msgId);
+        Raise(host, Message.CreateMessage(NetMsgId.S2CHello, false));
+        RunFramesUntil(() => GameState.CurState() == EGameState.RoomClient);
+
+        Assert.Equal(EGameState.RoomClient, GameState.CurState());
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        host.Disconnect();
+    }
+
+    static Message Received(Inbox inbox, NetMsgId id) { return inbox.messages.Find(m => m.head.msgId == id); }
+
+    // A second player (Photon user 9) enters the game's room and says hello, as LobbyConnectState does.
+    static LoadBalancingClient AdmitGuest(Inbox inbox)
+    {
+        HostAnOnlineRoom();
+        var guest = new LoadBalancingClient { UserId = "9", NickName = "Guest#9" };
+        guest.ConnectToRegionMaster("");
+        guest.Service();
+        guest.LocalPlayer.SetCustomProperties(new Hashtable { { "Platform", Platform.PC } });
+        guest.AddCallbackTarget(inbox);
+        guest.OpJoinRoom(new EnterRoomParams { RoomName = GameState.RoomID.ToString() });
+        RunFramesUntil(() => Lobby.GetRoomData(LobbySystem.ALLOW_CONN) == "9");
+        var hello = (C2SHelloMessage)Message.CreateMessage(NetMsgId.C2SHello, false);
+        hello.localUID = 9;
+        Raise(guest, hello);
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.LobbyInfo) != null; });
+        return guest;
+    }
+
+    [Fact]
+    public void HostAdmitsAJoinerBroadcastsItsReadyToggleAndItsCancel()
+    {
+        var inbox = new Inbox();
+        var guest = AdmitGuest(inbox);
+        var ready = (C2SReady)Message.CreateMessage(NetMsgId.C2SReady, false);
+        ready.ReadyUID = 9;
+        Raise(guest, ready);
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.S2CReady) != null; });
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.RoomCancel) != null; });
+        guest.Disconnect();
+
+        Assert.NotNull(Received(inbox, NetMsgId.RoomCancel));
+        var broadcast = (S2CReady)Received(inbox, NetMsgId.S2CReady);
+        Assert.Equal((9ul, true), (broadcast.ReadyUID, broadcast.ReadyFlag));
+    }
+
+    [Fact]
+    public void HostKeepsAJoinerAliveAndDropsItOnItsStop()
+    {
+        var inbox = new Inbox();
+        var guest = AdmitGuest(inbox);
+        LostConnectionParams? lost = null;
+        OnEventDelegate seen = e => lost = (LostConnectionParams)e;
+        Events.RegisterEvent(EEvent.ELostConnect, seen);
+
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.KeepAlive) != null; });
+        Raise(guest, Message.CreateMessage(NetMsgId.Stop, false));
+        RunFramesUntil(() => lost != null);
+        Events.RemoveEvent(EEvent.ELostConnect, seen);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        guest.Disconnect();
+
+        Assert.NotNull(Received(inbox, NetMsgId.KeepAlive));
+        Assert.True(lost.Value.ConnectIdx > 0);
+    }
+
+    [Fact]
+    public void AnOutfitUnlockRaisesTheSteamStat()
+    {
+        RunFramesUntil(() => MonoSingleton<Trophy>.Instance.Impl != null);
+        for (int i = 0; i < 3; i++)
+            EngineHost.RunFrame(1f / 60f);
+
+        SimpleSingleton<ArchiveManager>.Instance.UnlockOutfit(9001);
+
+        Assert.True(SteamUserStats.GetStat(SteamTrophy.OUTFITUNLOCK_STAT, out int stat));
+        Assert.Equal(ArchiveManager.data.UnlockOutfitList.Count, stat);
+    }
+}
