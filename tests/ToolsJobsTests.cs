@@ -457,4 +457,22 @@ public class ToolsJobsTests
         // Areas without a CheckError of their own only log it and draw without a check.
         Assert.Equal(new[] { "SavePointArea", "SubLevel" }, gizmos.Where(g => g.checkFunc != null).Select(g => g.gizmoType.Name).OrderBy(n => n));
     }
+
+    // Job 17: the editor's hierarchy tree lists a placed object and selects it in the editor.
+    [Fact]
+    public void EditorTreeListsPlacedObject()
+    {
+        var editor = new GameObject("editor").AddComponent<LevelEditor.UI.LE_GUI3dObject>();
+        var panel = new GameObject("tree");
+        var tree = panel.AddComponent<Battlehub.UIControls.TreeView>();
+        var controller = panel.AddComponent<Battlehub.UIControls.TreeViewController>();
+        controller.GetType().GetField("TreeView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(controller, tree);
+        Run(1, 0.02f);
+        var crate = new GameObject("crate").AddComponent<LevelEditor.Core.LevelEditorObject>();
+        var placed = (System.EventHandler<LevelEditor.Events.ObjectPlacedEvent>)typeof(LevelEditor.Events.LE_EventInterface)
+            .GetField("OnObjectPlaced", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        placed(null, new LevelEditor.Events.ObjectPlacedEvent(crate));
+        Assert.Contains(crate.gameObject, tree.Items.Cast<object>());
+        Assert.Same(crate, editor.SelectedObject);
+    }
 }
