@@ -31,6 +31,15 @@ public class ToolsJobsTests
 
         var pingPong = new TimeLooper { loopType = LooperType.LT_PINGPANG, phaseTickCount = 10, phaseRatio = 1f };
         Assert.Equal(7, pingPong.GetTickOffset(13));
+        var ws = new Biped.WriteStream();
+        ws.Start(new byte[64], 64);
+        pingPong.Encode(ws);
+        var rs = new Biped.ReadStream();
+        var data = ws.Data();
+        rs.Start(ref data, ws.DataLen());
+        var sent = new TimeLooper();
+        sent.Decode(rs);
+        Assert.True(sent == pingPong);
         var timer = new TickTimer();
         timer.Reset(120);
         for (int i = 0; i < 60; i++)
@@ -146,9 +155,9 @@ public class ToolsJobsTests
         Assert.Equal(Vector3.right, bezier.BezierTangent(points, 0.5f));
     }
 
-    // Job 22: the vertical gradient on a UI graphic's vertices.
+    // Job 22: the vertical gradient and the four-way outline on a UI graphic's vertices.
     [Fact]
-    public void GradientColoursByHeight()
+    public void UiVertexEffects()
     {
         var gradient = new GameObject("label").AddComponent<Gradient_UI>();
         var vh = new VertexHelper();
@@ -161,6 +170,16 @@ public class ToolsJobsTests
         Assert.Equal(0.5f, v.color.r, 3);
         vh.PopulateUIVertex(ref v, 2);
         Assert.Equal(Color.white, v.color);
+
+        var outline = gradient.gameObject.AddComponent<ToJOutline>();
+        outline.effectDistance = new Vector2(2, 2);
+        vh.Clear();
+        vh.AddUIVertexTriangleStream(new List<UIVertex> { Vert(0), Vert(0), Vert(0) });
+        outline.ModifyMesh(vh);
+        var stream = new List<UIVertex>();
+        vh.GetUIVertexStream(stream);
+        Assert.Equal(new[] { new Vector3(2, 2, 0), new Vector3(2, -2, 0), new Vector3(-2, 2, 0), new Vector3(-2, -2, 0), Vector3.zero },
+            Enumerable.Range(0, 5).Select(i => stream[i * 3].position));
     }
 
     static UIVertex Vert(float y) { return new UIVertex { position = new Vector3(0, y, 0) }; }
@@ -250,16 +269,41 @@ public class ToolsJobsTests
         var pins = new GameObject("pins").AddComponent<PintableSystem>();
         Assert.Equal(36993, pins.gridMesh.vertices.Length);
         Assert.Equal(147456, pins.gridMesh.triangles.Length);
+
+        var pinArt = new GameObject("pin art").AddComponent<Pintable>();
+        pinArt.size = 2;
+        pinArt.maxHeight = 4;
+        pinArt.noiseScale = 1;
+        pinArt.prefab = new GameObject("pin");
+        Run(1, 0.02f);
+        Assert.Equal(4, pinArt.transform.childCount);
+        var pin = pinArt.transform.GetChild(3);
+        Assert.Equal(pin.localScale.y / 2, pin.localPosition.y, 4);
+        Assert.Equal(new Vector2(1, 1), new Vector2(pin.localPosition.x, pin.localPosition.z));
     }
 
-    // Job 14: the FPS label; job 16: the level editor's save metadata.
+    // Job 14: the FPS label, object toggles and rock spawner; job 16: the level editor's save metadata.
     [Fact]
-    public void FpsLabelAndSaveMetadata()
+    public void DebugPanelsAndSaveMetadata()
     {
         var label = new GameObject("fps").AddComponent<Text>();
         label.gameObject.AddComponent<FPSCounter>();
         Run(100, 0.02f);
         Assert.Equal("fps 50", label.text);
+
+        var tree = new GameObject("tree");
+        var panel = new GameObject("perf");
+        new GameObject("buttons").transform.SetParent(panel.transform);
+        panel.AddComponent<PerfTest>().m_Objects = new[] { tree };
+        var rocks = panel.AddComponent<RockGenerator>();
+        rocks.objPrefab = new GameObject("rock").AddComponent<Rigidbody>();
+        Run(1, 0.02f);
+        panel.transform.GetChild(0).GetChild(0).GetComponent<ToggleButton>().isOn = false;
+        Assert.False(tree.activeSelf);
+        Input.SetKeyDown(KeyCode.Space);
+        Run(2, 0.02f);
+        Input.SetKeyUp(KeyCode.Space);
+        Assert.Equal(2, Object.FindObjectsOfType<Rigidbody>().Length);
 
         new GameObject("collector").AddComponent<MetaDataCollector>();
         var save = new LevelEditor.Events.LE_CollectMetaDataEvent();
@@ -377,5 +421,67 @@ public class ToolsJobsTests
             go.AddComponent<BackFaceDrawer>();
         }
         Assert.Equal("SSS Buffer", Assert.Single(cam.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.BeforeForwardAlpha)).name);
+    }
+
+    // Job 11: camera stages lock onto the follow target, look at the look-at target, and dolly to frame a group.
+    [Fact]
+    public void CameraStagesFollowAndLook()
+    {
+        var player = new GameObject("player").transform;
+        player.position = new Vector3(0, 0, -5);
+        var goal = new GameObject("goal").transform;
+        goal.position = new Vector3(10, 0, -5);
+        var vcam = new GameObject("vcam").AddComponent<Cinemachine.CinemachineVirtualCamera>();
+        vcam.Follow = player;
+        vcam.LookAt = goal;
+        vcam.gameObject.AddComponent<Cinemachine.CinemachineHardLockToTarget>();
+        vcam.gameObject.AddComponent<Cinemachine.CinemachineHardLookAt>();
+        vcam.UpdateCameraState(Vector3.up, 0.02f);
+        Assert.Equal(player.position, vcam.transform.position);
+        Assert.True(Vector3.Distance(Vector3.right, vcam.transform.forward) < 1e-4f);
+
+        var group = new GameObject("group").AddComponent<Cinemachine.CinemachineTargetGroup>();
+        foreach (var y in new[] { -2f, 2f })
+        {
+            var t = new GameObject("target").transform;
+            t.position = new Vector3(0, y, 10);
+            group.AddTarget(new Cinemachine.CinemachineTargetGroup.Target { target = t, weight = 1 });
+        }
+        var framed = new GameObject("framed").AddComponent<Cinemachine.CinemachineVirtualCamera>();
+        framed.m_Lens.FieldOfView = 90;
+        framed.Follow = group.transform;
+        framed.gameObject.AddComponent<Cinemachine.CinemachineGroupFramingTransposer>();
+        framed.UpdateCameraState(Vector3.up, -1); // the framer reads the last frame's view, so two frames
+        framed.UpdateCameraState(Vector3.up, -1);
+        Assert.Equal(10f - 4f / 0.5f / 2f, framed.transform.position.z, 3); // the group fills half the view height
+    }
+
+    // Job 24: reading the gizmo attributes binds each area's own error check where it has one.
+    [Fact]
+    public void GizmoAttributesBindTheirChecks()
+    {
+        var gizmos = typeof(MD5Helper).Assembly.GetTypes()
+            .SelectMany(t => t.GetCustomAttributes(typeof(BipedGizmoAttribute), false)).Cast<BipedGizmoAttribute>().ToList();
+        Assert.Equal(4, gizmos.Count);
+        // Areas without a CheckError of their own only log it and draw without a check.
+        Assert.Equal(new[] { "SavePointArea", "SubLevel" }, gizmos.Where(g => g.checkFunc != null).Select(g => g.gizmoType.Name).OrderBy(n => n));
+    }
+
+    // Job 17: the editor's hierarchy tree lists a placed object and selects it in the editor.
+    [Fact]
+    public void EditorTreeListsPlacedObject()
+    {
+        var editor = new GameObject("editor").AddComponent<LevelEditor.UI.LE_GUI3dObject>();
+        var panel = new GameObject("tree");
+        var tree = panel.AddComponent<Battlehub.UIControls.TreeView>();
+        var controller = panel.AddComponent<Battlehub.UIControls.TreeViewController>();
+        controller.GetType().GetField("TreeView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(controller, tree);
+        Run(1, 0.02f);
+        var crate = new GameObject("crate").AddComponent<LevelEditor.Core.LevelEditorObject>();
+        var placed = (System.EventHandler<LevelEditor.Events.ObjectPlacedEvent>)typeof(LevelEditor.Events.LE_EventInterface)
+            .GetField("OnObjectPlaced", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        placed(null, new LevelEditor.Events.ObjectPlacedEvent(crate));
+        Assert.Contains(crate.gameObject, tree.Items.Cast<object>());
+        Assert.Same(crate, editor.SelectedObject);
     }
 }
