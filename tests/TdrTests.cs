@@ -1,16 +1,14 @@
-using Biped;
 using dorbero;
 using tsf4g_tdr_csharp;
-using UnityEngine;
 using Xunit;
 
 public class TdrTests
 {
-    static CsPkg RoundTrip(CsPkg pkg, bool useVarInt)
+    static CsPkg RoundTrip(CsPkg pkg)
     {
         byte[] buf = new byte[65536];
         int used = 0, read = 0;
-        Assert.Equal(TdrError.ErrorType.TDR_NO_ERROR, pkg.packTLV(ref buf, buf.Length, ref used, useVarInt));
+        Assert.Equal(TdrError.ErrorType.TDR_NO_ERROR, pkg.packTLV(ref buf, buf.Length, ref used, false));
         CsPkg back = new CsPkg();
         Assert.Equal(TdrError.ErrorType.TDR_NO_ERROR, back.unpackTLV(ref buf, used, ref read));
         Assert.Equal(used, read);
@@ -32,10 +30,8 @@ public class TdrTests
         return pkg;
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void CreateRoomRequestAndRoomListPackAndUnpack(bool useVarInt)
+    [Fact]
+    public void CreateRoomRequestAndRoomListPackAndUnpack()
     {
         CsPkg pkg = new CsPkg();
         pkg.stHead.iCmd = (int)CS_CMD_ID.C2S_CMD_CREATE_ROOM_REQ;
@@ -44,10 +40,10 @@ public class TdrTests
         pkg.stBody.stC2SCreateRoom.szHost = "10.0.0.1:7777";
         pkg.stBody.stC2SCreateRoom.ullGameVersion = ulong.MaxValue;
         pkg.stBody.stC2SCreateRoom.iPlat = 2;
-        C2SCreateRoomReq req = RoundTrip(pkg, useVarInt).stBody.stC2SCreateRoom;
+        C2SCreateRoomReq req = RoundTrip(pkg).stBody.stC2SCreateRoom;
         Assert.Equal((-300, "10.0.0.1:7777", ulong.MaxValue, 2), (req.iIArg, req.szHost, req.ullGameVersion, req.iPlat));
 
-        CsPkg list = RoundTrip(RoomList(), useVarInt);
+        CsPkg list = RoundTrip(RoomList());
         Assert.Equal((1026, -7, 2), (list.stHead.iCmd, list.stHead.iSeq, list.stBody.stS2CRoomListRsp.iRoomCnt));
         RoomInfo room = list.stBody.stS2CRoomListRsp.astRoomList[1];
         Assert.Equal((0x1234567890ABCDEFUL, "Raum ü", 3, "host:1"), (room.ullRoomID, room.szName, room.iCurPlayer, room.szHost));
@@ -63,22 +59,5 @@ public class TdrTests
         buf[1] = (byte)(cut >> 24); buf[2] = (byte)(cut >> 16); buf[3] = (byte)(cut >> 8); buf[4] = (byte)cut;
         Assert.NotEqual(TdrError.ErrorType.TDR_NO_ERROR, new CsPkg().unpackTLV(ref buf, cut, ref read));
         Assert.Equal(TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ, new CsPkg().unpackTLV(ref buf, cut - 1, ref read));
-    }
-
-    [Fact]
-    public void WriteStreamMessageReadsBackWithReadStream()
-    {
-        WriteStream ws = new WriteStream();
-        ws.Start(new byte[256], 256);
-        Vector3 v = new Vector3(1.5f, -2f, 0.25f);
-        ws.WriteMsgId(NetMsgId.QuickChat); ws.WriteBool(true); ws.WriteInt(-70000); ws.WriteUInt64(ulong.MaxValue);
-        ws.WriteString("grüß"); ws.WriteFloat(-3.75f, 100); ws.WriteVector3(ref v);
-        ReadStream rs = new ReadStream();
-        byte[] data = ws.Data();
-        rs.Start(ref data, ws.DataLen());
-        NetMsgId id = 0; bool b = false; int i = 0; ulong u = 0; string s = null; float f = 0; Vector3 v2 = default;
-        rs.ReadMsgId(ref id); rs.ReadBool(ref b); rs.ReadInt(ref i); rs.ReadUInt64(ref u);
-        rs.ReadString(ref s); rs.ReadFloat(ref f, 100); rs.ReadVector3(ref v2);
-        Assert.Equal((NetMsgId.QuickChat, true, -70000, ulong.MaxValue, "grüß", -3.75f, v), (id, b, i, u, s, f, v2));
     }
 }

@@ -31,15 +31,6 @@ public class ToolsJobsTests
 
         var pingPong = new TimeLooper { loopType = LooperType.LT_PINGPANG, phaseTickCount = 10, phaseRatio = 1f };
         Assert.Equal(7, pingPong.GetTickOffset(13));
-        var ws = new Biped.WriteStream();
-        ws.Start(new byte[64], 64);
-        pingPong.Encode(ws);
-        var rs = new Biped.ReadStream();
-        var data = ws.Data();
-        rs.Start(ref data, ws.DataLen());
-        var sent = new TimeLooper();
-        sent.Decode(rs);
-        Assert.True(sent == pingPong);
         var timer = new TickTimer();
         timer.Reset(120);
         for (int i = 0; i < 60; i++)

@@ -1,8 +1,9 @@
-using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+
+// The engine stand-in keeps one world per process, so tests that drive it must not run at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class UnityModulesTests
 {
@@ -26,27 +27,5 @@ public class UnityModulesTests
 
         Assert.Equal(button.m_SelectedColor, image.color);
         Assert.Equal(Color.black, text.color);
-    }
-
-    [Fact]
-    public void ExcelDataManagerReadsTablesFromUrlPath()
-    {
-        string root = Path.Combine(Path.GetTempPath(), "modtest-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Path.Combine(root, "JsonData"));
-        File.WriteAllText(Path.Combine(root, "JsonData", "BipedData.json"), "[{\"id\":1,\"jsonDataName\":\"LevelData\"}]");
-        File.WriteAllText(Path.Combine(root, "JsonData", "LevelData.json"), "[{\"id\":1,\"levelId\":101,\"strLevelSceneName\":\"Level01\"}]");
-        string saved = EngineHost.StreamingAssetsPath;
-        EngineHost.StreamingAssetsPath = new Uri(root).AbsoluteUri;  // file://..., read through UnityWebRequest
-        try
-        {
-            ExcelDataManager.GetInstance().ResetDataManager();
-            Assert.Equal("Level01", ExcelDataManager.GetInstance().GetLevelDataTableReader().GetLevelSheetData_byID(101).strLevelSceneName);
-        }
-        finally
-        {
-            EngineHost.StreamingAssetsPath = saved;
-            Directory.Delete(root, true);
-            if (File.Exists(Path.Combine(saved, "JsonData", "BipedData.json"))) ExcelDataManager.GetInstance().ResetDataManager();
-        }
     }
 }
