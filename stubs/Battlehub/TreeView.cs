@@ -42,12 +42,10 @@ namespace Battlehub.UIControls
 
     public class SelectionChangedArgs : EventArgs
     {
-        public object[] OldItems { get; private set; }
         public object[] NewItems { get; private set; }
 
         public SelectionChangedArgs(object[] oldItems, object[] newItems)
         {
-            OldItems = oldItems;
             NewItems = newItems;
         }
     }

@@ -16,7 +16,6 @@ namespace Epic.OnlineServices.Achievements
         public Result ResultCode { get; set; }
         public object ClientData { get; set; }
         public ProductUserId UserId { get; set; }
-        public uint AchievementsCount { get; set; }
     }
 
     public struct QueryDefinitionsOptions
@@ -67,7 +66,7 @@ namespace Epic.OnlineServices.Achievements
             var user = options.UserId;
             platform.Post(() =>
             {
-                var info = new OnUnlockAchievementsCompleteCallbackInfo { ResultCode = Result.Success, ClientData = clientData, UserId = user, AchievementsCount = (uint)ids.Length };
+                var info = new OnUnlockAchievementsCompleteCallbackInfo { ResultCode = Result.Success, ClientData = clientData, UserId = user };
                 completionDelegate?.Invoke(ref info);
             });
         }

@@ -8,7 +8,6 @@ namespace LevelEditor.Core
 {
     public class LevelEditorObject : MonoBehaviour
     {
-        public bool IsEditable = true;
     }
 
     public class LE_SaveLoadData
@@ -44,15 +43,9 @@ namespace LevelEditor.Core
             return new LE_SaveLoadData();
         }
 
+        /// <summary>Nothing to do: the stand-in's objects have no editing state.</summary>
         public static void DisableLevelEditing(LE_SaveLoadData p_loadedLevel)
         {
-            foreach (LE_SaveLoadData.ObjectData obj in p_loadedLevel.LevelObjects)
-            {
-                if (obj.Instance != null)
-                {
-                    obj.Instance.IsEditable = false;
-                }
-            }
         }
     }
 }

@@ -25,8 +25,6 @@ namespace Photon.Realtime
         public LoadBalancingPeer LoadBalancingPeer { get; } = new LoadBalancingPeer();
         public Player LocalPlayer { get; }
         public Room CurrentRoom { get; private set; }
-        public TypedLobby CurrentLobby { get; private set; }
-        public string CloudRegion { get; private set; }
 
         public string NickName
         {
@@ -101,7 +99,6 @@ namespace Photon.Realtime
 
         public bool ConnectToRegionMaster(string region)
         {
-            CloudRegion = region;
             State = ClientState.ConnectingToMasterServer;
             LoadBalancingPeer.PeerState = PeerStateValue.Connecting;
             Post(() =>
@@ -127,7 +124,6 @@ namespace Photon.Realtime
         {
             if (!OnMaster)
                 return false;
-            CurrentLobby = lobby;
             State = ClientState.JoiningLobby;
             Post(() =>
             {

@@ -225,7 +225,6 @@ namespace Photon.Realtime
         public override int PlayerCount => cloud.players.Count;
         public override byte MaxPlayers => cloud.maxPlayers;
         public override bool IsOpen => cloud.isOpen;
-        public int MasterClientId => cloud.masterActor;
 
         public Dictionary<int, Player> Players
         {

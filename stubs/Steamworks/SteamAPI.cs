@@ -88,14 +88,6 @@ namespace Steamworks
             return cb;
         }
 
-        public void Unregister()
-        {
-            lock (registered)
-            {
-                registered.Remove(this);
-            }
-        }
-
         internal static void Dispatch(T data)
         {
             Callback<T>[] targets;

@@ -27,9 +27,6 @@ namespace Steamworks
 
     public static class SteamFriends
     {
-        internal static string lastInviteConnectString;
-        internal static CSteamID lastInviteLobby;
-
         public static string GetPersonaName()
         {
             return LocalUser.Name;
@@ -57,14 +54,14 @@ namespace Steamworks
             return false;
         }
 
+        /// <summary>No overlay and no friends: no invite is sent.</summary>
         public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby)
         {
-            lastInviteLobby = steamIDLobby;
         }
 
+        /// <summary>No overlay and no friends: no invite is sent.</summary>
         public static void ActivateGameOverlayInviteDialogConnectString(string pchConnectString)
         {
-            lastInviteConnectString = pchConnectString;
         }
     }
 

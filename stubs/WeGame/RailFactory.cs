@@ -38,7 +38,6 @@ namespace rail
     {
         public string key = string.Empty;
         public string value = string.Empty;
-        public RailResult error_code;
     }
 
     public class RailUsersInfoData : EventBase

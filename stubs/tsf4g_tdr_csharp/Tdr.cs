@@ -105,7 +105,6 @@ namespace tsf4g_tdr_csharp
 
         public TdrError.ErrorType writeInt8(sbyte src) { return put((byte)src, 1); }
         public TdrError.ErrorType writeUInt8(byte src) { return put(src, 1); }
-        public TdrError.ErrorType writeInt16(short src) { return put((ushort)src, 2); }
         public TdrError.ErrorType writeUInt16(ushort src) { return put(src, 2); }
         public TdrError.ErrorType writeInt32(int src) { return put((uint)src, 4); }
         public TdrError.ErrorType writeUInt32(uint src) { return put(src, 4); }
@@ -218,7 +217,6 @@ namespace tsf4g_tdr_csharp
 
         public TdrError.ErrorType readInt8(ref sbyte dest) { ulong v = 0; var r = get(ref v, 1); if (r == 0) dest = (sbyte)v; return r; }
         public TdrError.ErrorType readUInt8(ref byte dest) { ulong v = 0; var r = get(ref v, 1); if (r == 0) dest = (byte)v; return r; }
-        public TdrError.ErrorType readInt16(ref short dest) { ulong v = 0; var r = get(ref v, 2); if (r == 0) dest = (short)v; return r; }
         public TdrError.ErrorType readUInt16(ref ushort dest) { ulong v = 0; var r = get(ref v, 2); if (r == 0) dest = (ushort)v; return r; }
         public TdrError.ErrorType readInt32(ref int dest) { ulong v = 0; var r = get(ref v, 4); if (r == 0) dest = (int)v; return r; }
         public TdrError.ErrorType readUInt32(ref uint dest) { ulong v = 0; var r = get(ref v, 4); if (r == 0) dest = (uint)v; return r; }

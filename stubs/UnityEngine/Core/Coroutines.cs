@@ -54,15 +54,6 @@ namespace UnityEngine
         public override bool keepWaiting => !m_Predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         float m_WaitUntil = -1f;
