@@ -48,23 +48,25 @@ public class NetworkJobsTests
     }
 
     [Fact]
-    public void SteamInviteCarriesTheRoomThatTheFriendJoins()
+    public void AFriendStartedBySteamsInviteJoinsTheRoomItNamesAndLeavesIfTheHostBlocksIt()
     {
-        HostAnOnlineRoom();
-        LobbyJoinRequest request = null;
-        OnEventDelegate seen = e => request = (LobbyJoinRequest)e;
-        Events.RegisterEvent(EEvent.ELobbyJoinRequest, seen);
-
-        Lobby.InviteFriend(9);
-        var connect = (string)typeof(SteamFriends).GetField("lastInviteConnectString", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-        typeof(SteamAPI).GetMethod("Post", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).MakeGenericMethod(typeof(GameRichPresenceJoinRequested_t))
-            .Invoke(null, new object[] { new GameRichPresenceJoinRequested_t { m_steamIDFriend = new CSteamID(9), m_rgchConnect = connect } });
-        RunFramesUntil(() => request != null);
-        Events.RemoveEvent(EEvent.ELobbyJoinRequest, seen);
-        ulong room = GameState.RoomID;
+        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        var host = new LoadBalancingClient { UserId = "7" };
+        host.ConnectToRegionMaster("");
+        host.Service();
+        host.OpCreateRoom(new EnterRoomParams { RoomName = "52", RoomOptions = new RoomOptions { MaxPlayers = 2, CustomRoomProperties = new Hashtable { { "SEQ", "JK90" }, { "C3", Platform.PC }, { "OWNER", "7" } } } });
 
-        Assert.Equal(room, request.m_LobbyID);
+        Lobby.DelayInvite(52); // as Game.Awake does with the "+connect_lobby 52" that Steam starts the friend's game with
+        RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
+        (EGameState, ulong, ulong) joined = (GameState.CurState(), GameState.RoomID, GameState.RoomOwner);
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, "BlockedUser" } });
+        RunFramesUntil(() => !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        host.Disconnect();
+
+        Assert.Equal((EGameState.LobbyConnect, 52ul, 7ul), joined);
+        Assert.Equal(EGameState.Idle, GameState.CurState());
     }
 
     class Inbox : IOnEventCallback
