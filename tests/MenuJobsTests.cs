@@ -45,10 +45,35 @@ public class MenuJobsTests
         Command("clear");
         SimpleSingleton<LevelUnlockMgr>.Instance.CalcUnlockFlag();
         Assert.True(GameUIDataUtil.GetInstance().IsLevelLock(2));
-        ArchiveManager.data.EnterLevelStat(1);
-        ArchiveManager.data.FinishLevelStat(1, 0, 60, 0);
+        var room = SimpleSingleton<GameRoomInfo>.Instance;
+        uint selected = room.curLevelSelected;
+        room.curLevelSelected = 1; // as chosen in the lobby
+        LevelLoadingState.targetState = EGameState.LocalGame; // as when the game loads a local level
+        foreach (var (name, type) in new[] { ("DialogCanvas", typeof(OverlayBubbleDialogHandler)), ("DialogCanvas", typeof(HintBubbleDialogHandler)),
+            ("IconBubbleDialog", typeof(IconBubbleDialog)), ("ObjectBubbleDialog", typeof(ObjectBubbleDialog)), ("ExpressBubbleDialog", typeof(ChatBubbleDialog)),
+            ("LimbHintDialog", typeof(LimbHintBubbleDialog)), ("LimbCountBubbleDialog", typeof(LimbCountBubbleDialog)), ("CheckMarkBubbleDialog", typeof(CheckMarkBubbleDialog)) })
+        {
+            var prefab = Resources.Load<GameObject>("Prefab/UI/Dialog/" + name); // what the level's dialog prefabs hold
+            if (!prefab.GetComponent(type))
+                prefab.AddComponent(type);
+        }
+        var level = new GameObject("Biped.Level"); // what the level's scene holds
+        level.SetActive(false);
+        level.AddComponent<Level>();
+        level.AddComponent<CreatureRegister>();
+        var camera = new GameObject("PlayerCamera");
+        camera.transform.SetParent(level.transform);
+        camera.AddComponent<Camera>();
+        camera.AddComponent<AllRoundCamera>();
+        level.AddComponent<CameraConfig>().playerCameraPrefab = camera;
+        level.SetActive(true);
+        EngineHost.RunFrame(1f / 60f);
 
-        Events.SendEvent(EEvent.ELevelFinish, 1);
+        Command("finish");
+        Object.Destroy(level);
+        EngineHost.RunFrame(1f / 60f);
+        GameState.isLevelComplete = false;
+        room.curLevelSelected = selected;
         Archive.Load();
 
         Assert.True(Archive.isLevelUnLock(2));
