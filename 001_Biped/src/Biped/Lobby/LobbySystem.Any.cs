@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Biped.Lobby;
 
+#if WEGAME_LOBBY
 namespace Biped.Lobby
 {
     public class WeGameLobby : ILobby
@@ -892,3 +893,4 @@ namespace Biped.Lobby
 
 }
 
+#endif
