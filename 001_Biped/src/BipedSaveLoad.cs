@@ -61,8 +61,8 @@ public class BipedSaveLoad
     {
         if (File.Exists(FilePath))
         {
-                ArchiveManager.data = DeSerialize(File.ReadAllText(FilePath));
-                if (callback != null)
+            ArchiveManager.data = DeSerialize(File.ReadAllText(FilePath));
+            if (callback != null)
                 callback(true, ArchiveManager.data);
         }
         else

@@ -22,7 +22,7 @@ public class PoissonDiskGenerator
         if (p.x < 0 || p.x >= 1 || p.y < 0 || p.y >= 1)
             return false;
 
-        /* Check neighboring eight cells */
+        /* Check the cells within two of its own, as far as a radius reaches */
         int xindex = (int)Mathf.Floor(p.x / cellsize);
         int yindex = (int)Mathf.Floor(p.y / cellsize);
         int i0 = Mathf.Max(xindex - 2, 0);

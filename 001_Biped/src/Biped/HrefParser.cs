@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Biped
 {
     /// <summary>
-    /// Implements IParser and holds only the Hot value.
+    /// Implements IParser: holds the Hot value and handles no match.
     /// </summary>
     public class HrefParser : IParser
     {

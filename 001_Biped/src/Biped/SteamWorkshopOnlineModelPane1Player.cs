@@ -99,7 +99,7 @@ namespace Biped
 
             if (!backButton.display && readyButton.display)
             {
-                // Ready alone shows no controller icon.
+                // Ready alone shows the A button.
                 hint.SetHint(new string[1] { "Room_Get_Ready" }, new JoystickIcon[1] { JoystickIcon.ButtonA });
                 return;
             }

@@ -40,7 +40,7 @@ namespace Biped
         }
         public override void Tick(int tickID)
         {
-            // Deactivates only after the phase has fully elapsed and only if DoLoop activated it.
+            // Deactivates only after the phase has fully elapsed and only if Do or DoLoop activated it.
             if (startTick + phaseTickCount < TimeCounter.TickID && activated && deactiveAfterPlayed)
             {
                 DeActiveSelf();
