@@ -84,7 +84,7 @@ namespace Biped
     public enum ChallengeState
     {
         CS_NULL,
-        CS_IDEL,
+        CS_IDEL = CS_NULL,
         CS_START,
         CS_COMPLETE,
     }
