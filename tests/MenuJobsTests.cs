@@ -62,8 +62,10 @@ public class MenuJobsTests
         string uuid = ArchiveManager.data.UUID;
         Command("addcoin 30");
         Command("unlock 2");
+        Assert.False(GameUIDataUtil.GetInstance().IsLevelLock(2));
         Command("reloadjson");
         Command("lock 2");
+        Assert.True(GameUIDataUtil.GetInstance().IsLevelLock(2));
         Archive.Load();
         Assert.Equal(30, ArchiveManager.data.collectData.GetItemCollectCount(ItemType.Item_Type_Coin));
         Assert.False(Archive.isLevelUnLock(2));

@@ -57,6 +57,7 @@ namespace Biped.GameCmd
                         }
                     }
                 }
+                SimpleSingleton<LevelUnlockMgr>.Instance.CalcUnlockFlag();
                 return true;
             }
             return false;
