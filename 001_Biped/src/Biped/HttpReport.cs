@@ -39,7 +39,7 @@ namespace Biped
             // maxProcing at once.
             if (procList.Count < maxProcing)
             {
-                Report report = default(Report);
+                Report report = new Report();
                 report.tag = tag;
                 report.content = content;
                 report.uniqueID = nextClientID++;
@@ -54,13 +54,11 @@ namespace Biped
                 }
 
                 procList.Add(report);
-                // Report is a struct, so this task and the later www are set on a copy, not on the
-                // element in procList.
                 report.task = StartCoroutine(DoReport(report));
             }
             else if (waitQueue.Count < maxQueue)
             {
-                Report report = default(Report);
+                Report report = new Report();
                 report.tag = tag;
                 report.content = content;
                 report.uniqueID = nextClientID++;

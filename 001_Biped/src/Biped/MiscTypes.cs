@@ -52,12 +52,12 @@ namespace Biped
 
     public delegate void PlayDelegate(UnityEngine.GameObject ob, EndReason reason);
 
-    public struct Report
+    public class Report
     {
         public string tag;
         public string content;
         public int uniqueID;
-        public float startTime;
+        public long startTime;
         public UnityEngine.Coroutine task;
         public string url;
         public UnityEngine.Networking.UnityWebRequest www;
