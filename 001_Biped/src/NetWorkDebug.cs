@@ -107,6 +107,7 @@ public class NetWorkDebug : MonoBehaviour
                 curNetStat.AppendFormat("lost: {0}\n", GameNetWorkSystem.stat_.Lost);
             }
         }
+        netInfoTxt.text = curNetStat.ToString();
 
         // F11 only hides or shows the text; the statistics are still built every frame.
         if (Input.GetKeyDown(KeyCode.F11))
