@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace Biped
 {
     /// <summary>
-    /// The levels of the level table with their lock state from the save, for the debug level list.
+    /// The levels of the level table with their lock state as the level list shows it, for the
+    /// debug level list.
     /// </summary>
     public class GameLevelInfoLoader
     {
@@ -20,7 +21,7 @@ namespace Biped
             {
                 LevelInfo info = new LevelInfo();
                 info.levelId = reader.GetSheetRecord(i).levelId;
-                info.bLevelLock = !SimpleSingleton<ArchiveManager>.GetInstance().isLevelUnLock(info.levelId);
+                info.bLevelLock = GameUIDataUtil.GetInstance().IsLevelLock(info.levelId);
                 levels.Add(info);
             }
         }
