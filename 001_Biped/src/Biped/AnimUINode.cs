@@ -68,9 +68,9 @@ namespace Biped
             SubtitleManager.GetInstance().Close();
             player.gameObject.SetActive(false);
 
-            // From the store or local room the flow goes to the Facebook menu; anywhere else it
-            // raises a level-finish leave event.
-            if (GameState.CurState() == EGameState.Store || GameState.CurState() == EGameState.LocalRoom)
+            // From the main menu (idle), the store or local room the flow goes to the Facebook menu;
+            // anywhere else it raises a level-finish leave event.
+            if (GameState.CurState() == EGameState.Idle || GameState.CurState() == EGameState.Store || GameState.CurState() == EGameState.LocalRoom)
             {
                 GameMenuManager.GetInstance().SetNodeState(MenuUINodeState.Game_NodeState_Facebook);
             }
