@@ -24,27 +24,14 @@ public class NetworkJobsTests
         }
     }
 
-    static void HostAnOnlineRoom()
+    // The room is made as the access popup makes it (PopupAccessChildNode.CreateNewGame).
+    static void HostAnOnlineRoom(BipedLobbyType type = BipedLobbyType.Public)
     {
         RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
-        GameNetWorkSystem.Stop(); // as IdleState.Enter does: drops a peer that LobbyTests left in the statics
-        Lobby.CreateRoom(BipedLobbyType.Public);
+        Lobby.CreateRoom(type);
         RunFramesUntil(() => GameState.CurState() == EGameState.RoomSvr);
-    }
-
-    [Fact]
-    public void HostCreatesAnOnlineRoomAndServesIt()
-    {
-        HostAnOnlineRoom();
-
-        Assert.Equal(EGameState.RoomSvr, GameState.CurState());
-        Assert.Equal(Lobby.LocalUID(), GameState.RoomOwner);
-        Assert.Equal(GameState.RoomSeq, Lobby.GetRoomData(LobbySystem.ROOM_SEQ));
-        Events.SendEvent(EEvent.ELeaveRoomOp, null);
-        RunFramesUntil(() => GameState.CurState() == EGameState.Idle);
-        Assert.Equal(EGameState.Idle, GameState.CurState());
     }
 
     [Fact]
@@ -82,49 +69,93 @@ public class NetworkJobsTests
         from.OpRaiseEvent(1, buf[..len], new RaiseEventOptions(), SendOptions.SendReliable);
     }
 
+    // The game's own room, left to the guest who now hosts it (the other players' games make their rooms as this one does).
+    static LoadBalancingClient RoomLeftToItsGuest(Inbox inbox, BipedLobbyType type = BipedLobbyType.Public)
+    {
+        var guest = AdmitGuest(inbox, type);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        return guest;
+    }
+
+    [Fact]
+    public void PublicRoomListShowsOnlyPublicRooms()
+    {
+        var inbox = new Inbox();
+        var friends = RoomLeftToItsGuest(inbox, BipedLobbyType.FriendOnly);
+        var open = RoomLeftToItsGuest(inbox);
+        List<LobbyRoomInfo> rooms = null;
+
+        Lobby.GetPublicRoomsAsync(list => rooms = list);
+        RunFramesUntil(() => rooms != null);
+        string friendsRoom = friends.CurrentRoom.Name, publicRoom = open.CurrentRoom.Name;
+        var code = (string)open.CurrentRoom.CustomProperties[LobbySystem.ROOM_SEQ];
+        friends.Disconnect();
+        open.Disconnect();
+
+        Assert.DoesNotContain(rooms, r => r.RoomName == friendsRoom);
+        var room = Assert.Single(rooms, r => r.RoomName == publicRoom);
+        Assert.Equal((code, SteamFriends.GetPersonaName(), Platform.PC), (room.RoomSeq, room.PlayerNick, room.platform));
+    }
+
+    // The online-mode panel as the menu scene holds it, shown: it joins the room that a search by code finds.
+    static OnlineModelPanelNode ShowOnlineModePanel()
+    {
+        var panel = new GameObject("OnlineModePanel").AddComponent<OnlineModelPanelNode>();
+        var hintItem = new GameObject("Item", typeof(RectTransform)).transform;
+        hintItem.SetParent(panel.transform);
+        new GameObject("Icon", typeof(RectTransform), typeof(UnityEngine.UI.Image)).transform.SetParent(hintItem);
+        panel.hint = panel.gameObject.AddComponent<JoystickHint>();
+        panel.backButton = panel.gameObject.AddComponent<MouseButton>();
+        panel.InitShowMenu();
+        return panel;
+    }
+
     [Fact]
     public void JoinerFindsARoomByCodeAndIsAdmittedByTheHostsHello()
     {
-        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
-        Events.SendEvent(EEvent.ELeaveRoomOp, null);
-        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
-        var host = new LoadBalancingClient { UserId = "7" };
-        host.ConnectToRegionMaster("");
-        host.Service();
-        host.OpCreateRoom(new EnterRoomParams
-        {
-            RoomName = "51",
-            Lobby = new TypedLobby("bipedLobby", LobbyType.SqlLobby),
-            RoomOptions = new RoomOptions
-            {
-                MaxPlayers = 2,
-                CustomRoomProperties = new Hashtable { { "C0", "GH78" }, { "SEQ", "GH78" }, { "P2P", "2" }, { "C3", Platform.PC }, { "OWNER", "7" } },
-                CustomRoomPropertiesForLobby = new[] { "C0", "P2P", "C3", "OWNER" }
-            }
-        });
         var inbox = new Inbox();
-        host.AddCallbackTarget(inbox);
+        var host = RoomLeftToItsGuest(inbox);
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.OWNER, "9" } }); // it hosts the room now
+        string code = (string)host.CurrentRoom.CustomProperties[LobbySystem.ROOM_SEQ];
+        var results = new List<SearchRet>();
+        var entered = new List<EnterResponse>();
+        OnEventDelegate searched = e => results.Add(((LobbyRoomSearchResult)e).ret_);
+        OnEventDelegate enters = e => entered.Add(((LobbyRoomEnterEvent)e).response);
+        Events.RegisterEvent(EEvent.ELobbySearch, searched);
+        Events.RegisterEvent(EEvent.ELobbyEnter, enters);
+        var panel = ShowOnlineModePanel();
 
-        Lobby.SearchRoom("gh78");
+        GameNetWorkSystem.curP2PType++; // a game on another P2P type finds the room in another region
+        Lobby.SearchRoom(code.ToLower());
+        RunFramesUntil(() => results.Count > 0);
+        GameNetWorkSystem.curP2PType--;
+        Lobby.SearchRoom(code.ToLower());
         RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
-        Assert.Equal((51ul, 7ul), (GameState.RoomID, GameState.RoomOwner));
+        Assert.Equal((ulong.Parse(host.CurrentRoom.Name), 9ul), (GameState.RoomID, GameState.RoomOwner));
         host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
-        RunFramesUntil(() => { host.Service(); return inbox.messages.Count > 0; });
-        Assert.Equal(NetMsgId.C2SHello, inbox.messages[0].head.msgId);
+        RunFramesUntil(() => { host.Service(); return Received(inbox, NetMsgId.C2SHello) != null; });
         Raise(host, Message.CreateMessage(NetMsgId.S2CHello, false));
         RunFramesUntil(() => GameState.CurState() == EGameState.RoomClient);
-
-        Assert.Equal(EGameState.RoomClient, GameState.CurState());
+        EGameState state = GameState.CurState();
+        Events.RemoveEvent(EEvent.ELobbySearch, searched);
+        Events.RemoveEvent(EEvent.ELobbyEnter, enters);
+        panel.ExitHideMenu();
+        Object.Destroy(panel.gameObject);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         host.Disconnect();
+
+        Assert.Equal(new[] { SearchRet.DiffRegion, SearchRet.SearchSucc }, results);
+        Assert.Equal(new[] { EnterResponse.k_EChatRoomEnterResponseSuccess }, entered);
+        Assert.Equal(EGameState.RoomClient, state);
     }
 
     static Message Received(Inbox inbox, NetMsgId id) { return inbox.messages.Find(m => m.head.msgId == id); }
 
     // A second player (Photon user 9) enters the game's room and says hello, as LobbyConnectState does.
-    static LoadBalancingClient AdmitGuest(Inbox inbox)
+    static LoadBalancingClient AdmitGuest(Inbox inbox, BipedLobbyType type = BipedLobbyType.Public)
     {
-        HostAnOnlineRoom();
+        HostAnOnlineRoom(type);
         var guest = new LoadBalancingClient { UserId = "9", NickName = "Guest#9" };
         guest.ConnectToRegionMaster("");
         guest.Service();

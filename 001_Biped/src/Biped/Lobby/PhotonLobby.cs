@@ -339,31 +339,7 @@ namespace Biped.Lobby
                 mCachedRoomSeq = "";
 
                 mLobbyRoomSearchResult = GetLobbyRoomSearchResult(obj[0].RoomInfo);
-                if (mLobbyRoomSearchResult.ret_ == SearchRet.VersionMatchFail)
-                {
-                    SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELobbySearch, mLobbyRoomSearchResult.ret_);
-                    return;
-                }
-                
-                EnterRoomParams enterRoomParams = new EnterRoomParams
-                {
-                    Lobby = lobby,
-                    RoomName = mLobbyRoomSearchResult.roomID.ToString(),
-                    RoomOptions = new RoomOptions()
-                    {
-                        MaxPlayers = (byte)LobbySystem.MaxLobbyMembers,
-                        PublishUserId = true
-                    }
-                };
-
-                MonoSingleton<PhotonClient>.Instance.JoinRoom(enterRoomParams, OnJoinRoomResponse);
-
-                var result = new LobbyRoomSearchResult
-                {
-                    ret_ = SearchRet.SearchSucc,
-                };
-
-                SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELobbySearch, result);
+                SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELobbySearch, mLobbyRoomSearchResult);
             }
             else
             {
@@ -542,7 +518,7 @@ namespace Biped.Lobby
 
         public void InviteFriend(ulong friend)
         {
-            Logger.LogInfo($"#### {GetType().Name} :: InviteFriend(friendId: {friend}), Room: {mCachedRoomSeq}");
+            Logger.LogInfo($"#### {GetType().Name} :: InviteFriend(friendId: {friend}), Room: {mCachedRoomName}");
             SteamFriends.ActivateGameOverlayInviteDialogConnectString(mCachedRoomName);
         }
 
