@@ -11,9 +11,8 @@ public class DirtyWordsService
     public string userID = "1001";
     public string serviceUrl = "http://203.0.113.10:8888/JudgeName";
 
-    string BuildSign()
+    string BuildSign(string timestamp)
     {
-        string timestamp = DateTime.Now.ToUniversalTime().Ticks.ToString();
         string sign = "";
 
         sign = sign + "appid=" + appID + "&";
@@ -31,7 +30,7 @@ public class DirtyWordsService
         param = param + "uin=" + userID + "&";
         param = param + "timestamp=" + timestamp + "&";
         param = param + "appid=" + appID + "&";
-        param = param + "sign=" + BuildSign();
+        param = param + "sign=" + BuildSign(timestamp);
 
         return param;
     }

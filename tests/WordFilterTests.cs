@@ -1,0 +1,35 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using Xunit;
+
+// The word filter asks its service (here a listener on this machine) whether a text is clean.
+public class WordFilterTests
+{
+    [Fact]
+    public async Task WordFilterRequestIsSignedOverTheTimestampItSends()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        using var server = new HttpListener();
+        server.Prefixes.Add($"http://127.0.0.1:{port}/");
+        server.Start();
+        var service = new DirtyWordsService { serviceUrl = $"http://127.0.0.1:{port}/JudgeName" };
+
+        Task<RecvJsonObject> answer = service.CheckValidFullWords("hello");
+        HttpListenerContext call = await server.GetContextAsync();
+        var query = call.Request.QueryString;
+        string signed = "appid=" + query["appid"] + "&timestamp=" + query["timestamp"] + "&uin=" + query["uin"];
+        bool signMatches = query["sign"] == System.Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(signed))).ToLowerInvariant();
+        byte[] body = Encoding.UTF8.GetBytes("{\"msg\":\"hello\",\"checkret\":" + (signMatches ? 0 : 1) + "}");
+        call.Response.OutputStream.Write(body);
+        call.Response.Close();
+
+        Assert.True(signMatches);
+        Assert.Equal(0, (await answer).checkret);
+    }
+}
