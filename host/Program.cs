@@ -25,7 +25,7 @@ public static class Program
         Directory.CreateDirectory(EngineHost.PersistentDataPath);
         // The build settings: the boot scene, the UI scene, the editor's scenes and the levels of the shipped table.
         // No scene holds data here, so each loads empty.
-        foreach (string scene in new[] { "Boot", "BipedGameUI", "LevelEditorScene", "LevelBaseSingle", "Level_01", "Level_02" })
+        foreach (string scene in new[] { "Boot", "BipedGameUI", "LevelEditorScene", "LevelBaseSingle", "LevelBaseCoop", "Level_01", "Level_02", "Level_03" })
             EngineHost.ScenesInBuild.Add("Assets/Scenes/" + scene + ".unity");
 
         var lines = new BlockingCollection<string>();
