@@ -90,31 +90,4 @@ public class MenuJobsTests
         Assert.StartsWith("<color=blue>You will get some info", history.text);
         MonoSingleton<GameCommandUI>.Instance.ShowUI(false);
     }
-
-    [Fact]
-    public void ALanguageChangeRefreshesLocalizedText()
-    {
-        var label = new GameObject("label");
-        Text text = label.AddComponent<Text>();
-        label.AddComponent<Localization>().localizedKey = "Button_Yes";
-
-        SimpleSingleton<LocalizationManager>.Instance.SetLanguage("en", true);
-
-        Assert.Equal("Yes", text.text);
-        Object.Destroy(label);
-    }
-
-    [Fact]
-    public void AStoreOutfitIsUnlockedAndEquipped()
-    {
-        Command("clear");
-        var items = new List<StoreDataTableItem>();
-        SimpleSingleton<StoreManager>.Instance.FetchStoreItemListByType(1, ref items);
-
-        SimpleSingleton<StoreManager>.Instance.PurchaseStoreItem(items[0].nItemId);
-        SimpleSingleton<OutfitManager>.Instance.EquipOutfit(items[0].nSubItemID, 1);
-
-        Assert.True(SimpleSingleton<StoreManager>.Instance.isStoreItemPurchased(items[0].nItemId));
-        Assert.True(SimpleSingleton<OutfitManager>.Instance.isOutfitEquiped(items[0].nSubItemID, 1));
-    }
 }

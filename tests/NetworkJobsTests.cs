@@ -217,4 +217,55 @@ public class NetworkJobsTests
         Assert.Equal(9ul, ((SCLoadFinishMessage)Received(inbox, NetMsgId.S2CLoadFinish)).finishUID);
         Assert.Equal(EGameState.Idle, GameState.CurState());
     }
+
+    [Fact]
+    public void JoinerTakesTheHostsFullSnapshotAndLivesOn()
+    {
+        if (!EngineHost.ScenesInBuild.Contains("Assets/Scenes/Level_01.unity"))
+            EngineHost.ScenesInBuild.Add("Assets/Scenes/Level_01.unity");
+        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        var host = new LoadBalancingClient { UserId = "7" };
+        host.ConnectToRegionMaster("");
+        host.Service();
+        host.OpCreateRoom(new EnterRoomParams
+        {
+            RoomName = "52",
+            Lobby = new TypedLobby("bipedLobby", LobbyType.SqlLobby),
+            RoomOptions = new RoomOptions
+            {
+                MaxPlayers = 2,
+                CustomRoomProperties = new Hashtable { { "C0", "SN52" }, { "SEQ", "SN52" }, { "P2P", "2" }, { "C3", Platform.PC }, { "OWNER", "7" } },
+                CustomRoomPropertiesForLobby = new[] { "C0", "P2P", "C3", "OWNER" }
+            }
+        });
+        var inbox = new Inbox();
+        host.AddCallbackTarget(inbox);
+        Lobby.SearchRoom("sn52");
+        RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
+        RunFramesUntil(() => { host.Service(); return inbox.messages.Count > 0; });
+        Raise(host, Message.CreateMessage(NetMsgId.S2CHello, false));
+        RunFramesUntil(() => GameState.CurState() == EGameState.RoomClient);
+        // the host's game starts level 1, then sends its first full snapshot
+        var change = (S2CChangeLevel)Message.CreateMessage(NetMsgId.ChangeLevel, false);
+        change.level = 1;
+        Raise(host, change);
+        var start = (StartGameMessage)Message.CreateMessage(NetMsgId.StartGame, false);
+        start.gameIdx = 52;
+        Raise(host, start);
+        RunFramesUntil(() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("Level_01").isLoaded);
+        var full = (FullStateMessage)Message.CreateMessage(NetMsgId.FullState, false);
+        full.shot.GameIdx = 52;
+        Raise(host, full);
+        RunFramesUntil(() => { host.Service(); return Received(inbox, NetMsgId.SnapAck) != null && SnapShotMgr.clientPushQueue.Count == 0; });
+        RunFramesUntil(() => GameState.CurState() == EGameState.GameClient); // meanwhile the joiner's worker takes the snapshot in
+        Events.SendEvent(EEvent.ELeaveGameOp, ELeaveReason.LostConn);
+        RunFramesUntil(() => GameState.CurState() == EGameState.Idle);
+        host.Disconnect();
+
+        Assert.Equal(1, ((SnapAckMessage)Received(inbox, NetMsgId.SnapAck)).ackFrame);
+        Assert.Equal(EGameState.Idle, GameState.CurState());
+    }
 }

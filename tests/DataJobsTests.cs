@@ -1,0 +1,100 @@
+using Biped;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs that run on the shipped data (languages, trophies, store), on the booted game.
+[Collection("Game")]
+public class DataJobsTests
+{
+    static void Command(string line) { SimpleSingleton<Biped.GameCmd.GameCommandSystem>.Instance.ExecuteGameCommand(line); }
+
+    [Fact]
+    public void EachOfferedLanguageGivesItsOwnTextAndCredits()
+    {
+        var label = new GameObject("label");
+        Text text = label.AddComponent<Text>();
+        label.AddComponent<Localization>().localizedKey = "Level_end_complete";
+        LocalizationManager localization = SimpleSingleton<LocalizationManager>.Instance;
+        var shown = new System.Collections.Generic.HashSet<string>();
+
+        var offered = Resources.Load<FontManager>("Font/FontManager").config;
+        foreach (FontMap language in offered)
+        {
+            localization.SetLanguage(language.lang, true);
+            shown.Add(text.text);
+            Assert.Contains(":", localization.GetCredit(language.lang));
+        }
+        localization.SetLanguage("en", true);
+        Object.Destroy(label);
+
+        Assert.Equal(11, offered.Count);
+        Assert.Equal(offered.Count, shown.Count);
+        Assert.DoesNotContain(shown, s => s.StartsWith("[E]"));
+    }
+
+    [Fact]
+    public void FinishingALevelSavesItsLevelPassTrophy()
+    {
+        Command("clear");
+        SimpleSingleton<GameRoomInfo>.Instance.curLevelSelected = 1; // as the level's loading sets it
+
+        SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELevelFinish, 1); // as Level.SetLevelComplete raises it
+        SimpleSingleton<ArchiveManager>.Instance.Load();
+
+        Assert.Equal(new[] { 1 }, ArchiveManager.data.TrophyUnlockList.ConvertAll(t => t.trophyId));
+    }
+
+    [Fact]
+    public void BuyingTheHatInTheStoreTakesItsPriceInCoins()
+    {
+        Command("clear");
+        Command("addcoin 150");
+        // what the avatar preview prefab holds: a camera and a pivot for the model
+        GameObject preview = SimpleSingleton<SuitManager>.Instance.avatarPreview;
+        if (!preview.GetComponent<AvatarPreview>())
+        {
+            new GameObject("Camera", typeof(Camera)).transform.SetParent(preview.transform);
+            preview.AddComponent<AvatarPreview>().pivot = new GameObject("Pivot").transform;
+        }
+        // what the UI scene holds: the store screen with its lists and texts, and one item slot as the list's template
+        var screen = new GameObject("Game_Menu_Store");
+        screen.SetActive(false);
+        T Part<T>(string name, Component parent = null) where T : Component
+        {
+            var part = new GameObject(name, typeof(RectTransform));
+            part.transform.SetParent(parent ? parent.transform : screen.transform);
+            return part.AddComponent<T>();
+        }
+        StoreUINode store = screen.AddComponent<StoreUINode>();
+        store.tabList = Part<UINodeList>("TabList");
+        store.itemList = Part<UINodeList>("ItemList");
+        Part<ScrollRect>("Scroll", store.itemList).content = Part<Image>("Content", store.itemList).rectTransform;
+        StoreUIItem slot = Part<UINodeListItem>("Item", store.itemList).gameObject.AddComponent<StoreUIItem>();
+        slot.equipedIcon = Part<Image>("Equiped", slot);
+        slot.itemIcon = Part<Image>("Icon", slot);
+        slot.priceIcon = Part<Image>("PriceIcon", slot);
+        slot.priceTxt = Part<TextMeshProUGUI>("Price", slot);
+        store.itemNameText = Part<TextMeshProUGUI>("Name");
+        store.goldTxt = Part<TextMeshProUGUI>("Gold");
+        store.joystickHint = Part<JoystickHint>("Hint");
+        store.joystickHint.item = Part<Image>("Item", store.joystickHint).transform;
+        store.previewImage = Part<RawImage>("Preview");
+        GameMenuManager menus = GameMenuManager.GetInstance();
+        menus.RefreshUINode();
+        MenuUINodeState before = menus.GetTopNodeState();
+
+        menus.SetNodeState(MenuUINodeState.Game_NodeState_Store);
+        EngineHost.RunFrame(1f / 60f);
+        store.OnMouseEnter(store.itemList.GetElemenet(1).gameObject);
+        store.OnConfirmPurchase();
+        menus.SetNodeState(before);
+        EngineHost.RunFrame(1f / 60f);
+        Object.Destroy(screen);
+
+        Assert.Equal(50, ArchiveManager.data.collectData.GetItemCollectCount(ItemType.Item_Type_Coin));
+        Assert.True(ArchiveManager.GetInstance().isOutfitUnlock(1));
+        Assert.True(OutfitManager.GetInstance().isOutfitEquiped(1, 1));
+    }
+}
