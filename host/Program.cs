@@ -36,8 +36,9 @@ public static class Program
             lines.CompleteAdding();
         }) { IsBackground = true }.Start();
 
-        // The boot scene: the debug panel with its console switch on, and the game's root object.
+        // The boot scene: the debug panel with its console switch on, the EOS ticker, and the game's root object.
         new GameObject("DebugUI").AddComponent<DebugUI>().showGameCommand = true;
+        new GameObject("EOSSDK").AddComponent<Code.EOS.EOSSDK>();
         new GameObject("Biped.Game").AddComponent<Biped.Game>();
 
         bool consoleOpen = false;
