@@ -29,6 +29,7 @@ public class BlockedUserdChildNode : MonoBehaviour, IManageInput
     private int index;
     public void Init()
     {
+        friendSystem = LobbySystem.Instance.platformInterface as IFriendSystem;
         StartCoroutine(GetBlockedUsersPS4());
     }
 
@@ -138,7 +139,6 @@ public class BlockedUserdChildNode : MonoBehaviour, IManageInput
         platformBlockedUsersList.Clear();
 
         List<PlatformUser> localBlockUsers = ArchiveManager.data.BlockedUsers;
-        // friendSystem is never assigned in this class, so it has to be set before Init runs.
         List<PlatformUser> platformBlockedUsers = friendSystem.RequestBlockedUsers();
 
         platformBlockedUsers.ForEach(x =>

@@ -60,6 +60,10 @@ public class BlockinUINode : GameUIChildNode
 
     private void DoBlockProccess()
     {
+        // The nick name reads "nick#uid", as the lobby publishes it.
+        string[] nick = blockedUser.NickName.Split('#');
+        ArchiveManager.data.AddBlockedUsers(new PlatformUser() { UserNick = nick[0], UserId = nick[nick.Length - 1], Platform = (Biped.Multiplayer.Photon.Platform)blockedUser.CustomProperties["Platform"] });
+        SimpleSingleton<ArchiveManager>.Instance.Save();
     }
 
     private void ClosePopup()

@@ -48,6 +48,7 @@ public class FriendListChildNode : MonoBehaviour, IManageInput {
         index = 0;
         m_ScrollBar.value = 1;
 		mIsCreatingRoom = false;
+		friendSystem = LobbySystem.Instance.platformInterface as IFriendSystem;
 
         GetAllFriends();
 	}
@@ -153,6 +154,7 @@ public class FriendListChildNode : MonoBehaviour, IManageInput {
         }
 
         lastTimeRequest = UnityEngine.Time.realtimeSinceStartup;
+        UpdateFriendsList(friendSystem.RequestFriends());
     }
 
     void OnGetPS5FriendsOnlineStatus() {
@@ -166,6 +168,15 @@ public class FriendListChildNode : MonoBehaviour, IManageInput {
     void UpdateFriendsList(List<FriendInfo> friends) {
 
         UnityEngine.Debug.Log("#BZ# :: FriendListChildNode ::   UpdateFriendsList()");
+        friendList.ForEach(x => Destroy(x.gameObject));
+        friendList.Clear();
+
+        foreach (FriendInfo friend in friends) {
+            FriendListEntry entry = Instantiate(entryPrefab, parentList);
+            entry.Setup(new PlatformUser() { UserNick = friend.friendName, UserId = friend.friendID.ToString(), Platform = Platform.PC });
+            entry.gameObject.SetActive(true);
+            friendList.Add(entry);
+        }
     }
 
     IEnumerator CreateRoomForFriendAndInvites(FriendListEntry friend) {

@@ -57,6 +57,18 @@ namespace Steamworks
             return false;
         }
 
+        /// <summary>0: the local user has no friends and has blocked nobody on Steam.</summary>
+        public static int GetFriendCount(EFriendFlags iFriendFlags)
+        {
+            return 0;
+        }
+
+        /// <summary>The nil id: there is no friend at any index.</summary>
+        public static CSteamID GetFriendByIndex(int iFriend, EFriendFlags iFriendFlags)
+        {
+            return new CSteamID(0);
+        }
+
         public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby)
         {
             lastInviteLobby = steamIDLobby;

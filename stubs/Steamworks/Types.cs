@@ -118,6 +118,7 @@ namespace Steamworks
 
     public enum EFriendFlags
     {
+        k_EFriendFlagBlocked = 0x01,
         k_EFriendFlagImmediate = 0x04,
     }
 

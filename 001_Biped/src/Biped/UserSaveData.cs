@@ -293,7 +293,7 @@ namespace Biped
 
         public PlatformUser FindUserById(string userId)
         {
-            return null;
+            return BlockedUsers.Find(x => x.UserId == userId);
         }
 
         /// <summary>

@@ -11,5 +11,10 @@ namespace Biped
         /// The users blocked on the platform itself, beside those saved by the game.
         /// </summary>
         List<PlatformUser> RequestBlockedUsers();
+
+        /// <summary>
+        /// The user's friends on the platform.
+        /// </summary>
+        List<FriendInfo> RequestFriends();
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using ELDAVEL.Steam;
 using Code.EOS;
@@ -11,7 +12,7 @@ namespace Biped.PlatformInterface.Steam
     /// This way we can easily swap out the plugins for another and avoid having to rewrite
     /// most of the code if we want to target another platform.
     /// </summary>
-    public class SteamPlatformInterface : IPlatformInterface
+    public class SteamPlatformInterface : IPlatformInterface, IFriendSystem
     {
         #region IPlatformInterface implemenation
         /// <summary>
@@ -217,6 +218,32 @@ namespace Biped.PlatformInterface.Steam
         {
             CSteamID id = new CSteamID(friendId);
             return SteamFriends.HasFriend(id, EFriendFlags.k_EFriendFlagImmediate);
+        }
+
+        public List<PlatformUser> RequestBlockedUsers()
+        {
+            List<PlatformUser> users = new List<PlatformUser>();
+            foreach (FriendInfo info in GetFriends(EFriendFlags.k_EFriendFlagBlocked))
+            {
+                users.Add(new PlatformUser() { UserNick = info.friendName, UserId = info.friendID.ToString(), Platform = Biped.Multiplayer.Photon.Platform.PC });
+            }
+            return users;
+        }
+
+        public List<FriendInfo> RequestFriends()
+        {
+            return GetFriends(EFriendFlags.k_EFriendFlagImmediate);
+        }
+
+        private List<FriendInfo> GetFriends(EFriendFlags flags)
+        {
+            List<FriendInfo> friends = new List<FriendInfo>();
+            int count = SteamFriends.GetFriendCount(flags);
+            for (int i = 0; i < count; i++)
+            {
+                friends.Add(GetFriendInfo(SteamFriends.GetFriendByIndex(i, flags).m_SteamID));
+            }
+            return friends;
         }
 
         public void Update()
