@@ -17,8 +17,8 @@ public struct VoiceEvent
 }
 
 /// <summary>
-/// Init leaves sVoiceEngine unset. It must be assigned before any mic, speaker or room method runs,
-/// because those methods dereference it directly.
+/// Init sets up sVoiceEngine for the local user and leaves the voice room when the game room is
+/// left; the mic, speaker and room methods dereference it directly.
 /// </summary>
 public class VoiceSystem : MonoSingleton<VoiceSystem>
 {
@@ -41,11 +41,21 @@ public class VoiceSystem : MonoSingleton<VoiceSystem>
     private string curRoomName = "";
     public override void Init()
     {
-      
+        sVoiceEngine = GCloudVoice.GetEngine();
+        sVoiceEngine.SetAppInfo(AppID, AppKey, SimpleSingleton<LobbySystem>.Instance.LocalUID().ToString());
+        sVoiceEngine.Init();
+        sVoiceEngine.SetServerInfo(URL);
+        sVoiceEngine.SetMode(IGCloudVoice.GCloudVoiceMode.RealTime);
+        sVoiceEngine.OnJoinRoomComplete += JoinRoomCb;
+        sVoiceEngine.OnQuitRoomComplete += QuitRoomCb;
+        SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELeaveRoomOp, OnLeaveVoiceChannel);
+        IsInited = true;
     }
 
     void Update()
     {
+        if (IsInited)
+            sVoiceEngine.Poll();
     }
     /// <summary>
     /// The engine returns 0 on success, and the open/closed flags change only then, so a failed
@@ -119,6 +129,8 @@ public class VoiceSystem : MonoSingleton<VoiceSystem>
         {
             Logger.LogInfo("Join room success.\t Room name is " + roomName);
             roomState = VoiceRoomState.InRoomState;
+            OpenSpeaker();
+            OpenMic();
         }
     }
 

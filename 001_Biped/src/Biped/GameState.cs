@@ -106,6 +106,10 @@ namespace Biped
                 msg.uniqueTaken = GlobalCollectItem.GetUniqueTakenInit();
                 msg.levelUnlock = SimpleSingleton<LevelUnlockMgr>.Instance.GetLevelUnlockFlag();
                 msg.ret = 0;
+                // the host opens the room's voice channel at its first hello and names it to each joiner
+                if (VoiceRoom != RoomID.ToString())
+                    MonoSingleton<VoiceSystem>.Instance.OnJoinRoom(VoiceRoom = RoomID.ToString());
+                msg.VoiceRoom = VoiceRoom;
                 UnityEngine.Debug.Log("qwe SendMessage S2CHello");
                 GameNetWorkSystem.SendMessage(conn, msg);
                 LobbyInfoNotify(conn);

@@ -120,6 +120,7 @@ namespace Biped
                 {
                     GlobalCollectItem.UniqueTakenInit(hello.uniqueTaken);
                     SimpleSingleton<LevelUnlockMgr>.Instance.UpdateUnLockFlag(hello.levelUnlock);
+                    MonoSingleton<VoiceSystem>.Instance.OnJoinRoom(GameState.VoiceRoom = hello.VoiceRoom);
                     GameState.ChangeState(EGameState.RoomClient);
                 }
                 else
