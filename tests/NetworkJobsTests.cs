@@ -217,4 +217,91 @@ public class NetworkJobsTests
         Assert.Equal(9ul, ((SCLoadFinishMessage)Received(inbox, NetMsgId.S2CLoadFinish)).finishUID);
         Assert.Equal(EGameState.Idle, GameState.CurState());
     }
+
+    [Fact]
+    public void TheEpicButtonSignsInThroughToTheProductUser()
+    {
+        new GameObject("EOSSDK").AddComponent<Code.EOS.EOSSDK>(); // the boot scene's EOS ticker
+        var button = new GameObject("EpicGamesButton").AddComponent<EpicGamesButton>();
+
+        button.OnClick();
+        RunFramesUntil(() => Code.EOS.EOSSDK.IsInitialized);
+        Object.Destroy(button.gameObject);
+
+        Assert.True(Code.EOS.EOSSDK.ProductUserId.IsValid());
+        Assert.Equal(1, PlayerPrefs.GetInt(Code.EOS.EOSSDK.AUTOLOGIN_KEY));
+    }
+
+    static void SetField(object o, string name, object value)
+    {
+        o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(o, value);
+    }
+
+    [Fact]
+    public void APlayerBlockedFromThePopupIsListedOnTheBlockedUsersPage()
+    {
+        var guest = AdmitGuest(new Inbox());
+        var popup = new GameObject("BlockUserPopup").AddComponent<BlockinUINode>();
+        popup.m_FieldName = popup.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        popup.InitShowMenu();
+        // what its Submit runs (the input stand-in presses no button)
+        typeof(BlockinUINode).GetMethod("DoBlockProccess", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(popup, null);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        guest.Disconnect();
+        // the social panel's blocked-users page and its entry prefab, as the scene holds them
+        var page = new GameObject("BlockedPage").AddComponent<BlockedUserdChildNode>();
+        page.parentList = new GameObject("List").transform;
+        page.parentList.SetParent(page.transform);
+        page.entryPrefab = new GameObject("Entry").AddComponent<BlockedUserEntry>();
+        SetField(page.entryPrefab, "m_UserNick", page.entryPrefab.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
+        SetField(page.entryPrefab, "m_iconPsn", new GameObject("Psn"));
+        SetField(page.entryPrefab, "m_iconGeneric", new GameObject("Generic"));
+
+        page.Init();
+        var listed = page.parentList.GetComponentsInChildren<BlockedUserEntry>();
+        ArchiveManager.data.RemoveBlockedUser(listed[0].userData); // lets user 9 in again for the other tests
+        SimpleSingleton<ArchiveManager>.Instance.Save();
+        Object.Destroy(page.gameObject);
+        Object.Destroy(popup.gameObject);
+
+        Assert.Single(listed);
+        Assert.Equal(("Guest", "9"), (listed[0].userData.UserNick, listed[0].userData.UserId));
+    }
+
+    [Fact]
+    public void HostAndJoinerEnterTheVoiceRoomThatTheHelloNames()
+    {
+        var joined = new List<string>();
+        Application.LogCallback seen = (text, stack, type) => { if (text.StartsWith("Join room success")) joined.Add(text); };
+        Application.logMessageReceived += seen;
+        var inbox = new Inbox();
+        var guest = AdmitGuest(inbox);
+        var hello = (S2CHelloMessage)Received(inbox, NetMsgId.S2CHello);
+        RunFramesUntil(() => joined.Count == 1);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        guest.Disconnect();
+
+        // the game joins another host's room, whose hello names the same voice room
+        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
+        var host = new LoadBalancingClient { UserId = "7" };
+        host.ConnectToRegionMaster("");
+        host.Service();
+        host.OpCreateRoom(new EnterRoomParams { RoomName = "53", Lobby = new TypedLobby("bipedLobby", LobbyType.SqlLobby),
+            RoomOptions = new RoomOptions { MaxPlayers = 2, CustomRoomProperties = new Hashtable { { "C0", "VC53" }, { "P2P", "2" }, { "C3", Platform.PC }, { "OWNER", "7" } },
+                CustomRoomPropertiesForLobby = new[] { "C0", "P2P", "C3", "OWNER" } } });
+        Lobby.SearchRoom("VC53");
+        RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
+        var hostInbox = new Inbox();
+        host.AddCallbackTarget(hostInbox);
+        RunFramesUntil(() => { host.Service(); return hostInbox.messages.Count > 0; });
+        Raise(host, hello);
+        RunFramesUntil(() => joined.Count == 2);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+        host.Disconnect();
+        Application.logMessageReceived -= seen;
+
+        Assert.NotEqual("", hello.VoiceRoom);
+        Assert.Equal(new[] { "Join room success.\t Room name is " + hello.VoiceRoom, "Join room success.\t Room name is " + hello.VoiceRoom }, joined);
+    }
 }
