@@ -76,6 +76,8 @@ namespace Biped
 
         private void OnLevelStart(object ev)
         {
+            welcomeTimer.Reset();
+            state = State.LevelStart;
         }
 
         public override void Tick(float deltaTime)

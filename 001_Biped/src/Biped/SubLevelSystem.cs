@@ -313,6 +313,10 @@ namespace Biped {
         // GlobalSubLevel更新
         private void SetGameLevelGameLevelComplete() {
             bLevelComplete = true;
+            CoopMode coopMode = curLevel != null ? curLevel.levelMode as CoopMode : null;
+            if ( coopMode != null ) {
+                coopMode.subLevelCompleteIndex = GetCurrentSubLevelNo();
+            }
         }
 
         // 通関条件
