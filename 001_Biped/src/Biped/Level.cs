@@ -94,6 +94,11 @@ namespace Biped
             // 在awake阶段赋值给静态值，解决incontrol使用问题
             isSlowLevelStatic = isSlowLevel;
 
+            PopChatSystem.Instance = gameObject.GetComponent<PopChatSystem>();
+            if (PopChatSystem.Instance == null)
+                PopChatSystem.Instance = gameObject.AddComponent<PopChatSystem>();
+            PopChatSystem.Instance.Init();
+
             // Reset on every Awake so a normal level loaded after an editor level does not keep
             // the editor flag.
             IsLevelOfLevelEditor = false;
