@@ -1624,6 +1624,7 @@ namespace Biped
 
             EntitySystemType.EST_InterpolateLogicSystem,
             EntitySystemType.EST_VehicleSystem,
+            EntitySystemType.EST_FlyPathSystem,
 
             EntitySystemType.EST_SpawnSystem,
          

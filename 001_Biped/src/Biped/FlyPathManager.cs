@@ -67,6 +67,7 @@ namespace Biped
         {
             GameObject prefab = Resources.Load<GameObject>(FLY_PATH_OBJ + strFlyComp);
             Entity entity = EntitySpawnSystem.CreateEntity(prefab, objRoot.transform);
+            ecs.RegisterEntity(new EntityID(IDGeneratorSystem.NextDynamicID()), entity);
             FlyPath flyPath = entity.GetComponent<FlyPath>();
             flyPath.targetPos = targetPostPoint;
             flyPath.isEnd = isEnd;
