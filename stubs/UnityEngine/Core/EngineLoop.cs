@@ -140,6 +140,7 @@ namespace UnityEngine
             Coroutines.Run(Coroutines.Phase.Update);
             SceneManager.Tick();
             Each("LateUpdate");
+            RenderCameras();
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
             s_Context.Pump();
@@ -162,6 +163,25 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
                 if (mb.m_Started && !mb.m_Destroyed && mb.isActiveAndEnabled && Messages.Has(mb, message))
                     Messages.Call(mb, message, null);
+        }
+
+        // Nothing is drawn: each enabled camera on an active object sends its components' render messages, the image
+        // effects getting a blank source texture of the camera's size and the camera's target (null: the screen).
+        static void RenderCameras()
+        {
+            Camera[] cameras;
+            lock (Camera.s_Cameras) cameras = Camera.s_Cameras.ToArray();
+            foreach (Camera cam in cameras)
+            {
+                if (!cam || !cam.isActiveAndEnabled) continue;
+                Camera.current = cam;
+                var image = new object[] { new RenderTexture(cam.pixelWidth, cam.pixelHeight, 24), cam.targetTexture };
+                foreach (string message in new[] { "OnPreRender", "OnPostRender", "OnRenderImage" })
+                    foreach (Component c in cam.gameObject.m_Components.ToArray())
+                        if (c is MonoBehaviour mb && !mb.m_Destroyed && mb.isActiveAndEnabled && Messages.Has(mb, message))
+                            Messages.Call(mb, message, message == "OnRenderImage" ? image : null);
+            }
+            Camera.current = null;
         }
 
         static void RunInvokes()
@@ -279,7 +299,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Finds and calls the engine's message methods (Awake, Update, SendMessage targets) by name.</summary>
+    /// <summary>Finds and calls the engine's message methods (Awake, Update, SendMessage targets) by name; a two-argument
+    /// message (OnRenderImage) takes its arguments as an object array.</summary>
     static class Messages
     {
         static readonly Dictionary<(Type, string), MethodInfo[]> s_Cache = new Dictionary<(Type, string), MethodInfo[]>();
@@ -293,7 +314,7 @@ namespace UnityEngine
                 for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
                 {
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsAbstract) list.Add(m);
+                        if (m.Name == name && m.GetParameters().Length <= 2 && !m.IsAbstract) list.Add(m);
                     if (list.Count > 0) break;
                 }
                 return s_Cache[(type, name)] = list.ToArray();
@@ -311,12 +332,14 @@ namespace UnityEngine
             {
                 ParameterInfo[] ps = m.GetParameters();
                 if (ps.Length == 1 && value != null && ps[0].ParameterType.IsInstanceOfType(value)) { pick = m; break; }
+                if (ps.Length == 2 && value is object[] args && args.Length == 2) { pick = m; break; }
                 if (ps.Length == 0 && pick == null) pick = m;
             }
             if (pick == null) return null;
             try
             {
-                return pick.Invoke(target, pick.GetParameters().Length == 0 ? null : new[] { value });
+                int n = pick.GetParameters().Length;
+                return pick.Invoke(target, n == 0 ? null : n == 1 ? new[] { value } : (object[])value);
             }
             catch (TargetInvocationException e)
             {

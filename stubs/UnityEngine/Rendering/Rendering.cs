@@ -401,7 +401,7 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        private static readonly List<Camera> s_Cameras = new List<Camera>();
+        internal static readonly List<Camera> s_Cameras = new List<Camera>();
         private readonly Dictionary<CameraEvent, List<CommandBuffer>> m_Buffers = new Dictionary<CameraEvent, List<CommandBuffer>>();
 
         public Camera() { lock (s_Cameras) s_Cameras.Add(this); }
