@@ -681,4 +681,103 @@ public class GameplayJobsTests
         Assert.Equal(CreatureAttachMaterialType.NONE, vehicle.motorValve.attachMat.type);
         Destroy(level);
     }
+
+    // Jobs 15 and 17: a co-op level leaves LevelInit at its start, plays once its welcome timer is up, and finishes when
+    // its goal sub-level completes.
+    [Fact]
+    public void CoopLevelFinishesWhenItsGoalSubLevelCompletes()
+    {
+        var level = BuildLevel();
+        level.goalSublLevelIndex = 2;
+        var mode = level.gameObject.AddComponent<CoopMode>();
+        level.levelMode = mode;
+        mode.welcomeTimer.time = 30;
+        var creature = StartWithPlayer(level);
+        Assert.Equal(CoopMode.State.LevelStart, mode.state);
+        Run(30);
+        Assert.Equal(CoopMode.State.LevelGaming, mode.state);
+
+        SubLevelSystem.UpdateCreatureSubLevel(creature, 2); // as the goal's checkpoint does
+        var room = SimpleSingleton<GameRoomInfo>.Instance;
+        uint selected = room.curLevelSelected;
+        room.curLevelSelected = 1;
+        try
+        {
+            level.SetLevelComplete(0f); // as the level's end trigger does
+            Run(4 * 60 + 5);
+            Assert.Equal(2, mode.subLevelCompleteIndex);
+            Assert.Equal(CoopMode.State.LevelFinish, mode.state);
+        }
+        finally
+        {
+            GameState.isLevelComplete = false;
+            room.curLevelSelected = selected;
+        }
+        Destroy(level);
+    }
+
+    // Job 24: the level's bubble system spawns a world-space icon's bubble on the root's world-space layer
+    // and shows it over the icon's target.
+    [Fact]
+    public void IconBubbleIsShownThroughThePopChatSystem()
+    {
+        var root = Resources.Load<GameObject>("Prefab/Express/PopChatMgr"); // what the bubble prefabs hold
+        var layers = root.GetComponent<PopChatRoot>() ?? root.AddComponent<PopChatRoot>();
+        layers.worldSpaceObj = Part<Transform>(root.transform, "WorldSpace").gameObject;
+        var prefab = Resources.Load<GameObject>(PopChatSystem.DIRECTORY_WORLD_POPCHATOBJECT);
+        var bubble = prefab.GetComponent<WorldSpacePopChat>() ?? prefab.AddComponent<WorldSpacePopChat>();
+        bubble.anchor = Part<PopChatAnchor>(prefab.transform, "Anchor");
+        bubble.anchor.gameObject.AddComponent<RectTransform>();
+        bubble.anchor.gameObject.AddComponent<SimpleDisplayPositionOffset>().anchorTrans = bubble.anchor.transform;
+        bubble.anchor.gameObject.AddComponent<SimpleDisplayScaleFade>().anchorTrans = bubble.anchor.transform;
+        bubble.text = Part<PopChatText>(prefab.transform, "Text");
+        bubble.emoji = Part<PopChatEmoji>(prefab.transform, "Emoji");
+        foreach (Component part in new Component[] { bubble.text, bubble.emoji })
+        {
+            part.gameObject.AddComponent<SimpleDisplayColorFade>();
+            part.gameObject.AddComponent<SimpleDisplayScaleFade>().anchorTrans = part.transform;
+        }
+        var level = BuildLevel();
+        var icon = Part<CreatureWorldSpaceIcon>(level, "icon");
+        icon.popChatTargetTrans = Part<Transform>(icon, "head");
+        icon.popChatTargetTrans.position = new Vector3(3, 2, 0);
+        icon.popChatObjPrefab = prefab;
+        Start(level);
+        Run(2);
+
+        icon.Display();
+        Run(2);
+        Assert.Equal(PopChatDisplayState.DISPLAY, icon.popChat.state);
+        Assert.Equal("WorldSpace", icon.popChat.transform.parent.name);
+        Assert.Equal(new Vector3(3, 2, 0), icon.popChat.anchor.transform.position);
+        Destroy(level);
+    }
+
+    // Job 19: a bird that takes off flies along its path; the path carries it to the path's end, where it goes.
+    [Fact]
+    public void FlyPathCarriesTheBirdToItsEnd()
+    {
+        var prefab = Resources.Load<GameObject>("Prefab/FlyPath/BirdPath"); // what the path prefab holds
+        if (!prefab.GetComponent<FlyPath>())
+        {
+            prefab.AddComponent<Entity>();
+            prefab.AddComponent<FlyPath>();
+            prefab.AddComponent<DG.Tweening.DOTweenPath>().wps.Add(new Vector3(20, 10, 0));
+        }
+        var level = BuildLevel();
+        var bird = Child<FlyBird>(level, "bird");
+        bird.flyPath = "BirdPath";
+        Start(level);
+        Run(3);
+
+        bird.DoInteract();
+        var path = Object.FindObjectOfType<FlyPath>();
+        path.GetComponent<DG.Tweening.DOTweenPath>().onComplete.AddListener(path.OnPathComplete); // the prefab's wiring
+        Run(30);
+        Assert.Equal(FlyObjState.FLY_FLYING, bird.GetComponent<FlyPathObj>().state);
+        Run(40);
+        Assert.Equal(new Vector3(20, 10, 0), bird.transform.position);
+        Assert.False(bird.gameObject.activeSelf);
+        Destroy(level);
+    }
 }

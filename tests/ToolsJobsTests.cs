@@ -484,4 +484,17 @@ public class ToolsJobsTests
         Assert.Contains(crate.gameObject, tree.Items.Cast<object>());
         Assert.Same(crate, editor.SelectedObject);
     }
+
+    // Gameplay job 21: the frame loop renders the main camera, so its custom-depth image effect runs over the
+    // frame with the occlusion colour.
+    [Fact]
+    public void CustomDepthEffectRunsOnTheMainCamera()
+    {
+        var cam = new GameObject("cam") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        var depth = cam.AddComponent<Biped.CustomDepthSystem>();
+        depth.occludeColor = Color.red;
+        Run(1, 0.02f);
+        Assert.Equal(Color.red, Field<Material>(depth, "customDepthPostProcessMaterial").GetColor("_OccludeColor"));
+    }
 }
