@@ -37,22 +37,18 @@ public class NetworkJobsTests
     [Fact]
     public void AFriendStartedBySteamsInviteJoinsTheRoomItNamesAndLeavesIfTheHostBlocksIt()
     {
-        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
-        Events.SendEvent(EEvent.ELeaveRoomOp, null);
-        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
-        var host = new LoadBalancingClient { UserId = "7" };
-        host.ConnectToRegionMaster("");
-        host.Service();
-        host.OpCreateRoom(new EnterRoomParams { RoomName = "52", RoomOptions = new RoomOptions { MaxPlayers = 2, CustomRoomProperties = new Hashtable { { "SEQ", "JK90" }, { "C3", Platform.PC }, { "OWNER", "7" } } } });
+        var host = RoomLeftToItsGuest(new Inbox());
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.OWNER, "9" } }); // it hosts the room now
+        ulong room = ulong.Parse(host.CurrentRoom.Name);
 
-        Lobby.DelayInvite(52); // as Game.Awake does with the "+connect_lobby 52" that Steam starts the friend's game with
+        Lobby.DelayInvite(room); // as Game.Awake does with the "+connect_lobby" that Steam starts the friend's game with
         RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
         (EGameState, ulong, ulong) joined = (GameState.CurState(), GameState.RoomID, GameState.RoomOwner);
         host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, "BlockedUser" } });
         RunFramesUntil(() => !MonoSingleton<PhotonClient>.Instance.IsInRoom);
         host.Disconnect();
 
-        Assert.Equal((EGameState.LobbyConnect, 52ul, 7ul), joined);
+        Assert.Equal((EGameState.LobbyConnect, room, 9ul), joined);
         Assert.Equal(EGameState.Idle, GameState.CurState());
     }
 
@@ -111,6 +107,22 @@ public class NetworkJobsTests
         panel.backButton = panel.gameObject.AddComponent<MouseButton>();
         panel.InitShowMenu();
         return panel;
+    }
+
+    // The guest's room, found by its code through the online-mode panel and joined; the guest hosts it now and lets the game in.
+    static LoadBalancingClient JoinTheGuestsRoom(Inbox inbox)
+    {
+        var host = RoomLeftToItsGuest(inbox);
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.OWNER, "9" } });
+        var panel = ShowOnlineModePanel();
+        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
+        Lobby.SearchRoom(((string)host.CurrentRoom.CustomProperties[LobbySystem.ROOM_SEQ]).ToLower());
+        RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
+        panel.ExitHideMenu();
+        Object.Destroy(panel.gameObject);
+        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
+        RunFramesUntil(() => { host.Service(); return Received(inbox, NetMsgId.C2SHello) != null; });
+        return host;
     }
 
     [Fact]
@@ -256,29 +268,8 @@ public class NetworkJobsTests
     {
         if (!EngineHost.ScenesInBuild.Contains("Assets/Scenes/Level_01.unity"))
             EngineHost.ScenesInBuild.Add("Assets/Scenes/Level_01.unity");
-        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
-        Events.SendEvent(EEvent.ELeaveRoomOp, null);
-        RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
-        var host = new LoadBalancingClient { UserId = "7" };
-        host.ConnectToRegionMaster("");
-        host.Service();
-        host.OpCreateRoom(new EnterRoomParams
-        {
-            RoomName = "52",
-            Lobby = new TypedLobby("bipedLobby", LobbyType.SqlLobby),
-            RoomOptions = new RoomOptions
-            {
-                MaxPlayers = 2,
-                CustomRoomProperties = new Hashtable { { "C0", "SN52" }, { "SEQ", "SN52" }, { "P2P", "2" }, { "C3", Platform.PC }, { "OWNER", "7" } },
-                CustomRoomPropertiesForLobby = new[] { "C0", "P2P", "C3", "OWNER" }
-            }
-        });
         var inbox = new Inbox();
-        host.AddCallbackTarget(inbox);
-        Lobby.SearchRoom("sn52");
-        RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
-        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
-        RunFramesUntil(() => { host.Service(); return inbox.messages.Count > 0; });
+        var host = JoinTheGuestsRoom(inbox);
         Raise(host, Message.CreateMessage(NetMsgId.S2CHello, false));
         RunFramesUntil(() => GameState.CurState() == EGameState.RoomClient);
         // the host's game starts level 1, then sends its first full snapshot
@@ -359,26 +350,9 @@ public class NetworkJobsTests
         Application.LogCallback seen = (text, stack, type) => { if (text.StartsWith("Join room success")) joined.Add(text); };
         Application.logMessageReceived += seen;
         var inbox = new Inbox();
-        var guest = AdmitGuest(inbox);
+        // the game hosts the room first, then its guest hosts it and the game joins it, the guest sending the hello that it was sent
+        var host = JoinTheGuestsRoom(inbox);
         var hello = (S2CHelloMessage)Received(inbox, NetMsgId.S2CHello);
-        RunFramesUntil(() => joined.Count == 1);
-        Events.SendEvent(EEvent.ELeaveRoomOp, null);
-        guest.Disconnect();
-
-        // the game joins another host's room, whose hello names the same voice room
-        RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
-        var host = new LoadBalancingClient { UserId = "7" };
-        host.ConnectToRegionMaster("");
-        host.Service();
-        host.OpCreateRoom(new EnterRoomParams { RoomName = "53", Lobby = new TypedLobby("bipedLobby", LobbyType.SqlLobby),
-            RoomOptions = new RoomOptions { MaxPlayers = 2, CustomRoomProperties = new Hashtable { { "C0", "VC53" }, { "P2P", "2" }, { "C3", Platform.PC }, { "OWNER", "7" } },
-                CustomRoomPropertiesForLobby = new[] { "C0", "P2P", "C3", "OWNER" } } });
-        Lobby.SearchRoom("VC53");
-        RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
-        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.ALLOW_CONN, Lobby.LocalUID().ToString() } });
-        var hostInbox = new Inbox();
-        host.AddCallbackTarget(hostInbox);
-        RunFramesUntil(() => { host.Service(); return hostInbox.messages.Count > 0; });
         Raise(host, hello);
         RunFramesUntil(() => joined.Count == 2);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
