@@ -17,6 +17,7 @@ public class BootedGame
         EngineHost.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
 
         new GameObject("DebugUI").AddComponent<DebugUI>().showGameCommand = true;
+        new GameObject("EOSSDK").AddComponent<Code.EOS.EOSSDK>();
         new GameObject("Biped.Game").AddComponent<Game>();
         for (int i = 0; i < 600 && !File.Exists(SettingsFile); i++)
             EngineHost.RunFrame(1f / 60f);

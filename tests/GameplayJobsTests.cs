@@ -1,4 +1,5 @@
 using Biped;
+using Biped.GameCmd;
 using UnityEngine;
 using Xunit;
 
@@ -15,7 +16,7 @@ public class GameplayJobsTests
             prefab.AddComponent<T>();
     }
 
-    static Level BuildLevel()
+    internal static Level BuildLevel()
     {
         foreach (var left in Object.FindObjectsOfType<Level>()) // a failed test's level
             Destroy(left);
@@ -43,7 +44,7 @@ public class GameplayJobsTests
         return level;
     }
 
-    static T Child<T>(Level level, string name) where T : Component
+    internal static T Child<T>(Level level, string name) where T : Component
     {
         var go = new GameObject(name);
         go.transform.SetParent(level.transform);
@@ -51,20 +52,20 @@ public class GameplayJobsTests
         return go.AddComponent<T>();
     }
 
-    static void Run(int frames)
+    internal static void Run(int frames)
     {
         for (int i = 0; i < frames; i++)
             EngineHost.RunFrame(1f / 60f);
     }
 
-    static void Start(Level level)
+    internal static void Start(Level level)
     {
         var shelf = level.transform.parent;
         level.transform.SetParent(null);
         shelf.gameObject.SetActive(true);
     }
 
-    static void Destroy(Level level)
+    internal static void Destroy(Level level)
     {
         Object.Destroy(level.gameObject);
         Run(1);
@@ -142,6 +143,25 @@ public class GameplayJobsTests
         Assert.Equal(100f, challenge.fScore);
         Assert.Equal(100, areas.CalcAverageScore());
         Destroy(level);
+    }
+
+    // The console's challenge command starts and ends the challenge of its group.
+    [Fact]
+    public void ChallengeCommandStartsAndEndsTheChallengeOfItsGroup()
+    {
+        var level = BuildLevel();
+        var challenge = Child<Challenge>(level, "challenge");
+        challenge.groupID = 7;
+        Start(level);
+        Run(2);
+
+        SimpleSingleton<GameCommandSystem>.Instance.ExecuteGameCommand("challenge 7 0");
+        ChallengeState started = challenge.state;
+        SimpleSingleton<GameCommandSystem>.Instance.ExecuteGameCommand("challenge 7 1");
+        Destroy(level);
+
+        Assert.Equal(ChallengeState.CS_START, started);
+        Assert.Equal(ChallengeState.CS_COMPLETE, challenge.state);
     }
 
     // Job 5: a body's trigger collector enters a plane zone; the force controller system turns its gravity

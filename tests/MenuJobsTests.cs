@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Biped;
 using Biped.GameCmd;
 using UnityEngine;
@@ -48,30 +47,12 @@ public class MenuJobsTests
         var room = SimpleSingleton<GameRoomInfo>.Instance;
         uint selected = room.curLevelSelected;
         room.curLevelSelected = 1; // as chosen in the lobby
-        LevelLoadingState.targetState = EGameState.LocalGame; // as when the game loads a local level
-        foreach (var (name, type) in new[] { ("DialogCanvas", typeof(OverlayBubbleDialogHandler)), ("DialogCanvas", typeof(HintBubbleDialogHandler)),
-            ("IconBubbleDialog", typeof(IconBubbleDialog)), ("ObjectBubbleDialog", typeof(ObjectBubbleDialog)), ("ExpressBubbleDialog", typeof(ChatBubbleDialog)),
-            ("LimbHintDialog", typeof(LimbHintBubbleDialog)), ("LimbCountBubbleDialog", typeof(LimbCountBubbleDialog)), ("CheckMarkBubbleDialog", typeof(CheckMarkBubbleDialog)) })
-        {
-            var prefab = Resources.Load<GameObject>("Prefab/UI/Dialog/" + name); // what the level's dialog prefabs hold
-            if (!prefab.GetComponent(type))
-                prefab.AddComponent(type);
-        }
-        var level = new GameObject("Biped.Level"); // what the level's scene holds
-        level.SetActive(false);
-        level.AddComponent<Level>();
-        level.AddComponent<CreatureRegister>();
-        var camera = new GameObject("PlayerCamera");
-        camera.transform.SetParent(level.transform);
-        camera.AddComponent<Camera>();
-        camera.AddComponent<AllRoundCamera>();
-        level.AddComponent<CameraConfig>().playerCameraPrefab = camera;
-        level.SetActive(true);
+        var level = GameplayJobsTests.BuildLevel();
+        GameplayJobsTests.Start(level);
         EngineHost.RunFrame(1f / 60f);
 
         Command("finish");
-        Object.Destroy(level);
-        EngineHost.RunFrame(1f / 60f);
+        GameplayJobsTests.Destroy(level);
         GameState.isLevelComplete = false;
         room.curLevelSelected = selected;
         Archive.Load();

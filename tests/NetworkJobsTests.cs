@@ -296,7 +296,6 @@ public class NetworkJobsTests
     [Fact]
     public void TheEpicButtonSignsInThroughToTheProductUser()
     {
-        new GameObject("EOSSDK").AddComponent<Code.EOS.EOSSDK>(); // the boot scene's EOS ticker
         var button = new GameObject("EpicGamesButton").AddComponent<EpicGamesButton>();
 
         button.OnClick();
