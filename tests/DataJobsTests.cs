@@ -38,9 +38,17 @@ public class DataJobsTests
     public void FinishingALevelSavesItsLevelPassTrophy()
     {
         Command("clear");
-        SimpleSingleton<GameRoomInfo>.Instance.curLevelSelected = 1; // as the level's loading sets it
+        var room = SimpleSingleton<GameRoomInfo>.Instance;
+        uint selected = room.curLevelSelected;
+        room.curLevelSelected = 1; // as chosen in the lobby
+        var level = GameplayJobsTests.BuildLevel();
+        GameplayJobsTests.Start(level);
+        EngineHost.RunFrame(1f / 60f);
 
-        SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELevelFinish, 1); // as Level.SetLevelComplete raises it
+        Command("finish");
+        GameplayJobsTests.Destroy(level);
+        GameState.isLevelComplete = false;
+        room.curLevelSelected = selected;
         SimpleSingleton<ArchiveManager>.Instance.Load();
 
         Assert.Equal(new[] { 1 }, ArchiveManager.data.TrophyUnlockList.ConvertAll(t => t.trophyId));
