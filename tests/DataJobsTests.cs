@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs that run on the shipped data (languages, trophies, store), on the booted game.
+// Jobs that run on the shipped data (languages, store), on the booted game.
 [Collection("Game")]
 public class DataJobsTests
 {
@@ -32,26 +32,6 @@ public class DataJobsTests
         Assert.Equal(11, offered.Count);
         Assert.Equal(offered.Count, shown.Count);
         Assert.DoesNotContain(shown, s => s.StartsWith("[E]"));
-    }
-
-    [Fact]
-    public void FinishingALevelSavesItsLevelPassTrophy()
-    {
-        Command("clear");
-        var room = SimpleSingleton<GameRoomInfo>.Instance;
-        uint selected = room.curLevelSelected;
-        room.curLevelSelected = 1; // as chosen in the lobby
-        var level = GameplayJobsTests.BuildLevel();
-        GameplayJobsTests.Start(level);
-        EngineHost.RunFrame(1f / 60f);
-
-        Command("finish");
-        GameplayJobsTests.Destroy(level);
-        GameState.isLevelComplete = false;
-        room.curLevelSelected = selected;
-        SimpleSingleton<ArchiveManager>.Instance.Load();
-
-        Assert.Equal(new[] { 1 }, ArchiveManager.data.TrophyUnlockList.ConvertAll(t => t.trophyId));
     }
 
     [Fact]

@@ -39,7 +39,7 @@ public class MenuJobsTests
     }
 
     [Fact]
-    public void FinishingALevelUnlocksTheLevelsThatReliedOnIt()
+    public void FinishingALevelUnlocksTheLevelsThatReliedOnItAndSavesItsTrophy()
     {
         Command("clear");
         SimpleSingleton<LevelUnlockMgr>.Instance.CalcUnlockFlag();
@@ -52,6 +52,7 @@ public class MenuJobsTests
         EngineHost.RunFrame(1f / 60f);
 
         Command("finish");
+        bool credits = SimpleSingleton<LevelUnlockMgr>.Instance.isAllMainlineLevelFinished;
         GameplayJobsTests.Destroy(level);
         GameState.isLevelComplete = false;
         room.curLevelSelected = selected;
@@ -59,6 +60,8 @@ public class MenuJobsTests
 
         Assert.True(Archive.isLevelUnLock(2));
         Assert.False(GameUIDataUtil.GetInstance().IsLevelLock(2));
+        Assert.False(credits); // the last group is still to play
+        Assert.Equal(new[] { 1 }, ArchiveManager.data.TrophyUnlockList.ConvertAll(t => t.trophyId)); // its level-pass trophy
     }
 
     [Fact]
