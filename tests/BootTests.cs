@@ -4,6 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+// The engine stand-in keeps one world per process, so tests that drive it must not run at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // Boots the game once, as the host does: the game's singletons are made once per process, so every test that
 // needs them joins the "Game" collection and none of them resets the engine.
 public class BootedGame

@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The engine stand-in keeps one world per process, so tests that drive it must not run at the same time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class UnityModulesTests
 {
     public UnityModulesTests()
