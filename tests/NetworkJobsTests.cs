@@ -38,7 +38,6 @@ public class NetworkJobsTests
     public void AFriendStartedBySteamsInviteJoinsTheRoomItNamesAndLeavesIfTheHostBlocksIt()
     {
         var host = RoomLeftToItsGuest(new Inbox());
-        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.OWNER, "9" } }); // it hosts the room now
         ulong room = ulong.Parse(host.CurrentRoom.Name);
 
         Lobby.DelayInvite(room); // as Game.Awake does with the "+connect_lobby" that Steam starts the friend's game with
@@ -67,12 +66,13 @@ public class NetworkJobsTests
         from.OpRaiseEvent(1, buf[..len], new RaiseEventOptions(), SendOptions.SendReliable);
     }
 
-    // The game's own room, left to the guest who now hosts it (the other players' games make their rooms as this one does).
+    // The game's own room, left to the guest who now hosts it and owns it (the other players' games make their rooms as this one does).
     static LoadBalancingClient RoomLeftToItsGuest(Inbox inbox, BipedLobbyType type = BipedLobbyType.Public)
     {
         var guest = AdmitGuest(inbox, type);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         RunFramesUntil(() => GameState.CurState() == EGameState.Idle && !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        guest.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.OWNER, "9" } });
         return guest;
     }
 
@@ -113,7 +113,6 @@ public class NetworkJobsTests
     static LoadBalancingClient JoinTheGuestsRoom(Inbox inbox)
     {
         var host = RoomLeftToItsGuest(inbox);
-        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.OWNER, "9" } });
         var panel = ShowOnlineModePanel();
         RunFramesUntil(() => MonoSingleton<PhotonClient>.Instance.CurrentPhotonState == ClientState.JoinedLobby);
         Lobby.SearchRoom(((string)host.CurrentRoom.CustomProperties[LobbySystem.ROOM_SEQ]).ToLower());
@@ -130,7 +129,6 @@ public class NetworkJobsTests
     {
         var inbox = new Inbox();
         var host = RoomLeftToItsGuest(inbox);
-        host.CurrentRoom.SetCustomProperties(new Hashtable { { LobbySystem.OWNER, "9" } }); // it hosts the room now
         string code = (string)host.CurrentRoom.CustomProperties[LobbySystem.ROOM_SEQ];
         var results = new List<SearchRet>();
         var entered = new List<EnterResponse>();
