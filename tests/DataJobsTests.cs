@@ -11,7 +11,7 @@ public class DataJobsTests
     static void Command(string line) { SimpleSingleton<Biped.GameCmd.GameCommandSystem>.Instance.ExecuteGameCommand(line); }
 
     [Fact]
-    public void EachOfferedLanguageGivesItsOwnTextAndCredits()
+    public void EachOfferedLanguageGivesItsOwnText()
     {
         var label = new GameObject("label");
         Text text = label.AddComponent<Text>();
@@ -24,7 +24,6 @@ public class DataJobsTests
         {
             localization.SetLanguage(language.lang, true);
             shown.Add(text.text);
-            Assert.Contains(":", localization.GetCredit(language.lang));
         }
         localization.SetLanguage("en", true);
         Object.Destroy(label);
@@ -32,6 +31,56 @@ public class DataJobsTests
         Assert.Equal(11, offered.Count);
         Assert.Equal(offered.Count, shown.Count);
         Assert.DoesNotContain(shown, s => s.StartsWith("[E]"));
+    }
+
+    [Fact]
+    public void TheCreditsScreenShowsItsCreditsWithTheSavedLanguagesRoles()
+    {
+        // what the UI scene holds: the credits screen with its video, its scrolled list and one block as the list's template
+        var screen = new GameObject("Game_Menu_Credit");
+        screen.SetActive(false);
+        T Part<T>(string name, Component parent = null) where T : Component
+        {
+            var part = new GameObject(name, typeof(RectTransform));
+            part.transform.SetParent(parent ? parent.transform : screen.transform);
+            return part.AddComponent<T>();
+        }
+        CreditUINode credits = screen.AddComponent<CreditUINode>();
+        credits.player = Part<RawImage>("Video").gameObject;
+        credits.scrollRect = Part<ScrollRect>("Scroll");
+        credits.scrollRect.viewport = Part<Image>("Viewport", credits.scrollRect).rectTransform;
+        credits.scrollRect.content = Part<Image>("Content", credits.scrollRect.viewport).rectTransform;
+        credits.item = Part<CreditUIItem>("Block", credits.scrollRect.content);
+        credits.item.left = Part<TextMeshProUGUI>("Role", credits.item);
+        credits.item.right = Part<TextMeshProUGUI>("Names", credits.item);
+        credits.item.right_shadow = Part<TextMeshProUGUI>("Shadow", credits.item);
+        credits.item.background = Part<Image>("Background", credits.item);
+        GameMenuManager menus = GameMenuManager.GetInstance();
+        menus.RefreshUINode();
+        MenuUINodeState before = menus.GetTopNodeState();
+        var prefs = new System.Collections.Generic.List<UserPrefStat>(ArchiveManager.data.UserPref);
+        string[] Shown(string language)
+        {
+            ArchiveManager.data.ChangeLanguage(language);
+            SimpleSingleton<LocalizationManager>.Instance.Init(); // as the boot reads the save
+            menus.SetNodeState(MenuUINodeState.Game_NodeState_Credit);
+            EngineHost.RunFrame(1f / 60f);
+            string[] blocks = System.Array.ConvertAll(credits.scrollRect.content.GetComponentsInChildren<CreditUIItem>(),
+                block => block.left.text + ":" + block.right.text);
+            menus.SetNodeState(before);
+            EngineHost.RunFrame(1f / 60f);
+            return blocks;
+        }
+
+        string[] french = Shown("fr");
+        string[] chinese = Shown("zh");
+        ArchiveManager.data.UserPref = prefs;
+        SimpleSingleton<LocalizationManager>.Instance.Init();
+        Object.Destroy(screen);
+
+        Assert.Equal(new[] { "Conception:The project team", "Programmation:The project team", "Graphismes:The project team",
+            "Remerciements:You, for playing" }, french);
+        Assert.Equal(new[] { "设计:项目组", "程序:项目组", "美术:项目组", "特别感谢:正在游玩的你" }, chinese);
     }
 
     [Fact]
@@ -75,6 +124,9 @@ public class DataJobsTests
 
         menus.SetNodeState(MenuUINodeState.Game_NodeState_Store);
         EngineHost.RunFrame(1f / 60f);
+        store.OnMouseEnter(store.itemList.GetElemenet(0).gameObject);
+        store.OnItemSelectConfirmed(); // "none", free
+        bool noneGaveTrophy = ArchiveManager.data.TrophyUnlockList.Exists(t => t.trophyId == 4);
         store.OnMouseEnter(store.itemList.GetElemenet(1).gameObject);
         store.OnConfirmPurchase();
         menus.SetNodeState(before);
@@ -84,5 +136,7 @@ public class DataJobsTests
         Assert.Equal(50, ArchiveManager.data.collectData.GetItemCollectCount(ItemType.Item_Type_Coin));
         Assert.True(ArchiveManager.GetInstance().isOutfitUnlock(1));
         Assert.True(OutfitManager.GetInstance().isOutfitEquiped(1, 1));
+        Assert.False(noneGaveTrophy);
+        Assert.Contains(ArchiveManager.data.TrophyUnlockList, t => t.trophyId == 4); // "Unlock an outfit"
     }
 }
