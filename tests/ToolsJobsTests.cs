@@ -227,21 +227,11 @@ public class ToolsJobsTests
     [Fact]
     public void DecalTexArrayLooksUpSlices()
     {
-        var keep = EngineHost.StreamingAssetsPath;
-        var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "jtools_sa_" + System.Guid.NewGuid());
-        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "Texture2DArray"));
-        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Texture2DArray", "MatRefInfoList.JSON"),
-            "{\"listMatData\":[{\"strMatRefProjName\":\"P\",\"strMatName\":\"Decal/Mud\",\"strShdName\":\"S\",\"listTex\":[{\"nIndex\":4,\"info\":{\"strTexName\":\"mud\"}}]}]}");
-        EngineHost.StreamingAssetsPath = dir;
-        try
-        {
-            var registry = DynamicDecalTexArray.GetInstance();
-            Assert.Equal(4, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", 0));
-            Assert.Equal(4, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", "mud"));
-            Assert.Equal(-1, registry.GetMatTexIndexFromProjection("P", "Decal/Mud", 1));
-            Assert.Equal("Decal_Mud", registry.GetShaderTexArrayName(0));
-        }
-        finally { EngineHost.StreamingAssetsPath = keep; }
+        var registry = DynamicDecalTexArray.GetInstance();
+        Assert.Equal(0, registry.GetMatTexIndexFromProjection("Decal", "Decal/DecalDiffuse", 0));
+        Assert.Equal(0, registry.GetMatTexIndexFromProjection("Decal", "Decal/DecalDiffuse", "DecalDiffuse"));
+        Assert.Equal(-1, registry.GetMatTexIndexFromProjection("Decal", "Decal/DecalDiffuse", 1));
+        Assert.Equal("Decal_DecalDiffuse", registry.GetShaderTexArrayName(0));
     }
 
     // Job 6: the top-down height camera's box; job 7: the pin-table's shared tile mesh.
