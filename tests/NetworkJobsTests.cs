@@ -142,6 +142,13 @@ public class NetworkJobsTests
         Lobby.SearchRoom(code.ToLower());
         RunFramesUntil(() => results.Count > 0);
         GameNetWorkSystem.curP2PType--;
+        var other = new LoadBalancingClient { UserId = "8" }; // another player fills the room, then leaves it
+        other.ConnectToRegionMaster("");
+        other.Service();
+        other.OpJoinRoom(new EnterRoomParams { RoomName = host.CurrentRoom.Name });
+        Lobby.SearchRoom(code.ToLower());
+        RunFramesUntil(() => results.Count > 1);
+        other.Disconnect();
         Lobby.SearchRoom(code.ToLower());
         RunFramesUntil(() => GameState.CurState() == EGameState.LobbyConnect);
         Assert.Equal((ulong.Parse(host.CurrentRoom.Name), 9ul), (GameState.RoomID, GameState.RoomOwner));
@@ -157,7 +164,7 @@ public class NetworkJobsTests
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         host.Disconnect();
 
-        Assert.Equal(new[] { SearchRet.DiffRegion, SearchRet.SearchSucc }, results);
+        Assert.Equal(new[] { SearchRet.DiffRegion, SearchRet.NoSlot, SearchRet.SearchSucc }, results);
         Assert.Equal(new[] { EnterResponse.k_EChatRoomEnterResponseSuccess }, entered);
         Assert.Equal(EGameState.RoomClient, state);
     }
@@ -218,6 +225,44 @@ public class NetworkJobsTests
 
         Assert.NotNull(Received(inbox, NetMsgId.KeepAlive));
         Assert.True(lost.Value.ConnectIdx > 0);
+    }
+
+    // The report service is a listener on this machine that answers after a moment, and never on /silent.
+    [Fact]
+    public void ReportsRunTwoAtATimeAndASilentServersReportTimesOut()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        using var server = new System.Net.HttpListener();
+        server.Prefixes.Add($"http://127.0.0.1:{port}/");
+        server.Start();
+        int running = 0, most = 0;
+        System.Threading.Tasks.Task.Run(async () =>
+        {
+            while (server.IsListening)
+            {
+                var call = await server.GetContextAsync();
+                most = System.Math.Max(most, System.Threading.Interlocked.Increment(ref running));
+                if (call.Request.Url.AbsolutePath != "/silent")
+                    _ = System.Threading.Tasks.Task.Delay(150).ContinueWith(t => { System.Threading.Interlocked.Decrement(ref running); call.Response.Close(); });
+            }
+        });
+        var reports = MonoSingleton<HttpReport>.Instance;
+        (reports.maxProcing, reports.timeOutSec, reports.defaultUrl) = (2, 1, $"http://127.0.0.1:{port}/report");
+        (int succ, int timedOut) = (reports.succStat, reports.timeOutStat);
+
+        for (int i = 1; i <= 6; i++)
+            reports.Report("test", "report " + i, i == 6 ? $"http://127.0.0.1:{port}/silent" : "");
+        for (var end = System.DateTime.Now.AddSeconds(10); System.DateTime.Now < end && reports.timeOutStat == timedOut; )
+        {
+            EngineHost.RunFrame(1f / 60f);
+            System.Threading.Thread.Sleep(5);
+        }
+
+        Assert.Equal(2, most);
+        Assert.Equal((succ + 5, timedOut + 1), (reports.succStat, reports.timeOutStat));
     }
 
     [Fact]
@@ -354,9 +399,13 @@ public class NetworkJobsTests
         RunFramesUntil(() => joined.Count == 2);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         host.Disconnect();
+        var engine = gcloud_voice.GCloudVoice.GetEngine();
+        System.Func<string, bool> on = name => (bool)typeof(gcloud_voice.IGCloudVoice).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(engine);
+        RunFramesUntil(() => !on("micOpen") && !on("speakerOpen"));
         Application.logMessageReceived -= seen;
 
         Assert.NotEqual("", hello.VoiceRoom);
         Assert.Equal(new[] { "Join room success.\t Room name is " + hello.VoiceRoom, "Join room success.\t Room name is " + hello.VoiceRoom }, joined);
+        Assert.Equal((false, false), (on("micOpen"), on("speakerOpen")));
     }
 }

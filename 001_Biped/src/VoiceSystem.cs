@@ -55,7 +55,9 @@ public class VoiceSystem : MonoSingleton<VoiceSystem>
     void Update()
     {
         if (IsInited)
+        {
             sVoiceEngine.Poll();
+        }
     }
     /// <summary>
     /// The engine returns 0 on success, and the open/closed flags change only then, so a failed
@@ -140,6 +142,8 @@ public class VoiceSystem : MonoSingleton<VoiceSystem>
         {
             Logger.LogInfo("Quit room success.\t Room name is  " + roomName);
             roomState = VoiceRoomState.NoneState;
+            CloseMic();
+            CloseSpeaker();
         }
         else
         {

@@ -99,7 +99,7 @@ namespace Biped
             }
 
             // Queued reports older than the timeout are dropped; the rest get a new start time and
-            // begin, but are not added to procList.
+            // go into procList as they begin.
             while (waitQueue.Count > 0 && procList.Count < maxProcing)
             {
                 Report report = waitQueue.Dequeue();
@@ -110,6 +110,7 @@ namespace Biped
                 }
 
                 report.startTime = Timestamp.Current;
+                procList.Add(report);
                 report.task = StartCoroutine(DoReport(report));
             }
         }

@@ -365,7 +365,7 @@ namespace Biped.Lobby
             }
             result.playerNum = room.PlayerCount;
 
-            if (result.playerNum >= LobbySystem.MaxLobbyMembers + 1)
+            if (result.playerNum >= LobbySystem.MaxLobbyMembers)
             {
                 result.ret_ = SearchRet.NoSlot;
                 return result;
