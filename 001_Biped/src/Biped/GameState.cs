@@ -108,7 +108,10 @@ namespace Biped
                 msg.ret = 0;
                 // the host opens the room's voice channel at its first hello and names it to each joiner
                 if (VoiceRoom != RoomID.ToString())
-                    MonoSingleton<VoiceSystem>.Instance.OnJoinRoom(VoiceRoom = RoomID.ToString());
+                {
+                    VoiceRoom = RoomID.ToString();
+                    MonoSingleton<VoiceSystem>.Instance.OnJoinRoom(VoiceRoom);
+                }
                 msg.VoiceRoom = VoiceRoom;
                 UnityEngine.Debug.Log("qwe SendMessage S2CHello");
                 GameNetWorkSystem.SendMessage(conn, msg);

@@ -120,7 +120,8 @@ namespace Biped
                 {
                     GlobalCollectItem.UniqueTakenInit(hello.uniqueTaken);
                     SimpleSingleton<LevelUnlockMgr>.Instance.UpdateUnLockFlag(hello.levelUnlock);
-                    MonoSingleton<VoiceSystem>.Instance.OnJoinRoom(GameState.VoiceRoom = hello.VoiceRoom);
+                    GameState.VoiceRoom = hello.VoiceRoom;
+                    MonoSingleton<VoiceSystem>.Instance.OnJoinRoom(GameState.VoiceRoom);
                     GameState.ChangeState(EGameState.RoomClient);
                 }
                 else
