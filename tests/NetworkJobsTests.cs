@@ -389,7 +389,12 @@ public class NetworkJobsTests
     public void HostAndJoinerEnterTheVoiceRoomThatTheHelloNames()
     {
         var joined = new List<string>();
-        Application.LogCallback seen = (text, stack, type) => { if (text.StartsWith("Join room success")) joined.Add(text); };
+        var closed = new List<string>();
+        Application.LogCallback seen = (text, stack, type) =>
+        {
+            if (text.StartsWith("Join room success")) joined.Add(text);
+            if (text.StartsWith("close ")) closed.Add(text);
+        };
         Application.logMessageReceived += seen;
         var inbox = new Inbox();
         // the game hosts the room first, then its guest hosts it and the game joins it, the guest sending the hello that it was sent
@@ -399,13 +404,11 @@ public class NetworkJobsTests
         RunFramesUntil(() => joined.Count == 2);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         host.Disconnect();
-        var engine = gcloud_voice.GCloudVoice.GetEngine();
-        System.Func<string, bool> on = name => (bool)typeof(gcloud_voice.IGCloudVoice).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(engine);
-        RunFramesUntil(() => !on("micOpen") && !on("speakerOpen"));
+        RunFramesUntil(() => closed.Count == 2);
         Application.logMessageReceived -= seen;
 
         Assert.NotEqual("", hello.VoiceRoom);
         Assert.Equal(new[] { "Join room success.\t Room name is " + hello.VoiceRoom, "Join room success.\t Room name is " + hello.VoiceRoom }, joined);
-        Assert.Equal((false, false), (on("micOpen"), on("speakerOpen")));
+        Assert.Equal(new[] { "close mic succ!", "close speaker succ!" }, closed);
     }
 }
