@@ -9,22 +9,27 @@ using Xunit;
 
 // Boots the game once, as the host does: the game's singletons are made once per process, so every test that
 // needs them joins the "Game" collection and none of them resets the engine.
-public class BootedGame
+public class BootedGame : System.IDisposable
 {
+    readonly string dataPath = Directory.CreateTempSubdirectory().FullName;
+
     public BootedGame()
     {
         EngineHost.Reset();
         string root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));
         EngineHost.StreamingAssetsPath = Path.Combine(root, "001_Biped", "StreamingAssets");
         EngineHost.ResourcesPath = Path.Combine(root, "001_Biped", "Resources");
-        EngineHost.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
+        EngineHost.PersistentDataPath = dataPath;
+        File.WriteAllText(SettingsFile, "keep.distance=20\n"); // the player's settings from an earlier run
 
         new GameObject("DebugUI").AddComponent<DebugUI>().showGameCommand = true;
         new GameObject("EOSSDK").AddComponent<Code.EOS.EOSSDK>();
         new GameObject("Biped.Game").AddComponent<Game>();
-        for (int i = 0; i < 600 && !File.Exists(SettingsFile); i++)
+        for (int i = 0; i < 600 && !SimpleSingleton<MessageCreator>.isInited; i++) // Game.Awake's last step
             EngineHost.RunFrame(1f / 60f);
     }
+
+    public void Dispose() { Directory.Delete(dataPath, true); }
 
     public string SettingsFile => Path.Combine(Application.persistentDataPath, ConfigVar.SettingFileName);
 }
@@ -42,7 +47,7 @@ public class BootTests
     [Fact]
     public void GameBootLoadsTheShippedTablesAndLocalization()
     {
-        Assert.True(File.Exists(game.SettingsFile), "Game.Awake did not run to its end");
+        Assert.True(SimpleSingleton<MessageCreator>.isInited, "Game.Awake did not run to its end");
         Assert.Equal("Level_01", Game.excelDataMgr.GetLevelDataTableReader().GetLevelSheetData_byID(1).strLevelSceneName);
         Assert.Equal("Yes", SimpleSingleton<LocalizationManager>.Instance.GetLocalizedString("Button_Yes"));
     }

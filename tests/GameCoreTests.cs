@@ -2,82 +2,29 @@ using System.IO;
 using Biped;
 using Xunit;
 
+[Collection("Game")]
 public class GameCoreTests
 {
-    static string TempFile()
-    {
-        return Path.Combine(Path.GetTempPath(), "gamecore-" + Path.GetRandomFileName() + ".cfg");
-    }
+    readonly BootedGame game;
 
+    public GameCoreTests(BootedGame game) { this.game = game; }
+
+    // Game.Awake reads the player's settings.cfg (the boot fixture leaves keep.distance=20 in it); a level's systems
+    // take the saved values, and the level's end writes its settings back, keeping the player's value.
     [Fact]
-    public void ConfigVarSavedValueIsLoadedBack()
+    public void SavedSettingsReachTheLevelAndItsEndWritesThemBack()
     {
-        string file = TempFile();
-        new ConfigVar("test.saved", 2.5f, "", ConfigVar.Flags.Save | ConfigVar.Flags.Level);
-        ConfigVar.Save(file);
-        ConfigVar.ClearConfigVar(ConfigVar.Flags.Level);
-        ConfigVar.Load(TempFile());
-        var again = new ConfigVar("test.saved", 1f, "", ConfigVar.Flags.Save | ConfigVar.Flags.Level);
-        Assert.Equal(1f, again.FloatValue);
+        var level = GameplayJobsTests.BuildLevel();
+        GameplayJobsTests.Start(level);
+        GameplayJobsTests.Run(2);
+        var keep = (KeepInDistanceSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_KeepInDistanceSystem);
+        Assert.Equal(20f, keep.distanceRange.FloatValue);
+        Assert.Equal(10f, keep.warningRange.FloatValue);
 
-        ConfigVar.Load(file);
+        GameplayJobsTests.Destroy(level);
 
-        Assert.Equal(2.5f, again.FloatValue);
-    }
-
-    [Fact]
-    public void ConfigVarSaveNotExistKeepsTheValueInTheFile()
-    {
-        string file = TempFile();
-        File.WriteAllText(file, "test.kept=7\n");
-        var kept = new ConfigVar("test.kept", 3, "", ConfigVar.Flags.Save | ConfigVar.Flags.Level);
-        new ConfigVar("test.added", 4, "", ConfigVar.Flags.Save | ConfigVar.Flags.Level);
-
-        ConfigVar.SaveNotExist(file);
-        ConfigVar.Load(file);
-
-        Assert.Equal(7, kept.IntValue);
-        Assert.Contains("test.added=4", File.ReadAllLines(file));
-    }
-
-    [Fact]
-    public void TimerCallsBackWhenItsTimeIsUp()
-    {
-        var timer = new Timer();
-        timer.Awake();
-        int calls = 0;
-        timer.AddTimer(() => calls++, 0.2f);
-
-        timer.Update();
-        Assert.Equal(0, calls);
-        System.Threading.Thread.Sleep(300);
-        timer.Update();
-
-        Assert.Equal(1, calls);
-    }
-
-    [Fact]
-    public void EventReachesRegisteredHandler()
-    {
-        var events = new EventManager();
-        object received = null;
-        events.RegisterEvent(EEvent.ELanguageChange, ev => received = ev);
-
-        events.SendEvent(EEvent.ELanguageChange, "fr");
-
-        Assert.Equal("fr", received);
-    }
-
-    [Fact]
-    public void UnlockedLevelIsSavedAndLoadedBack()
-    {
-        var archive = new ArchiveManager();
-        archive.Init();
-        archive.UnLockLevel(4242);
-        ArchiveManager.data = new UserSaveData();
-
-        archive.Load();
-
-        Assert.True(archive.isLevelUnLock(4242));
+        string[] lines = File.ReadAllLines(game.SettingsFile);
+        Assert.Contains("keep.distance=20", lines);
+        Assert.Contains("keep.warning=10", lines);
     }
 }

@@ -122,32 +122,35 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 16: a challenge started and ended by its switches' calls is scored by the challenge area system.
+    // An object on a spline moves along it each tick toward its destination locator, facing along the curve.
     [Fact]
-    public void ChallengeStartedAndEndedIsScoredAndRecorded()
+    public void SplineMoveObjectStopsAtItsLocatorsAlongTheCurve()
     {
         var level = BuildLevel();
-        var challenge = Child<Challenge>(level, "challenge");
-        challenge.groupID = 7;
+        var mover = Child<SplineMoveObject>(level, "mover");
+        var spline = mover.gameObject.AddComponent<Spline>(); // a symmetric arc from (0,0,0) to (2,0,0) bulging toward +z
+        spline.nodes.Add(new SplineNode { position = Vector3.zero, direction = new Vector3(0, 0, 1) });
+        spline.nodes.Add(new SplineNode { position = new Vector3(2, 0, 0), direction = new Vector3(2, 0, -1) });
+        mover.rig = Part<Rigidbody>(level, "carried");
+        mover.rotateTag = true;
+        foreach (float ratio in new[] { 0f, 0.5f, 1f })
+            mover.locatorList.Add(new SplineMoveLocator { ratio = ratio, frame = 10 });
+        mover.startLocatorDestinationIndex = 1;
         Start(level);
-        Run(2);
 
-        challenge.DoStartChallenge();
-        Run(30);
-        Assert.Equal(ChallengeState.CS_START, challenge.state);
-        Assert.InRange(challenge.fProcessTime, 0.4f, 0.6f);
-        challenge.DoEndChallenge();
-
-        var areas = (ChallengeAreaSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_ChallengeAreaSystem);
-        Assert.Equal(ChallengeState.CS_COMPLETE, challenge.state);
-        Assert.Equal(100f, challenge.fScore);
-        Assert.Equal(100, areas.CalcAverageScore());
+        Run(20);
+        Assert.True(Vector3.Distance(new Vector3(1, 0, 0.75f), mover.rig.position) < 1e-3f, mover.rig.position.ToString());
+        Assert.True(Vector3.Distance(Vector3.right, mover.rig.rotation * Vector3.forward) < 1e-3f);
+        mover.SetLocatorDestinationIndex(2);
+        Run(20);
+        Assert.True(Vector3.Distance(new Vector3(2, 0, 0), mover.rig.position) < 1e-3f, mover.rig.position.ToString());
         Destroy(level);
     }
 
-    // The console's challenge command starts and ends the challenge of its group.
+    // Job 16: the console's challenge command starts the challenge of its group and later ends it; the challenge
+    // area system scores and records it.
     [Fact]
-    public void ChallengeCommandStartsAndEndsTheChallengeOfItsGroup()
+    public void ChallengeCommandStartsAndEndsAChallengeThatIsScored()
     {
         var level = BuildLevel();
         var challenge = Child<Challenge>(level, "challenge");
@@ -156,12 +159,16 @@ public class GameplayJobsTests
         Run(2);
 
         SimpleSingleton<GameCommandSystem>.Instance.ExecuteGameCommand("challenge 7 0");
-        ChallengeState started = challenge.state;
+        Run(30);
+        Assert.Equal(ChallengeState.CS_START, challenge.state);
+        Assert.InRange(challenge.fProcessTime, 0.4f, 0.6f);
         SimpleSingleton<GameCommandSystem>.Instance.ExecuteGameCommand("challenge 7 1");
-        Destroy(level);
 
-        Assert.Equal(ChallengeState.CS_START, started);
+        var areas = (ChallengeAreaSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_ChallengeAreaSystem);
         Assert.Equal(ChallengeState.CS_COMPLETE, challenge.state);
+        Assert.Equal(100f, challenge.fScore);
+        Assert.Equal(100, areas.CalcAverageScore());
+        Destroy(level);
     }
 
     // Job 5: a body's trigger collector enters a plane zone; the force controller system turns its gravity
@@ -388,23 +395,28 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 15: a player reaching the goal sub-level's checkpoint, and the goal's call to SetLevelComplete,
-    // finish the level after its closing delay.
+    // Jobs 15 and 17: a co-op level plays once its welcome timer is up; a player reaching the goal sub-level's
+    // checkpoint, and the goal's call to SetLevelComplete, finish the level and its mode after its closing delay.
     [Fact]
     public void LevelIsCompleteAfterThePlayerReachedTheGoal()
     {
         var level = BuildLevel();
         level.goalSublLevelIndex = 2;
+        var mode = level.gameObject.AddComponent<CoopMode>();
+        level.levelMode = mode;
+        mode.welcomeTimer.time = 30;
         var goal = AreaChild<CheckPointArea>(level, new Vector3(10, 0, 0));
         var point = goal.GetComponent<CheckPointArea>();
         point.subLv = 2;
         point.triggerCreatureCount = 1;
         var creature = StartWithPlayer(level);
+        Assert.Equal(CoopMode.State.LevelStart, mode.state);
         var subLevels = (SubLevelSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_SubLevelSystem);
         creature.core.coreSensor.gameObject.SendMessage("OnTriggerEnter", goal);
-        Run(10);
+        Run(30);
         Assert.True(subLevels.IsLevelToEnd());
         Assert.False(subLevels.IsLevelComplete());
+        Assert.Equal(CoopMode.State.LevelGaming, mode.state);
 
         var room = SimpleSingleton<GameRoomInfo>.Instance;
         uint selected = room.curLevelSelected;
@@ -416,6 +428,8 @@ public class GameplayJobsTests
             Assert.False(subLevels.IsLevelComplete());
             Run(40);
             Assert.True(subLevels.IsLevelComplete());
+            Assert.Equal(2, mode.subLevelCompleteIndex);
+            Assert.Equal(CoopMode.State.LevelFinish, mode.state);
         }
         finally
         {
@@ -699,40 +713,6 @@ public class GameplayJobsTests
         Assert.Equal(EntityLiveType.DEAD, vehicle.GetComponent<EntityStatus>().liveType);
         Assert.Equal(CreatureAttachMaterialType.NONE, vehicle.steerSeat.type);
         Assert.Equal(CreatureAttachMaterialType.NONE, vehicle.motorValve.attachMat.type);
-        Destroy(level);
-    }
-
-    // Jobs 15 and 17: a co-op level leaves LevelInit at its start, plays once its welcome timer is up, and finishes when
-    // its goal sub-level completes.
-    [Fact]
-    public void CoopLevelFinishesWhenItsGoalSubLevelCompletes()
-    {
-        var level = BuildLevel();
-        level.goalSublLevelIndex = 2;
-        var mode = level.gameObject.AddComponent<CoopMode>();
-        level.levelMode = mode;
-        mode.welcomeTimer.time = 30;
-        var creature = StartWithPlayer(level);
-        Assert.Equal(CoopMode.State.LevelStart, mode.state);
-        Run(30);
-        Assert.Equal(CoopMode.State.LevelGaming, mode.state);
-
-        SubLevelSystem.UpdateCreatureSubLevel(creature, 2); // as the goal's checkpoint does
-        var room = SimpleSingleton<GameRoomInfo>.Instance;
-        uint selected = room.curLevelSelected;
-        room.curLevelSelected = 1;
-        try
-        {
-            level.SetLevelComplete(0f); // as the level's end trigger does
-            Run(4 * 60 + 5);
-            Assert.Equal(2, mode.subLevelCompleteIndex);
-            Assert.Equal(CoopMode.State.LevelFinish, mode.state);
-        }
-        finally
-        {
-            GameState.isLevelComplete = false;
-            room.curLevelSelected = selected;
-        }
         Destroy(level);
     }
 
