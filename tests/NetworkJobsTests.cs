@@ -164,19 +164,20 @@ public class NetworkJobsTests
 
     static Message Received(Inbox inbox, NetMsgId id) { return inbox.messages.Find(m => m.head.msgId == id); }
 
-    // A second player (Photon user 9) enters the game's room and says hello, as LobbyConnectState does.
-    static LoadBalancingClient AdmitGuest(Inbox inbox, BipedLobbyType type = BipedLobbyType.Public)
+    // A second player ("nick#uid", Photon user uid) enters the game's room and says hello, as LobbyConnectState does.
+    static LoadBalancingClient AdmitGuest(Inbox inbox, BipedLobbyType type = BipedLobbyType.Public, string nick = "Guest#9")
     {
         HostAnOnlineRoom(type);
-        var guest = new LoadBalancingClient { UserId = "9", NickName = "Guest#9" };
+        string id = nick.Substring(nick.LastIndexOf('#') + 1);
+        var guest = new LoadBalancingClient { UserId = id, NickName = nick };
         guest.ConnectToRegionMaster("");
         guest.Service();
         guest.LocalPlayer.SetCustomProperties(new Hashtable { { "Platform", Platform.PC } });
         guest.AddCallbackTarget(inbox);
         guest.OpJoinRoom(new EnterRoomParams { RoomName = GameState.RoomID.ToString() });
-        RunFramesUntil(() => Lobby.GetRoomData(LobbySystem.ALLOW_CONN) == "9");
+        RunFramesUntil(() => Lobby.GetRoomData(LobbySystem.ALLOW_CONN) == id);
         var hello = (C2SHelloMessage)Message.CreateMessage(NetMsgId.C2SHello, false);
-        hello.localUID = 9;
+        hello.localUID = ulong.Parse(id);
         Raise(guest, hello);
         RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.LobbyInfo) != null; });
         return guest;
@@ -304,40 +305,97 @@ public class NetworkJobsTests
         Assert.Equal(1, PlayerPrefs.GetInt(Code.EOS.EOSSDK.AUTOLOGIN_KEY));
     }
 
-    static void SetField(object o, string name, object value)
+    // What the scene wires into a component's serialized references: a child object, or a child that holds the component.
+    static T Wired<T>(T c) where T : Component
     {
-        o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(o, value);
+        foreach (var f in typeof(T).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+        {
+            bool wired = f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType);
+            if (!wired || !f.IsDefined(typeof(SerializeField), false))
+                continue;
+            var child = new GameObject(f.Name);
+            child.transform.SetParent(c.transform);
+            var type = f.FieldType == typeof(TMPro.TMP_Text) ? typeof(TMPro.TextMeshProUGUI) : f.FieldType;
+            f.SetValue(c, f.FieldType == typeof(GameObject) ? child : child.AddComponent(type));
+        }
+        return c;
+    }
+
+    // The social popup's blocked-users page and its entry prefab, as the scene holds them.
+    static BlockedUserdChildNode BlockedUsersPage(Transform parent)
+    {
+        var page = Wired(new GameObject("BlockedPage").AddComponent<BlockedUserdChildNode>());
+        page.transform.SetParent(parent);
+        page.parentList = new GameObject("List").transform;
+        page.parentList.SetParent(page.transform);
+        page.entryPrefab = Wired(new GameObject("Entry").AddComponent<BlockedUserEntry>());
+        page.entryPrefab.transform.SetParent(page.transform);
+        return page;
     }
 
     [Fact]
-    public void APlayerBlockedFromThePopupIsListedOnTheBlockedUsersPage()
+    public void APlayerBlockedFromThePopupIsRefusedWhenItComesBackAndListedBesideTheSteamBlocked()
     {
-        var guest = AdmitGuest(new Inbox());
+        string steamBlocked = System.Environment.GetEnvironmentVariable("STEAM_BLOCKED");
+        System.Environment.SetEnvironmentVariable("STEAM_BLOCKED", "76561198000000004:Troll");
+        var guest = AdmitGuest(new Inbox(), nick: "Jo#ker#10"); // a nick with a '#' of its own
         var popup = new GameObject("BlockUserPopup").AddComponent<BlockinUINode>();
         popup.m_FieldName = popup.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
         popup.InitShowMenu();
         // what its Submit runs (the input stand-in presses no button)
         typeof(BlockinUINode).GetMethod("DoBlockProccess", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(popup, null);
+        guest.OpLeaveRoom(false); // the blocked player leaves and comes back
+        guest.OpJoinRoom(new EnterRoomParams { RoomName = GameState.RoomID.ToString() });
+        RunFramesUntil(() => Lobby.GetRoomData(LobbySystem.ALLOW_CONN) == "BlockedUser");
+        string allowed = Lobby.GetRoomData(LobbySystem.ALLOW_CONN);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         guest.Disconnect();
-        // the social panel's blocked-users page and its entry prefab, as the scene holds them
-        var page = new GameObject("BlockedPage").AddComponent<BlockedUserdChildNode>();
-        page.parentList = new GameObject("List").transform;
-        page.parentList.SetParent(page.transform);
-        page.entryPrefab = new GameObject("Entry").AddComponent<BlockedUserEntry>();
-        SetField(page.entryPrefab, "m_UserNick", page.entryPrefab.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
-        SetField(page.entryPrefab, "m_iconPsn", new GameObject("Psn"));
-        SetField(page.entryPrefab, "m_iconGeneric", new GameObject("Generic"));
+        var page = BlockedUsersPage(null);
 
         page.Init();
-        var listed = page.parentList.GetComponentsInChildren<BlockedUserEntry>();
-        ArchiveManager.data.RemoveBlockedUser(listed[0].userData); // lets user 9 in again for the other tests
+        var listed = System.Array.ConvertAll(page.parentList.GetComponentsInChildren<BlockedUserEntry>(), e => e.userData);
+        System.Environment.SetEnvironmentVariable("STEAM_BLOCKED", steamBlocked);
+        ArchiveManager.data.RemoveBlockedUser(ArchiveManager.data.FindUserById("10"));
         SimpleSingleton<ArchiveManager>.Instance.Save();
         Object.Destroy(page.gameObject);
         Object.Destroy(popup.gameObject);
 
-        Assert.Single(listed);
-        Assert.Equal(("Guest", "9"), (listed[0].userData.UserNick, listed[0].userData.UserId));
+        Assert.Equal("BlockedUser", allowed); // what the joiner's LobbyConnectState reads as Blocked, and leaves
+        Assert.Equal(new[] { ("Troll", "76561198000000004", Platform.PC), ("Jo#ker", "10", Platform.PC) },
+            System.Array.ConvertAll(listed, u => (u.UserNick, u.UserId, u.Platform)));
+    }
+
+    [Fact]
+    public void TheSocialPopupOpensOnTheLocalUsersSteamFriends()
+    {
+        string friends = System.Environment.GetEnvironmentVariable("STEAM_FRIENDS");
+        string blocked = System.Environment.GetEnvironmentVariable("STEAM_BLOCKED");
+        System.Environment.SetEnvironmentVariable("STEAM_FRIENDS", "76561198000000002:Ann,76561198000000003:Bob");
+        System.Environment.SetEnvironmentVariable("STEAM_BLOCKED", "76561198000000004:Troll");
+        // the popup that the lobby panel shows (NewLobbyPanelNode.OpenBlockedUsersPanel), with its two pages
+        var popup = new GameObject("SocialPopup").AddComponent<SocialPanelUINode>();
+        var hintItem = new GameObject("Item", typeof(RectTransform)).transform;
+        hintItem.SetParent(popup.transform);
+        new GameObject("Icon", typeof(RectTransform), typeof(UnityEngine.UI.Image)).transform.SetParent(hintItem);
+        popup.hint = popup.gameObject.AddComponent<JoystickHint>();
+        popup.buttons = popup.gameObject.AddComponent<ButtonGroup>();
+        popup.blockedPage = BlockedUsersPage(popup.transform).gameObject;
+        var friendsPage = Wired(new GameObject("FriendsPage").AddComponent<FriendListChildNode>());
+        friendsPage.transform.SetParent(popup.transform);
+        friendsPage.parentList = new GameObject("List").transform;
+        friendsPage.parentList.SetParent(friendsPage.transform);
+        friendsPage.entryPrefab = Wired(new GameObject("Entry").AddComponent<FriendListEntry>());
+        friendsPage.entryPrefab.transform.SetParent(friendsPage.transform);
+        popup.friendsPage = friendsPage.gameObject;
+
+        popup.InitShowMenu();
+        var listed = System.Array.ConvertAll(friendsPage.parentList.GetComponentsInChildren<FriendListEntry>(), e => e.Friend);
+        System.Environment.SetEnvironmentVariable("STEAM_FRIENDS", friends);
+        System.Environment.SetEnvironmentVariable("STEAM_BLOCKED", blocked);
+        Object.Destroy(popup.gameObject);
+
+        Assert.Equal(new[] { ("Ann", "76561198000000002"), ("Bob", "76561198000000003") },
+            System.Array.ConvertAll(listed, u => (u.UserNick, u.UserId)));
     }
 
     [Fact]

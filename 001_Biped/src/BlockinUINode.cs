@@ -60,9 +60,15 @@ public class BlockinUINode : GameUIChildNode
 
     private void DoBlockProccess()
     {
-        // The nick name reads "nick#uid", as the lobby publishes it.
-        string[] nick = blockedUser.NickName.Split('#');
-        ArchiveManager.data.AddBlockedUsers(new PlatformUser() { UserNick = nick[0], UserId = nick[nick.Length - 1], Platform = (Biped.Multiplayer.Photon.Platform)blockedUser.CustomProperties["Platform"] });
+        // The nick name reads "nick#uid", as the lobby publishes it; the nick itself may hold a '#'.
+        string nickName = blockedUser.NickName;
+        int separatorIndex = nickName.LastIndexOf('#');
+        ArchiveManager.data.AddBlockedUsers(new PlatformUser()
+        {
+            UserNick = nickName.Substring(0, separatorIndex),
+            UserId = nickName.Substring(separatorIndex + 1),
+            Platform = (Biped.Multiplayer.Photon.Platform)blockedUser.CustomProperties["Platform"]
+        });
         SimpleSingleton<ArchiveManager>.Instance.Save();
     }
 

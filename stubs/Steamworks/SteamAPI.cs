@@ -129,6 +129,12 @@ namespace Steamworks
             ulong id;
             if (!ulong.TryParse(Environment.GetEnvironmentVariable("LOCAL_USER_ID"), out id) || id == 0)
                 id = 1;
+            return Individual(id);
+        }
+
+        /// <summary>The Steam id of a user named by its account number (below 2^32) or full id.</summary>
+        internal static ulong Individual(ulong id)
+        {
             return id <= uint.MaxValue ? CSteamID.IndividualBase + id : id;
         }
     }

@@ -1,5 +1,8 @@
 // Stand-in for Steamworks.NET SteamUser, SteamFriends, SteamUserStats, SteamUtils and SteamInput:
-// the local user, no friends, stats and achievements kept in memory, no avatars, no Steam Input.
+// the local user; its friends and the users it blocked on Steam, read at each call from STEAM_FRIENDS
+// and STEAM_BLOCKED (comma-separated "id:name" pairs, an id below 2^32 taken as an account number);
+// stats and achievements kept in memory, no avatars, no Steam Input.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -32,9 +35,14 @@ namespace Steamworks
             return LocalUser.Name;
         }
 
+        /// <summary>The local user's name, a friend's or a blocked user's, else empty.</summary>
         public static string GetFriendPersonaName(CSteamID steamIDFriend)
         {
-            return steamIDFriend.m_SteamID == LocalUser.Id.m_SteamID ? LocalUser.Name : string.Empty;
+            if (steamIDFriend.m_SteamID == LocalUser.Id.m_SteamID)
+                return LocalUser.Name;
+            var user = Users(EFriendFlags.k_EFriendFlagImmediate | EFriendFlags.k_EFriendFlagBlocked)
+                .Find(u => u.Key.m_SteamID == steamIDFriend.m_SteamID);
+            return user.Value ?? string.Empty;
         }
 
         /// <summary>0: no avatar.</summary>
@@ -51,27 +59,52 @@ namespace Steamworks
 
         public static bool HasFriend(CSteamID steamIDFriend, EFriendFlags iFriendFlags)
         {
-            return false;
+            return Users(iFriendFlags).Exists(u => u.Key.m_SteamID == steamIDFriend.m_SteamID);
         }
 
-        /// <summary>0: the local user has no friends and has blocked nobody on Steam.</summary>
         public static int GetFriendCount(EFriendFlags iFriendFlags)
         {
-            return 0;
+            return Users(iFriendFlags).Count;
         }
 
-        /// <summary>The nil id: there is no friend at any index.</summary>
+        /// <summary>The nil id past the end of the list.</summary>
         public static CSteamID GetFriendByIndex(int iFriend, EFriendFlags iFriendFlags)
         {
-            return new CSteamID(0);
+            var users = Users(iFriendFlags);
+            return iFriend >= 0 && iFriend < users.Count ? users[iFriend].Key : new CSteamID(0);
         }
 
-        /// <summary>No overlay and no friends: no invite is sent.</summary>
+        /// <summary>The friends (immediate) and blocked users that the flags ask for.</summary>
+        static List<KeyValuePair<CSteamID, string>> Users(EFriendFlags flags)
+        {
+            var users = new List<KeyValuePair<CSteamID, string>>();
+            if ((flags & EFriendFlags.k_EFriendFlagImmediate) != 0)
+                Read("STEAM_FRIENDS", users);
+            if ((flags & EFriendFlags.k_EFriendFlagBlocked) != 0)
+                Read("STEAM_BLOCKED", users);
+            return users;
+        }
+
+        static void Read(string variable, List<KeyValuePair<CSteamID, string>> users)
+        {
+            string list = Environment.GetEnvironmentVariable(variable) ?? string.Empty;
+            foreach (string pair in list.Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int colon = pair.IndexOf(':');
+                ulong id;
+                if (colon <= 0 || !ulong.TryParse(pair.Substring(0, colon).Trim(), out id) || id == 0)
+                    continue;
+                var steamId = new CSteamID(LocalUser.Individual(id));
+                users.Add(new KeyValuePair<CSteamID, string>(steamId, pair.Substring(colon + 1).Trim()));
+            }
+        }
+
+        /// <summary>No overlay: no invite is sent.</summary>
         public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby)
         {
         }
 
-        /// <summary>No overlay and no friends: no invite is sent.</summary>
+        /// <summary>No overlay: no invite is sent.</summary>
         public static void ActivateGameOverlayInviteDialogConnectString(string pchConnectString)
         {
         }

@@ -225,7 +225,12 @@ namespace Biped.PlatformInterface.Steam
             List<PlatformUser> users = new List<PlatformUser>();
             foreach (FriendInfo info in GetFriends(EFriendFlags.k_EFriendFlagBlocked))
             {
-                users.Add(new PlatformUser() { UserNick = info.friendName, UserId = info.friendID.ToString(), Platform = Biped.Multiplayer.Photon.Platform.PC });
+                users.Add(new PlatformUser()
+                {
+                    UserNick = info.friendName,
+                    UserId = info.friendID.ToString(),
+                    Platform = Biped.Multiplayer.Photon.Platform.PC
+                });
             }
             return users;
         }
