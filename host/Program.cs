@@ -1,5 +1,6 @@
-// The start: plays the engine's part for the game. It sets the paths, creates the boot scene's root
-// object with the game's root component (Biped.Game), runs the frame loop, and passes each line typed
+// The start: plays the engine's part for the game. It sets the paths, creates the boot scene's objects
+// (the debug panel DebugUI with its console switch on, the EOS ticker Code.EOS.EOSSDK, and the game's
+// root object with its root component Biped.Game), runs the frame loop, and passes each line typed
 // on standard input to the game's command console as keyboard input; the console's replies, which
 // the engine would draw on screen, are printed. It stops when the game quits or input ends.
 using System;

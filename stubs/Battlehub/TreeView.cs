@@ -44,7 +44,7 @@ namespace Battlehub.UIControls
     {
         public object[] NewItems { get; private set; }
 
-        public SelectionChangedArgs(object[] oldItems, object[] newItems)
+        public SelectionChangedArgs(object[] newItems)
         {
             NewItems = newItems;
         }
@@ -131,10 +131,9 @@ namespace Battlehub.UIControls
                 {
                     return;
                 }
-                object[] oldItems = selectedItem == null ? new object[0] : new[] { selectedItem };
                 selectedItem = value;
                 object[] newItems = value == null ? new object[0] : new[] { value };
-                SelectionChanged?.Invoke(this, new SelectionChangedArgs(oldItems, newItems));
+                SelectionChanged?.Invoke(this, new SelectionChangedArgs(newItems));
             }
         }
 

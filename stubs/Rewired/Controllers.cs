@@ -1,6 +1,6 @@
 // Stand-in for Rewired (Guavaman), namespace Rewired: controllers (Controller, Joystick, Keyboard, Mouse),
-// ControllerType and ControllerStatusChangedEventArgs. No device is read: each controller holds what the host
-// or a test sets on it.
+// ControllerType and ControllerStatusChangedEventArgs. No device is read: each controller keeps the values it
+// was made with (ReInput makes the keyboard and the mouse), so it is never active and the mouse never moves.
 using System;
 using UnityEngine;
 
