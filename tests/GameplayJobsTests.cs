@@ -246,7 +246,7 @@ public class GameplayJobsTests
         return StartWithPlayers(level, 1, aiInput, local)[0];
     }
 
-    static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false, bool goodAI = false, bool creatureUI = false)
+    internal static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false, bool goodAI = false, bool creatureUI = false)
     {
         for (int i = 0; i < count; i++) // one prefab per player, as the boy and the girl
         {

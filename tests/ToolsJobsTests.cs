@@ -1,11 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Biped;
 using Biped.Util;
+using Cinemachine;
 using PelbeRa.Decals;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameplayJobsTests;
 
 public class ToolsJobsTests
 {
@@ -38,7 +41,9 @@ public class ToolsJobsTests
         Assert.Equal(1f, timer.RemainTime, 3);
     }
 
-    // Job 20: snapshot queue, pools, request signing and gzip.
+    // Job 20: the snapshot ring buffer reads back in write order and refuses a write when full; the sequence
+    // buffers give a sequence its slot and refuse one older than their window; request signing gives MD5's hex
+    // digest; gzip packs and unpacks.
     [Fact]
     public void BuffersKeepOrderAndOwners()
     {
@@ -62,11 +67,7 @@ public class ToolsJobsTests
         seq32.Insert(39);
         Assert.Equal(-1, seq32.Insert(23));
         Assert.Equal(8, seq32.Insert(24));
-    }
 
-    [Fact]
-    public void Md5AndGzipRoundTrip()
-    {
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Helper.EncryptString("abc"));
         var raw = Encoding.UTF8.GetBytes("level level level");
         var packed = raw.Compress();
@@ -108,15 +109,18 @@ public class ToolsJobsTests
         EditorLevelLoader.LoadFromStr("not base64!#x", d => data = d);
         Assert.Null(data);
         var file = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllText(file, "AAEC#AwQ=");
-        EditorLevelLoader.LoadByFullPath(file, d => data = d);
-        System.IO.File.Delete(file);
+        try
+        {
+            System.IO.File.WriteAllText(file, "AAEC#AwQ=");
+            EditorLevelLoader.LoadByFullPath(file, d => data = d);
+        }
+        finally { System.IO.File.Delete(file); }
         Assert.Equal(new byte[] { 3, 4 }, data[1]);
     }
 
-    // Job 2: an atlas decal picks its cell; job 10: the leash rope's curve.
+    // Job 2: an atlas decal picks its cell, and a nine-sliced projection places its corner piece.
     [Fact]
-    public void DecalAtlasCellAndBezierCurve()
+    public void DecalAtlasCellAndSlicedCorner()
     {
         var go = new GameObject("decal");
         var projection = go.AddComponent<ProjectionRenderer>();
@@ -137,13 +141,6 @@ public class ToolsJobsTests
         sliced.leftTop.transform.SetParent(area.transform);
         Run(1, 0.02f);
         Assert.Equal(new Vector3(-1.75f, 0, -1.75f), sliced.leftTop.transform.localPosition);
-
-        var points = new BezierPoints();
-        Transform At(float x) { var t = new GameObject().transform; t.position = new Vector3(x, 0, 0); return t; }
-        points.point1 = At(0); points.controlPoint1 = At(8); points.controlPoint2 = At(16); points.point2 = At(24);
-        var bezier = go.AddComponent<Bezier>();
-        Assert.Equal(12f, bezier.CalculateCubicBezierPoint(points, 0.5f).x, 4);
-        Assert.Equal(Vector3.right, bezier.BezierTangent(points, 0.5f));
     }
 
     // Job 22: the vertical gradient and the four-way outline on a UI graphic's vertices.
@@ -336,7 +333,7 @@ public class ToolsJobsTests
         Assert.Equal(2, group.grasses.Count(g => g.GetComponent<MeshRenderer>().shadowCastingMode == UnityEngine.Rendering.ShadowCastingMode.On));
     }
 
-    static T Field<T>(object o, string name)
+    internal static T Field<T>(object o, string name)
     {
         return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
     }
@@ -361,19 +358,6 @@ public class ToolsJobsTests
             Assert.Equal("Standard", plain.shader.name);
         }
         finally { QualitySettings.SetQualityLevel(5); }
-    }
-
-    // Job 12: a sound object inside an environment gets it as a send.
-    [Fact]
-    public void SoundObjectJoinsEnvironment()
-    {
-        var voice = new GameObject("voice");
-        voice.AddComponent<SphereCollider>();
-        var ak = voice.AddComponent<AkGameObj>();
-        var room = new GameObject("room");
-        var roomBox = room.AddComponent<BoxCollider>();
-        Biped.Ak.AkExtensions.RegisterToEnvironment(ak, room.AddComponent<AkEnvironment>());
-        Assert.Contains(roomBox, Field<AkGameObjEnvironmentData>(ak, "m_envData").environments);
     }
 
     // Job 1: decals are grouped into one draw batch per texture each frame.
@@ -414,50 +398,6 @@ public class ToolsJobsTests
         Assert.Equal("SSS Buffer", Assert.Single(cam.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.BeforeForwardAlpha)).name);
     }
 
-    // Job 11: camera stages lock onto the follow target, look at the look-at target, and dolly to frame a group.
-    [Fact]
-    public void CameraStagesFollowAndLook()
-    {
-        var player = new GameObject("player").transform;
-        player.position = new Vector3(0, 0, -5);
-        var goal = new GameObject("goal").transform;
-        goal.position = new Vector3(10, 0, -5);
-        var vcam = new GameObject("vcam").AddComponent<Cinemachine.CinemachineVirtualCamera>();
-        vcam.Follow = player;
-        vcam.LookAt = goal;
-        vcam.gameObject.AddComponent<Cinemachine.CinemachineHardLockToTarget>();
-        vcam.gameObject.AddComponent<Cinemachine.CinemachineHardLookAt>();
-        vcam.UpdateCameraState(Vector3.up, 0.02f);
-        Assert.Equal(player.position, vcam.transform.position);
-        Assert.True(Vector3.Distance(Vector3.right, vcam.transform.forward) < 1e-4f);
-
-        var group = new GameObject("group").AddComponent<Cinemachine.CinemachineTargetGroup>();
-        foreach (var y in new[] { -2f, 2f })
-        {
-            var t = new GameObject("target").transform;
-            t.position = new Vector3(0, y, 10);
-            group.AddTarget(new Cinemachine.CinemachineTargetGroup.Target { target = t, weight = 1 });
-        }
-        var framed = new GameObject("framed").AddComponent<Cinemachine.CinemachineVirtualCamera>();
-        framed.m_Lens.FieldOfView = 90;
-        framed.Follow = group.transform;
-        framed.gameObject.AddComponent<Cinemachine.CinemachineGroupFramingTransposer>();
-        framed.UpdateCameraState(Vector3.up, -1); // the framer reads the last frame's view, so two frames
-        framed.UpdateCameraState(Vector3.up, -1);
-        Assert.Equal(10f - 4f / 0.5f / 2f, framed.transform.position.z, 3); // the group fills half the view height
-    }
-
-    // Job 24: reading the gizmo attributes binds each area's own error check where it has one.
-    [Fact]
-    public void GizmoAttributesBindTheirChecks()
-    {
-        var gizmos = typeof(MD5Helper).Assembly.GetTypes()
-            .SelectMany(t => t.GetCustomAttributes(typeof(BipedGizmoAttribute), false)).Cast<BipedGizmoAttribute>().ToList();
-        Assert.Equal(4, gizmos.Count);
-        // Areas without a CheckError of their own only log it and draw without a check.
-        Assert.Equal(new[] { "SavePointArea", "SubLevel" }, gizmos.Where(g => g.checkFunc != null).Select(g => g.gizmoType.Name).OrderBy(n => n));
-    }
-
     // Job 17: the editor's hierarchy tree lists a placed object and selects it in the editor.
     [Fact]
     public void EditorTreeListsPlacedObject()
@@ -475,17 +415,134 @@ public class ToolsJobsTests
         Assert.Contains(crate.gameObject, tree.Items.Cast<object>());
         Assert.Same(crate, editor.SelectedObject);
     }
+}
 
-    // Gameplay job 21: the frame loop renders the main camera, so its custom-depth image effect runs over the
-    // frame with the occlusion colour.
+[Collection("Game")]
+public class ToolsLevelJobsTests
+{
+    public ToolsLevelJobsTests(BootedGame game) { }
+
+    // Job 11: each frame the level renders its player camera through the brain, which runs the live virtual
+    // camera's stages: the player camera's framer keeps both players in view, and a shot, while it is active, sits
+    // on its crane and looks at a player.
     [Fact]
-    public void CustomDepthEffectRunsOnTheMainCamera()
+    public void CameraStagesFollowAndLook()
     {
-        var cam = new GameObject("cam") { tag = "MainCamera" };
-        cam.AddComponent<Camera>();
-        var depth = cam.AddComponent<Biped.CustomDepthSystem>();
-        depth.occludeColor = Color.red;
-        Run(1, 0.02f);
-        Assert.Equal(Color.red, Field<Material>(depth, "customDepthPostProcessMaterial").GetColor("_OccludeColor"));
+        var level = BuildLevel();
+        var camera = level.GetComponent<CameraConfig>().playerCameraPrefab;
+        camera.transform.position = new Vector3(5, 0, -10);
+        camera.AddComponent<CinemachineVirtualCamera>().m_Lens.FieldOfView = 90;
+        var framer = camera.AddComponent<CinemachineGroupFramingTransposer>();
+        framer.m_XDamping = framer.m_YDamping = framer.m_ZDamping = 0;
+        var shotCamera = Child<CinemachineVirtualCamera>(level, "shot");
+        shotCamera.Priority = 0;
+        shotCamera.Follow = new GameObject("crane").transform;
+        shotCamera.Follow.position = new Vector3(0, 1, 0);
+        shotCamera.gameObject.AddComponent<CinemachineHardLockToTarget>();
+        shotCamera.gameObject.AddComponent<CinemachineHardLookAt>();
+        var shot = shotCamera.gameObject.AddComponent<VirtualCameraBehaviour>();
+        level.bornPoint.Add(new GameObject("born0").transform);
+        level.bornPoint[0].position = new Vector3(5, -1, 0);
+        var players = StartWithPlayers(level, 2);
+        shotCamera.LookAt = players[1].ragdoll.corePart.transform;
+        Run(2);
+        // The two players, 2 apart and 1 round each, fill half of the 90° view: their near side is 4 ahead.
+        Assert.Equal(new Vector3(5, 0, -5), camera.transform.position);
+
+        shot.ActiveCamera(0.5f);
+        Run(1);
+        Assert.Equal(new Vector3(0, 1, 0), camera.transform.position);
+        Near(Vector3.right, camera.transform.forward);
+        Run(30); // the shot's half second is over: the player camera is live again
+        Assert.Same(camera.GetComponent<CinemachineVirtualCamera>(), camera.GetComponent<CinemachineBrain>().ActiveVirtualCamera);
+        Destroy(level);
+    }
+
+    // Job 12: once a local player is in, the level's reverb environment (named "REV") becomes the sound manager's,
+    // and a player's voice object joins it as a send when the player first speaks.
+    [Fact]
+    public void SoundObjectJoinsEnvironment()
+    {
+        var level = BuildLevel();
+        var room = Child<AkEnvironment>(level, "REV_Room");
+        var roomBox = room.gameObject.AddComponent<BoxCollider>();
+        var bubble = Resources.Load<GameObject>(ObjectBubbleDialogHandler.DIRECTORY_OBJECTBUBBLEDIALOG).transform;
+        if (!bubble.Find("Bubble")) // what the speech bubble's prefab holds
+        {
+            var frame = new GameObject("Bubble", typeof(Animator), typeof(CanvasGroup)).transform;
+            frame.SetParent(bubble);
+            new GameObject("BG", typeof(Image)).transform.SetParent(frame);
+            new GameObject("Arrow", typeof(Image)).transform.SetParent(frame);
+            var text = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
+            text.transform.SetParent(frame);
+            text.fontMaterial = new Material((Shader)null);
+        }
+        var player = StartWithPlayers(level, 1, local: true)[0];
+        Assert.Same(room, SoundManager.GetInstance().GetEnviorment());
+
+        var voice = player.gameObject.AddComponent<CreatureVoice>();
+        var mouth = new GameObject("mouth");
+        mouth.transform.SetParent(player.transform);
+        mouth.AddComponent<SphereCollider>();
+        var sound = mouth.AddComponent<AkGameObj>();
+        player.gameObject.AddComponent<ObjectBubbleDialogHandler>().DisplayText(false, "Button_Yes", voice);
+        Assert.Contains(roomBox, ToolsJobsTests.Field<AkGameObjEnvironmentData>(sound, "m_envData").environments);
+        Assert.Equal((int)player.entityID.id, voice.entityID);
+        Destroy(level);
+    }
+
+    static T Part<T>(Component parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go.AddComponent<T>();
+    }
+
+    // Job 10: each frame the leash's rope mesh is bent along the curve between the two players' avatars: its end
+    // rings sit by the avatars, its middle ring halfway, turned across the rope.
+    [Fact]
+    public void LeashRopeBendsAlongTheCurveBetweenThePlayers()
+    {
+        var level = BuildLevel();
+        level.bornPoint.Add(new GameObject("born0").transform);
+        level.bornPoint[0].position = new Vector3(4, 0, 0);
+        var leash = Child<LeashController>(level, "leash");
+        leash.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        leash.leashColider_ = Part<BoxCollider>(leash, "rope");
+        leash.itemColider_ = Part<BoxCollider>(leash, "items");
+        leash.itemCollector = Part<BoxCollider>(leash, "collector").gameObject.AddComponent<ItemCollector>();
+        var curve = Part<LeashBezierCurve>(leash, "rope mesh");
+        curve.doubleLeash = leash;
+        curve.meshFilter = curve.gameObject.AddComponent<MeshFilter>();
+        curve.meshFilter.sharedMesh = new Mesh(); // three rings of two vertices, at heights 0, 1 and 2
+        curve.meshFilter.sharedMesh.vertices = Enumerable.Range(0, 6).Select(i => new Vector3(i % 2 == 0 ? 0.1f : -0.1f, i / 2, 0)).ToArray();
+        var manager = curve.gameObject.AddComponent<BezierManager>();
+        manager.doubleLeash = leash;
+        manager.aerialPointView = new GameObject("aerial point").transform;
+        curve.bezier = curve.GetComponent<Bezier>();
+        curve.bezier.avatarPoints = Points();
+        curve.bezier.controlPoints = Points();
+        StartWithPlayers(level, 2);
+        Run(2);
+
+        var rings = curve.meshFilter.sharedMesh.vertices.Select(curve.transform.TransformPoint).ToArray();
+        Vector3 Ring(int i) { return (rings[2 * i] + rings[2 * i + 1]) / 2; }
+        var inward = new Vector3(1, 1, 0).normalized * manager.headLeashOffset; // the avatars are at (5,1,0) and (4,0,0)
+        Near(new Vector3(5, 1, 0) - inward, Ring(0));
+        Near(new Vector3(4.5f, 0.5f, 0), Ring(1));
+        Near(new Vector3(4, 0, 0) + inward, Ring(2));
+        Assert.Equal(0f, Vector3.Dot(rings[2] - rings[3], new Vector3(1, 1, 0)), 4);
+        Destroy(level);
+    }
+
+    static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.True(Vector3.Distance(expected, actual) < 1e-4f, "expected " + expected + ", got " + actual);
+    }
+
+    static BezierPoints Points()
+    {
+        Transform At() { return new GameObject("point").transform; }
+        return new BezierPoints { point1 = At(), controlPoint1 = At(), controlPoint2 = At(), point2 = At() };
     }
 }

@@ -38,7 +38,7 @@ namespace Cinemachine
             get { return this == null ? null : gameObject; }
         }
 
-        public abstract void UpdateCameraState(Vector3 worldUp, float deltaTime);
+        internal abstract void UpdateCameraState(Vector3 worldUp, float deltaTime);
 
         public void MoveToTopOfPrioritySubqueue()
         {
@@ -115,7 +115,7 @@ namespace Cinemachine
             get { return state; }
         }
 
-        public override void UpdateCameraState(Vector3 worldUp, float deltaTime)
+        internal override void UpdateCameraState(Vector3 worldUp, float deltaTime)
         {
             CameraState next = new CameraState();
             next.Lens = m_Lens;
