@@ -33,28 +33,30 @@ public class DataJobsTests
         Assert.DoesNotContain(shown, s => s.StartsWith("[E]"));
     }
 
+    // a UI part of a screen, under the screen or under one of its parts
+    static T Part<T>(GameObject screen, string name, Component parent = null) where T : Component
+    {
+        var part = new GameObject(name, typeof(RectTransform));
+        part.transform.SetParent(parent ? parent.transform : screen.transform);
+        return part.AddComponent<T>();
+    }
+
     [Fact]
     public void TheCreditsScreenShowsItsCreditsWithTheSavedLanguagesRoles()
     {
         // what the UI scene holds: the credits screen with its video, its scrolled list and one block as the list's template
         var screen = new GameObject("Game_Menu_Credit");
         screen.SetActive(false);
-        T Part<T>(string name, Component parent = null) where T : Component
-        {
-            var part = new GameObject(name, typeof(RectTransform));
-            part.transform.SetParent(parent ? parent.transform : screen.transform);
-            return part.AddComponent<T>();
-        }
         CreditUINode credits = screen.AddComponent<CreditUINode>();
-        credits.player = Part<RawImage>("Video").gameObject;
-        credits.scrollRect = Part<ScrollRect>("Scroll");
-        credits.scrollRect.viewport = Part<Image>("Viewport", credits.scrollRect).rectTransform;
-        credits.scrollRect.content = Part<Image>("Content", credits.scrollRect.viewport).rectTransform;
-        credits.item = Part<CreditUIItem>("Block", credits.scrollRect.content);
-        credits.item.left = Part<TextMeshProUGUI>("Role", credits.item);
-        credits.item.right = Part<TextMeshProUGUI>("Names", credits.item);
-        credits.item.right_shadow = Part<TextMeshProUGUI>("Shadow", credits.item);
-        credits.item.background = Part<Image>("Background", credits.item);
+        credits.player = Part<RawImage>(screen, "Video").gameObject;
+        credits.scrollRect = Part<ScrollRect>(screen, "Scroll");
+        credits.scrollRect.viewport = Part<Image>(screen, "Viewport", credits.scrollRect).rectTransform;
+        credits.scrollRect.content = Part<Image>(screen, "Content", credits.scrollRect.viewport).rectTransform;
+        credits.item = Part<CreditUIItem>(screen, "Block", credits.scrollRect.content);
+        credits.item.left = Part<TextMeshProUGUI>(screen, "Role", credits.item);
+        credits.item.right = Part<TextMeshProUGUI>(screen, "Names", credits.item);
+        credits.item.right_shadow = Part<TextMeshProUGUI>(screen, "Shadow", credits.item);
+        credits.item.background = Part<Image>(screen, "Background", credits.item);
         GameMenuManager menus = GameMenuManager.GetInstance();
         menus.RefreshUINode();
         MenuUINodeState before = menus.GetTopNodeState();
@@ -98,26 +100,20 @@ public class DataJobsTests
         // what the UI scene holds: the store screen with its lists and texts, and one item slot as the list's template
         var screen = new GameObject("Game_Menu_Store");
         screen.SetActive(false);
-        T Part<T>(string name, Component parent = null) where T : Component
-        {
-            var part = new GameObject(name, typeof(RectTransform));
-            part.transform.SetParent(parent ? parent.transform : screen.transform);
-            return part.AddComponent<T>();
-        }
         StoreUINode store = screen.AddComponent<StoreUINode>();
-        store.tabList = Part<UINodeList>("TabList");
-        store.itemList = Part<UINodeList>("ItemList");
-        Part<ScrollRect>("Scroll", store.itemList).content = Part<Image>("Content", store.itemList).rectTransform;
-        StoreUIItem slot = Part<UINodeListItem>("Item", store.itemList).gameObject.AddComponent<StoreUIItem>();
-        slot.equipedIcon = Part<Image>("Equiped", slot);
-        slot.itemIcon = Part<Image>("Icon", slot);
-        slot.priceIcon = Part<Image>("PriceIcon", slot);
-        slot.priceTxt = Part<TextMeshProUGUI>("Price", slot);
-        store.itemNameText = Part<TextMeshProUGUI>("Name");
-        store.goldTxt = Part<TextMeshProUGUI>("Gold");
-        store.joystickHint = Part<JoystickHint>("Hint");
-        store.joystickHint.item = Part<Image>("Item", store.joystickHint).transform;
-        store.previewImage = Part<RawImage>("Preview");
+        store.tabList = Part<UINodeList>(screen, "TabList");
+        store.itemList = Part<UINodeList>(screen, "ItemList");
+        Part<ScrollRect>(screen, "Scroll", store.itemList).content = Part<Image>(screen, "Content", store.itemList).rectTransform;
+        StoreUIItem slot = Part<UINodeListItem>(screen, "Item", store.itemList).gameObject.AddComponent<StoreUIItem>();
+        slot.equipedIcon = Part<Image>(screen, "Equiped", slot);
+        slot.itemIcon = Part<Image>(screen, "Icon", slot);
+        slot.priceIcon = Part<Image>(screen, "PriceIcon", slot);
+        slot.priceTxt = Part<TextMeshProUGUI>(screen, "Price", slot);
+        store.itemNameText = Part<TextMeshProUGUI>(screen, "Name");
+        store.goldTxt = Part<TextMeshProUGUI>(screen, "Gold");
+        store.joystickHint = Part<JoystickHint>(screen, "Hint");
+        store.joystickHint.item = Part<Image>(screen, "Item", store.joystickHint).transform;
+        store.previewImage = Part<RawImage>(screen, "Preview");
         GameMenuManager menus = GameMenuManager.GetInstance();
         menus.RefreshUINode();
         MenuUINodeState before = menus.GetTopNodeState();

@@ -554,11 +554,24 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    static T Part<T>(Component parent, string name) where T : Component
+    internal static T Part<T>(Component parent, string name) where T : Component
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform);
         return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    // what a level with a leash holds: its rope, item and collector triggers, and a born point at (4,0,0)
+    internal static LeashController BuildLeash(Level level)
+    {
+        level.bornPoint.Add(new GameObject("born0").transform);
+        level.bornPoint[0].position = new Vector3(4, 0, 0);
+        var leash = Child<LeashController>(level, "leash");
+        leash.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        leash.leashColider_ = Part<BoxCollider>(leash, "rope");
+        leash.itemColider_ = Part<BoxCollider>(leash, "items");
+        leash.itemCollector = Part<BoxCollider>(leash, "collector").gameObject.AddComponent<ItemCollector>();
+        return leash;
     }
 
     // Jobs 13 and 22: the leash between the two players lies between their cores, its buzz follows its stretch,
@@ -567,13 +580,7 @@ public class GameplayJobsTests
     public void LeashBetweenThePlayersTurnsOnTheReactorItTouches()
     {
         var level = BuildLevel();
-        level.bornPoint.Add(new GameObject("born0").transform);
-        level.bornPoint[0].position = new Vector3(4, 0, 0);
-        var leash = Child<LeashController>(level, "leash");
-        leash.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-        leash.leashColider_ = Part<BoxCollider>(leash, "rope");
-        leash.itemColider_ = Part<BoxCollider>(leash, "items");
-        leash.itemCollector = Part<BoxCollider>(leash, "collector").gameObject.AddComponent<ItemCollector>();
+        var leash = BuildLeash(level);
         leash.leashBuzzEv = "Play_Leash_Buzz";
         leash.buzzRtpc = "Leash_Buzz";
         var touch = leash.itemCollector.GetComponent<TriggerCollector>();

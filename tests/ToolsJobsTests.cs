@@ -481,26 +481,13 @@ public class ToolsLevelJobsTests
         Destroy(level);
     }
 
-    static T Part<T>(Component parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go.AddComponent<T>();
-    }
-
     // Job 10: each frame the leash's rope mesh is bent along the curve between the two players' avatars: its end
     // rings sit by the avatars, its middle ring halfway, turned across the rope.
     [Fact]
     public void LeashRopeBendsAlongTheCurveBetweenThePlayers()
     {
         var level = BuildLevel();
-        level.bornPoint.Add(new GameObject("born0").transform);
-        level.bornPoint[0].position = new Vector3(4, 0, 0);
-        var leash = Child<LeashController>(level, "leash");
-        leash.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-        leash.leashColider_ = Part<BoxCollider>(leash, "rope");
-        leash.itemColider_ = Part<BoxCollider>(leash, "items");
-        leash.itemCollector = Part<BoxCollider>(leash, "collector").gameObject.AddComponent<ItemCollector>();
+        var leash = BuildLeash(level);
         var curve = Part<LeashBezierCurve>(leash, "rope mesh");
         curve.doubleLeash = leash;
         curve.meshFilter = curve.gameObject.AddComponent<MeshFilter>();
