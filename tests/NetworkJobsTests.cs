@@ -232,13 +232,7 @@ public class NetworkJobsTests
     [Fact]
     public void ReportsRunTwoAtATimeAndASilentServersReportTimesOut()
     {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        using var server = new System.Net.HttpListener();
-        server.Prefixes.Add($"http://127.0.0.1:{port}/");
-        server.Start();
+        using var server = WordFilterTests.LocalServer(out int port);
         int running = 0, most = 0;
         System.Threading.Tasks.Task.Run(async () =>
         {

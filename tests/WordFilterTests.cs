@@ -8,16 +8,23 @@ using Xunit;
 // The word filter asks its service (here a listener on this machine) whether a text is clean.
 public class WordFilterTests
 {
-    [Fact]
-    public async Task WordFilterRequestIsSignedOverTheTimestampItSends()
+    // an HTTP listener on a free port of this machine
+    internal static HttpListener LocalServer(out int port)
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        using var server = new HttpListener();
+        var server = new HttpListener();
         server.Prefixes.Add($"http://127.0.0.1:{port}/");
         server.Start();
+        return server;
+    }
+
+    [Fact]
+    public async Task WordFilterRequestIsSignedOverTheTimestampItSends()
+    {
+        using var server = LocalServer(out int port);
         var service = new DirtyWordsService { serviceUrl = $"http://127.0.0.1:{port}/JudgeName" };
 
         Task<RecvJsonObject> answer = service.CheckValidFullWords("hello");
