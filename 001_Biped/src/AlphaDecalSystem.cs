@@ -107,8 +107,8 @@ public class AlphaDecalSystem
     }
 
     /// <summary>
-    /// The buffer is created and attached to the camera once. Later calls reuse it and clear it, so
-    /// Render replaces last frame's commands instead of appending.
+    /// The buffer is created once and attached to the camera. Later calls reuse it, clear it and
+    /// attach it again (it may have been detached), so Render replaces last frame's commands instead of appending.
     /// </summary>
     private CommandBuffer GetCommanderBuffer(Camera Cam)
     {
@@ -120,6 +120,8 @@ public class AlphaDecalSystem
             {
                 rt = arrCmd.GetInsData(index).value;
                 rt.Clear();
+                Cam.RemoveCommandBuffer(CameraEvent.AfterGBuffer, rt);
+                Cam.AddCommandBuffer(CameraEvent.AfterGBuffer, rt);
             }
             else
             {
@@ -174,7 +176,7 @@ public class AlphaDecalSystem
 
     /// <summary>
     /// Detaches buffers from cameras, but keeps them in arrCmd. A later GetCommanderBuffer finds
-    /// them there and does not attach them again.
+    /// them there and attaches them again.
     /// </summary>
     public void ClearCmdBuffer()
     {
