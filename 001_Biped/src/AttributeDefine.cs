@@ -344,7 +344,7 @@ public struct TimeLooper
     /// </summary>
     public void ChangeLoopType(int tickID, LooperType lt, float ratio = 1.0f)
     {
-        if (ratio == 0.0f || (int)(ratio * PhaseTickCount) <= 0)
+        if (ratio == 0.0f || (int)(ratio * phaseTickCount) <= 0)
         {
             ratio = 1.0f;
         }
