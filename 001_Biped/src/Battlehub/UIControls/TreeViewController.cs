@@ -51,6 +51,7 @@ namespace Battlehub.UIControls
             TreeView.ItemsRemoved += OnItemsRemoved;
             TreeView.ItemExpanding += OnItemExpanding;
             TreeView.ItemBeginDrag += OnItemBeginDrag;
+            TreeView.ItemDrop += OnItemDrop;
             TreeView.ItemEndDrag += OnItemEndDrag;
             TreeView.ItemDoubleClick += OnDoubleClick;
             // Must exist before ResetTreeView, which clears it.
