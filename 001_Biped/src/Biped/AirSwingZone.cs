@@ -103,6 +103,9 @@ namespace Biped
                 Creature tmp = creatureA;
                 creatureA = creatureB;
                 creatureB = tmp;
+                RagdollPart tmpCore = coreA;
+                coreA = coreB;
+                coreB = tmpCore;
             }
             statusA = creatureA.GetComponent<CreatureStatus>();
             statusB = creatureB.GetComponent<CreatureStatus>();
