@@ -207,7 +207,7 @@ namespace Biped
 
         public void Preview(string filePath)
         {
-            Preview(Resources.Load<GameObject>(filePath));
+            Preview(Instantiate(Resources.Load<GameObject>(filePath)));
         }
 
         /// <summary>
