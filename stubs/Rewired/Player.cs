@@ -45,6 +45,12 @@ namespace Rewired
             vibration[motorIndex] = motorLevel;
         }
 
+        // No motor runs here, so nothing stops after the duration.
+        public void SetVibration(int motorIndex, float motorLevel, float duration)
+        {
+            SetVibration(motorIndex, motorLevel);
+        }
+
         public void StopVibration()
         {
             vibration.Clear();

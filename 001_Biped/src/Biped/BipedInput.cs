@@ -314,6 +314,7 @@ namespace Biped
         {
             //控制器改变
             var controller = ReInput.controllers.GetLastActiveController();
+            if (controller == null) return;
             var changed = false;
             if ((controller != null && lastActiveController == null) ||
                 (controller.type != lastActiveControllerType))
@@ -643,15 +644,15 @@ namespace Biped
             // ignored. A keyboard user then sends nothing to a joystick that belongs to nobody.
             if (isSingleInputPlayer && lastActivePlayer != null)
             {
-                lastActivePlayer.SetVibration(0, motorlevelL);
-                lastActivePlayer.SetVibration(1, motorlevelR);
+                lastActivePlayer.SetVibration(0, motorlevelL, time);
+                lastActivePlayer.SetVibration(1, motorlevelR, time);
                 return;
             }
 
             if (player != null)
             {
-                player.SetVibration(0, motorlevelL);
-                player.SetVibration(1, motorlevelR);
+                player.SetVibration(0, motorlevelL, time);
+                player.SetVibration(1, motorlevelR, time);
             }
         }
 
