@@ -81,10 +81,16 @@ namespace Biped
                         var ragdollParts = curRagdoll.GetAllParts();
 
                         // A ragdoll is boosted only on the tick it first touches; if any part was
-                        // already in contact last tick, the whole ragdoll is skipped.
+                        // already in contact last tick or was already handled this tick, the whole
+                        // ragdoll is skipped.
                         bool recordAtRagdoll = false;
                         foreach (var part in ragdollParts)
                         {
+                            if (boostRigTriggerRecordList.Contains(part.rigidbody))
+                            {
+                                recordAtRagdoll = true;
+                                continue;
+                            }
                             boostRigTriggerRecordList.Add(part.rigidbody);
                             if (boostRigRecordList.Contains(part.rigidbody))
                             {
