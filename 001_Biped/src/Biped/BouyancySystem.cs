@@ -158,8 +158,8 @@ namespace Biped
             }
             bB.submergeRatio *= bB.unitRatio;
             // Unlike the per-voxel ratio weighting in SubmergeFixedUpdate, the fluid speed here is
-            // averaged unweighted and then scaled by the body density.
-            bB.submergeSpeed *= bB.unitRatio * bB.densityRatio;
+            // averaged unweighted.
+            bB.submergeSpeed *= bB.unitRatio;
             // With no hit normals the direction falls back to straight up against gravity,
             // avoiding normalising a zero vector.
             bB.submergeDirection = (bB.submergeDirection == Vector3.zero ? -Physics.gravity.normalized : bB.submergeDirection.normalized);
