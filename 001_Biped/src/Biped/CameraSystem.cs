@@ -209,11 +209,12 @@ namespace Biped
         }
 
         /// <summary>
-        /// Each call activates and returns the component on the same prefab object.
+        /// In CM_1_N the one shared camera is the prefab object itself. The other modes create a new
+        /// copy of the prefab for each call. The object is activated and its component returned.
         /// </summary>
         public BaseCamera InstantiateCamera()
         {
-            GameObject playerCameraPrefab = config.playerCameraPrefab;
+            GameObject playerCameraPrefab = config.cameraMode == CameraMode.CM_1_N ? config.playerCameraPrefab : UnityEngine.Object.Instantiate(config.playerCameraPrefab);
             playerCameraPrefab.SetActive(true);
             BaseCamera cameraComponent = playerCameraPrefab.GetComponent<BaseCamera>();
             cameraComponent.Initialize(Level.CurLevel);
@@ -230,6 +231,8 @@ namespace Biped
             {
                 case CameraMode.CM_1_1:
                 case CameraMode.CM_ALL:
+                    config.cameras.Remove(spawnCameraComponent);
+                    config.creatureCameras.Remove(creature);
                     DestroyCamera(spawnCameraComponent);
                     break;
             }
@@ -243,10 +246,15 @@ namespace Biped
         /// <summary>
         /// One camera fills the screen, and two split it left and right. Three or more fill the
         /// quadrants top-left, top-right, bottom-left, then bottom-right. Any camera past the
-        /// fourth keeps its old rect. With zero cameras, indexing the list throws.
+        /// fourth keeps its old rect. With zero cameras there is nothing to lay out.
         /// </summary>
         public void RefleshCameraViewport()
         {
+            if (config.cameras.Count == 0)
+            {
+                return;
+            }
+
             if(config.cameras.Count == 1)
             {
                 config.cameras[0].thisCamera.rect = new Rect(0, 0, 1, 1);
