@@ -25,6 +25,10 @@ public class CheckMarkBubbleHandle : MonoBehaviour
             dialog.SetAnchorTransform(transform);
             dialog.Show();
         }
+        else
+        {
+            dialog.Show();
+        }
     }
     public void Update()
     {
