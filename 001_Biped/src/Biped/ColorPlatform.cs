@@ -133,7 +133,7 @@ namespace Biped
 
         void TriggerFixedUpdate()
         {
-            if (!vanishObject)
+            if (!vanishObject || !SensorsReady())
             {
                 return;
             }
@@ -213,7 +213,7 @@ namespace Biped
 
         private void PositionFixedUpdate()
         {
-            if (!vanishObject)
+            if (!vanishObject || !SensorsReady())
             {
                 return;
             }
@@ -238,6 +238,18 @@ namespace Biped
                     projectSenseBoxTriggerMatrix[tagIndex, limb.limbIndex].transform.rotation = rotation;
                 }
             }
+        }
+
+        private bool SensorsReady()
+        {
+            foreach (var box in projectSenseBoxTriggerMatrix)
+            {
+                if (box == null)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         void RecordFixedUpdate()
