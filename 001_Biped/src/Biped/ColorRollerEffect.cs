@@ -46,6 +46,7 @@ namespace Biped
             {
                 return;
             }
+            vanishObjectStateRecord = vanishObject.state;
             // Unlike the platform, PRECHALLENGE falls to the disappear branch here.
             if(vanishObject.state == ColorVanishObjectState.APPEAR || vanishObject.state == ColorVanishObjectState.AWAKE)
             {
