@@ -261,11 +261,11 @@ namespace Biped
                 {
                     awakeErrorLimbMaxFrame = Mathf.Max(awakeErrorLimbMaxFrame,awakeErrorLimbActiveFrameList[i]);
                 }
-                // Any single wrong limb held for awakeErrorThresholdFrame (8) ticks makes the
-                // platform vanish.
+                // Any single wrong limb held for awakeErrorThresholdFrame (8) ticks starts the
+                // platform's pre-vanish warning.
                 if(awakeErrorLimbMaxFrame >= awakeErrorThresholdFrame)
                 {
-                    state = ColorVanishObjectState.VANISH;
+                    state = ColorVanishObjectState.PREVANISH;
                     return;
                 }
             }
@@ -542,7 +542,7 @@ namespace Biped
         {
             //逻辑检测覆盖范围
             var targetPos = targatBoxCollider.transform.InverseTransformPoint(targetPoint) - targatBoxCollider.center;
-            var targetLocalScale = new Vector3(targatBoxCollider.size.x*targatBoxCollider.transform.localScale.x,targatBoxCollider.size.y*targatBoxCollider.transform.localScale.y,targatBoxCollider.size.z*targatBoxCollider.transform.localScale.z);
+            var targetLocalScale = targatBoxCollider.size;
             targetLocalScale = targetLocalScale*0.5f + Vector3.one*targetExtend;
             //超出范围
             if(targetPos.x < -targetLocalScale.x || targetPos.x > targetLocalScale.x)
