@@ -83,10 +83,10 @@ namespace Biped
                         }
                     }
 
-                    // The cast runs from the body away from the adjusted direction; anything on
-                    // coverLayer within valideCoverDistance shields the body from the blast and
-                    // rumble.
-                    if (!Physics.Raycast(areaSensor.rig.position, -dir.normalized, explosiveArea.valideCoverDistance, (int)explosiveArea.coverLayer))
+                    // The cast runs from the body along the adjusted direction, toward the
+                    // explosion; anything on coverLayer within valideCoverDistance shields the
+                    // body from the blast and rumble.
+                    if (!Physics.Raycast(areaSensor.rig.position, dir.normalized, explosiveArea.valideCoverDistance, (int)explosiveArea.coverLayer))
                     {
                         areaSensor.rig.AddExplosionForce(explosiveArea.force, explosiveArea.transform.position, explosiveArea.distance);
                         if (areaSensor.creature != null && areaSensor.creature.vibration != null)
