@@ -114,9 +114,9 @@ namespace Biped
                 // riders are also carried along with a moving parent.
                 Vector3 lastParentPosOffset = worldPos - lastPos;
 
-                Vector3 linearOffset = rig.transform.forward * speed * direction * 0.016666668f + lastParentPosOffset;
+                Vector3 linearOffset = (type == ConveyorBeltType.LINEAR ? rig.transform.forward * speed * direction * 0.016666668f : Vector3.zero) + lastParentPosOffset;
 
-                Quaternion angularOffset = Quaternion.Euler(0.0f, -speed * direction * (1.0f / radius) * Mathf.Rad2Deg * 0.016666668f, 0.0f);
+                Quaternion angularOffset = type == ConveyorBeltType.TURN ? Quaternion.Euler(0.0f, -speed * direction * (1.0f / radius) * Mathf.Rad2Deg * 0.016666668f, 0.0f) : Quaternion.identity;
 
                 // Both offsets are applied before MovePosition and MoveRotation so the body always
                 // comes to rest at the parent-relative origin.
