@@ -27,11 +27,13 @@ namespace Biped
 
             props = new MaterialPropertyBlock();
 
-            // Seeds the record from the live direction so the texture flip in MaterialUpdate only
-            // runs after a real direction change.
-            directionRecord = conveyorBelt.direction;
+            // Seeds the record away from the live direction so the first MaterialUpdate sets the
+            // texture scale, then syncs it so later flips only run after a real direction change.
+            directionRecord = conveyorBelt.direction + 1;
 
             MaterialUpdate();
+
+            directionRecord = conveyorBelt.direction;
         }
 
         void MaterialUpdate()
