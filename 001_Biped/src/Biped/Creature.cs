@@ -714,8 +714,8 @@ namespace Biped
         public uint nextPart = 1;
         public uint GetNextPartId()
         {
-            // Every call returns the same value, creatureIdx × 100; nextPart is not used here.
-            return creatureIdx * 100;
+            // Each call returns creatureIdx × 100 plus nextPart, then advances nextPart.
+            return creatureIdx * 100 + nextPart++;
         }
     }
 }
