@@ -42,9 +42,10 @@ namespace Biped {
             for (int i = 0; i < body.senseColliderCount; i++) {
                 CreatureAimTarget tempTarget = body.senseColliders[i].GetComponent<CreatureAimTarget>();
                 if (tempTarget) {
-                    // Uses the attached rigidbody, so a target collider without a rigidbody would
-                    // throw here.
-                    Vector3 tempVector = body.senseColliders[i].attachedRigidbody.position - ragdoll.corePart.rigidbody.position;
+                    // Uses the attached rigidbody, or the collider's transform when it has none.
+                    Rigidbody tempRigidbody = body.senseColliders[i].attachedRigidbody;
+                    Vector3 tempPosition = tempRigidbody ? tempRigidbody.position : body.senseColliders[i].transform.position;
+                    Vector3 tempVector = tempPosition - ragdoll.corePart.rigidbody.position;
                     Vector3 tempVectorHorizontal = Vector3.ProjectOnPlane(tempVector, -gravityForceDirection);
                     body.targetList.Add(tempTarget);
                     body.targetHorizontalDirectionList.Add(tempVectorHorizontal.normalized);
