@@ -663,9 +663,10 @@ namespace Biped
 
             this.accumulationTag   = ops.accumulationTag > 0;
 
-            // The puller list is rebuilt only when the id changes; the second creature is appended
+            // The puller list is rebuilt only when either id changes; the second creature is appended
             // afterwards, so order is first puller then second.
-            if (this.breakCreatureID != ops.breakCreatureID)
+            bool pullersChanged = this.breakCreatureID != ops.breakCreatureID || this.breakCreatureID2 != ops.breakCreatureID2;
+            if (pullersChanged)
             {
                 this.breakCreatureID = ops.breakCreatureID;
                 this.pullCreatureList.Clear();
@@ -679,7 +680,7 @@ namespace Biped
                 }
             }
 
-            if (this.breakCreatureID2 != ops.breakCreatureID2)
+            if (pullersChanged)
             {
                 this.breakCreatureID2 = ops.breakCreatureID2;
 
