@@ -69,12 +69,24 @@ namespace Biped
                 for (int i = 0; i < graphicPart.Length; i++)
                 {
                     Transform oldGraphic = transform.Find(Creature.NAME_RAGDOLL + "/" + graphicPart[i]);
+                    if (!oldGraphic)
+                    {
+                        oldGraphic = creature.transform.Find("RagdollGraphics/" + rigidPart[i] + "Graphics");
+                    }
                     if (oldGraphic)
                     {
                         Transform newGraphic = newSkin.transform.Find(graphicPart[i]);
                         newGraphic.parent = oldGraphic.parent;
                         newGraphic.localPosition = Vector3.zero;
                         newGraphic.localRotation = Quaternion.identity;
+                        newGraphic.name = oldGraphic.name;
+                        for (int j = 0; j < parts.Length; ++j)
+                        {
+                            if (parts[j] == oldGraphic)
+                            {
+                                parts[j] = newGraphic;
+                            }
+                        }
                         MonoBehaviour.Destroy(oldGraphic.gameObject);
                     }
                     else
