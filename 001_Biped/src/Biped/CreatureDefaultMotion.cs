@@ -65,8 +65,8 @@ namespace Biped
 
 		public override void Tick(int tickID)
 		{
-            // The tick does nothing while the status reads normal.
-            if (this.creature.creatureStatus.isNormal) { return; }
+            // The tick does nothing unless the status reads normal.
+            if (!this.creature.creatureStatus.isNormal) { return; }
 			
             // The order matters. Attach state prunes partList before limbs update. The unit and
             // indices are set before friction and lift read them. Align runs before acceleration.
@@ -984,9 +984,9 @@ namespace Biped
             }
             else
             {
-                // The left stick is turned -90 degrees and the right +90 degrees about up, so
+                // The left stick is turned +90 degrees and the right -90 degrees about up, so
                 // sticks pushed apart both end up on one shared facing direction.
-                totalProneStickCameraFacingVector = Quaternion.AngleAxis(-90.0f, Vector3.up) * leftProneStickCameraVector + Quaternion.AngleAxis(90.0f, Vector3.up) * rightProneStickCameraVector;
+                totalProneStickCameraFacingVector = Quaternion.AngleAxis(90.0f, Vector3.up) * leftProneStickCameraVector + Quaternion.AngleAxis(-90.0f, Vector3.up) * rightProneStickCameraVector;
                 totalProneStickCameraFacingVector = totalProneStickCameraFacingVector.normalized;
             }
 
