@@ -243,7 +243,7 @@ namespace Biped
                 if (input.leftLimb.info.StickIsActive || input.rightLimb.info.StickIsActive)
                 {
                     input.IdleFrame = 0;
-                    input.ActivatedFrame = 0;
+                    input.ActivatedFrame++;
                 }
                 else
                 {
