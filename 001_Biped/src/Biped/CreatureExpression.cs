@@ -56,7 +56,7 @@ namespace Biped
         private FaceExpression          face = null;
         private MeshRenderer        meshRender = null;
         /// <summary>
-        /// The shared material is changed, so every renderer that uses it shows the same face.
+        /// Each renderer changes its own material copy, so every creature shows its own face.
         /// </summary>
         private IEnumerator         showExpInstance;
         private int                 nIndexExpress = 0;
@@ -152,9 +152,10 @@ namespace Biped
                     nSubMeshIndex >= 0 && meshRender.sharedMaterials.Length > nSubMeshIndex &&
                     meshRender.sharedMaterials[nSubMeshIndex].HasProperty("_FlipAnim"))
                 {
-                    Vector4 vFlip = meshRender.sharedMaterials[nSubMeshIndex].GetVector("_FlipAnim");
+                    Material mat = meshRender.materials[nSubMeshIndex];
+                    Vector4 vFlip = mat.GetVector("_FlipAnim");
                     vFlip.w = nIndexExpress;
-                    meshRender.sharedMaterials[nSubMeshIndex].SetVector("_FlipAnim", vFlip);
+                    mat.SetVector("_FlipAnim", vFlip);
                 }
             }
         }
