@@ -114,6 +114,7 @@ namespace Biped
 
         private void Update()
         {
+            UpdateFootDecals();
             UpdateDusts();
             UpdateVibrations();
             UpdateBoostEffect();
@@ -279,7 +280,7 @@ namespace Biped
             // skating dust.
             float groundSpeed = new Vector3(limb.footPart.velocity.x, 0.0f,
                 limb.footPart.velocity.z).magnitude;
-            if (limb.groundChecker.contactType == GroundCheckerContactType.NONE &&
+            if (limb.groundChecker.contactType != GroundCheckerContactType.NONE &&
                 limb.groundChecker.contactCollider != null)
             {
                 Renderer renderer =
@@ -361,14 +362,14 @@ namespace Biped
 
             for (int i = 0; i < 2; ++i)
             {
-                // Vibration fires when the limb is in the NONE state now and was in the NONE state
+                // Vibration fires when the limb has contact now and was in the NONE state
                 // on the previous frame, using that frame's stored velocity.
-                if (creature.limbs[i].groundChecker.contactType == GroundCheckerContactType.NONE)
+                if (creature.limbs[i].groundChecker.contactType != GroundCheckerContactType.NONE)
                 {
                     if (vibrations[i].contactType != GroundCheckerContactType.NONE)
                         continue;
                     float groundSpeed =
-                        Vector3.Dot(-Vector3.down,
+                        Vector3.Dot(Vector3.down,
                             vibrations[i].velocity);
                     landVibration = true;
                     float t = Mathf.Clamp01((groundSpeed - vibrationConfig.landSpeedMin) /
