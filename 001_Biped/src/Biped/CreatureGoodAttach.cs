@@ -221,7 +221,7 @@ namespace Biped
                         continue;
                     }
                     
-                    if (!limb.attachForceController.zone) {
+                    if (!limb.attachForceController || !limb.attachForceController.zone) {
                         continue;
                     }
                     if (limb.attachDistanceRaycastHitTag && limb.attachForceController.zone.colliderList.Contains(limb.attachDistanceRaycastHit.collider)) {
@@ -386,12 +386,12 @@ namespace Biped
                             } 
                             
                             // A SUPPORT limb lifts when it has been the active motion limb for
-                            // detachReleaseFrame ticks, but only if the other limb is off the
+                            // detachReleaseFrame ticks, but only if the other limb is on the
                             // ground or is itself supporting, so the creature is not left
                             // unsupported.
                             if (motionState == li  && goodMotion.body.stateActivateFrames[li] >= limb.attachMaterial.detachReleaseFrame) {
                                 if (limb.attachMaterial.detachableTag) {
-                                    if (theOtherLimb.goodMotion.groundChecker.contactType == GroundCheckerContactType.NONE || theOtherLimb.state == CreatureLimbAttachState.SUPPORT) {
+                                    if (theOtherLimb.goodMotion.groundChecker.contactType != GroundCheckerContactType.NONE || theOtherLimb.state == CreatureLimbAttachState.SUPPORT) {
                                         detachTag = true;
                                     }
                                 }
