@@ -488,7 +488,7 @@ namespace Biped
                 spinTo.position = ai.creature.core.corePart.transform.position;
                 // Adds spinSpeed degrees about its own up each tick. For example, 3 gives a full
                 // turn every 120 ticks.
-                spinTo.rotation *= Quaternion.AngleAxis(spinSpeed, spinTo.transform.up);
+                spinTo.rotation *= Quaternion.AngleAxis(spinSpeed, Vector3.up);
 
                 if (ai.inputAI)
                 {
