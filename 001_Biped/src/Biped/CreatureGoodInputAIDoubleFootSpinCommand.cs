@@ -76,7 +76,7 @@ namespace Biped
                     if (destinationDistance < walkSleepDistance)
                     {
                         state = CreatureGoodInputAIDoubleFootSpinState.SPIN;
-                        ai.unitType = CreatureGoodInputAIUnitType.POINTTO;
+                        ai.unitType = CreatureGoodInputAIUnitType.SQUATTO;
                     } 
                     break;
                 case CreatureGoodInputAIDoubleFootSpinState.SPIN:
