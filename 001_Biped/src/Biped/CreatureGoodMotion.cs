@@ -218,7 +218,7 @@ namespace Biped
             }
 
             // body.inputStickCamRotation
-            if (gravityForceController.zone)
+            if (gravityForceController.zone && cameraConfig.cameras.Count > 0)
             {
                 var pivot = cameraConfig.cameras[0].thisCamera.transform;
                 var pivotRight = pivot.right;
@@ -232,7 +232,7 @@ namespace Biped
             }
             else
             {
-                // Index 0 is read without a count check in the zone branch above; this branch
+                // The zone branch above runs only when a camera exists; this branch
                 // falls back to identity when there is no camera.
                 if (cameraConfig.cameras.Count > 0)
                 {
@@ -595,7 +595,7 @@ namespace Biped
                     // applies fully.
                     var t = Mathf.Clamp01((Mathf.Max(TimeCounter.TickID, body.gravityAirMultiplierDecayFrame) - gravityForceController.zoneSwitchTick) / (float)body.gravityAirMultiplierDecayFrame);
                     var dot = Mathf.Clamp01(1f - Vector3.Dot(gravityDirection, gravityForceController.forceDirection));
-                    var mul = Mathf.Lerp(body.gravityAirMultiplier, 1, Mathf.Max(t, 1f - dot));
+                    var mul = Mathf.Lerp(body.gravityAirMultiplier, 1, Mathf.Max(t, dot));
                     gravityForceController.forceMagnitude = body.gravityAir * mul;
                 }
             }
@@ -1333,7 +1333,7 @@ namespace Biped
 
             // With no horizontal balancing, a counter-force that would push downward (along
             // gravity) is dropped, so balancing never pulls a supported character down.
-            if (horizontalBalanceRatio <= 0f && Vector3.Dot(verticalBias, downDirection) < 0f)
+            if (horizontalBalanceRatio <= 0f && Vector3.Dot(verticalBias, downDirection) > 0f)
             {
                 verticalBias = Vector3.zero;
             }
