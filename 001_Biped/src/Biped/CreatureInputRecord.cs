@@ -241,11 +241,12 @@ namespace Biped
                 {
                     // Recorded ticks are relative to the start, so playback begins at tick 0.
                     lastTick = TimeCounter.TickID;
+                    recordInput = new SequenceInput();
                 }
                 else
                 {
-                    // Turning recording off writes the file; the recorded list is not cleared, so
-                    // later takes are appended to it.
+                    // Turning recording off writes the file; each new take starts a fresh
+                    // recorded list.
                     SaveRecordInput();
                 }
                 lastRecord = record;
