@@ -357,8 +357,8 @@ public class CreatureLandSoundEffect : CreatureComponent
 		Vector3 vector = Vector3.zero;
 		Vector3 vector2 = Vector3.zero;
 		CreatureLimb[] limbs = creature.limbs;
-		// The last limb with a collider sets the material; velocities are taken only for feet on a
-		// rigidbody, so feet on static ground add zero to the average.
+		// The last limb with a collider sets the material; feet on a rigidbody use velocity relative
+		// to that body, and feet on static ground use their own velocity.
 		foreach (CreatureLimb creatureLimb in limbs)
 		{
 			if ((bool)creatureLimb.groundChecker.contactCollider)
@@ -378,6 +378,14 @@ public class CreatureLandSoundEffect : CreatureComponent
 						vector2 = rhs - creatureLimb.groundChecker.contactVelocity;
 					}
 					num++;
+				}
+				else if (creatureLimb.limbIndex == 0)
+				{
+					vector = rhs;
+				}
+				else
+				{
+					vector2 = rhs;
 				}
 			}
 		}
