@@ -244,7 +244,7 @@ namespace Biped
                 {
                     case LimbMatchCond.CondEq: return validLimbCount == limbMatchRequirement;
                     case LimbMatchCond.CondLess: return validLimbCount < limbMatchRequirement;
-                    case LimbMatchCond.CondMore: return validLimbCount >= limbMatchRequirement;
+                    case LimbMatchCond.CondMore: return validLimbCount > limbMatchRequirement;
                     case LimbMatchCond.CondLessEq: return validLimbCount <= limbMatchRequirement;
                     case LimbMatchCond.CondMoreEq: return validLimbCount >= limbMatchRequirement;
                     default: return false;
