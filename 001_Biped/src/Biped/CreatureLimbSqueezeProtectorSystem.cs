@@ -64,7 +64,8 @@ namespace Biped
                         continue;
                     if (trigInfo.triggerCol.gameObject.layer != creatureLayer)
                         continue;
-                    if (!PhysicsGlobalContext.Instance.footColliderMap.ContainsKey(trigInfo.triggerCol))
+                    if (!PhysicsGlobalContext.Instance.footColliderMap.ContainsKey(trigInfo.triggerCol)
+                        && trigInfo.triggerCol.name != "LeftLeg" && trigInfo.triggerCol.name != "RightLeg" && trigInfo.triggerCol.name != "CoreBody")
                         continue;
                     Creature sensedCreature = null;
                     PhysicsGlobalContext.Instance.ColliderCreatureMap.TryGetValue(trigInfo.triggerCol, out sensedCreature);
