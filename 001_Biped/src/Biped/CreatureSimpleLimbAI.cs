@@ -5,7 +5,7 @@ namespace Biped {
     /// Per-limb input state, cached references and smoothed stick; it is built with new rather than
     /// added as a component.
     /// </summary>
-    public class CreatureSimpleLimbAI : MonoBehaviour {
+    public class CreatureSimpleLimbAI {
         public CreatureSimpleAI ai;
 
         public CreatureLimbInput input;
