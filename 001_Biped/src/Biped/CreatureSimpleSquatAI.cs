@@ -5,7 +5,7 @@ namespace Biped {
     /// Squat targets; facing and acceleration vectors carry over from tick to tick for gradual
     /// turning.
     /// </summary>
-    public class CreatureSimpleSquatAI : MonoBehaviour {
+    public class CreatureSimpleSquatAI {
         public CreatureSimpleAI ai;
 
         public Vector3 squatFacingDirectionTarget = Vector3.forward;
