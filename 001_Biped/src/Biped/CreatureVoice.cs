@@ -65,7 +65,10 @@ namespace Biped
                             break;
                         }
                     }
-                    _voiceObj = gameObject;
+                    if (_voiceObj == null)
+                    {
+                        _voiceObj = gameObject;
+                    }
                 }
                 else
                 {
