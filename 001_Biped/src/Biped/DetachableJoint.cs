@@ -206,7 +206,7 @@ public class DetachableJoint : MonoBehaviour
 
         // Shear only builds when one side is kinematic and neither side's stress points against
         // its joint direction.
-        if ((inBodyInfo.body.rig.isKinematic || outBodyInfo.body.rig.isKinematic)
+        if (((inBodyInfo.body != null && inBodyInfo.body.rig != null && inBodyInfo.body.rig.isKinematic) || (outBodyInfo.body != null && outBodyInfo.body.rig != null && outBodyInfo.body.rig.isKinematic))
             && Vector3.Dot(inBodyInfo.accumulationStress.normalized, -jointWorldDirection) >= -Mathf.Epsilon
             && Vector3.Dot(outBodyInfo.accumulationStress.normalized, jointWorldDirection) >= -Mathf.Epsilon
             && shearSigned > shearMin)
@@ -279,8 +279,8 @@ public class DetachableJoint : MonoBehaviour
             GameObject.Destroy(joint);
 
             var self = this;
-            inBody.outJointList.Remove(self);
-            outBody.inJointList.Remove(self);
+            if (inBody != null) inBody.outJointList.Remove(self);
+            if (outBody != null) outBody.inJointList.Remove(self);
             GameObject.Destroy(self);
         }
     }
@@ -307,7 +307,7 @@ public class DetachableJoint : MonoBehaviour
             outBI = inDJ.inBodyInfo;
         }
 
-        if (outBI == null || outBI.body.rig == null || outBI.body.rig.isKinematic)
+        if (outBI == null || outBI.body == null || outBI.body.rig == null || outBI.body.rig.isKinematic)
         {
             return;
         }
@@ -504,13 +504,13 @@ public class DetachableJoint : MonoBehaviour
     {
         var distanceOffset = outDJ.jointWorldPosition - inDJ.jointWorldPosition;
 
-        // Projection uses this joint's direction, not outDJ's.
+        // Projection uses the receiving joint's direction (outDJ's).
         return new DetachableJointForceInfo(
             inFI.type,
             inFI.count + 1,
             inFI.distance + distanceOffset.magnitude,
-            Vector3.Project(inFI.stress + inFI.shear, jointWorldDirection),
-            Vector3.ProjectOnPlane(inFI.stress + inFI.shear, jointWorldDirection));
+            Vector3.Project(inFI.stress + inFI.shear, outDJ.jointWorldDirection),
+            Vector3.ProjectOnPlane(inFI.stress + inFI.shear, outDJ.jointWorldDirection));
     }
     private void CalculateSumInfo(List<DetachableJointForceInfo> infoList, out Vector3 infoStressSum, out Vector3 infoShearSum)
     {
