@@ -177,8 +177,8 @@ namespace Biped
 
         private void InitializeFixedUpdate()
         {
-            // Lookup repeats every tick until both are set. creatures is set in the same pass, so
-            // in practice only a missing leash causes a retry.
+            // Lookup repeats every tick until both are set. creatures is set only once both
+            // players have been found.
             if (creatures != null && leash != null)
             {
                 return;
@@ -194,7 +194,7 @@ namespace Biped
             }
 
             // Player
-            creatures = new Creature[2];
+            Creature[] foundCreatures = new Creature[2];
             ECS.EntityComponentIterator iterator = ECS.Current.GetComponentIterator(EntityComponentType.ECT_Creature);
             int creatureIndex = 0;
             while (iterator.MoveNext())
@@ -202,11 +202,12 @@ namespace Biped
                 Creature creature = iterator.Current as Creature;
                 if (creature.IsPlayer)
                 {
-                    creatures[creatureIndex] = creature;
+                    foundCreatures[creatureIndex] = creature;
                     creatureIndex += 1;
 
                     if (creatureIndex == 2)
                     {
+                        creatures = foundCreatures;
                         break;
                     }
                 }
