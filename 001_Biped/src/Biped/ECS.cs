@@ -160,7 +160,7 @@ namespace Biped
             map[EntityComponentType.ECT_CreatureLimbMatchTrigger] = typeof(CreatureLimbNumberMatchTrigger);
             map[EntityComponentType.ECT_TimerEventTrigger] = typeof(TimerEventTrigger);
             map[EntityComponentType.ECT_CounterSwitch] = typeof(CounterSwitch);
-            map[EntityComponentType.ECT_Lever] = typeof(GoodLeverSwitch);
+            map[EntityComponentType.ECT_LeverSwitch] = typeof(GoodLeverSwitch);
             map[EntityComponentType.ECT_GoodTapeSwitch] = typeof(GoodTapeSwitch);
             map[EntityComponentType.ECT_GoodGrabSwitch] = typeof(GoodGrabSwitch);
 
