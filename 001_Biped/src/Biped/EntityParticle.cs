@@ -89,13 +89,13 @@ namespace Biped
                     t.durtime -= Time.deltaTime;
                     if (t.durtime < 0)
                     {
-                        if (t.container.gameObject != null)
+                        if (t.container != null)
                         {
                             GameObject.Destroy(t.container.gameObject);
-                            // Removal is deferred to a second list because the foreach over
-                            // listParticleCt cannot modify it.
-                            listRemovePt.Add(t);
                         }
+                        // Removal is deferred to a second list because the foreach over
+                        // listParticleCt cannot modify it.
+                        listRemovePt.Add(t);
                     }
                 }
               
