@@ -85,9 +85,8 @@ public class EntitySpawnSystem : EntityLogicSystem
                 if (all[j].uniqueIdx == SaveLoadSystem.TargetLoadIndx)
                 {
                     entity.gameObject.transform.position = all[j].GetCreatureLoadPoint(creature, postionIndex);
-                    // Rotation comes from bornPoint indexed without a modulo, so postionIndex must
-                    // be below the bornPoint count.
-                    entity.gameObject.transform.rotation = Level.CurLevel.bornPoint[postionIndex].rotation;
+                    // Rotation comes from bornPoint with the index wrapped by the bornPoint count.
+                    entity.gameObject.transform.rotation = Level.CurLevel.bornPoint[postionIndex % Level.CurLevel.bornPoint.Count].rotation;
                     if (all[j].loadcamera != null)
                     {
                         all[j].loadcamera.ActiveCamera(all[j].loadcamera.time);
