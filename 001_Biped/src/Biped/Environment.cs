@@ -28,8 +28,8 @@ namespace Biped
 		public float blendTime;
 
 		/// <summary>
-		/// Booleans and fogMode snap to the target at once, while colours and distances are
-		/// blended. fogDensity, heightDensity and blendTime are not copied here.
+		/// Booleans and fogMode snap to the target at once, while colours, distances and densities
+		/// are blended. blendTime is not copied here.
 		/// </summary>
 		public void Lerp(FogConfig source, FogConfig target, float mix)
 		{
@@ -44,6 +44,8 @@ namespace Biped
 			startDistance = Mathf.Lerp(source.startDistance, target.startDistance, mix);
 			fogStart = Mathf.Lerp(source.fogStart, target.fogStart, mix);
 			fogEnd = Mathf.Lerp(source.fogEnd, target.fogEnd, mix);
+			fogDensity = Mathf.Lerp(source.fogDensity, target.fogDensity, mix);
+			heightDensity = Mathf.Lerp(source.heightDensity, target.heightDensity, mix);
 			fogMode = target.fogMode;
 		}
 	}
@@ -220,6 +222,10 @@ namespace Biped
 			targetFogConfig = config.fogConfig;
 			currentActiveIndex = initEnvironment;
 			blendTimer = targetFogConfig.blendTime - blendTimer;
+			if (blendTimer <= 0)
+			{
+				currentFogConfig = targetFogConfig;
+			}
 			// Goes back to the initial preset and resets the lens of the active virtual camera
 			// instead of blending the far clip back.
 			CameraFarClipPlaneOverride = -1;
