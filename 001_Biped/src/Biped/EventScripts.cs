@@ -100,10 +100,20 @@ namespace Biped
             return tState;
         }
 
+        private bool MatchesState(CreatureCountCheckerNetState targetState)
+        {
+            if (creatureCount != targetState.creatureCount) return false;
+            for (int i = 0; i < creatureCount; ++i)
+            {
+                if (creatureList[i].entityID.id != targetState.creatureEntityIDList[i]) return false;
+            }
+            return true;
+        }
+
         public override void RecvState(INetState targetNetState, int targetRemoteTick)
         {
             CreatureCountCheckerNetState targetState = targetNetState as CreatureCountCheckerNetState;
-            if (creatureCount != targetState.creatureCount)
+            if (!MatchesState(targetState))
             {
                 creatureList.Clear();
                 for (int i = 0; i < targetState.creatureCount; ++i)
@@ -122,7 +132,7 @@ namespace Biped
         public void ApplyState(INetState targetNetState, int targetRemoteTick)
         {
             CreatureCountCheckerNetState targetState = targetNetState as CreatureCountCheckerNetState;
-            if (creatureCount != targetState.creatureCount)
+            if (!MatchesState(targetState))
             {
                 creatureList.Clear();
                 for (int i = 0; i < targetState.creatureCount; ++i)
@@ -208,7 +218,7 @@ namespace Biped
                 return null;
             }
             var deltaState = deltaTo.AllocStatus(StatusType.CreatureCountChecker) as CreatureCountCheckerNetState;
-            deltaState.creatureCount = this.creatureCount - targetNetState.creatureCount;
+            deltaState.creatureCount = this.creatureCount;
             deltaState.creatureEntityIDList.Clear();
             deltaState.creatureEntityIDList.AddRange(this.creatureEntityIDList);
 
