@@ -33,9 +33,8 @@ namespace Biped
         private void OnSenceProcess(object ev)
         {
             var d = ev as EventLoadProcess;
-            // Scaled by 100, so any progress above 0.01 already exceeds every timer fraction below
-            // it.
-            process = d.process * 100;
+            // Kept in the 0-1 range so it compares directly with the timer fraction.
+            process = d.process;
         }
 
         private void Update()
