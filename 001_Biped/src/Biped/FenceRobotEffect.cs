@@ -77,6 +77,7 @@ namespace Biped
 
         void PlayDoorCloseImm()
         {
+            this.doorOpenTag = false;
             this.doorAnimator.gameObject.SetActive(true);
             this.robotAnimator.transform.gameObject.SetActive(true);
             this.doorOpenEffect.transform.gameObject.SetActive(false);
