@@ -180,11 +180,13 @@ namespace Biped
 					if (fC.zoneRaycastTag)
 					{
 						int num4 = 0;
+						List<int> list = new List<int>();
 						if (fC.ignoreRaycastColliderList.Count > 0)
 						{
 							num4 = fC.ignoreRaycastColliderList[0].gameObject.layer;
 							foreach (Collider ignoreRaycastCollider in fC.ignoreRaycastColliderList)
 							{
+								list.Add(ignoreRaycastCollider.gameObject.layer);
 								ignoreRaycastCollider.gameObject.layer = raycastTargetLayer;
 							}
 						}
@@ -200,9 +202,10 @@ namespace Biped
 						}
 						if (fC.ignoreRaycastColliderList.Count > 0)
 						{
+							int num5 = 0;
 							foreach (Collider ignoreRaycastCollider2 in fC.ignoreRaycastColliderList)
 							{
-								ignoreRaycastCollider2.gameObject.layer = num4;
+								ignoreRaycastCollider2.gameObject.layer = list[num5++];
 							}
 						}
 					}
@@ -245,8 +248,11 @@ namespace Biped
 			}
 			for (int i = 0; i < fC.rigidbodyList.Count; i++)
 			{
-				// Entries are not null-checked here; only one null is removed at initialization.
-				fC.rigidbodyList[i].AddForce(fC.force * fC.rigidbodyList[i].mass);
+				// Only one null is removed at initialization, so entries are checked here.
+				if ((bool)fC.rigidbodyList[i])
+				{
+					fC.rigidbodyList[i].AddForce(fC.force * fC.rigidbodyList[i].mass);
+				}
 			}
 		}
 	}
