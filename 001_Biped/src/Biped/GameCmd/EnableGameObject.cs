@@ -24,6 +24,9 @@ namespace Biped.GameCmd
         {
             if(args.Length > 1)
             {
+                if (args.Length < 3)
+                    return false;
+
                 string name = args[1];
                 bool bEnable = bool.Parse(args[2]);
 
