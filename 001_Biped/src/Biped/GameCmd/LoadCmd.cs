@@ -11,11 +11,11 @@ namespace Biped.GameCmd
         }
 
         /// <summary>
-        /// Needs both levelID and saveIdx; with only one argument args[2] throws.
+        /// Needs both levelID and saveIdx; with only one argument the command is rejected.
         /// </summary>
         protected override bool Execute(string[] args)
         {
-            if (args.Length > 1)
+            if (args.Length > 2)
             {
                 uint levelID = uint.Parse(args[1]);
                 uint saveIdx = uint.Parse(args[2]);
