@@ -35,10 +35,10 @@ namespace Biped
 
         public override void ExitState()
         {
-            // The invite handler is not removed here, unlike the other three.
             base.ExitState();
 
             SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELobbyJoinRequest, new OnEventDelegate(OnJoinRequest));
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELobbyInviteReceive, new OnEventDelegate(OnInviteReceive));
             SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELobbyEnter, new OnEventDelegate(OnEnterLobby));
             SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELobbyClientRoomInfo, new OnEventDelegate(OnLobbyClientRoomInfo));
         }
