@@ -439,19 +439,20 @@ namespace Biped
                     dicUINode.AddInsData(t, nodeList[i]);
                 }
 
-                // These assignments only change the local variable; the stored entry stays as it
-                // was.
+                // A stored entry whose node is missing or destroyed is replaced with the found node.
                 if (index >= 0)
                 {
                     GameUIBaseNode node = dicUINode.GetValueDataByIndex(index);
                     if (node == null)
                     {
                         node = nodeList[i];
+                        dicUINode.GetInsData(index).value = node;
                     }
 
                     if (node != null && node.gameObject == null)
                     {
                         node = nodeList[i];
+                        dicUINode.GetInsData(index).value = node;
                     }
                 }
 
