@@ -43,7 +43,12 @@ public class GameRoomInfo: SimpleSingleton<GameRoomInfo> {
 	}
 
 	public void AppendCreature(CreatureInfo info) {
-		info.creatureIdx = (uint)(creatureInfos.Count + 1);
+		uint maxIdx = 0;
+		for (int i = 0; i < creatureInfos.Count; i++) {
+			if (creatureInfos[i].creatureIdx > maxIdx)
+				maxIdx = creatureInfos[i].creatureIdx;
+		}
+		info.creatureIdx = maxIdx + 1;
 		creatureInfos.Add(info);
 	}
 	public int GetCreatureCount() {
