@@ -227,6 +227,10 @@ namespace Biped
         {
             C2SReady ready = msg as C2SReady;
             CreatureInfo infoReady = SimpleSingleton<GameRoomInfo>.Instance.GetCreatureByUID(ready.ReadyUID);
+            if (infoReady == null)
+            {
+                return;
+            }
             infoReady.ready = !infoReady.ready;
             S2CReady retmsg = Message.CreateMessage(NetMsgId.S2CReady, true) as S2CReady;
             retmsg.ReadyUID = infoReady.userID;
