@@ -281,6 +281,7 @@ namespace Biped
                 // counted as overlapping.
                 if (Physics.CheckBox(_c.transform.TransformPoint(_c.center), 0.5f * _c.size - 0.001f * Vector3.one, _c.transform.rotation, wakeUpCollideMask, QueryTriggerInteraction.Ignore))
                 {
+                    canWakeUpTag = false;
                     return;
                 }
             }
