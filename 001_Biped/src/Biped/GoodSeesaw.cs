@@ -359,6 +359,7 @@ namespace Biped
                 var list = kvp.Value;
                 foreach (var collisionInfo in list)
                 {
+                    if (collisionInfo.collider == null) continue;
                     if (collisionInfo.collider.gameObject.layer == LayerMask.NameToLayer("StaticScene"))
                     {
                         // Keeps the newest scenery contact enter tick; the value only grows. The
