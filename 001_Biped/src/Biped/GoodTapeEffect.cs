@@ -55,7 +55,7 @@ namespace Biped
                 boneBasePosition = boneTrans.localPosition;
                 // Bone rotation is stored relative to the base so it follows the pad's orientation
                 // later.
-                boneBaseRotation = boneTrans.rotation * Quaternion.Inverse(baseTrans.rotation);
+                boneBaseRotation = Quaternion.Inverse(baseTrans.rotation) * boneTrans.rotation;
             }
 
             stickAccumulationTagRecord = false;
@@ -99,7 +99,7 @@ namespace Biped
             // axis normalizes to zero.
             Quaternion tiltRotation = Quaternion.AngleAxis(extendAngle * Mathf.Min(totalTightness, 1), Vector3.Cross(goodTape.extendDir, goodTape.stickAccumulationJointShiftRuntime).normalized);
             
-            boneTrans.rotation = tiltRotation * boneBaseRotation * this.baseTrans.rotation;
+            boneTrans.rotation = tiltRotation * this.baseTrans.rotation * boneBaseRotation;
         }
 
         private void BaseUpdate()
