@@ -74,6 +74,7 @@ namespace TMPro
         public bool enableAutoSizing { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public Bounds textBounds => new Bounds(transform.position, Vector3.zero);
+        public float preferredWidth => 0f;
         public Mesh mesh => m_mesh;
 
         public TMP_TextInfo textInfo

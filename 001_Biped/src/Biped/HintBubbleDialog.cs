@@ -217,9 +217,10 @@ public class HintBubbleDialog : Bubble {
         rt.sizeDelta = new Vector2(defaultTxtWidth, defaultTxtHeight);
         tmpText.SetText(FilterText(targetText), true);
         tmpText.ForceMeshUpdate();
-        // Widens the text box 10 units at a time until it fits on a line 60 tall; the bubble is
-        // 120 wider, with a minimum width of 1000.
-        while (tmpText.textBounds.size.y > defaultTxtHeight) {
+        // Widens the text box 10 units at a time until it fits on a line 60 tall or is as wide as
+        // its longest line; the bubble is 120 wider, with a minimum width of 1000.
+        float fitWidth = tmpText.preferredWidth;
+        while (tmpText.textBounds.size.y > defaultTxtHeight && rt.rect.width < fitWidth) {
             rt.sizeDelta = new Vector2(rt.sizeDelta.x + 10, defaultTxtHeight);
             tmpText.ForceMeshUpdate();
         }
