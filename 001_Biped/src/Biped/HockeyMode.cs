@@ -489,6 +489,7 @@ namespace Biped
         {
             ball.inControl = true;
             ball.controlBy = c;
+            ball.inControlFrame = 0;
             // The team is read from the creature's Unity tag; any tag without "Boy" counts as the
             // other team.
             if (ball.controlBy.tag.Contains("Boy"))
