@@ -356,7 +356,10 @@ namespace Biped
 				{
 					dialog = DialogSystem.Instance.Require<IconBubbleDialog>();
 					UpdateAttractDialog();
-					dialog.Show();
+					if ((bool)dialog)
+					{
+						dialog.Show();
+					}
 				}
 				if (IsAttracted())
 				{
