@@ -197,6 +197,7 @@ namespace Biped
 						lvMidItemIndex = midIndex;
 						lvLeftItemIndex = leftIndex;
 						lvRightItemIndex = rightIndex;
+						levelDataList.Clear();
 
 						var ldReader = ExcelDataManager.GetInstance().GetLevelDataTableReader();
 
@@ -223,9 +224,8 @@ namespace Biped
 											count++;
 											if (count == 1)
 											{
-												// The list is cleared only when the first matching
-												// record is found, so a group with no matching
-												// levels keeps showing the previous group's levels.
+												// The list is also cleared when the first matching
+												// record is found.
 												levelDataList.Clear();
 											}
 
