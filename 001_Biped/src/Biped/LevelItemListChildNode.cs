@@ -401,8 +401,8 @@ namespace Biped
             if (cpLevelSelectionArea != null)
             {
                 int leftIndicate = LeftIndicate(nLevelIndicatorIndex);
-                // With no selectable group to the left, the selection falls back to row 0.
-                if (leftIndicate < 0) leftIndicate = 0;
+                // With no selectable group to the left, the selection stays where it is.
+                if (leftIndicate < 0) leftIndicate = nLevelIndicatorIndex;
                 nLevelIndicatorIndex = leftIndicate;
                 cpLevelSelectionArea.SetLevelSelection(nLevelIndicatorIndex, levelMask);
                 MonoSingleton<SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Select_Horizontal", gameObject);
