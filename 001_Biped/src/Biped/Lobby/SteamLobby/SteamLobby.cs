@@ -109,7 +109,7 @@ namespace Biped.Lobby.SteamLobby
                 while (mIsRunning && SteamNetworking.IsP2PPacketAvailable(out uint PackSize) && ev.Count < 20)
                 {
                     uint MsgSize = 0;
-                    if (SteamNetworking.ReadP2PPacket(rpackBuffer, PackSize, out MsgSize, out var sendID))
+                    if (SteamNetworking.ReadP2PPacket(rpackBuffer, (uint)rpackBuffer.Length, out MsgSize, out var sendID))
                     {
                         NetWorkEvent e = new NetWorkEvent(NetEventType.NewMsg, sendID.m_SteamID, 0, MsgSize);
                         e.data = decoder_.DeCodeMessage(ref rpackBuffer, (int)MsgSize);
@@ -129,7 +129,7 @@ namespace Biped.Lobby.SteamLobby
             {
                 Logger.LogInfo("read package:" + PackSize);
                 uint MsgSize = 0;
-                if (SteamNetworking.ReadP2PPacket(rpackBuffer, PackSize, out MsgSize, out var sendID))
+                if (SteamNetworking.ReadP2PPacket(rpackBuffer, (uint)rpackBuffer.Length, out MsgSize, out var sendID))
                 {
                     NetWorkEvent e = new NetWorkEvent(NetEventType.NewMsg, sendID.m_SteamID, 0, MsgSize);
                     e.data = decoder_.DeCodeMessage(ref rpackBuffer, (int)MsgSize);
@@ -254,15 +254,15 @@ namespace Biped.Lobby.SteamLobby
 
         private void RegisterCallback()
         {
-            Callback<LobbyCreated_t>.Create(OnLobbyCreate);
-            Callback<LobbyEnter_t>.Create(OnLobbyEnter);
-            Callback<LobbyMatchList_t>.Create(OnSearchResult);
-            Callback<LobbyChatUpdate_t>.Create(OnChatUpdate);
-            Callback<GameLobbyJoinRequested_t>.Create(OnLobbyJoinRequest);
-            Callback<P2PSessionConnectFail_t>.Create(OnP2PSessionConnect);
-            Callback<P2PSessionRequest_t>.Create(OnP2PSessionRequest);
-            Callback<UserStatsReceived_t>.Create(OnUserStateCallBack);
-            Callback<LobbyDataUpdate_t>.Create(OnLobbyDataUpdate);
+            mCallbacks.Add(Callback<LobbyCreated_t>.Create(OnLobbyCreate));
+            mCallbacks.Add(Callback<LobbyEnter_t>.Create(OnLobbyEnter));
+            mCallbacks.Add(Callback<LobbyMatchList_t>.Create(OnSearchResult));
+            mCallbacks.Add(Callback<LobbyChatUpdate_t>.Create(OnChatUpdate));
+            mCallbacks.Add(Callback<GameLobbyJoinRequested_t>.Create(OnLobbyJoinRequest));
+            mCallbacks.Add(Callback<P2PSessionConnectFail_t>.Create(OnP2PSessionConnect));
+            mCallbacks.Add(Callback<P2PSessionRequest_t>.Create(OnP2PSessionRequest));
+            mCallbacks.Add(Callback<UserStatsReceived_t>.Create(OnUserStateCallBack));
+            mCallbacks.Add(Callback<LobbyDataUpdate_t>.Create(OnLobbyDataUpdate));
         }
 
         /// <summary>
@@ -458,6 +458,8 @@ namespace Biped.Lobby.SteamLobby
         private readonly SteamPlatformInterface mSteamPlatformInterface = new SteamPlatformInterface();
 
         private static object mStopObject = new object();
+
+        private readonly List<object> mCallbacks = new List<object>();
 
         /// <summary>
         /// One 32 KB buffer shared by both readers; a packet larger than this cannot be read into

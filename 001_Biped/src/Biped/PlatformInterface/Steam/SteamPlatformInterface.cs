@@ -273,15 +273,16 @@ namespace Biped.PlatformInterface.Steam
         /// </summary>
         private void RegisterCallbacks()
         {
-            // Callback objects are created but not kept by this class.
-            Callback<LobbyChatUpdate_t>.Create(OnChatUpdate);
-            Callback<P2PSessionConnectFail_t>.Create(OnP2PSessionConnect);
-            Callback<P2PSessionRequest_t>.Create(OnP2PSessionRequest);	
-            Callback<UserStatsReceived_t>.Create(OnUserStateCallBack);
-            Callback<GameLobbyJoinRequested_t>.Create(OnLobbyJoinRequest);
-            Callback<GameRichPresenceJoinRequested_t>.Create(OnSteamInviteAccepted);
-            Callback<PersonaStateChange_t>.Create(OnPersonaStateChange);
+            mCallbacks.Add(Callback<LobbyChatUpdate_t>.Create(OnChatUpdate));
+            mCallbacks.Add(Callback<P2PSessionConnectFail_t>.Create(OnP2PSessionConnect));
+            mCallbacks.Add(Callback<P2PSessionRequest_t>.Create(OnP2PSessionRequest));	
+            mCallbacks.Add(Callback<UserStatsReceived_t>.Create(OnUserStateCallBack));
+            mCallbacks.Add(Callback<GameLobbyJoinRequested_t>.Create(OnLobbyJoinRequest));
+            mCallbacks.Add(Callback<GameRichPresenceJoinRequested_t>.Create(OnSteamInviteAccepted));
+            mCallbacks.Add(Callback<PersonaStateChange_t>.Create(OnPersonaStateChange));
         }
+
+        private readonly List<object> mCallbacks = new List<object>();
 
         private void OnChatUpdate(LobbyChatUpdate_t chatUpdate)
         {
