@@ -87,28 +87,16 @@ namespace Biped
                         break;
 
                     case Space.Self:
-                        // Self space rotates offsets by the current rotation each tick and places
-                        // them from the parent position, or the world origin without a parent, not
-                        // from startPos.
-                        Vector3 dir = transform.TransformDirection(Vector3.LerpUnclamped(startOffset, endOffset, Ratio));
+                        // Self space moves between the world end points fixed at Init from the
+                        // rotated offsets.
+                        Vector3 dir = Vector3.LerpUnclamped(startPos, endPos, Ratio);
                         if (rig && rigKinematicMoveTag)
                         {
-                            Vector3 basePos = Vector3.zero;
-                            if (transform.parent)
-                            {
-                                basePos = transform.parent.position;
-                            }
-
-                            rig.MovePosition(basePos + dir);
+                            rig.MovePosition(dir);
                         }
                         else
                         {
-                            Vector3 basePos = Vector3.zero;
-                            if (transform.parent)
-                            {
-                                basePos = transform.parent.position;
-                            }
-                            transform.position = basePos + dir;
+                            transform.position = dir;
                         }
                         break;
                 }
@@ -226,7 +214,10 @@ namespace Biped
             this.ChangeLoopType(LooperType.LT_ONCE);
             // Start tick is back-dated so the platform jumps to the given fraction, e.g. 100-tick
             // phase and ratio 0.3 starts 30 ticks in the past.
-            timeLooper.startTick = TimeCounter.LastTick - (int)(timeLooper.phaseTickCount * ratio);
+            if (gameAuthority)
+            {
+                timeLooper.startTick = TimeCounter.LastTick - (int)(timeLooper.phaseTickCount * ratio);
+            }
         }
 
         public INetState CaptureState(SnapShot frameShot)
