@@ -81,7 +81,7 @@ namespace Biped
 
         public override void OnNetworkingException(UserInfo local, UserInfo peer, NetworkingExceptionKind exception_kind)
         {
-            NetWorkEvent nw = new NetWorkEvent(NetEventType.NetException, local.user_id, peer.user_id, 0);
+            NetWorkEvent nw = new NetWorkEvent(NetEventType.NetException, peer.user_id, local.user_id, 0);
             lock (NetTransportP2SP.networkEv)
             {
                 NetTransportP2SP.networkEv.Enqueue(nw);
@@ -467,6 +467,16 @@ namespace Biped
                     NetWorkEvent cur = networkEv.Dequeue();
                     evList.Add(cur);
                 }
+            }
+            for (int i = 0; i < evList.Count; i++)
+            {
+                ulong peerId = (ulong)evList[i].arg1;
+                Logger.LogError("p2sp networking exception, peer " + peerId);
+                if (isReady && AvailablePeerList.Contains(peerId))
+                {
+                    easyp2sp.CloseUserSessionX(SimpleSingleton<LobbySystem>.Instance.LocalUID(), peerId, 1);
+                }
+                OnRemovePeer(peerId);
             }
         }
     }
