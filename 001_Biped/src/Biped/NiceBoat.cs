@@ -458,6 +458,7 @@ namespace Biped
             {
                 foreach (var dock in portDockList)
                 {
+                    if (!dock) continue;
                     foreach (var collider in dock.portColliderList)
                     {
                         foreach (var senseRagdollPart in senseCreature.localRagdoll.GetAllParts())
