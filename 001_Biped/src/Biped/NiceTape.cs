@@ -224,7 +224,7 @@ namespace Biped
 					gameObject.SetActive(false);
 				}
 			}
-			else if (stickAccumulationBreakTag && stickAccumulationFrameRuntime >= stickAccumulationBreakFrame)
+			else if (stickAccumulationBreakTag && stickAccumulationFrameRuntime >= stickAccumulationBreakFrame && attachLimbList.Count > 0)
 			{
 				foreach (var attach in attachLimbList)
 				{
