@@ -215,8 +215,10 @@ namespace Biped
             bubbleImage.rectTransform.localScale = new Vector3(ratioFlag, ratioFlag, 1);
 
             // Widens the text box 10 px at a time until the text fits in the default height,
-            // trading lines for width. Text that never fits this way keeps this loop running.
-            while (tmpText.textBounds.size.y > defaultTxtHeight)
+            // trading lines for width. Text that never fits this way stops once its widest line
+            // fits unwrapped.
+            var maxTxtWidth = tmpText.preferredWidth;
+            while (tmpText.textBounds.size.y > defaultTxtHeight && textTrans.sizeDelta.x < maxTxtWidth)
             {
                    textTrans.sizeDelta = new Vector2(textTrans.sizeDelta.x + 10, defaultTxtHeight);
                    tmpText.ForceMeshUpdate();
