@@ -144,8 +144,8 @@ namespace Biped
         }
 
         /// <summary>
-        /// Client side of the show message; the voice entity is only checked for existence and null
-        /// is passed, so the voice comes from this object.
+        /// Client side of the show message; the named voice entity's voice is passed on when it has
+        /// one, otherwise the voice comes from this object.
         /// </summary>
         public void DisplayText(DialogShowMessage show)
         {
@@ -157,6 +157,10 @@ namespace Biped
                 {
                     var voice = check.GetComponent<CreatureVoice>();
                     if (voice)
+                    {
+                        DisplayText(show.isBig, show.content, voice, show.mood, show.displayInterval, show.shakeTag);
+                    }
+                    else
                     {
                         DisplayText(show.isBig, show.content, null, show.mood, show.displayInterval, show.shakeTag);
                     }
