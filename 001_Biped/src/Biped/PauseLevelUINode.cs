@@ -353,6 +353,7 @@ namespace Biped
                         }
 
                         GetChildNodeByChildType(ChildMenuType.ChildMenu_Pause_MainPanel).GetComponent<ButtonGroup>().SyncSelect(GlobalSyncUI.PauseMenuSelect);
+                        _confirmType = EConfirmType.NONE;
                     }
                 }
 
