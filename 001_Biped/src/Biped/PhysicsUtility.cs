@@ -36,8 +36,9 @@ namespace Biped
             Vector3 axis_align = Vector3.zero;
             float angle_align = 0.0f;
             rotationDiff.ToAngleAxis(out angle_align, out axis_align);
-            // ToAngleAxis can give angles up to 360, so a small turn the short way may come back
-            // as a large turn the long way.
+            // ToAngleAxis can give angles up to 360, so angles past 180 are folded back to turn
+            // the short way round.
+            if (angle_align > 180.0f) angle_align -= 360.0f;
             return axis_align.normalized * torqueSpring * angle_align * Mathf.Deg2Rad;
 
         }
