@@ -36,9 +36,10 @@ namespace Biped
             Entity entity = null;
             if (poolObjQueue.Count >= maxCnt)
             {
-                // The reused entity goes back to the queue's tail by re-enqueue only when new; it
-                // is dequeued here and not queued again.
-                entity = ECS.Current.GetEntity(poolObjQueue.Dequeue());
+                // The reused entity is dequeued here and queued again at the queue's tail.
+                EntityID reusedID = poolObjQueue.Dequeue();
+                poolObjQueue.Enqueue(reusedID);
+                entity = ECS.Current.GetEntity(reusedID);
             }
             else
             {
