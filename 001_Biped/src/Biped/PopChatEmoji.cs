@@ -72,6 +72,7 @@ namespace Biped
 
         void OnUpdate()
         {
+            StateUpdate();
             TimeUpdate();
         }
 

@@ -66,6 +66,7 @@ namespace Biped
 
         void OnUpdate()
         {
+            StateUpdate();
             StringUpdate();
             TimeUpdate();
         }
