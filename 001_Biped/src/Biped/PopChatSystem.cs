@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -33,6 +34,7 @@ namespace Biped
         /// </summary>
         private Dictionary<Transform, PopChat> dicPopchat = new Dictionary<Transform, PopChat>();
         private List<Transform> remList = new List<Transform>();
+        private Dictionary<Transform, Coroutine> dicHideRoutine = new Dictionary<Transform, Coroutine>();
         
 
         #endregion 
@@ -153,6 +155,23 @@ namespace Biped
             bubblePopChat.SetExpression(expressionType, expressionKey);
             bubblePopChat.SetPixelOffset(displayOffset);
             bubblePopChat.Display();
+            Coroutine hide;
+            if (dicHideRoutine.TryGetValue(targetTransform, out hide) && hide != null)
+            {
+                StopCoroutine(hide);
+            }
+            dicHideRoutine[targetTransform] = StartCoroutine(HideAfter(targetTransform, bubblePopChat, displayTime));
+        }
+
+        private IEnumerator HideAfter(Transform targetTransform, PopChat popChat, float displayTime)
+        {
+            yield return new WaitForSeconds(displayTime);
+            dicHideRoutine.Remove(targetTransform);
+            PopChat current;
+            if (dicPopchat.TryGetValue(targetTransform, out current) && current == popChat)
+            {
+                DestoryPopChat(targetTransform);
+            }
         }
 
         /// <summary>
@@ -189,6 +208,10 @@ namespace Biped
             if (camera == null)
             {
                 camera = Camera.current;
+                if (camera == null)
+                {
+                    camera = Camera.main;
+                }
             }
 
             Vector3 viewport_position = camera.WorldToViewportPoint(world_position);
