@@ -263,19 +263,19 @@ namespace Biped
             }
         }
 
-        public void AddGroupForceAtPosition(int partGroupId, Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            foreach (var part in GetPartGroup(partGroupId))
-            {
-                part.AddForce(force, mode);
-            }
-        }
-
-        public void AddGroupRelativeForce(int partGroupId, Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        public void AddGroupForceAtPosition(int partGroupId, Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
             foreach (var part in GetPartGroup(partGroupId))
             {
                 part.AddForceAtPosition(force, position, mode);
+            }
+        }
+
+        public void AddGroupRelativeForce(int partGroupId, Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            foreach (var part in GetPartGroup(partGroupId))
+            {
+                part.AddRelativeForce(force, mode);
             }
         }
 
