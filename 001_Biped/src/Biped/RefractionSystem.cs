@@ -18,6 +18,10 @@ namespace Biped
         /// </summary>
         static bool dirty = false;
 
+        static int maskVersion = 0;
+
+        int builtVersion = -1;
+
         Camera cam;
 
         RenderTexture refractionTexture;
@@ -34,6 +38,7 @@ namespace Biped
             {
                 masks.Add(mesh);
                 dirty = true;
+                maskVersion++;
             }
         }
 
@@ -43,6 +48,7 @@ namespace Biped
             {
                 masks.Remove(mesh);
                 dirty = true;
+                maskVersion++;
             }
         }
 
@@ -142,12 +148,13 @@ namespace Biped
 
         private void OnPreRender()
         {
-            if (dirty)
+            if (dirty || builtVersion != maskVersion)
             {
                 MaskCommand.Clear();
                 // Uses the screen size at build time; the texture is created once and is not
                 // resized when the screen changes.
                 ConstructCommandBuffer(MaskCommand, Screen.width, Screen.height, BuiltinRenderTextureType.CameraTarget, BuiltinRenderTextureType.ResolvedDepth);
+                builtVersion = maskVersion;
                 dirty = false;
             }
         }
