@@ -66,6 +66,7 @@ namespace Biped
             targetType = bTT;
             inputTime = bIT;
             countdownTime = bCT;
+            holdingTime = bHT;
             startDegree = bSD;
             endDegree = bED;
 
@@ -79,14 +80,15 @@ namespace Biped
                 // without the clip start. Example: 2 beats of a 2s, 4-beat clip at 0.02 gives 50
                 // frames.
                 countdownFrame = Mathf.FloorToInt((countdownTime * ((clip.endTime - clip.startTime)) / (clip.beatCount * Time.fixedDeltaTime)));
-                // holdingTime is never assigned here, so this frame equals inputFrame unless it is
-                // set before construction.
+                // holdingTime is measured in beats here, so the release lands that many beats after
+                // the input.
                 releaseFrame = Mathf.FloorToInt(Mathf.Lerp(clip.startTime, clip.endTime, (inputTime + holdingTime) / clip.beatCount) / Time.fixedDeltaTime);
             }
             else // 그렇지 않을 경우
             {
                 inputFrame = Mathf.FloorToInt(inputTime / Time.fixedDeltaTime);
                 countdownFrame = Mathf.FloorToInt(countdownTime / Time.fixedDeltaTime);
+                releaseFrame = Mathf.FloorToInt((inputTime + holdingTime) / Time.fixedDeltaTime);
             }
 
             // offsetFrame is never assigned in this class, so these additions add its default of
