@@ -112,9 +112,8 @@ namespace Biped{
             commandBuffer.SetViewProjectionMatrices(view * indicator.transform.worldToLocalMatrix, proj);
             for (int i = 0; i < RippleObjs.Count; i++)
             {
-                // Assumes each render object carries a ParticleSystemRenderer; a plain mesh here
-                // gives null.
-                var renderer = RippleObjs[i].render.GetComponent<ParticleSystemRenderer>();
+                // Accepts any renderer on the render object, particle system or mesh alike.
+                var renderer = RippleObjs[i].render.GetComponent<Renderer>();
                 commandBuffer.DrawRenderer(renderer, renderer.sharedMaterial);
             }
             // Packs the centre XZ and the half-size so shaders can map world XZ to ripple UVs.
