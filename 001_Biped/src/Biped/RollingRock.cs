@@ -58,6 +58,7 @@ namespace Biped
         void ServerTick()
         {
             StateFixedUpdate();
+            ColliderFixedUpdate();
             GravityFixedUpdate();
             BumpFixedUpdate();
 
