@@ -78,6 +78,7 @@ namespace Biped {
             ScaleUpdate();
             RespawnSoundUpdate();
             RollSoundUpdate();
+            BumpSoundUpdate();
             // PostRecordUpdate must stay last: RespawnSoundUpdate detects a state change by
             // comparing against the value recorded on the previous frame.
             PostRecordUpdate();
