@@ -219,7 +219,7 @@ namespace Biped
         public bool AssignCreature()
         {
             // Searching runs only until both cores are found; a creature whose CoreBody is missing
-            // stays assigned without a core, so the search runs again next tick.
+            // stays assigned and its CoreBody is looked up again next tick.
             if (creatureCoreA == null || creatureCoreB == null)
             {
                 var iter = ECS.Current.GetComponentIterator(EntityComponentType.ECT_Creature);
@@ -228,7 +228,7 @@ namespace Biped
                     var tmp = iter.Current as Creature;
                     if (tmp.IsPlayer)
                     {
-                        if (!creatureA)
+                        if (!creatureA || (tmp == creatureA && !creatureCoreA))
                         {
                             creatureA = tmp;
                             corePartA = tmp.localRagdoll.GetPart("CoreBody");
@@ -238,7 +238,7 @@ namespace Biped
                             }
                             creatureStatusA = tmp.GetComponent<CreatureStatus>();
                         }
-                        else if (!creatureB && tmp != creatureA)
+                        else if ((!creatureB || (tmp == creatureB && !creatureCoreB)) && tmp != creatureA)
                         {
                             creatureB = tmp;
                             corePartB = tmp.localRagdoll.GetPart("CoreBody");
@@ -683,8 +683,8 @@ namespace Biped
         }
 
         /// <summary>
-        /// Reads dirB whatever dir is passed in. Mathf.Sin takes radians, so 90 − angle is not
-        /// treated as degrees.
+        /// Reads dirB whatever dir is passed in. Mathf.Sin takes radians, so 90 − angle is
+        /// converted from degrees first.
         /// </summary>
         void gravity_balance(Vector3 dir, Creature creature, float factor)
         {
@@ -693,7 +693,7 @@ namespace Biped
             if (angle < gravity_balance_angle)
             {
                 creature.AddAccForce(Vector3.up, creature.localRagdoll.totalMass
-                * factor * Mathf.Sin(90 - angle));
+                * factor * Mathf.Sin((90 - angle) * Mathf.Deg2Rad));
                    
             }
         }
