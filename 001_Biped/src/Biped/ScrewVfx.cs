@@ -36,6 +36,7 @@ namespace Biped
 				if (!isInteractive)
 				{
 					fromDegree = spinCounterEntity.syncSpinAccumulatedAngle;
+					recordDegree = 0f;
 					isInteractive = true;
 				}
 				// Exact float modulo, so it only fires when the synced angle lands on a multiple;
