@@ -43,7 +43,9 @@ namespace Biped {
 			&& checker.limbList[0].creature.IsPlayer){
 				var idx_ = (int)checker.limbList[0].creature.creatureIdx;
 				sprinkler.Sprinkle(idx_);
-				fakeArea.UpdateTakeIdx(idx_);
+				if(fakeArea){
+					fakeArea.UpdateTakeIdx(idx_);
+				}
 			}
 		}
 	}

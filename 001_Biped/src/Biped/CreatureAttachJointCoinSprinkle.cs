@@ -39,7 +39,9 @@ namespace Biped {
 			&&sprinkler.activateTag){
 				sprinkler.Sprinkle((int)checker.breakCreatureID);
 				// The area records the breaker so that remote copies learn who got the coins.
-				fakeArea.UpdateTakeIdx((int)checker.breakCreatureID);
+				if(fakeArea){
+					fakeArea.UpdateTakeIdx((int)checker.breakCreatureID);
+				}
 			}
 		}
 	}

@@ -34,7 +34,9 @@ namespace Biped {
 			if(sprinkler.activateTag && idx_ != 0){
 				sprinkler.Sprinkle(idx_);
 				// The area mirrors the recipient so synced clients agree on who got the coins.
-				fakeArea.UpdateTakeIdx(idx_);
+				if(fakeArea){
+					fakeArea.UpdateTakeIdx(idx_);
+				}
 			}
 		}
 	}

@@ -29,7 +29,9 @@ namespace Biped {
 				if(creature && creature.IsPlayer){
 
 					//吐金币使用特效
-					fakeArea.UpdateTakeIdx((int)creature.creatureIdx);
+					if(fakeArea){
+						fakeArea.UpdateTakeIdx((int)creature.creatureIdx);
+					}
 					if(sprinkler.activateTag){
 						sprinkler.Sprinkle((int)creature.creatureIdx);
 					}

@@ -40,7 +40,9 @@ namespace Biped {
 				var creature_ = ECS.Current.GetEntityComponent(new EntityID(checker.LastMatchCreature),EntityComponentType.ECT_Creature) as Creature;
 				if(creature_ && creature_.IsPlayer){
 					sprinkler.Sprinkle((int)checker.LastMatchCreature);
-					fakeArea.UpdateTakeIdx((int)checker.LastMatchCreature);
+					if(fakeArea){
+						fakeArea.UpdateTakeIdx((int)checker.LastMatchCreature);
+					}
 				}
 			}
 		}
