@@ -92,7 +92,7 @@ namespace Biped {
 				isLastTaken = false;
 				// The spin advances once per rendered frame, so its speed depends on frame rate.
 				angle += speed;
-				spinTran.localEulerAngles = new Vector3(0, angle, 0);
+				spinTran.localEulerAngles = rot + spinSpeed * angle;
 			}
 		}
 
