@@ -93,6 +93,8 @@ namespace Biped
             alphaTarget = 0f;
             alphaRuntime = 0f;
             block = new MaterialPropertyBlock();
+            // Out-of-range value so the first computed colour is always written to the targets.
+            prevColor = new Color(-1f, -1f, -1f, -1f);
         }
 
         public override void Appear()
@@ -218,9 +220,9 @@ namespace Biped
                 prevColor = c;
             }
 
-            // Updates stop only once alpha settles in a resting state; fade states keep running
-            // until they end.
-            if (Mathf.Abs(alphaRuntime - alphaTarget) < 0.001f)
+            // Updates stop only once alpha and colour settle in a resting state; fade states keep
+            // running until they end.
+            if (Mathf.Abs(alphaRuntime - alphaTarget) < 0.001f && colorRuntime == colorTarget)
             {
                 if (state == SimpleDisplayFadeState.SUSTAIN || state == SimpleDisplayFadeState.SLEEP)
                 {
@@ -230,12 +232,12 @@ namespace Biped
         }
 
         /// <summary>
-        /// Sets the pending flag only indirectly; the change is not applied while
-        /// colorUpdatePendingTag is false.
+        /// Sets the target colour and the pending flag so the change is applied.
         /// </summary>
         public void SetColor(Color targetColor)
         {
             colorTarget = targetColor;
+            colorUpdatePendingTag = true;
         }
 
         #endregion
