@@ -113,9 +113,9 @@ namespace Biped
             // Time stops at flashTime, so the curve holds its last value while brightness catches
             // up.
             flashTimeRuntime = Mathf.Min(flashTimeRuntime + Time.deltaTime, flashTime);
-            // With flashTime zero this divides 0 by 0; Clamp01 keeps a valid value in range for
-            // Evaluate.
-            var percent = Mathf.Clamp01(flashTimeRuntime / flashTime);
+            // With flashTime zero the flash is treated as already at its end; Clamp01 keeps a
+            // valid value in range for Evaluate.
+            var percent = flashTime > 0f ? Mathf.Clamp01(flashTimeRuntime / flashTime) : 1f;
 
             flashBrightnessTarget = flashBrightness * flashBrightnessCurve.Evaluate(percent);
 
