@@ -35,7 +35,7 @@ namespace Biped
 		int displayNumberTarget;
 
 		[System.NonSerialized]
-		int displayNumber;
+		int displayNumber = -1;
 
 		[System.NonSerialized]
 		Color colorRuntime = Color.white;
