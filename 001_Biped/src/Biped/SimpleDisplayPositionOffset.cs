@@ -32,9 +32,9 @@ namespace Biped
 
 		void PositionUpdate()
 		{
-			// Unlike the camera-offset version, this check ignores positionUpdateTag, so
-			// SetPositionUpdateTag has no effect here.
-			if (anchorTrans == null || targetTrans == null) {
+			// As in the camera-offset version, this check honours positionUpdateTag, so
+			// SetPositionUpdateTag(false) pauses following here.
+			if (!positionUpdateTag || anchorTrans == null || targetTrans == null) {
 				return;
 			}
 			var targetPoint = GetTargetPosition();
