@@ -49,9 +49,7 @@ namespace Biped
 			vibrationFrameCountdown = startVibrationFrameCountdown;
 			positionBaseList = new List<Vector3>();
 			foreach (var trans in transList) {
-				if (trans != null) {
-					positionBaseList.Add(trans.localPosition);
-				}
+				positionBaseList.Add(trans != null ? trans.localPosition : Vector3.zero);
 			}
 		}
 
@@ -86,8 +84,11 @@ namespace Biped
 					v = v.normalized;
 				}
 				var v2 = v * UnityEngine.Random.Range(0f, vibrationIntensity);
-				// positionBaseList keeps only non-null entries, so its indices line up with
-				// transList only when transList has no null entries.
+				// positionBaseList keeps one entry per transList slot, so its indices line up with
+				// transList; empty slots are skipped.
+				if (transList[i] == null) {
+					continue;
+				}
 				transList[i].localPosition = positionBaseList[i] + v2;
 			}
 
