@@ -255,6 +255,7 @@ namespace Biped {
             if(this.state == SimpleDoubleLeashState.DISCONNECT) {
                 return;
             }
+            Vector3 dragVelocity = Vector3.zero;
             for(int infoIndex = 0; infoIndex < 2; infoIndex++) {
                 if(!infos[infoIndex].landTag && infos[infoIndex].motionTag) {
                     if(infos[1 - infoIndex].landTag) {
@@ -317,25 +318,24 @@ namespace Biped {
                         infos[infoIndex].swingTangentDampForce = Vector3.ClampMagnitude(-infos[infoIndex].swingTangentVelocityGap.sqrMagnitude * infos[infoIndex].swingTangentVelocityGap.normalized * infos[infoIndex].swingExtendRatio * infos[infoIndex].swingInputRatio * swingTangentSpeedDamper, swingTangentDampForceMax);
                         infos[infoIndex].creature.localRagdoll.AddGroupForce(0, infos[infoIndex].swingHorizontalForce + infos[infoIndex].swingTangentStringForce + infos[infoIndex].swingTangentDampForce, ForceMode.Force);
 
-                        rope.SetDragVelocity(swingContactVelocity);
+                        dragVelocity = swingContactVelocity;
                     } else {
                         infos[infoIndex].swingTag = false;
                         infos[infoIndex].swingHorizontalSign = 0;
                         infos[infoIndex].swingInputRatioTarget = 1f;
                         infos[infoIndex].swingInputRatio = 1f;
-                        rope.SetDragVelocity(Vector3.zero);
                     }
                 } else {
                     infos[infoIndex].swingTag = false;
                     infos[infoIndex].swingHorizontalSign = 0;
                     infos[infoIndex].swingInputRatioTarget = 1f;
                     infos[infoIndex].swingInputRatio = 1f;
-                    rope.SetDragVelocity(Vector3.zero);
                 }
 
 
 
             }
+            rope.SetDragVelocity(dragVelocity);
 
         }
 
@@ -459,7 +459,7 @@ namespace Biped {
         public INetState CaptureState(SnapShot frameSnap) {
             var status = frameSnap.AllocStatus(StatusType.SimpleDoubleLeash) as SimpleDoubleLeashNetState;
             bool hasSwing = false;
-            for(int infoIndex = 0; infoIndex < 2; infoIndex++) {
+            for(int infoIndex = 0; initializeTag && infoIndex < 2; infoIndex++) {
                 if(infos[infoIndex].syncSwingTag) {
                     status.swingIndex = infoIndex;
                     status.swingExtendRatio = infos[infoIndex].syncSwingExtendRatio;
@@ -487,7 +487,7 @@ namespace Biped {
         /// <param name="targetRemoteTick">远端帧数</param>
         public override void RecvState(INetState targetNetState, int targetRemoteTick) {
             var targetStatus = targetNetState as SimpleDoubleLeashNetState;
-            for(int infoIndex = 0; infoIndex < 2; infoIndex++) {
+            for(int infoIndex = 0; initializeTag && infoIndex < 2; infoIndex++) {
                 if(targetStatus.swingIndex == infoIndex) {
                     infos[infoIndex].syncSwingTag = true;
                     infos[infoIndex].syncSwingExtendRatio = targetStatus.swingExtendRatio;
@@ -511,7 +511,7 @@ namespace Biped {
         /// <param name="targetRemoteTick">远端帧数</param>
         public void ApplyState(INetState targetNetState, int targetRemoteTick) {
             var targetStatus = targetNetState as SimpleDoubleLeashNetState;
-            for(int infoIndex = 0; infoIndex < 2; infoIndex++) {
+            for(int infoIndex = 0; initializeTag && infoIndex < 2; infoIndex++) {
                 if(targetStatus.swingIndex == infoIndex) {
                     infos[infoIndex].syncSwingTag = true;
                     infos[infoIndex].syncSwingExtendRatio = targetStatus.swingExtendRatio;

@@ -127,7 +127,7 @@ namespace Biped
 
 		private void SwingSoundUpdate()
 		{
-			if (!initializeTag)
+			if (!initializeTag || !leash.initializeTag)
 			{
 				return;
 			}
