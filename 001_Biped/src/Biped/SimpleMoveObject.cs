@@ -371,7 +371,11 @@ namespace Biped
 						}
 
 						//不结束继续切段
-						else { frame = (direction > 0) ? 0 : moveRoute.segmentList[segmentIndex].frame; }
+						else
+						{
+							frame = (direction > 0) ? 0 : moveRoute.segmentList[segmentIndex].frame;
+							if (!pendingUpdateTag) { break; }
+						}
 					}
 
 				}
