@@ -42,7 +42,7 @@ namespace Biped
 			set
 			{
 				// The setter always writes the relative form, whatever worldEulerTag is set to.
-				eulerAngle = (value * Quaternion.Inverse(transform.rotation)).eulerAngles;
+				eulerAngle = (Quaternion.Inverse(transform.rotation) * value).eulerAngles;
 			}
 		}
 
