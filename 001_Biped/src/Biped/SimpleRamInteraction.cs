@@ -25,7 +25,7 @@ namespace Biped
 					Rigidbody rb = kv.Key.GetComponent<Rigidbody>();
 					// Momentum check: mass times relative speed, e.g. mass 2 at 6 m/s gives 12,
 					// which fires when requireMV is 10.
-					if (rb.mass * info.relativeVelocity.magnitude > requireMV)
+					if (rb != null && rb.mass * info.relativeVelocity.magnitude > requireMV)
 					{
 						// A triggerCD of zero means no cooldown; otherwise the event refires only
 						// after more than triggerCD ticks.
