@@ -381,6 +381,7 @@ namespace Biped
 						Vector3 vector = Vector3.Project(this.part.rigidbody.velocity, to);
 						Vector3 vector2 = this.part.rigidbody.velocity - vector;
 						this.part.rigidbody.velocity = vector * this.deattachLineSpeedFactor + vector2 * this.deattachTangentSpeedFactor;
+						break;
 					}
 				}
 				this.attachCreature = null;
