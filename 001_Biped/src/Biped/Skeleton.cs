@@ -120,9 +120,8 @@ namespace Biped
                 }
                 sP.iterationAccessTag = true;
                 connecterPartList.Add(sP);
-                // Follows the joint up to its connected part; this assumes connectedPart is set
-                // whenever joint is.
-                if (sP.joint != null && !sP.joint.connectedPart.iterationAccessTag)
+                // Follows the joint up to its connected part, when the joint has one.
+                if (sP.joint != null && sP.joint.connectedPart != null && !sP.joint.connectedPart.iterationAccessTag)
                 {
                     GetConnectedPartsIterate(sP.joint.connectedPart, connecterPartList);
                 }
@@ -344,7 +343,7 @@ namespace Biped
             else
             {
                 sP.iterationAccessTag = true;
-                if (sP.joint != null && !sP.joint.connectedPart.iterationAccessTag)
+                if (sP.joint != null && sP.joint.connectedPart != null && !sP.joint.connectedPart.iterationAccessTag)
                 {
                     // Going up a joint, the child part is fixed and the connected part is moved.
                     AlignJointConnectedPart(sP.joint);
@@ -450,7 +449,10 @@ namespace Biped
                 if (part.joint != null)
                 {
                     Debug.DrawLine(part.transformInfo.position, part.joint.position, color, duration);
-                    Debug.DrawLine(part.joint.position, part.joint.connectedPart.transformInfo.position, color, duration);
+                    if (part.joint.connectedPart != null)
+                    {
+                        Debug.DrawLine(part.joint.position, part.joint.connectedPart.transformInfo.position, color, duration);
+                    }
                 }
             }
         }

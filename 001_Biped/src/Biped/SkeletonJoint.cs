@@ -34,8 +34,8 @@ namespace Biped
             anchor = cJ.anchor;
             part = s.GetPart(nI);
             connectedAnchor = cJ.connectedAnchor;
-            // Without a connected body, connectedPart stays null; code that walks or aligns the
-            // skeleton reads it without a null check.
+            // Without a connected body, connectedPart stays null; code that walks, aligns or draws
+            // the skeleton skips it then.
             if (cJ.connectedBody)
             {
                 connectedPart = s.GetPart(cJ.connectedBody.name);
