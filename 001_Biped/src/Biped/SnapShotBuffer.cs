@@ -45,7 +45,7 @@ namespace Biped {
         public float CalcPrevTickJit(int Tick)
         {
             if (isSnapExist(Tick) && isSnapExist(Tick - 1))
-                return Mathf.Abs(recvTime[(Tick - 1) % size_] - recvTime[(Tick) % size_] - 0.016666668f);
+                return Mathf.Abs(recvTime[(Tick) % size_] - recvTime[(Tick - 1) % size_] - 0.016666668f);
             return 0.083333336f;
         }
         bool isSnapExist(int tick)
@@ -103,7 +103,7 @@ namespace Biped {
                 rb = 0;
                 succCnt++;
             }
-            else if (MaxTick > target && target < MaxTick - 5)
+            else if (MaxTick > target && target > MaxTick - 5)
             {
                 for (int i = target + 1; i < MaxTick; i++)
                 {
