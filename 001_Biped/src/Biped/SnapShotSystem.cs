@@ -96,8 +96,8 @@ namespace Biped
                 snap.prevframe = 0;
             }
 
-            // prevTick is shared by all clients, so in SendNetSnap every client after the first in
-            // one tick captures against this tick's value.
+            // prevTick is shared by all clients, so SendNetSnap restores it before each client's
+            // capture within one tick.
             prevTick = tickID;
 
             GComponentStateList statList = snap.globalCompontState;
@@ -161,6 +161,7 @@ namespace Biped
                 return;
             }
 
+            int tickBefore = prevTick;
             for (int j = 0; j < GameNetWorkSystem.clients.Count; ++j)
             {
 
@@ -173,6 +174,7 @@ namespace Biped
 
                 SnapShot ss = SimpleSingleton<SnapShotMgr>.Instance.Alloc();
 
+                prevTick = tickBefore;
                 _CaptureNetStatus(ss, client.ackFrame, tickID);
                 ss.svrframe = tickID;
                 // baseframe is the client's last acked frame; the send thread diffs against it if
@@ -225,14 +227,13 @@ namespace Biped
                     TimeCounter.RemainTime += (Timestamp.CurrentRealtimeMs - end.recvTime) / 1000f;
                 }
                 ApplySnapShot(end);
-                // LastProcFrame is copied from recentFrame, which this overload never updates, so
-                // it tracks the last single-snapshot frame.
-                LastProcFrame = SnapShotSystem.recentFrame;
+                // LastProcFrame is taken from end, as this overload never updates recentFrame.
+                LastProcFrame = end.svrframe;
             }
             else
             {
                 RecvSnap(begin, end, mix);
-                LastProcFrame = SnapShotSystem.recentFrame;
+                LastProcFrame = end.svrframe;
             }
 
             return 0;
