@@ -5,8 +5,8 @@ namespace Biped
 	using UnityEngine.SceneManagement;
 
 	/// <summary>
-	/// Snapper/snappee pairing. A snappee only records itself in a snapper's sets; the snapper
-	/// applies joints or parenting in its own FixedUpdate.
+	/// Snapper/snappee pairing. A snappee records itself in a snapper's sets and links to it; the
+	/// snapper applies joints or parenting in its own FixedUpdate.
 	/// </summary>
 	public class Snappable : PhysicsSurfaceMaterial
 	{
@@ -247,9 +247,10 @@ namespace Biped
 
 		private void Snap(Snappable snapper, Collision c)
 		{
-			// Snap only queues the pairing; linkSnapper is set later in the snapper's
-			// UpdateSnapper.
+			// Snap records the pairing and sets linkSnapper at once; joints or parenting are
+			// applied later in the snapper's UpdateSnapper.
 			snapper.allSnappees.Add(this);
+			linkSnapper = snapper;
 			snapper.snapperNeedUpdate = true;
 
 		}
