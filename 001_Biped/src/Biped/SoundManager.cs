@@ -108,7 +108,7 @@ namespace Biped
         {
             // The flag is set when the delay is scheduled, so calls during the wait are ignored.
             // uiListener is read now, not when the event fires.
-            if (!uiMusicPlaying)
+            if (uiBankLoaded && uiListener && !uiMusicPlaying)
             {
                 StartCoroutine(_DelayPlayEffect(delay,"Play_mus_main_menu", uiListener));
                 uiMusicPlaying = true;
