@@ -272,7 +272,7 @@ namespace Biped
 		{
 			rig.velocity = Vector3.zero;
 			rig.angularVelocity = Vector3.zero;
-			rig.isKinematic = false;
+			rig.isKinematic = !Game.hasAuthority;
 		}
 
 		public void Dye(int colorIndex)
