@@ -254,7 +254,7 @@ namespace Biped
                         Sparepart spr = this.deadSparepartList[i];
                         // Each segment sits one SIZE.z further back than the last, starting at
                         // assembleOffsetZ behind the generator.
-                        spr.rig.transform.position = this.transform.position - this.transform.forward * (Sparepart.SIZE.z * (this.deadSparepartList.Count - 1 - i) + this.assembleOffsetZ);
+                        spr.rig.transform.position = this.transform.position - this.transform.forward * (Sparepart.SIZE.z * (count - 1 - i) + this.assembleOffsetZ);
                         spr.rig.transform.rotation = this.transform.rotation;
                         this.anchorList[sawAnchorIndex].sparepartList.Add(spr);
                         this.deadSparepartList.Remove(spr);
