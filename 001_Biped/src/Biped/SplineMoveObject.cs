@@ -79,6 +79,7 @@ namespace Biped
 			// Progress advances by speed divided by the locator's frame count, with a floor of 1
 			// to avoid dividing by zero. For example, speed 1 over 60 frames adds about 0.0167 per
 			// tick.
+			int previousLocatorIndex = locatorIndex;
 			locatorRatio = Mathf.Clamp01(locatorRatio + frameSpeed / Mathf.Max(locatorList[locatorIndex].frame, 1));
 			if (frameSpeed > 0)
 			{
@@ -100,7 +101,7 @@ namespace Biped
 			{
 				// Arrival is checked on entering a locator index, so the object stops at the start
 				// of the destination locator.
-				if (locatorIndex == locatorDestinationIndex) { locatorDestinationReachTag = true; }
+				if (locatorIndex != previousLocatorIndex && locatorIndex == locatorDestinationIndex) { locatorDestinationReachTag = true; }
 			}
 
 
