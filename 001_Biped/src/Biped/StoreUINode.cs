@@ -137,9 +137,9 @@ namespace Biped
 		{
 			// We want our unstorable items at the start
 			// Negative number a first, positive number b first
-			if (a.nPrice <= 0)
+			if ((a.nPrice <= 0) != (b.nPrice <= 0))
 			{
-				return -1;
+				return (a.nPrice <= 0) ? -1 : 1;
 			}
 
 			bool aUnlocked = ArchiveManager.GetInstance().isOutfitUnlock(a.nSubItemID);
