@@ -194,7 +194,7 @@ namespace Biped {
                         sb.Remove(0, sb.Length);
                         sb.AppendFormat("LEVEL_{0:D2}", curLevel.nSceneLevelId);
                         if ( sb.ToString().Equals(item.strTableName) ) {
-                            subLevelBGMConfig = item.listSubtableItem;
+                            subLevelBGMConfig = new List<SubLevelConfigSubtableItem>(item.listSubtableItem);
                         }
                     }
                 }
@@ -478,7 +478,9 @@ namespace Biped {
             CreatureRegisterSystem crSys = system.GetEntitySystem(EntitySystemType.EST_CreatureRegisterSystem) as CreatureRegisterSystem;
             if ( crSys != null ) {
                 Creature cr = crSys.GetCreatureByControllerType(pType);
-                return subSys.GetCreatureCurrentSubLevelNo(cr);
+                if ( cr != null ) {
+                    return subSys.GetCreatureCurrentSubLevelNo(cr);
+                }
             }
             return 0;
         }
