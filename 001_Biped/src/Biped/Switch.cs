@@ -148,6 +148,10 @@ namespace Biped
                 }
                 // The method must be public, instance and match the parameter types exactly.
                 MethodInfo method = component.GetType().GetMethod(functionName, BindingFlags.Instance | BindingFlags.Public, null, paramTypes, null);
+                if (method == null)
+                {
+                    continue;
+                }
                 method.Invoke(component, args);
             }
         }
