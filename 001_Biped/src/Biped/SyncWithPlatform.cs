@@ -88,10 +88,10 @@ namespace Biped
 						{
 							scaleble.UnDo();
 						}
-						// Dereferences moveable without a check, so this path expects one to be
-						// set; the smaller of the two ratios is written back as the source
-						// percent.
-						float a = moveable.timeLooper.GetRatioTime(tickID);
+						// Expects at least one platform to be set; the smaller of the moveable and
+						// rotatable looper ratios (or the scale platform's when it is the only one)
+						// is written back as the source percent.
+						float a = (bool)moveable ? moveable.timeLooper.GetRatioTime(tickID) : ((bool)rotateble ? rotateble.timeLooper.GetRatioTime(tickID) : scaleble.timeLooper.GetRatioTime(tickID));
 						if ((bool)rotateble)
 						{
 							a = Mathf.Min(a, rotateble.timeLooper.GetRatioTime(tickID));
