@@ -32,12 +32,16 @@ namespace Biped {
 			&&sprinkler.activateTag ){
 				//吐金币使用特效
 				sprinkler.Sprinkle((int)tape.breakTriggerIdx);
-				fakeArea.UpdateTakeIdx((int)tape.breakTriggerIdx);
+				if(fakeArea){
+					fakeArea.UpdateTakeIdx((int)tape.breakTriggerIdx);
+				}
 			}
 		}
 
 		public void Update(){
-			fakeArea.UpdateTakeIdx((int)tape.breakTriggerIdx);
+			if(fakeArea){
+				fakeArea.UpdateTakeIdx((int)tape.breakTriggerIdx);
+			}
 
 			//始终可以吐金币
 			if(tape.breakTriggerIdx == 0){
