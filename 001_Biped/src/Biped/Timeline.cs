@@ -109,9 +109,11 @@ namespace Biped
             if (playRef == 0)
             {
                 playRef = 2;
+                startTick = TimeCounter.TickID;
                 playableDirector.enabled = true;
                 playableDirector.timeUpdateMode = DirectorUpdateMode.GameTime;
                 playableDirector.extrapolationMode = DirectorWrapMode.Loop;
+                playableDirector.playableAsset = doAsset;
                 playableDirector.Play();
                 
             }
