@@ -97,6 +97,11 @@ namespace Biped{
 			idleTime = 0;
 			image.gameObject.SetActive(false);
 			image.texture = null;
+			if (texture)
+			{
+				texture.Release();
+				Destroy(texture);
+			}
 			texture = null;
 		}
 
