@@ -114,7 +114,7 @@ namespace Biped
             for (int i = 0; i < currentTriggerInfoList.Count; i++)
             {
                 // quick remedy as OnTriggerExit Event may be lost
-                if (!currentTriggerInfoList[i].triggerCol.enabled || !currentTriggerInfoList[i].triggerCol.gameObject.activeInHierarchy)
+                if (currentTriggerInfoList[i].triggerCol == null || !currentTriggerInfoList[i].triggerCol.enabled || !currentTriggerInfoList[i].triggerCol.gameObject.activeInHierarchy)
                 {
                     clearStack.Push(i);
                 }
@@ -129,12 +129,13 @@ namespace Biped
             }
 
             // Disabling the trigger may deliver no exit events, so entries are dropped on the
-            // enabled-to-disabled edge; collidersSet is kept.
+            // enabled-to-disabled edge; collidersSet is cleared with them.
             if (prevColiderFlag != triggerCollider.enabled)
             {
                 if (!triggerCollider.enabled)
                 {
                     currentTriggerInfoList.Clear();
+                    collidersSet.Clear();
                     Seq++;
                 }
             }
