@@ -95,7 +95,7 @@ public class UINodeListItem : MonoBehaviour {
 		InitRectTransform();
 
 		if (m_textObj != null) {
-			m_defaultTextColor = Color.white;
+			m_defaultTextColor = m_textObj.color;
 			m_textObj.color = m_defaultTextColor;
 		}
 
