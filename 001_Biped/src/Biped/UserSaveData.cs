@@ -386,6 +386,7 @@ namespace Biped
         public void FinishLevelStat(int levelId, int deadTimes, int UseTime, float match)
         {
             LevelStat stat = new LevelStat();
+            stat.LevelID = levelId;
             for (int i = levelFinishStat.Count - 1; i >= 0; --i)
             {
                 if (levelFinishStat[i].LevelID == levelId)
