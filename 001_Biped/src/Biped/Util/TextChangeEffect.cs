@@ -12,6 +12,7 @@ namespace Biped.Util
     {
         Text _textComponent;
         int _numValue;
+        Coroutine _changeRoutine;
 
         public float changeTimeTick;
         public int changeScale;
@@ -52,7 +53,9 @@ namespace Biped.Util
                 return;
             }
 
-            StartCoroutine(ChangeTick(from, to));
+            if (_changeRoutine != null)
+                StopCoroutine(_changeRoutine);
+            _changeRoutine = StartCoroutine(ChangeTick(from, to));
         }
 
         IEnumerator ChangeTick( int from,  int to)
