@@ -118,9 +118,10 @@ namespace Biped
                                         assoicateObj.Remove(activeParticleSys[j]);
                                         Destroy(target);
                                     }
-                                    // The current system is cleared even if it was some other
-                                    // entry that finished.
-                                    particleSys = null;
+                                    // The current system is cleared only when it is the entry
+                                    // that finished.
+                                    if (particleSys == activeParticleSys[j])
+                                        particleSys = null;
                                 }
                             }
                         }
