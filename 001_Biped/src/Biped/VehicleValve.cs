@@ -133,10 +133,9 @@ namespace Biped
 
 		public void SetValveAngleRatio(float valveAngleRatio)
 		{
-			// Uses ratio * fullAngle where TickValveHandle uses 2 * angle / fullAngle, so this
-			// value is twice the angle that would read back as the same ratio; it is only exact
-			// for 0.
-			pointAngle = valveAngleRatio * fullAngle;
+			// Inverts the 2 * angle / fullAngle mapping used by TickValveHandle, so this angle
+			// reads back as the same ratio.
+			pointAngle = 0.5f * valveAngleRatio * fullAngle;
 		}
 	}
 }
