@@ -248,10 +248,13 @@ public class DefaultVideoPlayer : MonoSingleton<DefaultVideoPlayer>
 		Logger.LogInfo("preapre over try do play @time:"
 					   + Time.realtimeSinceStartup.ToString());
 
-		// Subscribes on every prepare of a looping video; DoStop removes one subscription only
-		// while isLooping is still true.
+		// Subscribes on every prepare of a looping video, replacing any earlier subscription; DoStop
+		// removes it only while isLooping is still true.
 		if(player.isLooping)
+		{
+			player.loopPointReached -= OnLoopReach;
 			player.loopPointReached += OnLoopReach;
+		}
 
 		this.DoPlay();
 	}
@@ -268,8 +271,6 @@ public class DefaultVideoPlayer : MonoSingleton<DefaultVideoPlayer>
 		var ev = endEv_;
 		endEv_ = null;
 		leftLoop = 0;
-		if(ev != null)
-			ev(this.gameObject, EndReason.Finish);
 
 		if(!string.IsNullOrEmpty(audioEndUrl))
 		{
@@ -285,6 +286,9 @@ public class DefaultVideoPlayer : MonoSingleton<DefaultVideoPlayer>
 		player.targetTexture = null;
 
 		player.gameObject.SetActive(false);
+
+		if(ev != null)
+			ev(this.gameObject, EndReason.Finish);
 	}
 
 	void OnLoopReach(VideoPlayer player)
