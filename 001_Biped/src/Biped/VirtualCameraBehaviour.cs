@@ -72,7 +72,8 @@ namespace Biped
             if (Environment.I != null && Environment.I.CameraFarClipPlaneOverride != -1)
             {
                 CinemachineVirtualCamera camera = GetComponent<CinemachineVirtualCamera>();
-                camera.m_Lens.FarClipPlane = Mathf.Min(Environment.I.CameraFarClipPlaneOverride, camera.m_Lens.FarClipPlane);
+                if (camera != null)
+                    camera.m_Lens.FarClipPlane = Mathf.Min(Environment.I.CameraFarClipPlaneOverride, camera.m_Lens.FarClipPlane);
             }
             virtualCamera.Priority = activePriority;
             virtualCamera.MoveToTopOfPrioritySubqueue();
