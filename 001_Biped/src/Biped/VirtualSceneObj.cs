@@ -274,8 +274,8 @@ public class VirtualSceneObjManager
 
                 if(!fnd)
                 {
-                    // On a miss objtmp still holds the deepest match, and that partial object is
-                    // returned uncached.
+                    // On a miss the partial match is discarded and null is returned uncached.
+                    objtmp = null;
                     break;
                 }
 
