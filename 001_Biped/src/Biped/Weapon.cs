@@ -67,7 +67,11 @@ namespace Biped
         /// </summary>
         public void Fire()
         {
-            var index = this.bulletIndex % this.maxBulletCount;
+            if (this.bulletPool.Count == 0)
+            {
+                return;
+            }
+            var index = this.bulletIndex % this.bulletPool.Count;
             if (!this.bulletPool[index].activeInHierarchy)
             {
                 this.bulletPool[index].gameObject.SetActive(true);
