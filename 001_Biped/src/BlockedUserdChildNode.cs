@@ -68,6 +68,9 @@ public class BlockedUserdChildNode : MonoBehaviour, IManageInput
 
         if (BipedInputControl.isDown)
         {
+            if (blockedUsersList.Count == 0)
+                return true;
+
             // Each step moves the scrollbar by one entry's share; with 4 entries that is 0.25.
             float newValue = 1f / blockedUsersList.Count; ;
             m_ScrollBar.value -= newValue;
@@ -81,6 +84,9 @@ public class BlockedUserdChildNode : MonoBehaviour, IManageInput
         }
         else if (BipedInputControl.isUp)
         {
+            if (blockedUsersList.Count == 0)
+                return true;
+
             float newValue = 1f / blockedUsersList.Count; ;
             m_ScrollBar.value += newValue;
 
