@@ -14,6 +14,8 @@ public class CountdownTimer : MonoBehaviour
     
     private bool mTimerIsRunning;
 
+    private Coroutine mCounterRoutine;
+
     private System.Action OnCompleteCallback;
 
     public void ShowCounter()
@@ -31,13 +33,14 @@ public class CountdownTimer : MonoBehaviour
 
     public void Init(float time, System.Action onCompleteCallback)
     {
-        // Calling Init twice without StopCounter leaves two coroutines counting down together.
+        // Calling Init again stops any countdown already running before starting a new one.
         OnCompleteCallback = null;
         OnCompleteCallback = onCompleteCallback;
         mTimeRemaining = time;
         mTimerIsRunning = true;
 
-        StartCoroutine(_Init());
+        if (mCounterRoutine != null) StopCoroutine(mCounterRoutine);
+        mCounterRoutine = StartCoroutine(_Init());
     }
 
     IEnumerator _Init()
@@ -67,9 +70,9 @@ public class CountdownTimer : MonoBehaviour
     public void StopCounter()
     {
         mTimerIsRunning = false;
-        // StopCoroutine with a new enumerator matches no running coroutine; only the flag ends the
-        // loop.
-        StopCoroutine(_Init());
+        // Stops the running coroutine through its stored handle.
+        if (mCounterRoutine != null) StopCoroutine(mCounterRoutine);
+        mCounterRoutine = null;
     }
 
     void DisplayTime(float timeToDisplay)
