@@ -28,7 +28,7 @@ public class DeactivateObjectOnOUtOfCamera : MonoBehaviour
         Debug.Log("Invisible");
         foreach(MeshRenderer renderer in renderers)
         {
-            renderer.enabled = false;
+            renderer.forceRenderingOff = true;
         }
     }
 
@@ -37,7 +37,7 @@ public class DeactivateObjectOnOUtOfCamera : MonoBehaviour
         Debug.Log("Visible");
         foreach (MeshRenderer renderer in renderers)
         {
-            renderer.enabled = true;
+            renderer.forceRenderingOff = false;
         }
     }
 }

@@ -295,6 +295,7 @@ namespace UnityEngine
     {
         private MaterialPropertyBlock m_Block;
         public bool enabled { get; set; } = true;
+        public bool forceRenderingOff { get; set; }
         public bool isVisible => false;
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public Material[] sharedMaterials { get; set; } = new Material[0];
