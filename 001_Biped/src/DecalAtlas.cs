@@ -9,7 +9,7 @@ public class DecalAtlas : MonoBehaviour
     [Header("Size")]
     public Vector2Int gridSize = Vector2Int.one;
     public int index = 0;
-    int lastIndex = 0;
+    int lastIndex = -1;
 
 
     void Awake()
@@ -26,8 +26,8 @@ public class DecalAtlas : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Recomputes only on change. lastIndex starts at 0, so index 0 at startup leaves the
-        // renderer's tiling untouched.
+        // Recomputes only on change. lastIndex starts at -1, so the first Update always sets the
+        // renderer's tiling.
         if (index != lastIndex)
         {
             float h = 1.0f / gridSize.y;
