@@ -39,6 +39,8 @@ public class EOSFriends
   /// UpdateFriendsOnlineStatus, so the two must not overlap.
   /// </summary>
   private static int m_FriendsCount = 0;
+  private ulong m_InviteReceivedId = 0;
+  private ulong m_InviteAcceptedId = 0;
 
   public EOSFriends()
   {
@@ -50,20 +52,23 @@ public class EOSFriends
     CustomInvitesInterface customInvitesInterface = EOSSDK.PlatformInterface.GetCustomInvitesInterface();
 
     var invOpt = new AddNotifyCustomInviteReceivedOptions();
-    customInvitesInterface.AddNotifyCustomInviteReceived(ref invOpt, null, OnInviteReceived);
+    if (m_InviteReceivedId != 0)
+      customInvitesInterface.RemoveNotifyCustomInviteReceived(m_InviteReceivedId);
+    m_InviteReceivedId = customInvitesInterface.AddNotifyCustomInviteReceived(ref invOpt, null, OnInviteReceived);
 
     var acceptOpt = new AddNotifyCustomInviteAcceptedOptions();
-    customInvitesInterface.AddNotifyCustomInviteAccepted(ref acceptOpt, null, OnInviteAccepted);
+    if (m_InviteAcceptedId != 0)
+      customInvitesInterface.RemoveNotifyCustomInviteAccepted(m_InviteAcceptedId);
+    m_InviteAcceptedId = customInvitesInterface.AddNotifyCustomInviteAccepted(ref acceptOpt, null, OnInviteAccepted);
   }
 
   private void GetFriendsData(EpicAccountId localUserId)
   {
-    // Runs on every login, so a second login registers the invite notifications again and they
-    // then fire twice.
+    // Runs on every login; earlier invite notifications are removed before being registered again.
     InitInviteCallback();
 
     FriendsList.Clear();
-    // Incremented once per valid friend and decremented once per finished presence query; the
+    // Incremented once per valid friend and decremented once per finished lookup; the
     // mapping query starts when it returns to zero.
     m_FriendsCount = 0;
 
@@ -95,8 +100,7 @@ public class EOSFriends
       {
         LocalUserId = localUserId
       };
-      // With zero friends nothing is queued, the counter never reaches zero again, and
-      // OnInitialize is never raised.
+      // With zero friends nothing is queued, so OnInitialize is raised right after the loop.
       for (int i = 0; i < friendsCount; ++i)
       {
         friendAtIndexOptions.Index = i;
@@ -119,6 +123,9 @@ public class EOSFriends
         else
           Debug.LogWarning("Friends (QueryFriendsCallback): Invalid friend found in friends list");
       }
+
+      if (m_FriendsCount == 0)
+        OnInitialize?.Invoke();
     });
   }
 
@@ -133,11 +140,12 @@ public class EOSFriends
     var UserInfoHandle = EOSSDK.PlatformInterface.GetUserInfoInterface();
     UserInfoHandle.QueryUserInfo(ref options, null, (ref QueryUserInfoCallbackInfo data) =>
     {
-      // An early return here never decrements the counter, so one failed friend stops
+      // An early return here still decrements the counter, so one failed friend does not stop
       // QueryFriendsConnectMappings and OnInitialize from running.
       if (data.ResultCode != Result.Success)
       {
         Debug.LogErrorFormat("Friends (OnQueryUserInfoCompleted): Error calling QueryUserInfo: {0}", data.ResultCode);
+        OnFriendQueried();
         return;
       }
 
@@ -160,6 +168,7 @@ public class EOSFriends
       if (result != Result.Success)
       {
         Debug.LogErrorFormat("Friends (OnQueryUserInfoCompleted): CopyUserInfo error: {0}", result);
+        OnFriendQueried();
         return;
       }
 
@@ -175,15 +184,23 @@ public class EOSFriends
     });
   }
 
+  private void OnFriendQueried()
+  {
+    m_FriendsCount--;
+    if (m_FriendsCount == 0)
+      QueryFriendsConnectMappings();
+  }
+
   /// <summary>
-  /// Static so UpdateFriendsOnlineStatus can reuse it; callback runs only on success, so a failure
-  /// leaves the caller's counter above zero.
+  /// Static so UpdateFriendsOnlineStatus can reuse it; callback runs on success and on failure, so
+  /// the caller's counter always reaches zero.
   /// </summary>
   private static void QueryFriendOnlineStatus(FriendData friendData, Action callback)
   {
     if (!EOSSDK.IsInitialized)
     {
       Logger.LogError("EGS is not initialized");
+      callback?.Invoke();
       return;
     }
 
@@ -199,6 +216,7 @@ public class EOSFriends
       if (data.ResultCode != Result.Success)
       {
         Debug.LogErrorFormat("Friends (OnQueryPresenceCompleted): Error calling QueryPresence: {0}", data.ResultCode);
+        callback?.Invoke();
         return;
       }
 
@@ -213,6 +231,7 @@ public class EOSFriends
       if (result != Result.Success)
       {
         Debug.LogErrorFormat("Friends (OnQueryPresenceCompleted): CopyPresence error: {0}", result);
+        callback?.Invoke();
         return;
       }
 
@@ -303,20 +322,24 @@ public class EOSFriends
         }
       }
 
-      // Raised only after the mapping query succeeds; any failure earlier in the chain means it
-      // never fires.
+      // Raised here only after the mapping query succeeds; with no friends GetFriendsData raises it
+      // instead.
       OnInitialize?.Invoke();
       Debug.Log("<color=green>EOS inititalize successful</color>");
     });
   }
 
   /// <summary>
-  /// Fires callback after every friend's presence returns; with an empty list it never fires, as
-  /// the counter is never decremented.
+  /// Fires callback after every friend's presence returns; with an empty list it fires at once.
   /// </summary>
   public static void UpdateFriendsOnlineStatus(Action callback)
   {
     m_FriendsCount = FriendsList.Count;
+    if (m_FriendsCount == 0)
+    {
+      callback?.Invoke();
+      return;
+    }
     foreach (var friend in FriendsList)
       QueryFriendOnlineStatus(friend, () =>
       {

@@ -66,8 +66,9 @@ namespace Epic.OnlineServices.CustomInvites
     public sealed class CustomInvitesInterface
     {
         readonly PlatformInterface platform;
-        readonly List<OnCustomInviteReceivedCallback> received = new List<OnCustomInviteReceivedCallback>();
-        readonly List<OnCustomInviteAcceptedCallback> accepted = new List<OnCustomInviteAcceptedCallback>();
+        readonly Dictionary<ulong, OnCustomInviteReceivedCallback> received = new Dictionary<ulong, OnCustomInviteReceivedCallback>();
+        readonly Dictionary<ulong, OnCustomInviteAcceptedCallback> accepted = new Dictionary<ulong, OnCustomInviteAcceptedCallback>();
+        ulong lastNotifyId;
         readonly List<SendCustomInviteOptions> sent = new List<SendCustomInviteOptions>();
         Utf8String payload;
 
@@ -78,14 +79,24 @@ namespace Epic.OnlineServices.CustomInvites
 
         public ulong AddNotifyCustomInviteReceived(ref AddNotifyCustomInviteReceivedOptions options, object clientData, OnCustomInviteReceivedCallback notificationFn)
         {
-            received.Add(notificationFn);
-            return (ulong)(received.Count + accepted.Count);
+            received[++lastNotifyId] = notificationFn;
+            return lastNotifyId;
+        }
+
+        public void RemoveNotifyCustomInviteReceived(ulong inId)
+        {
+            received.Remove(inId);
         }
 
         public ulong AddNotifyCustomInviteAccepted(ref AddNotifyCustomInviteAcceptedOptions options, object clientData, OnCustomInviteAcceptedCallback notificationFn)
         {
-            accepted.Add(notificationFn);
-            return (ulong)(received.Count + accepted.Count);
+            accepted[++lastNotifyId] = notificationFn;
+            return lastNotifyId;
+        }
+
+        public void RemoveNotifyCustomInviteAccepted(ulong inId)
+        {
+            accepted.Remove(inId);
         }
 
         public Result SetCustomInvite(ref SetCustomInviteOptions options)
