@@ -17,6 +17,7 @@ public class EditorLevelLoader
         // file cannot be read or parsed.
         LoadByFullPath(levelName, (byte[][] data) =>
         {
+            if (data == null) return;
             metadata = LE_SaveLoad.LoadLevelMetaFromByteArray(data[(int)LE_SaveLoad.ContainerItemID.LEVEL_META], false);
         });
         return metadata;
@@ -28,6 +29,7 @@ public class EditorLevelLoader
         LE_SaveLoadData level = null;
         LoadByFullPath(levelName, (byte[][] data) =>
         {
+            if (data == null) return;
             level = LE_SaveLoad.LoadLevelDataFromByteArray(data[(int)LE_SaveLoad.ContainerItemID.LEVEL_SAVE], foundTextures: new Texture2D[0], assetsBoundaries_MinWorldPoints: new Vector2[0], assetsBoundaries_MaxWorldPoints: new Vector2[0]);
             // The loaded level has editing turned off before being returned.
             LE_SaveLoad.DisableLevelEditing(level);
