@@ -153,8 +153,9 @@ public class ExcelDataManager{
 	/// </summary>
 	private void AddSheetData(ReaderData data)
 	{
-		// data.sheetData is null when no reader class matched, and calling GetType on it then
-		// throws.
+		// data.sheetData is null when no reader class matched; such entries are skipped.
+		if (data.sheetData == null)
+			return;
 		System.Type type = data.sheetData.GetType();
 
 		if(type != null && !arrReader.ContainsKey(type))
