@@ -87,9 +87,9 @@ public class FriendListChildNode : MonoBehaviour, IManageInput {
 	/// </summary>
 	public bool FireInputEvent() {
 
-		if (BipedInputControl.isDown) {
-			// Each step moves the bar by one entry's share, for example 0.2 for five friends. With
-			// an empty list the index lines below fail.
+		if (BipedInputControl.isDown && friendList.Count > 0) {
+			// Each step moves the bar by one entry's share, for example 0.2 for five friends. An
+			// empty list has no entry to move to, so the step is skipped.
 			var amount = 1f / friendList.Count;
 			m_ScrollBar.value -= amount;
 			friendList[index].SetUnselected();
@@ -99,7 +99,7 @@ public class FriendListChildNode : MonoBehaviour, IManageInput {
 			return true;
 		}
 
-		if (BipedInputControl.isUp) {
+		if (BipedInputControl.isUp && friendList.Count > 0) {
 			var amount = 1f / friendList.Count;
 			m_ScrollBar.value += amount;
 
@@ -202,6 +202,8 @@ public class FriendListChildNode : MonoBehaviour, IManageInput {
             }
 
             this.HidePanel();
+        } else {
+            mIsCreatingRoom = false;
         }
     }
 
