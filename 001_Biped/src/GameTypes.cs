@@ -121,7 +121,7 @@ public struct HistoryProperty<T>
     public T PrevValue(int index)
     {
 
-        if (index < tickID)
+        if (index < tickID && index <= _valueIndex)
         {
             return _values[(_valueIndex - index) % size];
         }
