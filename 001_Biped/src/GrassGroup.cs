@@ -108,13 +108,25 @@ public class GrassGroup : MonoBehaviour
     {
         // Pass 0 of the material draws the gbuffer and pass 1 draws shadows; both rely on
         // grassesMatrix, which exists only after PopulateGrass.
-        cmd.DrawMeshInstanced(grassMesh, 0, GetGrassMat(), 0, grassesMatrix, grassesMatrix.Length);
+        DrawInstancedBatches(cmd, 0);
 
     }
 
     public void CmdShadowGenerate(CommandBuffer cmd)
     {
-        cmd.DrawMeshInstanced(grassMesh, 0, GetGrassMat(), 1, grassesMatrix, grassesMatrix.Length);
+        DrawInstancedBatches(cmd, 1);
+    }
+
+    private void DrawInstancedBatches(CommandBuffer cmd, int pass)
+    {
+        const int maxBatch = 1023;
+        for (int start = 0; start < grassesMatrix.Length; start += maxBatch)
+        {
+            int count = Mathf.Min(maxBatch, grassesMatrix.Length - start);
+            var batch = new Matrix4x4[count];
+            System.Array.Copy(grassesMatrix, start, batch, 0, count);
+            cmd.DrawMeshInstanced(grassMesh, 0, GetGrassMat(), pass, batch, count);
+        }
     }
 
     #region Debug
