@@ -113,15 +113,15 @@ public class GrassSystem : MonoBehaviour
 
     public bool InGrass(Vector3 pos)
     {
-        // Only the first group whose bounds lie within the fade end range is asked; later groups
-        // are never checked.
+        // Every group whose bounds lie within the fade end range is asked until one reports
+        // grass.
         float r = visibleRange * visibleEndRangeRatio;
         for (int i = 0; i < grassGroups.Count; i++)
         {
             var gs = grassGroups[i];
-            if (Vector3.Distance(gs.bounds.ClosestPoint(pos), pos) < r)
+            if (Vector3.Distance(gs.bounds.ClosestPoint(pos), pos) < r && gs.InGrass(pos))
             {
-                return gs.InGrass(pos);
+                return true;
             }
         }
         return false;
