@@ -169,6 +169,10 @@ public class IndentSystem : MonoBehaviour
                 ++count;
             }
         }
+        if (count == 0)
+        {
+            return lastCenter;
+        }
         center /= count;
         return ToPixelCorrectPosition(center);
     }
@@ -290,8 +294,8 @@ public class IndentSystem : MonoBehaviour
             // position.
             int stepCount = (int)(distance / unitSizeDis);
             
-            // Moves faster than 10 units per second stamp nothing this frame and leave lastPos
-            // unchanged.
+            // Moves faster than 10 units per second stamp nothing this frame; lastPos still moves
+            // to the current position.
             if (distance <= 10.0 * Time.deltaTime) 
             {
                 Vector3 step = Vector3.zero;
@@ -328,8 +332,8 @@ public class IndentSystem : MonoBehaviour
 
                 // The count may pass MaxInstanceCount; the draw call clamps it.
                 indentInstancesCount[index] += drawCount;
-                o.lastPos = o.transform.position;
             }
+            o.lastPos = o.transform.position;
         }
         Logger.Assert(indentInstancesCount.Count == indentInstancesTexture.Count, "");
         for (int index = 0; index < indentInstancesBatchCount; ++index) 
