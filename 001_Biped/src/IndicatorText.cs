@@ -81,7 +81,9 @@ public class IndicatorText : MonoBehaviour
 		for (int i = 0; i < IndicatorViewer.Viewers.Count; i++) 
 		{
 			IndicatorViewer viewer = IndicatorViewer.Viewers [i];
-			GameObject distanceIndicator = distanceIndicatorDict [viewer];
+			GameObject distanceIndicator;
+			if (!distanceIndicatorDict.TryGetValue (viewer, out distanceIndicator))
+				continue;
 			IndicatorPanel panel = ITarget.IndicatorPanel (viewer);
 
 			if (ShowOnScreen || ShowOffScreen) 
@@ -184,7 +186,7 @@ public class IndicatorText : MonoBehaviour
 		distanceText.verticalOverflow = VerticalWrapMode.Overflow;
 		distanceText.fontSize = FontSize;
 		
-		distanceText.font = CustomFont;
+		distanceText.font = CustomFont != null ? CustomFont : Resources.GetBuiltinResource<Font> ("Arial.ttf");
 											
 		distanceTracker.AddComponent<Shadow>();
 

@@ -151,6 +151,14 @@ namespace UnityEngine
                 .Where(a => a != null).ToArray();
         }
 
+        // the engine's own assets (fonts and the like) are blank objects of that name
+        public static T GetBuiltinResource<T>(string path) where T : Object
+        {
+            var o = (T)Activator.CreateInstance(typeof(T));
+            o.name = path;
+            return o;
+        }
+
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); UnityEngine.SceneManagement.SceneManager.AddPending(op); return op; }
 
         static string FindFile(string path)
