@@ -104,9 +104,9 @@ public class LeashBezierCurve : MonoBehaviour
             }
         }
 
-        // The mesh's up axis in world space at start, used as the reference each ring is rotated
+        // The mesh's up axis in local space, used as the reference each ring is rotated
         // from.
-        originalNormal = transform.TransformVector(Vector3.up);
+        originalNormal = Vector3.up;
     }
 
     private void LateUpdate()
