@@ -74,7 +74,7 @@ public class LobbySlotsPanel : MonoBehaviour
 		if (GameRoomInfo.Instance.curLevelSelected > 0)
 		{
 			GameRoomInfo.Instance.curLevelSelected--;
-			EventManager.Instance.SendEvent(EEvent.EChangeLevelOp, GameRoomInfo.Instance.curLevelSelected - 1);
+			EventManager.Instance.SendEvent(EEvent.EChangeLevelOp, GameRoomInfo.Instance.curLevelSelected);
 		}
 	}
 	public void OnRightButton()
@@ -85,7 +85,7 @@ public class LobbySlotsPanel : MonoBehaviour
 		if ((long)GameRoomInfo.Instance.curLevelSelected < reader.GetSheetDataLength() - 1)
 		{
 			GameRoomInfo.Instance.curLevelSelected++;
-			EventManager.Instance.SendEvent(EEvent.EChangeLevelOp, GameRoomInfo.Instance.curLevelSelected + 1);
+			EventManager.Instance.SendEvent(EEvent.EChangeLevelOp, GameRoomInfo.Instance.curLevelSelected);
 		}
 	}
 
