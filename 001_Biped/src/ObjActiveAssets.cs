@@ -85,7 +85,7 @@ public class ObjActiveAssets : MonoBehaviour
     public void SetCheckPoint(int index, bool active, bool unactive)
     {
         CheckPoint check = GetObjAssets(index);
-        if (check != null)
+        if (check != null && check.activeObj != null && check.unActiveObj != null)
         {
             // The active list is applied before the unactive one, so an object in both ends with
             // the unactive setting.
