@@ -386,7 +386,7 @@ public class OpenSection : MonoBehaviour
 
 	/// <summary>
 	/// Looks up the Biped.Section through the parent of the first stored child. An id whose list is
-	/// empty would throw here.
+	/// empty uses the section object itself.
 	/// </summary>
 	public void UpdateSectionCodeState(int[] levelID, bool state)
 	{
@@ -395,7 +395,7 @@ public class OpenSection : MonoBehaviour
 			List<SectionInChildObject> value = new List<SectionInChildObject>();
 			if (SectionObject.TryGetValue(levelID[i], out value))
 			{
-				Biped.Section componentInParent = value[0].obj.transform.GetComponentInParent<Biped.Section>();
+				Biped.Section componentInParent = ((value.Count > 0) ? value[0].obj.transform : Section[levelID[i]].transform).GetComponentInParent<Biped.Section>();
 				if ((bool)componentInParent)
 				{
 					componentInParent.UpdateActive(state);
