@@ -223,7 +223,7 @@ public class Pintable : MonoBehaviour
         // y spans -1000 to 1000 so culling keeps tiles the shader moves beyond the vertex y range
         // of 0 to 1.
         min.y = -1000;
-        Vector3 max = Vector3.one * 10f;
+        Vector3 max = Vector3.one * (size * gridSize);
         max.y = 1000;
         bounds.min = min;
         bounds.max = max;
