@@ -250,7 +250,7 @@ public class RainSystem : MonoBehaviour
 
         // Nearer layers, with smaller parallax, scroll faster. With rainDownSpeed 1 and parallax
         // 5, the per-second speed is (2, 1, 0.667, 0.5) after the 0.1 scale. If parallax is zero,
-        // every component is infinite.
+        // every component is infinite, so the offsets below are left as they are.
         Vector4 dSpeed;
         dSpeed.x = rainConfig.rainDownSpeed / (_parallaxInfo.x);
         dSpeed.y = rainConfig.rainDownSpeed / (_parallaxInfo.y);
@@ -259,7 +259,10 @@ public class RainSystem : MonoBehaviour
         dSpeed = dSpeed * 0.1f;
         // Offsets build up over time instead of using Time.time. A change in speed then changes
         // the rate only, and the drops don't jump.
-        lastDownSpeed = lastDownSpeed + dSpeed * Time.deltaTime;
+        if (_parallaxInfo.x != 0)
+        {
+            lastDownSpeed = lastDownSpeed + dSpeed * Time.deltaTime;
+        }
         raindropMaterial.SetVector(ParallaxInfoId, _parallaxInfo);
         raindropMaterial.SetVector(DownSpeedId, lastDownSpeed);
         raindropMaterial.SetTexture(RaindropMapId, raindropTexture);
