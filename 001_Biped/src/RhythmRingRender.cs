@@ -67,14 +67,15 @@ public class RhythmRingRender : MonoBehaviour
         int routeCenter = isFull || (!loop) ? 0 : 1;// extra center route point
 
         Vector3 originPos = render.useWorldSpace ? this.transform.position : Vector3.zero;
-        int count = routeCenter==0 ? totalUnitAmount : totalUnitAmount+2;
+        int pointAmount = isFull ? totalUnitAmount : totalUnitAmount + 1;
+        int count = routeCenter==0 ? pointAmount : pointAmount+2;
         render.positionCount = count;
 
         if (routeCenter!= 0) {
             render.SetPosition(0, originPos);
         }
 
-        for(int i=0;i< totalUnitAmount;++i)
+        for(int i=0;i< pointAmount;++i)
         {
             float radian = (beginStart + i* unitDegree) * Mathf.Deg2Rad;
             Vector3 pos = render.useWorldSpace ?
@@ -86,7 +87,7 @@ public class RhythmRingRender : MonoBehaviour
 
         if (routeCenter !=0)
         {
-            render.SetPosition(routeCenter + totalUnitAmount, originPos);
+            render.SetPosition(routeCenter + pointAmount, originPos);
         }
     }
 }
