@@ -169,6 +169,14 @@ public class LoadSceneManager : MonoSingleton<LoadSceneManager>
         item.SceneName = strScene;
         // The scene name is not checked before unloading.
         item.asynOp = SceneManager.UnloadSceneAsync(strScene);
+        if (item.asynOp == null)
+        {
+            if (completeFun != null)
+            {
+                completeFun(strScene, false);
+            }
+            return;
+        }
         item.loadCb_ = completeFun;
         item.op_ = SceneOp.UnLoad;
         pendingList.Add(item);
