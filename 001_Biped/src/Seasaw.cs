@@ -27,7 +27,7 @@ public class Seasaw : AOIBehaviour
         float sgn = 0;
         // Which side the up axis leans to picks the sign, so the torque always turns the body back
         // toward upright.
-        if (Vector3.Dot(Vector3.Cross(rig.transform.up, Vector3.up), rig.transform.forward) >= 0)
+        if (Vector3.Dot(Vector3.Cross(rig.transform.up, Vector3.up), rig.transform.forward) < 0)
         {
             sgn = -1;
         }
