@@ -119,6 +119,7 @@ public class SquareLightProbeGroup : MonoBehaviour
 
                 // Probe steps per cell side; volumsize 10 with grid 3 gives 4.
                 int volumIndex = Mathf.CeilToInt(volumsize / grid);
+                int firstNew = posIndexs.Count;
 
                 //换算网格，向下取整
                 _xMin = Mathf.FloorToInt(_xMin / grid);
@@ -155,7 +156,7 @@ public class SquareLightProbeGroup : MonoBehaviour
                 }
 
                 //生成点用indexpos
-                for (int i = 0; i < posIndexs.Count; i++)
+                for (int i = firstNew; i < posIndexs.Count; i++)
                 {
                     //求当前小格子，坐标原点
                     Vector3 stepPos = new Vector3(posIndexs[i].x * volumsize, posIndexs[i].y * volumheight, posIndexs[i].z * volumsize);
