@@ -45,5 +45,6 @@ public class TextMeshProUI : TextMeshProUGUI
                 Mesh mesh = m_subTextObjects[i].mesh;
             }
         }
+        base.UpdateVertexData();
     }
 }
