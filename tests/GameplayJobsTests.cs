@@ -299,6 +299,21 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // Job 20: in a per-player camera mode each player gets a camera of its own, and the screen is split between them.
+    [Fact]
+    public void EachPlayerGetsItsOwnCameraInPerPlayerMode()
+    {
+        var level = BuildLevel();
+        level.GetComponent<CameraConfig>().cameraMode = CameraMode.CM_1_1;
+        var players = StartWithPlayers(level, 2);
+        Assert.NotSame(players[0].attachedCamera, players[1].attachedCamera);
+        Assert.Equal(new Rect(0, 0, 0.5f, 1), players[0].attachedCamera.thisCamera.rect);
+        Assert.Equal(new Rect(0.5f, 0, 0.5f, 1), players[1].attachedCamera.thisCamera.rect);
+        foreach (var player in players)
+            Object.Destroy(player.attachedCamera.gameObject);
+        Destroy(level);
+    }
+
     static Collider AreaChild<T>(Level level, Vector3 at) where T : Area
     {
         var area = Child<T>(level, typeof(T).Name);
