@@ -490,6 +490,61 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // Job 11: a plate that asks for more than one foot stays asleep under one foot and wakes under two.
+    [Fact]
+    public void PlateAskingForMoreThanOneFootWakesOnlyUnderTwo()
+    {
+        var level = BuildLevel();
+        var plate = Child<CollisionCollector>(level, "plate");
+        var plateCollider = plate.gameObject.AddComponent<BoxCollider>();
+        var trigger = plate.gameObject.AddComponent<CreatureLimbNumberMatchTrigger>();
+        trigger.limbChecker = plate.gameObject.AddComponent<CreatureLimbChecker>();
+        trigger.ChangeRequirement(LimbMatchCond.CondMore, 1);
+        int awake = 0;
+        trigger.onAwakeEvent.AddListener(() => awake++);
+        var creature = StartWithPlayer(level);
+        void Stand(int ticks, params CreatureLimb[] limbs)
+        {
+            for (int i = 0; i < ticks; i++)
+            {
+                foreach (var limb in limbs)
+                {
+                    var foot = limb.footPart.rigidbody.GetComponent<Collider>();
+                    foot.gameObject.SendMessage("OnCollisionStay", Touch(foot, plateCollider, Vector3.up));
+                    plate.gameObject.SendMessage("OnCollisionStay", Touch(plateCollider, foot, Vector3.down));
+                }
+                Run(1);
+            }
+        }
+
+        Stand(20, creature.leftLimb);
+        Assert.Equal(0, awake);
+        Stand(20, creature.leftLimb, creature.rightLimb);
+        Assert.Equal(1, awake);
+        Destroy(level);
+    }
+
+    // Job 11: a detachable joint anchored to the world (no connected body) goes through every phase of each
+    // physics step without an error.
+    [Fact]
+    public void WorldAnchoredDetachableJointIsSteppedWithoutError()
+    {
+        var errors = new System.Collections.Generic.List<string>();
+        Application.LogCallback seen = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+        var manager = new GameObject("detachables").AddComponent<DetachableManager>();
+        var board = new GameObject("board", typeof(Rigidbody), typeof(ConfigurableJoint));
+        var joint = board.AddComponent<DetachableJoint>();
+        Application.logMessageReceived += seen;
+        try { Run(6); }
+        finally { Application.logMessageReceived -= seen; }
+
+        Assert.Empty(errors);
+        Assert.True(joint.stateActiveFrames[(int)DetachableJointState.IDLE] > 0);
+        Object.Destroy(board);
+        Object.Destroy(manager.gameObject);
+        Run(1);
+    }
+
     // Job 8: a squatting player whose core bumps into another player fast enough knocks it and stuns it.
     [Fact]
     public void SquattingBumpStunsTheOtherPlayer()
