@@ -691,6 +691,21 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // Job 18: a double-foot spin at the creature's own spot squats it there.
+    [Fact]
+    public void DoubleFootSpinCommandSquatsAtItsSpot()
+    {
+        var level = BuildLevel();
+        var creature = StartWithPlayers(level, 1, aiInput: true, goodAI: true)[0];
+        var ai = creature.GetComponent<CreatureGoodInputAI>();
+        Run(2);
+
+        ai.DoubleFootSpinCommand(60f, 90f, creature.core.corePart.position, 15, 0.2f, 0.4f, 0);
+        Run(30);
+        Assert.Equal(CreatureGoodMotionState.SQUAT, creature.motion.body.state);
+        Destroy(level);
+    }
+
     // Job 21: between ticks the avatar's graphics are placed between the previous and the current pose of
     // each ragdoll part, and settle on the current one.
     [Fact]
