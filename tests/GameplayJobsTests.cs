@@ -314,6 +314,21 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // Job 2: a level loaded at a save point spawns the room's players there, two players with one born point too.
+    [Fact]
+    public void PlayersLoadedAtASavePointSpawnThere()
+    {
+        var level = BuildLevel();
+        var save = AreaChild<SavePointArea>(level, new Vector3(2, 0, 0)).GetComponent<SavePointArea>();
+        save.uniqueIdx = save.subLv = 1;
+        SaveLoadSystem.TargetLoadIndx = 1;
+        System.Collections.Generic.List<Creature> pair;
+        try { pair = StartWithPlayers(level, 2); }
+        finally { SaveLoadSystem.TargetLoadIndx = 0; }
+        Assert.Equal(new Vector3(2, 0, 0), pair[1].transform.position);
+        Destroy(level);
+    }
+
     static Collider AreaChild<T>(Level level, Vector3 at) where T : Area
     {
         var area = Child<T>(level, typeof(T).Name);
