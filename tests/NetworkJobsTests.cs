@@ -331,6 +331,23 @@ public class NetworkJobsTests
         Assert.Equal(EGameState.Idle, GameState.CurState());
     }
 
+    // The host sends a creature checker's state as a delta from the joiner's acked snapshot; the joiner rebuilds
+    // the creatures it holds from that base and the delta.
+    [Fact]
+    public void ACreatureCheckersCreaturesReachTheJoinerThroughADelta()
+    {
+        var shot = new SnapShot();
+        var acked = (CreatureCountCheckerNetState)shot.AllocStatus(StatusType.CreatureCountChecker);
+        acked.creatureCount = 1;
+        acked.creatureEntityIDList.Add(1);
+        var now = (CreatureCountCheckerNetState)shot.AllocStatus(StatusType.CreatureCountChecker);
+        now.creatureCount = 2;
+        now.creatureEntityIDList.AddRange(new uint[] { 1, 2 });
+        var rebuilt = acked.ReDelta(now.Delta(acked, shot), shot);
+        Assert.Equal(2, rebuilt.creatureCount);
+        Assert.Equal(now.creatureEntityIDList, rebuilt.creatureEntityIDList);
+    }
+
     [Fact]
     public void TheEpicButtonSignsInThroughToTheProductUser()
     {
