@@ -147,6 +147,35 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // A per-frame mover on a looping route that pauses after each segment: at 30 frames a second two ticks pass
+    // between its frames, and it still halts where its first segment ends.
+    [Fact]
+    public void SimpleMoveObjectPausesAtTheEndOfEachSegment()
+    {
+        var level = BuildLevel();
+        var mover = Child<SimpleMoveObject>(level, "mover");
+        mover.moveFixedUpdateTag = false;
+        mover.aoiRange = 50;
+        mover.transList.Add(Part<Transform>(level, "carried"));
+        var route = mover.moveRoute = mover.gameObject.AddComponent<SimpleMoveRoute>();
+        route.structureType = SimpleMoveRouteStructureType.LOOP;
+        route.motionType = SimpleMoveRouteMotionType.PERSEGMENT;
+        var a = Part<SimpleMoveTransform>(level, "a");
+        var b = Part<SimpleMoveTransform>(level, "b");
+        b.transform.position = new Vector3(4, 0, 0);
+        var linear = Part<SimpleMoveTransition>(level, "linear");
+        JsonUtility.FromJsonOverwrite("{\"m_Keys\":[{\"time\":0,\"value\":0,\"outTangent\":1},{\"time\":1,\"value\":1,\"inTangent\":1}]}", linear.translateCurve);
+        route.segmentList.Add(new SimpleMoveRouteSegment { frame = 4, startTransform = a, endTransform = b, transition = linear, translateTag = true });
+        route.segmentList.Add(new SimpleMoveRouteSegment { frame = 4, startTransform = b, endTransform = a, transition = linear, translateTag = true });
+        Start(level);
+
+        for (int i = 0; i < 10; i++)
+            EngineHost.RunFrame(1f / 30f);
+        Assert.Equal(new Vector3(4, 0, 0), mover.transList[0].position);
+        Assert.False(mover.movePendingUpdateTag);
+        Destroy(level);
+    }
+
     // Job 16: the console's challenge command starts the challenge of its group and later ends it; the challenge
     // area system scores and records it.
     [Fact]
