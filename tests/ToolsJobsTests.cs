@@ -206,6 +206,23 @@ public class ToolsJobsTests
         Assert.Equal("00:00", tmp.text);
     }
 
+    // Job 23: a score raised again while it still counts up ends on the last value set.
+    [Fact]
+    public void ScoreCountEndsOnTheLastValueSet()
+    {
+        var score = new GameObject("score");
+        var label = score.AddComponent<Text>();
+        var effect = score.AddComponent<TextChangeEffect>();
+        effect.anim = score.AddComponent<Animator>();
+        effect.changeScale = 10;
+        effect.changeTimeTick = 0.1f;
+        effect.text = 100;
+        Run(1, 0.1f);
+        effect.text = 110;
+        Run(20, 0.1f);
+        Assert.Equal("110", label.text);
+    }
+
     // Job 25: light-probe points over the cells a box volume touches.
     [Fact]
     public void LightProbePointsCoverTouchedCells()
