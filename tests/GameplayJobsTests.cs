@@ -668,6 +668,31 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // Job 19: a timeline played, undone and then looped loops its own clip and stays on for its phase.
+    [Fact]
+    public void TimelineLoopedAfterUndoLoopsItsClipAndStaysOn()
+    {
+        var level = BuildLevel();
+        var door = Part<Transform>(level, "door").gameObject;
+        var open = (IntroAsset)ScriptableObject.CreateInstance(typeof(IntroAsset));
+        open.duration = 0.5;
+        door.AddComponent<UnityEngine.Playables.PlayableDirector>().playableAsset = open;
+        door.AddComponent<Entity>();
+        var timeline = door.AddComponent<Timeline>();
+        timeline.reDoAsset = (IntroAsset)ScriptableObject.CreateInstance(typeof(IntroAsset));
+        timeline.deactiveAfterPlayed = true;
+        Start(level);
+        timeline.Do();
+        Run(10);
+        timeline.ReDo();
+        Run(60);
+        timeline.DoLoop();
+        Run(2);
+        Assert.True(door.activeSelf);
+        Assert.Same(open, timeline.playableDirector.playableAsset);
+        Destroy(level);
+    }
+
     internal static T Part<T>(Component parent, string name) where T : Component
     {
         var go = new GameObject(name);
