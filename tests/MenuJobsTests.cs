@@ -101,4 +101,41 @@ public class MenuJobsTests
         Assert.StartsWith("<color=blue>You will get some info", history.text);
         MonoSingleton<GameCommandUI>.Instance.ShowUI(false);
     }
+
+    // The room panel's level arrows tell the room the level they now show.
+    [Fact]
+    public void TheRoomsLevelArrowsSendTheLevelTheyShow()
+    {
+        var room = SimpleSingleton<GameRoomInfo>.Instance;
+        uint selected = room.curLevelSelected;
+        var sent = new System.Collections.Generic.List<uint>();
+        OnEventDelegate listen = ev => sent.Add((uint)ev);
+        Events.RegisterEvent(EEvent.EChangeLevelOp, listen, false);
+        var panel = new GameObject("slots").AddComponent<LobbySlotsPanel>();
+        try
+        {
+            room.curLevelSelected = 1;
+            panel.OnRightButton();
+            panel.OnLeftButton();
+        }
+        finally
+        {
+            Events.RemoveEvent(EEvent.EChangeLevelOp, listen);
+            Object.Destroy(panel.gameObject);
+            room.curLevelSelected = selected;
+        }
+        Assert.Equal(new uint[] { 2, 1 }, sent);
+    }
+
+    // A level that is no longer loaded (a stale name) is still reported as unloaded, so the loading moves on.
+    [Fact]
+    public void UnloadingALevelThatIsNotLoadedStillReportsBack()
+    {
+        var loader = MonoSingleton<LoadSceneManager>.Instance;
+        bool? unloaded = null;
+        loader.UnloadSceneAsync("Level_03", (name, done) => unloaded = done);
+        EngineHost.RunFrame(1f / 60f);
+        Assert.Equal(false, unloaded);
+        Assert.False(loader.isLoading);
+    }
 }

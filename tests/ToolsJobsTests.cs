@@ -143,6 +143,19 @@ public class ToolsJobsTests
         Assert.Equal(new Vector3(-1.75f, 0, -1.75f), sliced.leftTop.transform.localPosition);
     }
 
+    // Job 2: an atlas decal left on its first cell shows that cell from the start.
+    [Fact]
+    public void DecalAtlasFirstCellIsSetAtStart()
+    {
+        var go = new GameObject("decal");
+        var projection = go.AddComponent<ProjectionRenderer>();
+        var atlas = go.AddComponent<DecalAtlas>();
+        atlas.gridSize = new Vector2Int(4, 2);
+        Run(1, 0.02f);
+        Assert.Equal(new Vector2(0.25f, 0.5f), projection.Tiling);
+        Assert.Equal(new Vector2(0f, 0.5f), projection.Offset);
+    }
+
     // Job 22: the vertical gradient and the four-way outline on a UI graphic's vertices.
     [Fact]
     public void UiVertexEffects()
