@@ -610,7 +610,8 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 12: a rolling rock records a hard bump, dies in a dead area and comes back alive at its start.
+    // Job 12: a rolling rock records a hard bump, dies in a dead area (and stops colliding) and comes back alive at
+    // its start.
     [Fact]
     public void RollingRockBumpsDiesAndRespawns()
     {
@@ -635,10 +636,12 @@ public class GameplayJobsTests
         rock.gameObject.SendMessage("OnTriggerEnter", pit);
         Run(3);
         Assert.Equal(RollingRockState.DEAD, rock.state);
+        Assert.False(shell.enabled);
 
         rock.gameObject.SendMessage("OnTriggerExit", pit);
         Run(130);
         Assert.Equal(RollingRockState.ALIVE, rock.state);
+        Assert.True(shell.enabled);
         Assert.Equal(new Vector3(0, 5, 0), rock.transform.position);
         Destroy(level);
     }
@@ -814,69 +817,10 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 12: a dead rolling rock stops colliding until it is alive again.
-    [Fact]
-    public void DeadRollingRockDropsItsCollider()
-    {
-        var level = BuildLevel();
-        var rock = Child<RollingRock>(level, "rock");
-        rock.gameObject.AddComponent<Rigidbody>();
-        var shell = rock.gameObject.AddComponent<SphereCollider>();
-        rock.gameObject.AddComponent<CollisionCollector>();
-        rock.gameObject.AddComponent<EntityStatus>();
-        rock.gameObject.AddComponent<EntityRespawn>();
-        rock.gameObject.AddComponent<AreaSensor>();
-        var pit = AreaChild<DeadArea>(level, new Vector3(30, -10, 0));
-        Start(level);
-        Run(15);
-
-        rock.gameObject.SendMessage("OnTriggerEnter", pit);
-        Run(3);
-        Assert.Equal(RollingRockState.DEAD, rock.state);
-        Assert.False(shell.enabled);
-
-        rock.gameObject.SendMessage("OnTriggerExit", pit);
-        Run(130);
-        Assert.Equal(RollingRockState.ALIVE, rock.state);
-        Assert.True(shell.enabled);
-        Destroy(level);
-    }
-
-    // Job 25: a player's foot on a boat's plate wakes the boat up; it answers to that player.
+    // Job 25: a player's foot on a boat's plate wakes the boat up; it answers to that player, and its plate is
+    // pinned as its lock asks, an empty dock slot too.
     [Fact]
     public void PlayerSteppingOnTheBoatActivatesIt()
-    {
-        var level = BuildLevel();
-        var boat = Child<NiceBoat>(level, "boat");
-        boat.sensePlayerTag = true;
-        foreach (var type in new[] { typeof(EntityStatus), typeof(EntityRespawn), typeof(ForceController) })
-            boat.gameObject.AddComponent(type);
-        var plate = Part<Rigidbody>(boat, "Plate").gameObject;
-        var deck = plate.AddComponent<BoxCollider>();
-        plate.AddComponent<ConfigurableJoint>();
-        plate.AddComponent<CollisionCollector>();
-        plate.AddComponent<CreatureLimbChecker>();
-        plate.AddComponent<BouyancyBody>();
-        Part<Transform>(Part<Rigidbody>(boat, "Base"), "Hull");
-        var creature = StartWithPlayer(level);
-        var foot = creature.leftLimb.footPart.rigidbody.GetComponent<Collider>();
-        Assert.Equal(NiceBoatState.DEACTIVATE, boat.state);
-
-        for (int i = 0; i < 5; i++)
-        {
-            foot.gameObject.SendMessage("OnCollisionStay", Touch(foot, deck, Vector3.up));
-            plate.SendMessage("OnCollisionStay", Touch(deck, foot, Vector3.down));
-            Run(1);
-        }
-        Assert.Equal(NiceBoatState.ACTIVATE, boat.state);
-        Assert.Same(creature, boat.senseCreature);
-        Destroy(level);
-    }
-
-    // Job 25: a boat with an empty dock slot still wakes up fully when a player steps on it: its plate is pinned
-    // as its lock asks.
-    [Fact]
-    public void BoatWithAnEmptyDockSlotActivates()
     {
         var level = BuildLevel();
         var boat = Child<NiceBoat>(level, "boat");
@@ -894,6 +838,7 @@ public class GameplayJobsTests
         Part<Transform>(Part<Rigidbody>(boat, "Base"), "Hull");
         var creature = StartWithPlayer(level);
         var foot = creature.leftLimb.footPart.rigidbody.GetComponent<Collider>();
+        Assert.Equal(NiceBoatState.DEACTIVATE, boat.state);
         Assert.Equal(ConfigurableJointMotion.Free, joint.xMotion);
 
         for (int i = 0; i < 5; i++)
@@ -903,6 +848,7 @@ public class GameplayJobsTests
             Run(1);
         }
         Assert.Equal(NiceBoatState.ACTIVATE, boat.state);
+        Assert.Same(creature, boat.senseCreature);
         Assert.Equal(ConfigurableJointMotion.Locked, joint.xMotion);
         Destroy(level);
     }

@@ -118,7 +118,8 @@ public class ToolsJobsTests
         Assert.Equal(new byte[] { 3, 4 }, data[1]);
     }
 
-    // Job 2: an atlas decal picks its cell, and a nine-sliced projection places its corner piece.
+    // Job 2: an atlas decal shows its first cell from the start and then the cell it picks, and a nine-sliced
+    // projection places its corner piece.
     [Fact]
     public void DecalAtlasCellAndSlicedCorner()
     {
@@ -126,6 +127,9 @@ public class ToolsJobsTests
         var projection = go.AddComponent<ProjectionRenderer>();
         var atlas = go.AddComponent<DecalAtlas>();
         atlas.gridSize = new Vector2Int(4, 2);
+        Run(1, 0.02f);
+        Assert.Equal(new Vector2(0.25f, 0.5f), projection.Tiling);
+        Assert.Equal(new Vector2(0f, 0.5f), projection.Offset);
         atlas.index = 5;
         Run(1, 0.02f);
         Assert.Equal(new Vector2(0.25f, 0.5f), projection.Tiling);
@@ -141,19 +145,6 @@ public class ToolsJobsTests
         sliced.leftTop.transform.SetParent(area.transform);
         Run(1, 0.02f);
         Assert.Equal(new Vector3(-1.75f, 0, -1.75f), sliced.leftTop.transform.localPosition);
-    }
-
-    // Job 2: an atlas decal left on its first cell shows that cell from the start.
-    [Fact]
-    public void DecalAtlasFirstCellIsSetAtStart()
-    {
-        var go = new GameObject("decal");
-        var projection = go.AddComponent<ProjectionRenderer>();
-        var atlas = go.AddComponent<DecalAtlas>();
-        atlas.gridSize = new Vector2Int(4, 2);
-        Run(1, 0.02f);
-        Assert.Equal(new Vector2(0.25f, 0.5f), projection.Tiling);
-        Assert.Equal(new Vector2(0f, 0.5f), projection.Offset);
     }
 
     // Job 22: the vertical gradient and the four-way outline on a UI graphic's vertices.
