@@ -179,11 +179,9 @@ namespace Biped
 					int num3 = -1;
 					if (fC.zoneRaycastTag)
 					{
-						int num4 = 0;
 						List<int> list = new List<int>();
 						if (fC.ignoreRaycastColliderList.Count > 0)
 						{
-							num4 = fC.ignoreRaycastColliderList[0].gameObject.layer;
 							foreach (Collider ignoreRaycastCollider in fC.ignoreRaycastColliderList)
 							{
 								list.Add(ignoreRaycastCollider.gameObject.layer);
