@@ -435,7 +435,8 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 14: a player whose core enters a coin's area takes it; the coins count in the player's items.
+    // Job 14: a player whose core enters a coin's area takes it; the coins count in the player's items, and a moon
+    // stays in the archive only if the run is kept.
     [Fact]
     public void PlayerTakesTheCoinWhoseAreaItEnters()
     {
@@ -444,14 +445,23 @@ public class GameplayJobsTests
         var item = coin.GetComponent<ItemArea>();
         item.itemType = ItemType.Item_Type_Coin;
         item.takenCount = 3;
+        var moon = AreaChild<ItemArea>(level, new Vector3(3, 0, 0)).GetComponent<ItemArea>();
+        moon.itemType = ItemType.Item_Type_Moon;
+        moon.uniqueID = 7;
         var creature = StartWithPlayer(level);
+        SimpleSingleton<GameCommandSystem>.Instance.ExecuteGameCommand("clear");
 
         creature.core.coreSensor.gameObject.SendMessage("OnTriggerEnter", coin);
+        creature.core.coreSensor.gameObject.SendMessage("OnTriggerEnter", moon.GetComponent<Collider>());
         Run(6);
+        moon.UpdateTakeIdx(0); // the moon given again still counts once
+        moon.UpdateTakeIdx((int)creature.creatureIdx);
 
         Assert.True(item.IsTaken());
         Assert.Equal(3, Assert.Single(creature.listItem, c => c.type == ItemType.Item_Type_Coin).collectCount);
-        Destroy(level);
+        Assert.Equal(1u, ArchiveManager.data.collectData.UniqueCnt());
+        Destroy(level); // left unfinished: the moon is not kept
+        Assert.Equal(0u, ArchiveManager.data.collectData.UniqueCnt());
     }
 
     // Jobs 15 and 17: a co-op level plays once its welcome timer is up; a player reaching the goal sub-level's

@@ -181,11 +181,18 @@ public class UserCollectData
 
 	public void PendUniqueCollect(int levelId, uint uId)
 	{
-		// A unique already committed for the same level and ID is skipped, so it is never counted
-		// twice.
+		// A unique already committed or pending for the same level and ID is skipped, so it is never
+		// counted twice.
 		for (int idx = 0; idx < uniqueList.Count; idx++)
 		{
 			if (uniqueList[idx].LevelID == levelId && uId == uniqueList[idx].UniqueID)
+			{
+				return;
+			}
+		}
+		foreach (UniqueCollect uc in pendingUnique)
+		{
+			if (uc.LevelID == levelId && uc.UniqueID == uId)
 			{
 				return;
 			}
@@ -195,7 +202,7 @@ public class UserCollectData
 		uniqueData.LevelID = GameRoomInfo.Instance.curLevelSelected;
 		uniqueData.UniqueID = uId;
 		uniqueData.Time = Timestamp.Current;
-		uniqueList.Add(uniqueData);
+		pendingUnique.Add(uniqueData);
 
 		// The event fires only when a new unique was added.
 		EventManager.Instance.SendEvent(EEvent.ETakenUnique);

@@ -155,7 +155,7 @@ namespace Biped
 
 		void OnTakenUnique(object ev)
 		{
-			int totalUnique = ArchiveManager.data.collectData.uniqueList.Count;
+			int totalUnique = (int)ArchiveManager.data.collectData.UniqueCnt();
 			UpdateStatValue(STARCOLLECT_STAT, totalUnique);
 		}
 

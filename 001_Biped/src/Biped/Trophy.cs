@@ -235,7 +235,7 @@ namespace Biped
                                     // On pickup the CollectMetal limit is compared with all unique
                                     // items, while on level finish it is compared with the moon
                                     // item count.
-                                    if (limitCount <= ArchiveManager.data.collectData.uniqueList.Count)
+                                    if (limitCount <= ArchiveManager.data.collectData.UniqueCnt())
                                     {
                                         UnLockTrophy(trophyTable.TrophyID);
                                     }

@@ -133,7 +133,7 @@ namespace Biped
 
         void OnTakenUnique(object ev)
         {
-            int count = ArchiveManager.data.collectData.uniqueList.Count;
+            int count = (int)ArchiveManager.data.collectData.UniqueCnt();
             UpdateStatValue(STARCOLLECT_STAT, count);
         }
 
