@@ -197,6 +197,11 @@ public class ToolsJobsTests
         var shown = new List<string>();
         for (int i = 0; i < 10; i++) { Run(1, 0.05f); if (shown.LastOrDefault() != label.text) shown.Add(label.text); }
         Assert.Equal(new[] { "10", "20", "25" }, shown);
+        effect.text = 100; // raised again while it still counts up: it ends on the last value set
+        Run(1, 0.1f);
+        effect.text = 110;
+        Run(20, 0.1f);
+        Assert.Equal("110", label.text);
 
         var countdown = new GameObject("countdown").AddComponent<CountdownTimer>();
         var tmp = countdown.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
@@ -208,23 +213,6 @@ public class ToolsJobsTests
         Run(20, 0.7f);
         Assert.True(done);
         Assert.Equal("00:00", tmp.text);
-    }
-
-    // Job 23: a score raised again while it still counts up ends on the last value set.
-    [Fact]
-    public void ScoreCountEndsOnTheLastValueSet()
-    {
-        var score = new GameObject("score");
-        var label = score.AddComponent<Text>();
-        var effect = score.AddComponent<TextChangeEffect>();
-        effect.anim = score.AddComponent<Animator>();
-        effect.changeScale = 10;
-        effect.changeTimeTick = 0.1f;
-        effect.text = 100;
-        Run(1, 0.1f);
-        effect.text = 110;
-        Run(20, 0.1f);
-        Assert.Equal("110", label.text);
     }
 
     // Job 25: light-probe points over the cells a box volume touches.
