@@ -1,54 +1,59 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Biped
 {
     /// <summary>
-    /// Maps a physic material name fragment to a material state; PhyMatConfigData matches the
-    /// fragment as a substring of the material name.
+    /// Resolves physic materials to states through PhyMatConfigData, caching each result.
     /// </summary>
-    [System.Serializable]
-    public class PhycisMaterialConfigDescription
+    public class PhyMatConfig : MonoBehaviour
     {
-        public BipedMaterialState state;
-        public string            abbreviate;
-    }
+        public static PhyMatConfig                Instance;
+        private       PhyMatConfigData            configData;
+        private       Dictionary<PhysicMaterial, BipedMaterialState>
+                      MaterialCache = new Dictionary<PhysicMaterial,
+                          BipedMaterialState>();
 
-    /// <summary>
-    /// Pairs a state bitmask with a sound trigger name, so one entry can cover several material
-    /// states.
-    /// </summary>
-    [System.Serializable]
-    public class PhycisMaterialSoundDescription
-    {
-        [BitMask(typeof(BipedMaterialState))]
-        public BipedMaterialState state;
-        public string             trigger;
-
-
-        public PhycisMaterialSoundDescription(BipedMaterialState s,
-                                              string             t)
+        public void Awake()
         {
-            state   = s;
-            trigger = t;
+            // Instantiate receives null when the prefab is missing and does not return null, so
+            // the check below does not cover that case.
+            configData = Instantiate(Resources.Load<PhyMatConfigData>
+                                         ("Prefab/Biped_PhyMat_Config"),
+                                     transform);
+
+            if (!configData)
+            {
+                Debug.LogError("Can't find prefab on "
+                               + "Resources/Prefab/Biped_PhyMat_Config");
+            }
         }
-    }
 
-    /// <summary>
-    /// Pairs a state bitmask with a VFX prefab, so one entry can cover several material states.
-    /// </summary>
-    [System.Serializable]
-    public class PhycisMaterialVFXDescription
-    {
-        [BitMask(typeof(BipedMaterialState))]
-        public BipedMaterialState state;
-        public GameObject         vfxPrefab;
-
-
-        public PhycisMaterialVFXDescription(BipedMaterialState s,
-                                            GameObject         t)
+        public bool ContainVoice(PhysicMaterial phyMat)
         {
-            state     = s;
-            vfxPrefab = t;
+            return phyMat && phyMat.name.Contains(configData.voiceAbbreviate);
+        }
+
+        /// <summary>
+        /// Results, including ALL for unmatched materials, are cached per material, so config edits
+        /// after the first query are not seen.
+        /// </summary>
+        public BipedMaterialState Query(PhysicMaterial phyMat)
+        {
+            if (phyMat)
+            {
+                BipedMaterialState cache;
+                if (MaterialCache.TryGetValue(phyMat, out cache))
+                {
+                    return cache;
+                }
+
+                var result = configData.Query(phyMat);
+                MaterialCache[phyMat] = result;
+                return result;
+            }
+
+            return BipedMaterialState.ALL;
         }
     }
 }
