@@ -167,51 +167,50 @@ namespace Biped
 		{
 			// Walk backwards so RemoveAt does not skip entries; the three contact lists are
 			// parallel and must always be edited together.
-			for (int num = contactTickList.Count - 1; num >= 0; num--)
+			for (int index = contactTickList.Count - 1; index >= 0; index--)
 			{
 				// A creature stays counted as in contact for contactFrame ticks (4) after its last
 				// collision, smoothing over dropped contacts.
-				if (TimeCounter.TickID - contactTickList[num] > contactFrame)
+				if (TimeCounter.TickID - contactTickList[index] > contactFrame)
 				{
-					contactTickList.RemoveAt(num);
-					contactCreatureList.RemoveAt(num);
-					contactAngleList.RemoveAt(num);
+					contactTickList.RemoveAt(index);
+					contactCreatureList.RemoveAt(index);
+					contactAngleList.RemoveAt(index);
 				}
 			}
-			Vector3 normalized = Physics.gravity.normalized;
-			foreach (KeyValuePair<Collider, List<CollisionInfo>> item in collisionCollector.collisionInfoDict)
+			foreach (KeyValuePair<Collider, List<CollisionInfo>> entry in collisionCollector.collisionInfoDict)
 			{
-				foreach (CollisionInfo item2 in item.Value)
+				foreach (CollisionInfo info in entry.Value)
 				{
-					if ((bool)item2.collider && item2.collider.gameObject.layer == LayerMask.NameToLayer("Creature") && (bool)item2.collider.GetComponentInParent<Creature>())
+					if ((bool)info.collider && info.collider.gameObject.layer == LayerMask.NameToLayer("Creature") && (bool)info.collider.GetComponentInParent<Creature>())
 					{
-						Creature componentInParent = item2.collider.GetComponentInParent<Creature>();
-						int num2 = -1;
+						Creature creature = info.collider.GetComponentInParent<Creature>();
+						int contactIndex = -1;
 						// A creature with several colliders touching appears once; later hits only
 						// refresh its tick.
-						if (!contactCreatureList.Contains(componentInParent))
+						if (!contactCreatureList.Contains(creature))
 						{
-							num2 = contactTickList.Count;
+							contactIndex = contactTickList.Count;
 							contactTickList.Add(TimeCounter.TickID);
-							contactCreatureList.Add(componentInParent);
+							contactCreatureList.Add(creature);
 							contactAngleList.Add(0f);
 						}
 						else
 						{
-							num2 = contactCreatureList.IndexOf(componentInParent);
-							contactTickList[num2] = TimeCounter.TickID;
+							contactIndex = contactCreatureList.IndexOf(creature);
+							contactTickList[contactIndex] = TimeCounter.TickID;
 						}
 					}
 				}
 			}
 			for (int i = 0; i < contactCreatureList.Count; i++)
 			{
-				Vector3 vector = Vector3.ProjectOnPlane(contactCreatureList[i].core.coreRig.position - rig.position, rig.transform.forward);
+				Vector3 offset = Vector3.ProjectOnPlane(contactCreatureList[i].core.coreRig.position - rig.position, rig.transform.forward);
 				// Signed angle from upright around the roller's forward axis: positive on one
 				// side, negative on the other, e.g. a player 30 degrees off-centre gives plus or
 				// minus 30.
-				float num3 = Vector3.Angle(vector, torqueAlignDir) * ((!(Vector3.Dot(Vector3.Cross(vector, torqueAlignDir), rig.transform.forward) > 0f)) ? (-1) : 1);
-				contactAngleList[i] = num3;
+				float signedAngle = Vector3.Angle(offset, torqueAlignDir) * ((!(Vector3.Dot(Vector3.Cross(offset, torqueAlignDir), rig.transform.forward) > 0f)) ? (-1) : 1);
+				contactAngleList[i] = signedAngle;
 			}
 			for (int j = 0; j < contactTickList.Count; j++)
 			{
@@ -265,8 +264,8 @@ namespace Biped
 			// Stiffness ramps by torqueSpringStep (2) per tick, e.g. from 160 down to a tilt value
 			// of 0 takes 80 ticks, so the roller eases rather than snaps.
 			torqueSpringRuntime = Mathf.MoveTowards(torqueSpringRuntime, torqueSpringTarget, torqueSpringStep);
-			Vector3 value = PhysicsUtility.CalculateAlignmentDirection(rig.transform.up, torqueAlignDir, rig.angularVelocity, torqueSpringRuntime, 0.05f);
-			rig.AddTorque(value, ForceMode.Force);
+			Vector3 torque = PhysicsUtility.CalculateAlignmentDirection(rig.transform.up, torqueAlignDir, rig.angularVelocity, torqueSpringRuntime, 0.05f);
+			rig.AddTorque(torque, ForceMode.Force);
 		}
 
 		[System.NonSerialized]
@@ -285,23 +284,23 @@ namespace Biped
 		{
 			if (state == BrokenRollerState.TILT)
 			{
-				float num = 0f;
+				float angleSum = 0f;
 				for (int i = 0; i < contactAngleList.Count; i++)
 				{
-					num += contactAngleList[i];
+					angleSum += contactAngleList[i];
 				}
 				// Summed lean is doubled when two players stand on it; the clamp keeps counts
 				// beyond two on the last multiplier.
-				num *= rollAngleMultipliers[Mathf.Clamp(contactAngleList.Count - 1, 0, rollAngleMultipliers.Length - 1)];
+				angleSum *= rollAngleMultipliers[Mathf.Clamp(contactAngleList.Count - 1, 0, rollAngleMultipliers.Length - 1)];
 				// Dead zone below rollAngleMin, full strength at rollAngleMax, sign kept: a sum of
 				// 9.2 gives (9.2-0.4)/17.6 = 0.5.
-				rollAngleRatio = Mathf.Clamp01((Mathf.Abs(num) - rollAngleMin) / (rollAngleMax - rollAngleMin)) * ((!(num > 0f)) ? (-1f) : 1f);
+				rollAngleRatio = Mathf.Clamp01((Mathf.Abs(angleSum) - rollAngleMin) / (rollAngleMax - rollAngleMin)) * ((!(angleSum > 0f)) ? (-1f) : 1f);
 				rollTorqueAccTarget = rollAngleRatio * rollTorqueAccMax;
 				rollTorqueAccRuntime = Mathf.MoveTowards(rollTorqueAccRuntime, rollTorqueAccTarget, rollTorqueAccStep);
 				// Scaled by mass so the configured value acts as an angular acceleration
 				// independent of the body's mass.
-				Vector3 value = -rig.transform.forward * rollTorqueAccRuntime * rig.mass;
-				rig.AddTorque(value, ForceMode.Force);
+				Vector3 torque = -rig.transform.forward * rollTorqueAccRuntime * rig.mass;
+				rig.AddTorque(torque, ForceMode.Force);
 			}
 		}
 
@@ -394,10 +393,10 @@ namespace Biped
 		{
 			if (contactCreatureList.Contains(targetCreature))
 			{
-				Vector3 vector = Vector3.ProjectOnPlane(targetCreature.core.coreRig.position - rig.position, rig.transform.forward);
+				Vector3 offset = Vector3.ProjectOnPlane(targetCreature.core.coreRig.position - rig.position, rig.transform.forward);
 				// Angle from world up in degrees divided by 75, so 75 degrees off top gives 1 and
 				// beyond that exceeds 1.
-				return Mathf.Acos(Vector3.Dot(Vector3.up, vector.normalized)) * 57.29578f / 75f;
+				return Mathf.Acos(Vector3.Dot(Vector3.up, offset.normalized)) * Mathf.Rad2Deg / 75f;
 			}
 			return 0f;
 		}

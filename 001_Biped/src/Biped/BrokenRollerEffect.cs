@@ -68,8 +68,8 @@ namespace Biped
 					// RTPC is set every frame per player on that player's body, 0 when off the
 					// edge zone.
 					MonoSingleton<SoundManager>.GetInstance().SetSoundRTPC(creatureCliffyRTPCName, brokenRoller.creatureCliffRatios[i], brokenRoller.creatureList[i].core.coreRig.gameObject);
-					CreatureLandSoundEffect creatureComponent = brokenRoller.creatureList[i].GetCreatureComponent(CreatureComponentType.CCT_LandSoundEffect) as CreatureLandSoundEffect;
-					if ((bool)creatureComponent)
+					CreatureLandSoundEffect landSoundEffect = brokenRoller.creatureList[i].GetCreatureComponent(CreatureComponentType.CCT_LandSoundEffect) as CreatureLandSoundEffect;
+					if ((bool)landSoundEffect)
 					{
 						if (brokenRoller.creatureCliffTriggerStartTags[i])
 						{
@@ -78,13 +78,13 @@ namespace Biped
 							if (!creatureCliffTriggerEventPostTags[i])
 							{
 								creatureCliffTriggerEventPostTags[i] = true;
-								creatureComponent.PlaySoundEffectManual(creatureComponent.materialSwitch_cliffy);
+								landSoundEffect.PlaySoundEffectManual(landSoundEffect.materialSwitch_cliffy);
 							}
 						}
 						else if (creatureCliffTriggerEventPostTags[i])
 						{
 							creatureCliffTriggerEventPostTags[i] = false;
-							creatureComponent.PlaySoundEffectManual(creatureComponent.materialSwitch_cliffy_stop);
+							landSoundEffect.PlaySoundEffectManual(landSoundEffect.materialSwitch_cliffy_stop);
 						}
 					}
 				}
@@ -101,8 +101,8 @@ namespace Biped
 			// the max threshold.
 			if (brokenRoller.rigAngularVelocityMag > spinAngularSpeedSleepThreshold)
 			{
-				float num = Mathf.Clamp01(brokenRoller.rigAngularVelocityMag / spinAngularSpeedMaxThreshold);
-				MonoSingleton<SoundManager>.GetInstance().SetSoundRTPC(spinAngularSpeedRTPCName, num, spinSampleObj);
+				float speedRatio = Mathf.Clamp01(brokenRoller.rigAngularVelocityMag / spinAngularSpeedMaxThreshold);
+				MonoSingleton<SoundManager>.GetInstance().SetSoundRTPC(spinAngularSpeedRTPCName, speedRatio, spinSampleObj);
 				// Start is posted once per spin-up, not every frame, to avoid stacking loop
 				// instances.
 				if (!spinSampleEventPostTag)

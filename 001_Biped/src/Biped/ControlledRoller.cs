@@ -78,35 +78,34 @@ namespace Biped
 
 		private void ContactFixedUpdate()
 		{
-			for (int num = contactTickList.Count - 1; num >= 0; num--)
+			for (int index = contactTickList.Count - 1; index >= 0; index--)
 			{
 				// The two contact lists are parallel and removed together, walking backwards so
 				// indices stay valid.
-				if (TimeCounter.TickID - contactTickList[num] > contactFrame)
+				if (TimeCounter.TickID - contactTickList[index] > contactFrame)
 				{
-					contactTickList.RemoveAt(num);
-					contactCreatureList.RemoveAt(num);
+					contactTickList.RemoveAt(index);
+					contactCreatureList.RemoveAt(index);
 				}
 			}
-			Vector3 normalized = Physics.gravity.normalized;
-			foreach (KeyValuePair<Collider, List<CollisionInfo>> item in collisionCollector.collisionInfoDict)
+			foreach (KeyValuePair<Collider, List<CollisionInfo>> entry in collisionCollector.collisionInfoDict)
 			{
-				foreach (CollisionInfo item2 in item.Value)
+				foreach (CollisionInfo info in entry.Value)
 				{
-					if ((bool)item2.collider && item2.collider.gameObject.layer == LayerMask.NameToLayer("Creature") && (bool)item2.collider.GetComponentInParent<Creature>())
+					if ((bool)info.collider && info.collider.gameObject.layer == LayerMask.NameToLayer("Creature") && (bool)info.collider.GetComponentInParent<Creature>())
 					{
-						Creature componentInParent = item2.collider.GetComponentInParent<Creature>();
-						int num2 = -1;
-						if (!contactCreatureList.Contains(componentInParent))
+						Creature creature = info.collider.GetComponentInParent<Creature>();
+						int contactIndex = -1;
+						if (!contactCreatureList.Contains(creature))
 						{
-							num2 = contactTickList.Count;
+							contactIndex = contactTickList.Count;
 							contactTickList.Add(TimeCounter.TickID);
-							contactCreatureList.Add(componentInParent);
+							contactCreatureList.Add(creature);
 						}
 						else
 						{
-							num2 = contactCreatureList.IndexOf(componentInParent);
-							contactTickList[num2] = TimeCounter.TickID;
+							contactIndex = contactCreatureList.IndexOf(creature);
+							contactTickList[contactIndex] = TimeCounter.TickID;
 						}
 					}
 				}
@@ -121,9 +120,9 @@ namespace Biped
 		{
 			if (contactCreatureList.Contains(ct))
 			{
-				Vector3 vector = Vector3.ProjectOnPlane(ct.core.coreRig.position - rig.position, forward);
+				Vector3 offset = Vector3.ProjectOnPlane(ct.core.coreRig.position - rig.position, forward);
 				// Degrees from world up divided by 75: standing 75 degrees off top yields 1.
-				return Mathf.Acos(Vector3.Dot(Vector3.up, vector.normalized)) * 57.29578f / 75f;
+				return Mathf.Acos(Vector3.Dot(Vector3.up, offset.normalized)) * Mathf.Rad2Deg / 75f;
 			}
 			return 0f;
 		}

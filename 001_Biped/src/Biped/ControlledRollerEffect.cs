@@ -37,40 +37,40 @@ namespace Biped
 			}
 			for (int i = 0; i < creatures.Count; i++)
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool cliffyStarted = false;
+				bool cliffyStopped = false;
 				Creature creature = creatures[i];
-				int num = (int)creature.creatureIdx % 2;
+				int index = (int)creature.creatureIdx % 2;
 				if (controlledRoller.GetCliffyRatio(creature) > creatureCliffyThreshold)
 				{
-					flag = !creatureCliffyTag[num];
-					creatureCliffyTag[num] = true;
+					cliffyStarted = !creatureCliffyTag[index];
+					creatureCliffyTag[index] = true;
 				}
 				else
 				{
-					flag2 = creatureCliffyTag[num];
-					creatureCliffyTag[num] = false;
+					cliffyStopped = creatureCliffyTag[index];
+					creatureCliffyTag[index] = false;
 				}
 				// Leaving contact forces a stop even if the ratio was still above threshold.
 				if (!controlledRoller.contactCreatureList.Contains(creature))
 				{
-					flag2 = creatureCliffyTag[num];
-					creatureCliffyTag[num] = false;
+					cliffyStopped = creatureCliffyTag[index];
+					creatureCliffyTag[index] = false;
 				}
 				// Guards the divide when the threshold is 1; otherwise ratio 0.6 with threshold
 				// 0.2 gives 50.
-				float val = ((!creatureCliffyTag[num] || creatureCliffyThreshold == 1f) ? 0f : ((Mathf.Clamp01(controlledRoller.GetCliffyRatio(creature)) - creatureCliffyThreshold) / (1f - creatureCliffyThreshold) * 100f));
-				MonoSingleton<SoundManager>.GetInstance().SetSoundRTPC(creatureCliffyRTPCName, val, creature.core.corePart.transform.gameObject);
-				CreatureLandSoundEffect creatureComponent = creature.GetCreatureComponent(CreatureComponentType.CCT_LandSoundEffect) as CreatureLandSoundEffect;
-				if ((bool)creatureComponent)
+				float cliffyRtpcValue = ((!creatureCliffyTag[index] || creatureCliffyThreshold == 1f) ? 0f : ((Mathf.Clamp01(controlledRoller.GetCliffyRatio(creature)) - creatureCliffyThreshold) / (1f - creatureCliffyThreshold) * 100f));
+				MonoSingleton<SoundManager>.GetInstance().SetSoundRTPC(creatureCliffyRTPCName, cliffyRtpcValue, creature.core.corePart.transform.gameObject);
+				CreatureLandSoundEffect landSoundEffect = creature.GetCreatureComponent(CreatureComponentType.CCT_LandSoundEffect) as CreatureLandSoundEffect;
+				if ((bool)landSoundEffect)
 				{
-					if (flag)
+					if (cliffyStarted)
 					{
-						creatureComponent.PlaySoundEffectManual(creatureComponent.materialSwitch_cliffy);
+						landSoundEffect.PlaySoundEffectManual(landSoundEffect.materialSwitch_cliffy);
 					}
-					if (flag2)
+					if (cliffyStopped)
 					{
-						creatureComponent.PlaySoundEffectManual(creatureComponent.materialSwitch_cliffy_stop);
+						landSoundEffect.PlaySoundEffectManual(landSoundEffect.materialSwitch_cliffy_stop);
 					}
 				}
 			}
