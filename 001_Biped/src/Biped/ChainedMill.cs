@@ -97,16 +97,16 @@ namespace Biped
             if (activePlayer.Count > 0)
             {
                 int index = activePlayer.Count;
-                int velocity = 0;
+                int handleIndex = 0;
                 // Walks from the newest grabber backwards to find one with non-zero stick input;
                 // if none, index ends at 0 and that handle is used.
                 while (index > 0)
                 {
                     index--;
-                    velocity = activePlayer[index];
-                    if (attachMats[velocity].limbList.Count > 0)
+                    handleIndex = activePlayer[index];
+                    if (attachMats[handleIndex].limbList.Count > 0)
                     {
-                        if (attachMats[velocity].limbList[0].input.info.stickMag != 0)
+                        if (attachMats[handleIndex].limbList[0].input.info.stickMag != 0)
                         {
                             break;
                         }
@@ -118,17 +118,17 @@ namespace Biped
                     return;
                 }
 
-                if (attachMats[velocity].limbList.Count ==0)
+                if (attachMats[handleIndex].limbList.Count ==0)
                 {
                     return;
                 }
 
-                var forward = forwards[velocity];
-                var up = ups[velocity];
+                var forward = forwards[handleIndex];
+                var up = ups[handleIndex];
 
 
                 // Signed angle of the handle from its starting forward around its initial up.
-                float deltaAngle = Vector3.Angle(forward, millRigs[velocity].transform.forward) * Mathf.Sign(Vector3.Dot(Vector3.Cross(forward, millRigs[velocity].transform.forward), up));
+                float deltaAngle = Vector3.Angle(forward, millRigs[handleIndex].transform.forward) * Mathf.Sign(Vector3.Dot(Vector3.Cross(forward, millRigs[handleIndex].transform.forward), up));
 
                 float angle = 0;
                 // Wraps into (-180, 180); e.g. 190 becomes -170 and -200 becomes 160.
@@ -150,7 +150,7 @@ namespace Biped
                 float targetAngle = 0;
 
 
-                var stickCamDir = attachMats[velocity].limbList[0].creature.motion.limbs[attachMats[velocity].limbList[0].limbIndex].inputStickCamDirection;
+                var stickCamDir = attachMats[handleIndex].limbList[0].creature.motion.limbs[attachMats[handleIndex].limbList[0].limbIndex].inputStickCamDirection;
 
                 // The first input tick only records the stick direction, as a turn needs a
                 // previous direction to compare against.
@@ -170,7 +170,7 @@ namespace Biped
                     deltaAngelPul = -Mathf.Sign(Vector3.Dot(Vector3.Cross(stickCamDir, pullDirection), up));
 
 
-                    deltaAngelStick = Vector3.Angle(stickCamDir, millRigs[velocity].transform.forward);
+                    deltaAngelStick = Vector3.Angle(stickCamDir, millRigs[handleIndex].transform.forward);
 
                     // A reversed circling direction restarts tracking of the closest
                     // stick-to-handle angle.
@@ -197,7 +197,7 @@ namespace Biped
 
 
                 // Stops turning once the handle has caught up with the stick.
-                if (Vector3.Angle(stickCamDir, millRigs[velocity].transform.forward) <= 1f)
+                if (Vector3.Angle(stickCamDir, millRigs[handleIndex].transform.forward) <= 1f)
                 {
                     pulledSign = 0;
                 }
@@ -209,7 +209,7 @@ namespace Biped
 
                 // Turn speed grows with the gap and saturates at 45 degrees; a 22.5 degree gap
                 // gives half of pullDegreeStep.
-                var tAngleScale = Mathf.Clamp01(Vector3.Angle(millRigs[velocity].transform.forward, stickCamDir) / 45);
+                var tAngleScale = Mathf.Clamp01(Vector3.Angle(millRigs[handleIndex].transform.forward, stickCamDir) / 45);
 
                 targetAngle = pulledSign * pullDegreeStep * tAngleScale;
 
