@@ -48,9 +48,9 @@ namespace Biped
 		/// Load callback. On success the collected data is committed; a missing UUID is then filled
 		/// with "&lt;platform&gt;_&lt;guid&gt;" so every record carries an identity.
 		/// </summary>
-		private void _LoadCB(bool flag, UserSaveData data)
+		private void _LoadCB(bool success, UserSaveData data)
 		{
-			if (flag)
+			if (success)
 			{
 				global::UnityEngine.Debug.Log("ArchiveManager :: Load User Data");
 				data.collectData.Commit();
@@ -118,25 +118,25 @@ namespace Biped
 		/// </summary>
 		public void AddAchievement(int levelID, int AchievementID)
 		{
-			foreach (Achievement current in ArchiveManager.data.Achievements)
+			foreach (Achievement achievement in ArchiveManager.data.Achievements)
 			{
-				if (current.LevelID == levelID && AchievementID == current.AchievementID)
+				if (achievement.LevelID == levelID && AchievementID == achievement.AchievementID)
 				{
 					return;
 				}
 			}
-			Achievement item = default(Achievement);
-			item.AchievementID = AchievementID;
-			item.LevelID = levelID;
-			item.Time = Timestamp.Current;
-			ArchiveManager.data.Achievements.Add(item);
+			Achievement newAchievement = default(Achievement);
+			newAchievement.AchievementID = AchievementID;
+			newAchievement.LevelID = levelID;
+			newAchievement.Time = Timestamp.Current;
+			ArchiveManager.data.Achievements.Add(newAchievement);
 		}
 
 		public bool isLevelUnLock(int levelID)
 		{
-			foreach (LevelUnLock current in ArchiveManager.data.UnlockLevelList)
+			foreach (LevelUnLock unlock in ArchiveManager.data.UnlockLevelList)
 			{
-				if (current.LevelID == levelID)
+				if (unlock.LevelID == levelID)
 				{
 					return true;
 				}
@@ -146,11 +146,11 @@ namespace Biped
 
 		public int LevelEnterCount(int levelID)
 		{
-			foreach (LevelStat current in ArchiveManager.data.levelFinishStat)
+			foreach (LevelStat stat in ArchiveManager.data.levelFinishStat)
 			{
-				if (current.LevelID == levelID)
+				if (stat.LevelID == levelID)
 				{
-					return current.EnterCount;
+					return stat.EnterCount;
 				}
 			}
 			return 0;
@@ -162,17 +162,17 @@ namespace Biped
 		/// </summary>
 		public bool UnLockLevel(int levelID, bool save = true)
 		{
-			foreach (LevelUnLock current in ArchiveManager.data.UnlockLevelList)
+			foreach (LevelUnLock unlock in ArchiveManager.data.UnlockLevelList)
 			{
-				if (current.LevelID == levelID)
+				if (unlock.LevelID == levelID)
 				{
 					return false;
 				}
 			}
-			LevelUnLock item = default(LevelUnLock);
-			item.LevelID = levelID;
-			item.Time = Timestamp.Current;
-			ArchiveManager.data.UnlockLevelList.Add(item);
+			LevelUnLock newUnlock = default(LevelUnLock);
+			newUnlock.LevelID = levelID;
+			newUnlock.Time = Timestamp.Current;
+			ArchiveManager.data.UnlockLevelList.Add(newUnlock);
 			if (save)
 			{
 				this.Save();
@@ -199,9 +199,9 @@ namespace Biped
 
 		public bool isOutfitUnlock(int outfitID)
 		{
-			foreach (OutfitUnLock current in ArchiveManager.data.UnlockOutfitList)
+			foreach (OutfitUnLock unlock in ArchiveManager.data.UnlockOutfitList)
 			{
-				if (current.OutfitID == outfitID)
+				if (unlock.OutfitID == outfitID)
 				{
 					return true;
 				}
@@ -214,26 +214,26 @@ namespace Biped
 		/// </summary>
 		public void UnlockOutfit(int outfitID)
 		{
-			foreach (OutfitUnLock current in ArchiveManager.data.UnlockOutfitList)
+			foreach (OutfitUnLock unlock in ArchiveManager.data.UnlockOutfitList)
 			{
-				if (current.OutfitID == outfitID)
+				if (unlock.OutfitID == outfitID)
 				{
 					return;
 				}
 			}
-			OutfitUnLock item = default(OutfitUnLock);
-			item.OutfitID = outfitID;
-			item.Time = Timestamp.Current;
-			ArchiveManager.data.UnlockOutfitList.Add(item);
+			OutfitUnLock newUnlock = default(OutfitUnLock);
+			newUnlock.OutfitID = outfitID;
+			newUnlock.Time = Timestamp.Current;
+			ArchiveManager.data.UnlockOutfitList.Add(newUnlock);
 			SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.EOutfitUnLock, null);
 			this.Save();
 		}
 
 		public bool isSuitUnlock(int suitID)
 		{
-			foreach (SuitUnLock current in ArchiveManager.data.UnlockSuitList)
+			foreach (SuitUnLock unlock in ArchiveManager.data.UnlockSuitList)
 			{
-				if (current.SuitID == suitID)
+				if (unlock.SuitID == suitID)
 				{
 					return true;
 				}
@@ -243,33 +243,33 @@ namespace Biped
 
 		public void UnlockSuit(int suitID)
 		{
-			foreach (SuitUnLock current in ArchiveManager.data.UnlockSuitList)
+			foreach (SuitUnLock unlock in ArchiveManager.data.UnlockSuitList)
 			{
-				if (current.SuitID == suitID)
+				if (unlock.SuitID == suitID)
 				{
 					return;
 				}
 			}
-			SuitUnLock item = default(SuitUnLock);
-			item.SuitID = suitID;
-			item.Time = Timestamp.Current;
-			ArchiveManager.data.UnlockSuitList.Add(item);
+			SuitUnLock newUnlock = default(SuitUnLock);
+			newUnlock.SuitID = suitID;
+			newUnlock.Time = Timestamp.Current;
+			ArchiveManager.data.UnlockSuitList.Add(newUnlock);
 			this.Save();
 		}
 
 		public void UnLockTrophy(int trophyID)
 		{
-			foreach (TrophyUnlock current in ArchiveManager.data.TrophyUnlockList)
+			foreach (TrophyUnlock unlock in ArchiveManager.data.TrophyUnlockList)
 			{
-				if (current.trophyId == trophyID)
+				if (unlock.trophyId == trophyID)
 				{
 					return;
 				}
 			}
-			TrophyUnlock item = default(TrophyUnlock);
-			item.trophyId = trophyID;
-			item.Time = Timestamp.Current;
-			ArchiveManager.data.TrophyUnlockList.Add(item);
+			TrophyUnlock newUnlock = default(TrophyUnlock);
+			newUnlock.trophyId = trophyID;
+			newUnlock.Time = Timestamp.Current;
+			ArchiveManager.data.TrophyUnlockList.Add(newUnlock);
 			this.Save();
 		}
 

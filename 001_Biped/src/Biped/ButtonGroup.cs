@@ -80,7 +80,7 @@ namespace Biped
 			this.Refresh();
 		}
 
-		public void SyncSelect(int num)
+		public void SyncSelect(int index)
 		{
 			if (this.dirty)
 			{
@@ -91,15 +91,15 @@ namespace Biped
 			{
 				return;
 			}
-			int num2 = Mathf.Clamp(num, 0, this.buttons.Length - 1);
-			if (num2 != this.selectNum)
+			int clampedIndex = Mathf.Clamp(index, 0, this.buttons.Length - 1);
+			if (clampedIndex != this.selectNum)
 			{
 				// The sound does not play when the sync lands on the last button.
-				if (num2 < this.buttons.Length - 1)
+				if (clampedIndex < this.buttons.Length - 1)
 				{
 					MonoSingleton<SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Select_Vertical", base.gameObject);
 				}
-				this.selectNum = num2;
+				this.selectNum = clampedIndex;
 				this.Refresh();
 			}
 		}
@@ -173,9 +173,9 @@ namespace Biped
 				{
 					if (this.buttonAll[i].GetComponent<UIEventListener>() != null)
 					{
-						UIEventListener component = this.buttonAll[i].gameObject.GetComponent<UIEventListener>();
-						component.OnMouseEnter -= this.OnMouseEnter;
-						component.OnMouseExit -= this.OnMouseExit;
+						UIEventListener listener = this.buttonAll[i].gameObject.GetComponent<UIEventListener>();
+						listener.OnMouseEnter -= this.OnMouseEnter;
+						listener.OnMouseExit -= this.OnMouseExit;
 					}
 				}
 			}
@@ -202,8 +202,8 @@ namespace Biped
 
 		private void OnMouseExit(object sender)
 		{
-			GameObject x = (GameObject)sender;
-			if (x)
+			GameObject buttonObject = (GameObject)sender;
+			if (buttonObject)
 			{
 				BipedInputControl.interactButton = null;
 			}
@@ -216,21 +216,21 @@ namespace Biped
 				this.Init();
 				this.dirty = false;
 			}
-			GameObject gameObject = (GameObject)sender;
-			if (gameObject)
+			GameObject buttonObject = (GameObject)sender;
+			if (buttonObject)
 			{
-				if (gameObject.activeInHierarchy)
+				if (buttonObject.activeInHierarchy)
 				{
-					MonoSingleton<SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Select_Vertical", gameObject);
+					MonoSingleton<SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Select_Vertical", buttonObject);
 				}
-				Button component = gameObject.GetComponent<Button>();
+				Button button = buttonObject.GetComponent<Button>();
 				// Hovering a button that is not in the active list changes neither the selection
 				// nor interactButton.
 				for (int i = 0; i < this.buttons.Length; i++)
 				{
-					if (component == this.buttons[i])
+					if (button == this.buttons[i])
 					{
-						BipedInputControl.interactButton = component.gameObject;
+						BipedInputControl.interactButton = button.gameObject;
 						this.selectNum = i;
 						break;
 					}

@@ -161,13 +161,13 @@ namespace Biped
         {
             stream.ReadInt(ref eventInvokeCount);
             limbCountList.Clear();
-            int num = 0;
-            stream.ReadInt(ref num);
-            for(var i = 0; i < num; i++)
+            int count = 0;
+            stream.ReadInt(ref count);
+            for(var i = 0; i < count; i++)
             {
-                int item = 0;
-                stream.ReadInt(ref item);
-                limbCountList.Add(item);
+                int limbCount = 0;
+                stream.ReadInt(ref limbCount);
+                limbCountList.Add(limbCount);
             }
         }
 
