@@ -104,7 +104,7 @@ namespace Biped
                     // Each area type sets bit (1 << type); for example SAVEPOINT at value 5 would
                     // set bit 32.
                     areaMask
-                        = areaMask | ((AreaMask) ((int) 1
+                        = areaMask | ((AreaMask) (1
                                                   << (int) area.areaType));
                     areaLists[(int) area.areaType].Add(area);
                 }
@@ -114,7 +114,7 @@ namespace Biped
 
         public bool InArea(AreaType aT)
         {
-            return (areaMask & (AreaMask) ((int) 1 << (int) aT)) != 0;
+            return (areaMask & (AreaMask) (1 << (int) aT)) != 0;
         }
 
 

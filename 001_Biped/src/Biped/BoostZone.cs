@@ -108,7 +108,7 @@ namespace Biped
                                 Vector3 totalCenterOfMass = Vector3.zero;
                                 foreach (var part in ragdollParts)
                                 {
-                                    totalMass += (float)part.rigidbody.mass;
+                                    totalMass += part.rigidbody.mass;
                                     totalCenterOfMass += part.rigidbody.worldCenterOfMass * part.rigidbody.mass;
                                 }
                                 totalCenterOfMass = totalCenterOfMass / totalMass;

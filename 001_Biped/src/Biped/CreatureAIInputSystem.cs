@@ -14,7 +14,7 @@ namespace Biped
             ECS.EntityComponentIterator itera = ecs.GetComponentIterator(EntityComponentType.ECT_CreatureAIInput);
             while (itera.MoveNext())
             {
-                CreatureAIInput aiinput = (CreatureAIInput)(object)itera.Current;
+                CreatureAIInput aiinput = (CreatureAIInput)itera.Current;
                 if (!aiinput.aoiActive)
                 {
                     continue;

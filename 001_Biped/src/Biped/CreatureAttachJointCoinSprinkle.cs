@@ -37,10 +37,10 @@ namespace Biped {
 		public void DoSprinkle() {
 			if(checker.breakCreatureID>0
 			&&sprinkler.activateTag){
-				sprinkler.Sprinkle((int)checker.breakCreatureID);
+				sprinkler.Sprinkle(checker.breakCreatureID);
 				// The area records the breaker so that remote copies learn who got the coins.
 				if(fakeArea){
-					fakeArea.UpdateTakeIdx((int)checker.breakCreatureID);
+					fakeArea.UpdateTakeIdx(checker.breakCreatureID);
 				}
 			}
 		}
