@@ -53,10 +53,10 @@ namespace Biped
 
         public void ExplosiveArea(AreaSensor areaSensor, int tickID)
         {
-            List<Area> list = areaSensor.GetAreaList(AreaType.EXPLOSIVE);
-            for (int i = 0; i < list.Count; ++i)
+            List<Area> explosiveAreas = areaSensor.GetAreaList(AreaType.EXPLOSIVE);
+            for (int i = 0; i < explosiveAreas.Count; ++i)
             {
-                ExplosiveArea explosiveArea = list[i] as ExplosiveArea;
+                ExplosiveArea explosiveArea = explosiveAreas[i] as ExplosiveArea;
                 //判断是否是爆炸时间
                 if (tickID == explosiveArea.exploreFrame)
                 {
@@ -100,10 +100,10 @@ namespace Biped
         private List<ConstantForceArea> triggerWind = new List<ConstantForceArea>();
         public void WindArea(AreaSensor areaSensor, int tickID)
         {
-            List<Area> list = areaSensor.GetAreaList(AreaType.WIND);
-            for (int i = 0; i < list.Count; ++i)
+            List<Area> windAreas = areaSensor.GetAreaList(AreaType.WIND);
+            for (int i = 0; i < windAreas.Count; ++i)
             {
-                ConstantForceArea windArea = list[i] as ConstantForceArea;
+                ConstantForceArea windArea = windAreas[i] as ConstantForceArea;
                 triggerWind.Add(windArea);
                 if (windArea.enabled)
                 {
