@@ -50,7 +50,7 @@ namespace Biped
                     if (state == ChallengeState.CS_COMPLETE)
                         return usedTime;
                     else if (state == ChallengeState.CS_START)
-                        return (TimeCounter.TickID - startTick) * 0.016666668f;
+                        return (TimeCounter.TickID - startTick) * TimeUtil.ONE_DIVIDED_BY_SIXTY;
                     else
                         return 0f;
                 }
@@ -192,7 +192,7 @@ namespace Biped
             if(state == ChallengeState.CS_START)
             {
                 nCurrentTotalDeadCount = deadCount;
-                fProcessTime = (TimeCounter.TickID - startTick) * 0.016666668f;
+                fProcessTime = (TimeCounter.TickID - startTick) * TimeUtil.ONE_DIVIDED_BY_SIXTY;
                 if(endArea != null)
                 {
 					for (int i = 0; i < endArea.Count; ++i)

@@ -87,7 +87,7 @@ namespace Biped
 
             // Intervals are in frames converted to seconds at 1/60 s each; the timer is given
             // count - 1 as its repeat argument.
-            spinleTimerID = SimpleSingleton<Timer>.Instance.AddTimer(_DoSprinkle, spawnInterval * 0.016666668f, count - 1);
+            spinleTimerID = SimpleSingleton<Timer>.Instance.AddTimer(_DoSprinkle, spawnInterval * TimeUtil.ONE_DIVIDED_BY_SIXTY, count - 1);
         }
 
         public void DoSprinkle()
@@ -143,7 +143,7 @@ namespace Biped
             if (delaySprinkleFrame > 0)
             {
                 // The delay uses the same 1/60 s per frame conversion as the spawn interval.
-                delayTimerID = SimpleSingleton<Timer>.Instance.AddTimer(DelayCallBack, delaySprinkleFrame * 0.016666668f, 0);
+                delayTimerID = SimpleSingleton<Timer>.Instance.AddTimer(DelayCallBack, delaySprinkleFrame * TimeUtil.ONE_DIVIDED_BY_SIXTY, 0);
             }
             else
             {

@@ -100,7 +100,7 @@ namespace Biped
                 graphics.localScale = Vector3.one * scale;
                 // Rotation steps a fixed 1/60 per frame, while the timer advances by real frame
                 // time.
-                graphics.eulerAngles += Vector3.up * rotateSpeedY * (1f / 60f);
+                graphics.eulerAngles += Vector3.up * rotateSpeedY * TimeUtil.ONE_DIVIDED_BY_SIXTY;
 
                 // update timer
                 if (takenFrameTimer.Finish)

@@ -84,7 +84,7 @@ namespace Biped
                     // to originPos. The body itself stays put while its velocity carries whatever
                     // rests on it. The step assumes a fixed 1/60 s tick, so speed 3 and direction
                     // 1 gives a 0.05 unit offset.
-                    Vector3 linearOffset = rig.transform.forward * speed * direction * 0.016666668f;
+                    Vector3 linearOffset = rig.transform.forward * speed * direction * TimeUtil.ONE_DIVIDED_BY_SIXTY;
 
                     rig.position = originPos - linearOffset;
 
@@ -95,7 +95,7 @@ namespace Biped
                     // Turns linear speed into a yaw rate through the radius. Speed 3 with radius
                     // 1.5 gives 2 rad/s, about 1.91 degrees per 1/60 s tick, negated so direction
                     // 1 turns the body clockwise.
-                    Quaternion angularOffset = Quaternion.Euler(0.0f, -speed * direction * (1.0f / radius) * Mathf.Rad2Deg * 0.016666668f, 0.0f);
+                    Quaternion angularOffset = Quaternion.Euler(0.0f, -speed * direction * (1.0f / radius) * Mathf.Rad2Deg * TimeUtil.ONE_DIVIDED_BY_SIXTY, 0.0f);
 
                     // Rotates back by one step, then MoveRotation returns to originRot, so riders
                     // get angular motion while the belt ends each tick at rest.
@@ -114,9 +114,9 @@ namespace Biped
                 // riders are also carried along with a moving parent.
                 Vector3 lastParentPosOffset = worldPos - lastPos;
 
-                Vector3 linearOffset = (type == ConveyorBeltType.LINEAR ? rig.transform.forward * speed * direction * 0.016666668f : Vector3.zero) + lastParentPosOffset;
+                Vector3 linearOffset = (type == ConveyorBeltType.LINEAR ? rig.transform.forward * speed * direction * TimeUtil.ONE_DIVIDED_BY_SIXTY : Vector3.zero) + lastParentPosOffset;
 
-                Quaternion angularOffset = type == ConveyorBeltType.TURN ? Quaternion.Euler(0.0f, -speed * direction * (1.0f / radius) * Mathf.Rad2Deg * 0.016666668f, 0.0f) : Quaternion.identity;
+                Quaternion angularOffset = type == ConveyorBeltType.TURN ? Quaternion.Euler(0.0f, -speed * direction * (1.0f / radius) * Mathf.Rad2Deg * TimeUtil.ONE_DIVIDED_BY_SIXTY, 0.0f) : Quaternion.identity;
 
                 // Both offsets are applied before MovePosition and MoveRotation so the body always
                 // comes to rest at the parent-relative origin.

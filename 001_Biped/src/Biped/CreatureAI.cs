@@ -169,7 +169,7 @@ namespace Biped
             tar.Normalize();
             // Every mode advances by a fixed 1/60 s per tick instead of frame time, so timings
             // assume a 60 Hz tick.
-            paceTimer += 0.016666668f;
+            paceTimer += TimeUtil.ONE_DIVIDED_BY_SIXTY;
             // Clamping holds paceTimer at PaceTime, so PaceRatio ramps the push up once and then
             // stays there.
             paceTimer = Mathf.Clamp(paceTimer, 0f, PaceTime);
@@ -181,7 +181,7 @@ namespace Biped
         {
             Vector2 tar = MathUtils.ToVector2XZ(targetRotation * Vector3.forward);
             tar.Normalize();
-            paceTimer += 0.016666668f;
+            paceTimer += TimeUtil.ONE_DIVIDED_BY_SIXTY;
             paceTimer = Mathf.Clamp(paceTimer, 0f, PaceTime);
             input.rightStick = tar * inputIntensity * PaceRatio;
             input.leftStick = Vector2.zero * inputIntensity * PaceRatio;
@@ -191,7 +191,7 @@ namespace Biped
         {
             // Aims one fixed tick of yaw ahead of the current core rotation, so yawSpeed acts as
             // degrees per second at 60 ticks.
-            Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * 0.016666668f, Vector3.up);
+            Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * TimeUtil.ONE_DIVIDED_BY_SIXTY, Vector3.up);
             Vector2 tar = MathUtils.ToVector2XZ(tmp * Vector3.forward);
             tar.Normalize();
             input.leftStick = tar * inputIntensity;
@@ -200,7 +200,7 @@ namespace Biped
 
         public void ProcessRightSpin()
         {
-            Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * 0.016666668f, Vector3.up);
+            Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * TimeUtil.ONE_DIVIDED_BY_SIXTY, Vector3.up);
             Vector2 tar = MathUtils.ToVector2XZ(tmp * Vector3.forward);
             tar.Normalize();
             input.rightStick = tar * inputIntensity;
@@ -218,7 +218,7 @@ namespace Biped
                 off = off.normalized;
             }
 
-            Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * 0.016666668f, Vector3.up);
+            Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * TimeUtil.ONE_DIVIDED_BY_SIXTY, Vector3.up);
             Vector3 leftDir = tmp * Vector3.right;
             Vector3 rightDir = tmp * Vector3.left;
             Vector3 forwardDir = tmp * Vector3.forward;
@@ -257,7 +257,7 @@ namespace Biped
             }
             // With rotationDamping 3 each tick covers 5% of the remaining angle; the Min keeps the
             // slerp factor from passing 1.
-            srcRotation = Quaternion.Slerp(srcRotation, targetRotation, Mathf.Min(rotationDamping * 0.016666668f, 1f));
+            srcRotation = Quaternion.Slerp(srcRotation, targetRotation, Mathf.Min(rotationDamping * TimeUtil.ONE_DIVIDED_BY_SIXTY, 1f));
             Vector3 leftDir = srcRotation * Vector3.right;
             Vector3 rightDir = srcRotation * Vector3.left;
             Vector3 forwardDir = srcRotation * Vector3.forward;
@@ -273,7 +273,7 @@ namespace Biped
             leftDir -= off * offsetWeight;
             rightDir -= off * offsetWeight;
 
-            paceTimer += 0.016666668f;
+            paceTimer += TimeUtil.ONE_DIVIDED_BY_SIXTY;
             // Once a pace passes PaceTime the timer restarts and the other foot takes over.
             if (paceTimer > PaceTime)
             {
@@ -308,7 +308,7 @@ namespace Biped
             leftVec2.Normalize();
             rightVec2.Normalize();
 
-            paceTimer += 0.016666668f;
+            paceTimer += TimeUtil.ONE_DIVIDED_BY_SIXTY;
             if (paceTimer > PaceTime)
             {
                 paceTimer = 0;
@@ -328,7 +328,7 @@ namespace Biped
         }
         public void ProcessStepSpin()
         {
-            Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * 0.016666668f, Vector3.up);
+            Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * TimeUtil.ONE_DIVIDED_BY_SIXTY, Vector3.up);
             Vector3 leftDir = tmp * Vector3.right;
             Vector3 rightDir = tmp * Vector3.left;
             Vector3 forwardDir = tmp * Vector3.forward;
@@ -339,7 +339,7 @@ namespace Biped
             leftVec2.Normalize();
             rightVec2.Normalize();
 
-            paceTimer += 0.016666668f;
+            paceTimer += TimeUtil.ONE_DIVIDED_BY_SIXTY;
             if (paceTimer > PaceTime)
             {
                 paceTimer = 0;
@@ -373,7 +373,7 @@ namespace Biped
             leftVec2.Normalize();
             rightVec2.Normalize();
 
-            paceTimer += 0.016666668f;
+            paceTimer += TimeUtil.ONE_DIVIDED_BY_SIXTY;
             paceTimer = Mathf.Clamp(paceTimer, 0, PaceTime);
 
             input.leftStick = leftVec2 * inputIntensity * PaceRatio;
@@ -438,7 +438,7 @@ namespace Biped
             }
             move.Normalize();
 
-            paceTimer += 0.016666668f;
+            paceTimer += TimeUtil.ONE_DIVIDED_BY_SIXTY;
             if (paceTimer > PaceTime)
             {
                 paceTimer = 0;

@@ -59,7 +59,7 @@ public class CreatureBodyBehaviour : CreatureBehaviourComponent
 		var r = Quaternion.LookRotation(cross.normalized, up);
 		// The blend factor is damp times one 60 Hz frame, e.g. damp 6 gives 0.1 per call,
 		// independent of real delta time.
-		var q = Quaternion.Slerp(headRotate, r, toTargetDamp * 0.016666668f);
+		var q = Quaternion.Slerp(headRotate, r, toTargetDamp * TimeUtil.ONE_DIVIDED_BY_SIXTY);
 
 		source.rotation = q;
 		headRotate = q;
@@ -94,7 +94,7 @@ public class CreatureBodyBehaviour : CreatureBehaviourComponent
 		var r = Quaternion.LookRotation(y, normal);
 
 		// Uses legDamp, not footDamp.
-		var q = Quaternion.Slerp(footRotates[index], r, legDamp * 0.016666668f);
+		var q = Quaternion.Slerp(footRotates[index], r, legDamp * TimeUtil.ONE_DIVIDED_BY_SIXTY);
 
 		foot.rotation = q;
 
@@ -151,7 +151,7 @@ public class CreatureBodyBehaviour : CreatureBehaviourComponent
 
         Transform leg = legs[index];
 
-		var q = Quaternion.Slerp(legRotates[index], r, legDamp * 0.016666668f);
+		var q = Quaternion.Slerp(legRotates[index], r, legDamp * TimeUtil.ONE_DIVIDED_BY_SIXTY);
 
 		leg.rotation = q;
 
@@ -160,7 +160,7 @@ public class CreatureBodyBehaviour : CreatureBehaviourComponent
 		// The foot slot is not null-checked here, unlike the leg.
 		Transform foot = foots[index];
 
-		q = Quaternion.Slerp(footRotates[index], r, legDamp * 0.016666668f);
+		q = Quaternion.Slerp(footRotates[index], r, legDamp * TimeUtil.ONE_DIVIDED_BY_SIXTY);
 
 		foot.rotation = q;
 
@@ -179,7 +179,7 @@ public class CreatureBodyBehaviour : CreatureBehaviourComponent
 		if (lostTargetTimer.Tick(TimeCounter.DeltaTime))
 		{
 			var corePart = creature.ragdoll.corePart.transform;
-			var forward = Vector3.Slerp(headRotate * Vector3.forward, corePart.forward, toSourceDamp * 0.016666668f);
+			var forward = Vector3.Slerp(headRotate * Vector3.forward, corePart.forward, toSourceDamp * TimeUtil.ONE_DIVIDED_BY_SIXTY);
 			Vector3 up = corePart.up;
 			var q = Quaternion.LookRotation(forward, up);
 			source.rotation = q;
