@@ -190,11 +190,11 @@ namespace Biped
 				// listener are not subscribed by this group.
 				if (this.buttonAll[i].GetComponent<UIEventListener>() == null)
 				{
-					UIEventListener uieventListener = this.buttonAll[i].gameObject.AddComponent<UIEventListener>();
-					if (uieventListener)
+					UIEventListener listener = this.buttonAll[i].gameObject.AddComponent<UIEventListener>();
+					if (listener)
 					{
-						uieventListener.OnMouseEnter += this.OnMouseEnter;
-						uieventListener.OnMouseExit += this.OnMouseExit;
+						listener.OnMouseEnter += this.OnMouseEnter;
+						listener.OnMouseExit += this.OnMouseExit;
 					}
 				}
 			}

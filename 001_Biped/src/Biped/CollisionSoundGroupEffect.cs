@@ -30,10 +30,10 @@ namespace Biped
 		/// </summary>
 		private void Awake()
 		{
-			CollisionSoundEffect[] componentsInChildren = base.GetComponentsInChildren<CollisionSoundEffect>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			CollisionSoundEffect[] childEffects = base.GetComponentsInChildren<CollisionSoundEffect>();
+			for (int i = 0; i < childEffects.Length; i++)
 			{
-				CollisionSoundEffect collisionSoundEffect = componentsInChildren[i];
+				CollisionSoundEffect collisionSoundEffect = childEffects[i];
 				if (collisionSoundEffect)
 				{
 					collisionSoundEffect.hitSoundName = this.hitSoundName;
