@@ -94,8 +94,8 @@ namespace Biped
             {
                 return false;
             }
-            coreA = creatureA.localRagdoll.GetPart(0);
-            coreB = creatureB.localRagdoll.GetPart(0);
+            coreA = creatureA.localRagdoll.GetPart(Creature.ID_CORE);
+            coreB = creatureB.localRagdoll.GetPart(Creature.ID_CORE);
             // The swap makes A the higher core by world y, so other code relies on A being the
             // upper creature.
             if ( coreA.rigidbody.position.y < coreB.rigidbody.position.y )

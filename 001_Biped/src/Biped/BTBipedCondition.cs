@@ -226,8 +226,8 @@ namespace Biped
 
         public override TaskStatus OnUpdate()
         {
-            // Measures from the creature's part at index 0.
-            float valueA = creature.GetHorizontalDistance(0, targetLocator.Value.position);
+            // Measures from the creature's core part.
+            float valueA = creature.GetHorizontalDistance(Creature.ID_CORE, targetLocator.Value.position);
 
             return CompareValue(valueA, compareWith, compareTag);
         }
@@ -376,7 +376,7 @@ namespace Biped
 
         public override TaskStatus OnUpdate()
         {
-            float valueA = creature.GetUnsignedVerticalGap(0, targetLocator.Value.position);
+            float valueA = creature.GetUnsignedVerticalGap(Creature.ID_CORE, targetLocator.Value.position);
 
             return CompareValue(valueA, compareWith, compareTag);
         }

@@ -144,11 +144,11 @@ namespace Biped
             {
                 // Indices other than 0 and 1 play no clip but are still recorded, so the same
                 // index does not retry.
-                if(playerTagIndex == 0)
+                if(playerTagIndex == Creature.INDEX_TAG_PLAYER_BOY)
                 {
                     popchatAnimator.Play("colorplatformpopchat_boy");
                 }
-                else if(playerTagIndex == 1)
+                else if(playerTagIndex == Creature.INDEX_TAG_PLAYER_GIRL)
                 {
                     popchatAnimator.Play("colorplatformpopchat_girl");
                 }

@@ -30,7 +30,7 @@ namespace Biped
             }
 
             var avatar = creature.GetComponent<CreatureAvatar>();
-            var corePartGameObject = avatar == null ? creature.ragdoll.corePart.transform.gameObject : avatar.GetPart(0).gameObject;
+            var corePartGameObject = avatar == null ? creature.ragdoll.corePart.transform.gameObject : avatar.GetPart(Creature.ID_CORE).gameObject;
             var soundTargetObject = (creature.core.coreRig).gameObject;
 
             // Reuses the live bubble if there is one; a pooled one is requested only when none is
