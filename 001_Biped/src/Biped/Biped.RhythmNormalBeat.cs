@@ -167,17 +167,17 @@ namespace Biped
             // scoring, so the history used above lags by one frame.
             if (Mathf.Abs(endDegree - startDegree) % 360 != 0)
             {
-                // The names are crossed: leftNoGround tests the right checker. The limb picked
-                // below follows this naming.
-                bool leftNoGround = rightChecker.contactType == GroundCheckerContactType.NONE;
-                bool rightNoGround = leftChecker.contactType == GroundCheckerContactType.NONE;
+                // The lifted foot's limb is taken as the legal one; with both feet lifted, the
+                // right limb is.
+                bool rightNoGround = rightChecker.contactType == GroundCheckerContactType.NONE;
+                bool leftNoGround = leftChecker.contactType == GroundCheckerContactType.NONE;
 
 
-                if (leftNoGround || rightNoGround)
+                if (rightNoGround || leftNoGround)
                 {
 
-                    var legalLimb = leftNoGround ? controller.creature.rightLimb : controller.creature.leftLimb;
-                    var illegalLimb = leftNoGround ? controller.creature.leftLimb : controller.creature.rightLimb;
+                    var legalLimb = rightNoGround ? controller.creature.rightLimb : controller.creature.leftLimb;
+                    var illegalLimb = rightNoGround ? controller.creature.leftLimb : controller.creature.rightLimb;
                     Vector3 limbDirection = legalLimb.legPart.transform.position -
                                             illegalLimb.legPart.transform.position;
                     limbDirection.y = 0;

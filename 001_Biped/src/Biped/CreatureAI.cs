@@ -219,24 +219,24 @@ namespace Biped
             }
 
             Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * TimeUtil.ONE_DIVIDED_BY_SIXTY, Vector3.up);
-            Vector3 leftDir = tmp * Vector3.right;
-            Vector3 rightDir = tmp * Vector3.left;
+            Vector3 rightDir = tmp * Vector3.right;
+            Vector3 leftDir = tmp * Vector3.left;
             Vector3 forwardDir = tmp * Vector3.forward;
 
-            leftDir -= off * offsetWeight;
             rightDir -= off * offsetWeight;
+            leftDir -= off * offsetWeight;
 
-            // The sides are crossed: the left stick receives the direction built from Vector3.left
-            // and the right stick the one from Vector3.right, matching every other stepping mode.
-            Vector2 leftVec2 = new Vector2(rightDir.x, rightDir.z);
-            Vector2 rightVec2 = new Vector2(leftDir.x, leftDir.z);
+            // The left stick receives the direction built from Vector3.left and the right stick
+            // the one from Vector3.right, matching every other stepping mode.
+            Vector2 leftVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 rightVec2 = new Vector2(rightDir.x, rightDir.z);
             leftVec2.Normalize();
             rightVec2.Normalize();
 
             input.leftStick = leftVec2 * inputIntensity;
             input.rightStick = rightVec2 * inputIntensity;
-            Debug.DrawLine(creature.ragdoll.corePart.transform.position, creature.ragdoll.corePart.transform.position + rightDir, Color.red);
             Debug.DrawLine(creature.ragdoll.corePart.transform.position, creature.ragdoll.corePart.transform.position + leftDir, Color.red);
+            Debug.DrawLine(creature.ragdoll.corePart.transform.position, creature.ragdoll.corePart.transform.position + rightDir, Color.red);
 
             Debug.DrawLine(creature.ragdoll.corePart.transform.position, target, Color.cyan);
         }
@@ -258,20 +258,20 @@ namespace Biped
             // With rotationDamping 3 each tick covers 5% of the remaining angle; the Min keeps the
             // slerp factor from passing 1.
             srcRotation = Quaternion.Slerp(srcRotation, targetRotation, Mathf.Min(rotationDamping * TimeUtil.ONE_DIVIDED_BY_SIXTY, 1f));
-            Vector3 leftDir = srcRotation * Vector3.right;
-            Vector3 rightDir = srcRotation * Vector3.left;
+            Vector3 rightDir = srcRotation * Vector3.right;
+            Vector3 leftDir = srcRotation * Vector3.left;
             Vector3 forwardDir = srcRotation * Vector3.forward;
 
-            Vector2 leftVec2 = new Vector2(rightDir.x, rightDir.z);
-            Vector2 rightVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 leftVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 rightVec2 = new Vector2(rightDir.x, rightDir.z);
 
             leftVec2.Normalize();
             rightVec2.Normalize();
 
             // Applied after the stick vectors are built, so the target offset has no effect on the
             // output here.
-            leftDir -= off * offsetWeight;
             rightDir -= off * offsetWeight;
+            leftDir -= off * offsetWeight;
 
             paceTimer += TimeUtil.ONE_DIVIDED_BY_SIXTY;
             // Once a pace passes PaceTime the timer restarts and the other foot takes over.
@@ -298,12 +298,12 @@ namespace Biped
         /// </summary>
         public void ProcessStep() 
         {
-            Vector3 leftDir = srcRotation * Vector3.right;
-            Vector3 rightDir = srcRotation * Vector3.left;
+            Vector3 rightDir = srcRotation * Vector3.right;
+            Vector3 leftDir = srcRotation * Vector3.left;
             Vector3 forwardDir = srcRotation * Vector3.forward;
 
-            Vector2 leftVec2 = new Vector2(rightDir.x, rightDir.z);
-            Vector2 rightVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 leftVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 rightVec2 = new Vector2(rightDir.x, rightDir.z);
 
             leftVec2.Normalize();
             rightVec2.Normalize();
@@ -329,12 +329,12 @@ namespace Biped
         public void ProcessStepSpin()
         {
             Quaternion tmp = creature.ragdoll.corePart.rotation * Quaternion.AngleAxis(yawSpeed * TimeUtil.ONE_DIVIDED_BY_SIXTY, Vector3.up);
-            Vector3 leftDir = tmp * Vector3.right;
-            Vector3 rightDir = tmp * Vector3.left;
+            Vector3 rightDir = tmp * Vector3.right;
+            Vector3 leftDir = tmp * Vector3.left;
             Vector3 forwardDir = tmp * Vector3.forward;
 
-            Vector2 leftVec2 = new Vector2(rightDir.x, rightDir.z);
-            Vector2 rightVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 leftVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 rightVec2 = new Vector2(rightDir.x, rightDir.z);
 
             leftVec2.Normalize();
             rightVec2.Normalize();
@@ -363,12 +363,12 @@ namespace Biped
             // Uses Time.deltaTime, unlike the fixed 1/60 steps elsewhere, so turning speed follows
             // frame rate.
             srcRotation = Quaternion.Slerp(srcRotation, targetRotation, Mathf.Min(rotationDamping * Time.deltaTime, 1f));
-            Vector3 leftDir = srcRotation * Vector3.right;
-            Vector3 rightDir = srcRotation * Vector3.left;
+            Vector3 rightDir = srcRotation * Vector3.right;
+            Vector3 leftDir = srcRotation * Vector3.left;
             Vector3 forwardDir = srcRotation * Vector3.forward;
 
-            Vector2 leftVec2 = new Vector2(rightDir.x, rightDir.z);
-            Vector2 rightVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 leftVec2 = new Vector2(leftDir.x, leftDir.z);
+            Vector2 rightVec2 = new Vector2(rightDir.x, rightDir.z);
 
             leftVec2.Normalize();
             rightVec2.Normalize();
@@ -420,12 +420,12 @@ namespace Biped
 
         public void ProcessMove()
         {
-            Vector3 leftDir = targetRotation * Vector3.forward;
-            Vector3 rightDir = targetRotation * Vector3.left;
+            Vector3 forwardDir = targetRotation * Vector3.forward;
+            Vector3 leftDir = targetRotation * Vector3.left;
             // paceWidth sways each step sideways, toward one side for the left foot and the other
             // for the right.
             float cc = left ? paceWidth : -paceWidth;
-            Vector2 move = new Vector2(leftDir.x, leftDir.z) + cc * new Vector2(rightDir.x, rightDir.z);
+            Vector2 move = new Vector2(forwardDir.x, forwardDir.z) + cc * new Vector2(leftDir.x, leftDir.z);
 
             Vector3 diff = target - creature.ragdoll.corePart.transform.position;
             diff.y = 0;
