@@ -162,13 +162,13 @@ namespace Biped
 
         public GameObject GetFaceObject()
         {
-            GameObject obj = null;
+            GameObject faceObject = null;
             if (face)
             {
-                obj = face.gameObject;
+                faceObject = face.gameObject;
             }
 
-            return obj;
+            return faceObject;
         }
 
         /// <summary>

@@ -792,10 +792,8 @@ namespace Biped
 			// square of rightRate is 1. For example, rateF = 0.25 gives upRate ≈ 0.866 and
 			// rightRate = 0.5. The clamps guard against rateF going above 1 or below 0 when
 			// slideAngle was never passed through SetSlideAngle.
-			float rateF1 = Mathf.Sqrt(Mathf.Clamp01(1f - rateF));
-			float rateF2 = Mathf.Sqrt(Mathf.Clamp01(rateF));
-			float upRate = rateF1;
-			float rightRate = rateF2;
+			float upRate = Mathf.Sqrt(Mathf.Clamp01(1f - rateF));
+			float rightRate = Mathf.Sqrt(Mathf.Clamp01(rateF));
 
 			for(int i = 0; i < 2; i++) {
 				// (1 - 2 * i) is +1 for stick 0 and -1 for stick 1, so the two sticks mirror each
@@ -845,10 +843,8 @@ namespace Biped
 			float rateF = squatAngle / ai.goodMotion.body.alignLegSquatFreeAngleBase;
 			// There is no forward part here, only the mirrored sideways push. Its length is
 			// squatAngle divided by the base, which is in 0..1 when set through SetSquatAngle.
-			float rateF1 = 0f;
-			float rateF2 = rateF;
-			float upRate = rateF1;
-			float rightRate = rateF2;
+			float upRate = 0f;
+			float rightRate = rateF;
 
 			for(int i = 0; i < 2; i++) {
 				Vector3 worldDirSquatStick = upRate * worldHorDir + (1 - 2 * i) * rightRate * worldHorRightwardDir;

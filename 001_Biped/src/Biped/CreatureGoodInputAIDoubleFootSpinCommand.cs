@@ -93,8 +93,8 @@ namespace Biped
         {
             // The angle for this tick is speed times delta time, for example 90 deg/s * 0.02 s =
             // 1.8 deg. The rotation runs about the up axis, opposite to gravity.
-            Quaternion quaternion = Quaternion.AngleAxis(limbSpinAngularSpeed * TimeCounter.DeltaTime, -curGravityDir);
-            faceDirectionRuntime = quaternion * faceDirectionRuntime;
+            Quaternion spinStep = Quaternion.AngleAxis(limbSpinAngularSpeed * TimeCounter.DeltaTime, -curGravityDir);
+            faceDirectionRuntime = spinStep * faceDirectionRuntime;
             ai.squatToUnit.SetFaceDirection(faceDirectionRuntime);
         }
 

@@ -69,8 +69,8 @@ namespace Biped
         {
             // The angle added each tick is speed times delta time, for example 180 deg/s * 0.02 s
             // = 3.6 deg.
-            Quaternion quaternion = Quaternion.AngleAxis(limbSpinAngularSpeed * TimeCounter.DeltaTime, -curGravityDir);
-            limbDirectionRuntime = quaternion * limbDirectionRuntime;
+            Quaternion spinStep = Quaternion.AngleAxis(limbSpinAngularSpeed * TimeCounter.DeltaTime, -curGravityDir);
+            limbDirectionRuntime = spinStep * limbDirectionRuntime;
             ai.pointToUnit.SetLimbDirection(limbDirectionRuntime);
         }
         void StateFixedUpdate()

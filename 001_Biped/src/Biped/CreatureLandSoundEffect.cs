@@ -165,33 +165,33 @@ public class CreatureLandSoundEffect : CreatureComponent
 		}
 		// Yaw speed in degrees per second mapped to 0..1; with min 300 and max 800, 550 deg/s
 		// gives 0.5. Max must differ from min or this divides by zero.
-		float value = Mathf.Clamp01((Mathf.Abs(Vector3.Dot(creature.ragdoll.corePart.AvgAngVelocity, Vector3.up) * 57.29578f) - spinSingleCoreAngularSpeedMin) / (spinSingleCoreAngularSpeedMax - spinSingleCoreAngularSpeedMin));
+		float angularSpeedRatio = Mathf.Clamp01((Mathf.Abs(Vector3.Dot(creature.ragdoll.corePart.AvgAngVelocity, Vector3.up) * 57.29578f) - spinSingleCoreAngularSpeedMin) / (spinSingleCoreAngularSpeedMax - spinSingleCoreAngularSpeedMin));
 		// Read as the index of the limb doing the spin; only 0 or 1 count, so the other limb is 1
-		// - num.
-		int num = creature.motion.body.syncStateInt;
-		GameObject gameObject = creature.core.corePart.rigidbody.gameObject;
+		// - spinLimbIndex.
+		int spinLimbIndex = creature.motion.body.syncStateInt;
+		GameObject coreObject = creature.core.corePart.rigidbody.gameObject;
 		if (!spinSingleSoundPlayTag)
 		{
-			MonoSingleton<SoundManager>.Instance.SetSoundRTPC(spinSingleSoundAngularSpeedRTPCName, 0f, gameObject);
+			MonoSingleton<SoundManager>.Instance.SetSoundRTPC(spinSingleSoundAngularSpeedRTPCName, 0f, coreObject);
 			// Starts only when the other foot has touched ground within 4 frames, stick shift
 			// passes the activate threshold, and more than spinSingleSoundPlayInterval ticks have
 			// passed since the last stop.
-			if (num >= 0 && num < 2 && creature.limbs[1 - num].groundChecker.contactTypeInactiveFrames[0] < 4 && creature.motion.limbs[num].inputStickShiftAccumulation > spinShiftAccumulationActivateThreshold && TimeCounter.TickID - spinSingleSoundStopTick > spinSingleSoundPlayInterval)
+			if (spinLimbIndex >= 0 && spinLimbIndex < 2 && creature.limbs[1 - spinLimbIndex].groundChecker.contactTypeInactiveFrames[0] < 4 && creature.motion.limbs[spinLimbIndex].inputStickShiftAccumulation > spinShiftAccumulationActivateThreshold && TimeCounter.TickID - spinSingleSoundStopTick > spinSingleSoundPlayInterval)
 			{
 				spinSingleSoundPlayTag = true;
 				spinSingleSoundPlayTick = TimeCounter.TickID;
-				MonoSingleton<SoundManager>.Instance.PlaySoundEffect((creature.playerGender == PlayerGender.PG_Boy) ? spinSingleSoundBoyStartName : spinSingleSoundGirlStartName, gameObject);
+				MonoSingleton<SoundManager>.Instance.PlaySoundEffect((creature.playerGender == PlayerGender.PG_Boy) ? spinSingleSoundBoyStartName : spinSingleSoundGirlStartName, coreObject);
 			}
 			return;
 		}
-		MonoSingleton<SoundManager>.Instance.SetSoundRTPC(spinSingleSoundAngularSpeedRTPCName, value, gameObject);
+		MonoSingleton<SoundManager>.Instance.SetSoundRTPC(spinSingleSoundAngularSpeedRTPCName, angularSpeedRatio, coreObject);
 		// The deactivate threshold sits lower than the activate one, so a value between them keeps
 		// the current state and does not flicker.
-		if (num < 0 || num >= 2 || creature.limbs[1 - num].groundChecker.contactTypeInactiveFrames[0] >= 4 || creature.motion.limbs[num].inputStickShiftAccumulation < spinShiftAccumulationDeactivateThreshold)
+		if (spinLimbIndex < 0 || spinLimbIndex >= 2 || creature.limbs[1 - spinLimbIndex].groundChecker.contactTypeInactiveFrames[0] >= 4 || creature.motion.limbs[spinLimbIndex].inputStickShiftAccumulation < spinShiftAccumulationDeactivateThreshold)
 		{
 			spinSingleSoundPlayTag = false;
 			spinSingleSoundStopTick = TimeCounter.TickID;
-			MonoSingleton<SoundManager>.Instance.PlaySoundEffect((creature.playerGender == PlayerGender.PG_Boy) ? spinSingleSoundBoyStopName : spinSingleSoundGirlStopName, gameObject);
+			MonoSingleton<SoundManager>.Instance.PlaySoundEffect((creature.playerGender == PlayerGender.PG_Boy) ? spinSingleSoundBoyStopName : spinSingleSoundGirlStopName, coreObject);
 		}
 	}
 
@@ -217,8 +217,8 @@ public class CreatureLandSoundEffect : CreatureComponent
 				Vector3 avgVelocity = creature.limbs[i].ragdoll.footPart.AvgVelocity;
 				// Downward foot speed mapped to 0..1; with min 0 and max 4, falling at 2 m/s gives
 				// 0.5.
-				float value = Mathf.Clamp01((Vector3.Dot(-constDir, avgVelocity) - landSpeedMin) / (landSpeedMax - landSpeedMin));
-				string text = "";
+				float landSpeedRatio = Mathf.Clamp01((Vector3.Dot(-constDir, avgVelocity) - landSpeedMin) / (landSpeedMax - landSpeedMin));
+				string materialSwitch = "";
 				// Without a contact collider the switch value stays empty.
 				if ((bool)creature.limbs[i].groundChecker.contactCollider)
 				{
@@ -230,32 +230,32 @@ public class CreatureLandSoundEffect : CreatureComponent
 						MonoSingleton<SoundManager>.Instance.SetSoundRTPC(landSoundFootFrequencyRTPCName, 1f - alignStringVerticalPredictTimeLerp, creature.ragdoll.limbs[i].legPart.rigidbody.gameObject);
 						MonoSingleton<SoundManager>.Instance.PlaySoundEffect(materialSwitch_challenge, creature.ragdoll.limbs[i].legPart.rigidbody.gameObject);
 					}
-					text = GetMaterialGroundEv(contactBipedMaterialState);
+					materialSwitch = GetMaterialGroundEv(contactBipedMaterialState);
 				}
-				GameObject gameObject = creature.limbs[i].groundChecker.gameObject;
-				MonoSingleton<SoundManager>.Instance.SetSoundRTPC(landSoundVelocityRTPCName, value, gameObject);
+				GameObject footObject = creature.limbs[i].groundChecker.gameObject;
+				MonoSingleton<SoundManager>.Instance.SetSoundRTPC(landSoundVelocityRTPCName, landSpeedRatio, footObject);
 				// RTPC and switch are set before the event so the event plays with them.
-				MonoSingleton<SoundManager>.Instance.PlaySwitch(materialSwitchName, text, gameObject);
-				MonoSingleton<SoundManager>.Instance.PlaySoundEffect(landSoundEventName, gameObject);
+				MonoSingleton<SoundManager>.Instance.PlaySwitch(materialSwitchName, materialSwitch, footObject);
+				MonoSingleton<SoundManager>.Instance.PlaySoundEffect(landSoundEventName, footObject);
 			}
 		}
 	}
 
 	private void SlideLandSoundFixedUpdate()
 	{
-		bool flag = true;
+		bool sliding = true;
 		// Sliding needs sync state 2.
 		if (creature.motion.body.syncStateInt != 2)
 		{
-			flag = false;
+			sliding = false;
 		}
 		// Also stops when both feet are out of contact.
 		if (creature.leftLimb.groundChecker.contactType != 0 && creature.rightLimb.groundChecker.contactType != 0)
 		{
-			flag = false;
+			sliding = false;
 		}
-		Vector3 vector = Vector3.zero;
-		Vector3 vector2 = Vector3.zero;
+		Vector3 leftFootVelocity = Vector3.zero;
+		Vector3 rightFootVelocity = Vector3.zero;
 		CreatureLimb[] limbs = creature.limbs;
 		foreach (CreatureLimb creatureLimb in limbs)
 		{
@@ -265,38 +265,38 @@ public class CreatureLandSoundEffect : CreatureComponent
 			}
 			// Feet on a moving rigidbody use velocity relative to that body, so riding a moving
 			// platform does not count as sliding.
-			Vector3 rhs = Vector3.zero;
-			rhs = creatureLimb.ragdoll.footPart.velocity;
+			Vector3 footVelocity = Vector3.zero;
+			footVelocity = creatureLimb.ragdoll.footPart.velocity;
 			if ((bool)creatureLimb.groundChecker.contactCollider)
 			{
 				if (creatureLimb.groundChecker.contactCollider.attachedRigidbody != null)
 				{
 					if (creatureLimb.limbIndex == 0)
 					{
-						vector = rhs - creatureLimb.groundChecker.contactVelocity;
+						leftFootVelocity = footVelocity - creatureLimb.groundChecker.contactVelocity;
 					}
 					else
 					{
-						vector2 = rhs - creatureLimb.groundChecker.contactVelocity;
+						rightFootVelocity = footVelocity - creatureLimb.groundChecker.contactVelocity;
 					}
 				}
 				else if (creatureLimb.limbIndex == 0)
 				{
-					vector = rhs;
+					leftFootVelocity = footVelocity;
 				}
 				else
 				{
-					vector2 = rhs;
+					rightFootVelocity = footVelocity;
 				}
 			}
 		}
 		// Both feet must be above skateSpeedMin horizontally; a foot not in contact keeps zero and
 		// blocks the slide.
-		if (Vector3.ProjectOnPlane(vector, Vector3.up).magnitude <= skateSpeedMin || Vector3.ProjectOnPlane(vector2, Vector3.up).magnitude <= skateSpeedMin)
+		if (Vector3.ProjectOnPlane(leftFootVelocity, Vector3.up).magnitude <= skateSpeedMin || Vector3.ProjectOnPlane(rightFootVelocity, Vector3.up).magnitude <= skateSpeedMin)
 		{
-			flag = false;
+			sliding = false;
 		}
-		if (!flag)
+		if (!sliding)
 		{
 			StopSlidingSound();
 		}
@@ -305,7 +305,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 			PlaySlidingSound();
 		}
 		// Recorded after Play/Stop so that the start and stop events fire only on the transition.
-		lastInSlidingState = flag;
+		lastInSlidingState = sliding;
 	}
 
 	private void RecordFixedUpdate()
@@ -352,10 +352,10 @@ public class CreatureLandSoundEffect : CreatureComponent
 
 	private void PlaySlidingSound()
 	{
-		string value = "";
+		string materialSwitch = "";
 		int num = 0;
-		Vector3 vector = Vector3.zero;
-		Vector3 vector2 = Vector3.zero;
+		Vector3 leftFootVelocity = Vector3.zero;
+		Vector3 rightFootVelocity = Vector3.zero;
 		CreatureLimb[] limbs = creature.limbs;
 		// The last limb with a collider sets the material; feet on a rigidbody use velocity relative
 		// to that body, and feet on static ground use their own velocity.
@@ -364,49 +364,49 @@ public class CreatureLandSoundEffect : CreatureComponent
 			if ((bool)creatureLimb.groundChecker.contactCollider)
 			{
 				BipedMaterialState pms = PhyMatConfig.Instance.Query(creatureLimb.groundChecker.contactCollider.sharedMaterial);
-				value = GetMaterialGroundEv(pms);
-				Vector3 rhs = Vector3.zero;
-				rhs = creatureLimb.ragdoll.footPart.velocity;
+				materialSwitch = GetMaterialGroundEv(pms);
+				Vector3 footVelocity = Vector3.zero;
+				footVelocity = creatureLimb.ragdoll.footPart.velocity;
 				if (creatureLimb.groundChecker.contactCollider.attachedRigidbody != null)
 				{
 					if (creatureLimb.limbIndex == 0)
 					{
-						vector = rhs - creatureLimb.groundChecker.contactVelocity;
+						leftFootVelocity = footVelocity - creatureLimb.groundChecker.contactVelocity;
 					}
 					else
 					{
-						vector2 = rhs - creatureLimb.groundChecker.contactVelocity;
+						rightFootVelocity = footVelocity - creatureLimb.groundChecker.contactVelocity;
 					}
 					num++;
 				}
 				else if (creatureLimb.limbIndex == 0)
 				{
-					vector = rhs;
+					leftFootVelocity = footVelocity;
 				}
 				else
 				{
-					vector2 = rhs;
+					rightFootVelocity = footVelocity;
 				}
 			}
 		}
 		// Mean horizontal speed of both feet, e.g. 1 and 3 m/s give 2.
-		float num2 = (Vector3.ProjectOnPlane(vector, Vector3.up).magnitude + Vector3.ProjectOnPlane(vector2, Vector3.up).magnitude) * 0.5f;
-		GameObject gameObject = creature.ragdoll.corePart.transform.gameObject;
-		float value2 = Mathf.Clamp01((num2 - skateSpeedMin) / (skateSpeedMax - skateSpeedMin));
-		MonoSingleton<SoundManager>.Instance.SetSoundRTPC(skateSoundVelocityRTPCName, value2, gameObject);
-		MonoSingleton<SoundManager>.Instance.PlaySwitch(materialSwitchName, value, gameObject);
+		float meanSpeed = (Vector3.ProjectOnPlane(leftFootVelocity, Vector3.up).magnitude + Vector3.ProjectOnPlane(rightFootVelocity, Vector3.up).magnitude) * 0.5f;
+		GameObject coreObject = creature.ragdoll.corePart.transform.gameObject;
+		float speedRatio = Mathf.Clamp01((meanSpeed - skateSpeedMin) / (skateSpeedMax - skateSpeedMin));
+		MonoSingleton<SoundManager>.Instance.SetSoundRTPC(skateSoundVelocityRTPCName, speedRatio, coreObject);
+		MonoSingleton<SoundManager>.Instance.PlaySwitch(materialSwitchName, materialSwitch, coreObject);
 		if (!lastInSlidingState)
 		{
-			MonoSingleton<SoundManager>.Instance.PlaySoundEffect(skateSoundStartName, gameObject);
+			MonoSingleton<SoundManager>.Instance.PlaySoundEffect(skateSoundStartName, coreObject);
 		}
 	}
 
 	private void StopSlidingSound()
 	{
-		GameObject gameObject = creature.ragdoll.corePart.transform.gameObject;
+		GameObject coreObject = creature.ragdoll.corePart.transform.gameObject;
 		if (lastInSlidingState)
 		{
-			MonoSingleton<SoundManager>.Instance.PlaySoundEffect(skateSoundStopName, gameObject);
+			MonoSingleton<SoundManager>.Instance.PlaySoundEffect(skateSoundStopName, coreObject);
 		}
 	}
 

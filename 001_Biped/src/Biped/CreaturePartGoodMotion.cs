@@ -33,16 +33,16 @@ namespace Biped
             // The rigidbody may carry no collider itself; the first child collider is used then,
             // and physicalMat stays null if neither exists.
             this.attachable = rP.rigidbody.GetComponent<CreatureAttachable>();
-            Collider component = rP.rigidbody.GetComponent<Collider>();
-            if (!component)
+            Collider collider = rP.rigidbody.GetComponent<Collider>();
+            if (!collider)
             {
-                component = rP.rigidbody.GetComponentInChildren<Collider>();
+                collider = rP.rigidbody.GetComponentInChildren<Collider>();
             }
-            if (component)
+            if (collider)
             {
                 // Collider.material returns an instance owned by this collider, so edits to
                 // physicalMat do not reach the shared asset.
-                this.physicalMat = component.material;
+                this.physicalMat = collider.material;
             }
         }
     }

@@ -60,7 +60,7 @@ namespace Biped
                             // as skateable for every action.
                             PhysicsGlobalContext.Instance.ColliderSkateMap.TryGetValue(contactCollider, out skateMaterial);
 
-                            bool flag = false;
+                            bool skateable = false;
                             // The index is either 2 or 0 to 1, never negative, so the IDLE branch
                             // below is never reached.
                             var skateActionIndex = limb.input.info.StickIsActive ? 2 : (1 - limb.limbIndex);
@@ -68,23 +68,23 @@ namespace Biped
                             {
                                 if (skateActionIndex < 0)
                                 {
-                                    flag = (skateMaterial.type & CreatureMotionSkateMaterialType.IDLE) != 0;
+                                    skateable = (skateMaterial.type & CreatureMotionSkateMaterialType.IDLE) != 0;
                                 }
                                 else if (skateActionIndex < 2)
                                 {
-                                    flag = (skateMaterial.type & CreatureMotionSkateMaterialType.STEP) != 0;
+                                    skateable = (skateMaterial.type & CreatureMotionSkateMaterialType.STEP) != 0;
                                 }
                                 else
                                 {
-                                    flag = (skateMaterial.type & CreatureMotionSkateMaterialType.SQUAT) != 0;
+                                    skateable = (skateMaterial.type & CreatureMotionSkateMaterialType.SQUAT) != 0;
                                 }
                             }
                             else
                             {
-                                flag = true;
+                                skateable = true;
                             }
 
-                            if (flag)
+                            if (skateable)
                             {
                                 Vector3 footVelocity = limb.footPart.velocity;
                                 Vector3 gravityDown = creature.gravityForceController ? -creature.gravityForceController.forceDirection : -defGravity;

@@ -47,11 +47,11 @@ namespace Biped
 			{
 				// Any value of 1 or above selects the target colours; everything below returns to
 				// the start.
-				bool flag = value >= 1f;
+				bool reachedEnd = value >= 1f;
 				if ((bool)render)
 				{
-					render.SetColor(0, flag ? endColor : startColor);
-					render.SetColor(1, flag ? emissiveColor : emissiveStartColor);
+					render.SetColor(0, reachedEnd ? endColor : startColor);
+					render.SetColor(1, reachedEnd ? emissiveColor : emissiveStartColor);
 					render.UpdateProperties();
 				}
 			}

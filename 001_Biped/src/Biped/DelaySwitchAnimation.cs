@@ -53,9 +53,9 @@ namespace Biped
                 {
                     // Each member switch of a group gets this as its parent, so members stay lit
                     // until the whole group is dark.
-                    DelaySwitchAnimation component = groupSwitch.switchList[i].GetComponent<DelaySwitchAnimation>();
-                    if (component != null)
-                        component.parent = this;
+                    DelaySwitchAnimation memberAnimation = groupSwitch.switchList[i].GetComponent<DelaySwitchAnimation>();
+                    if (memberAnimation != null)
+                        memberAnimation.parent = this;
                 }
             }
 

@@ -179,10 +179,10 @@ public class DialogSystem : MonoBehaviour
             {
                 pool.Add(type,new List<GameObject>());
             }
-            GameObject obj = GameObject.Instantiate<GameObject>(dialogPrefabLookup[type], Instance.rootTrans);
-            obj.SetActive(true);
-            candidate = obj.GetComponent<T>();
-            pool[type].Add(obj);
+            GameObject dialogObject = GameObject.Instantiate<GameObject>(dialogPrefabLookup[type], Instance.rootTrans);
+            dialogObject.SetActive(true);
+            candidate = dialogObject.GetComponent<T>();
+            pool[type].Add(dialogObject);
         }
         return candidate;
     }

@@ -68,10 +68,10 @@ namespace Biped
             if (peeAtomlaunchTimeRuntime <= 0)
             {
                 var rigTr = creature.localRagdoll.GetPart(0).rigidbody.transform;
-                Quaternion quaternion = rigTr.rotation;
+                Quaternion rotation = rigTr.rotation;
                 // Spawned 0.2 units below the core along its local up, then launched along the
                 // missile's own down direction at peeSpeed.
-                var missile = GameObject.Instantiate(missilePrefab, rigTr.position - rigTr.up* 0.2f, quaternion);
+                var missile = GameObject.Instantiate(missilePrefab, rigTr.position - rigTr.up* 0.2f, rotation);
                 missile.GetComponent<WaterspoutEffect>().Launch(peeSpeed * -missile.transform.up);
                 peeAtomlaunchTimeRuntime = peeAtomlaunchTime;
             }

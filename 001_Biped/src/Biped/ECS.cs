@@ -617,11 +617,11 @@ namespace Biped
                     Logger.LogError("Designer : Invalid Entity , no Entity Component", c.gameObject);
                 }
 
-                foreach (var comp2 in c.gameObject.GetComponents<EntityComponent>())
+                foreach (var other in c.gameObject.GetComponents<EntityComponent>())
                 {
                     // No GameObject may carry two entity components of the same type. Only one
                     // could occupy a per-type slot.
-                    Logger.Assert(comp2 == c || comp2.ComponentType != c.ComponentType, "same entity component " + c.ComponentType.ToString(), c.gameObject);
+                    Logger.Assert(other == c || other.ComponentType != c.ComponentType, "same entity component " + c.ComponentType.ToString(), c.gameObject);
                 }
             }
 
