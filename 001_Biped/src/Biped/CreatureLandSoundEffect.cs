@@ -165,7 +165,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 		}
 		// Yaw speed in degrees per second mapped to 0..1; with min 300 and max 800, 550 deg/s
 		// gives 0.5. Max must differ from min or this divides by zero.
-		float angularSpeedRatio = Mathf.Clamp01((Mathf.Abs(Vector3.Dot(creature.ragdoll.corePart.AvgAngVelocity, Vector3.up) * 57.29578f) - spinSingleCoreAngularSpeedMin) / (spinSingleCoreAngularSpeedMax - spinSingleCoreAngularSpeedMin));
+		float angularSpeedRatio = Mathf.Clamp01((Mathf.Abs(Vector3.Dot(creature.ragdoll.corePart.AvgAngVelocity, Vector3.up) * Mathf.Rad2Deg) - spinSingleCoreAngularSpeedMin) / (spinSingleCoreAngularSpeedMax - spinSingleCoreAngularSpeedMin));
 		// Read as the index of the limb doing the spin; only 0 or 1 count, so the other limb is 1
 		// - spinLimbIndex.
 		int spinLimbIndex = creature.motion.body.syncStateInt;
@@ -176,7 +176,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 			// Starts only when the other foot has touched ground within 4 frames, stick shift
 			// passes the activate threshold, and more than spinSingleSoundPlayInterval ticks have
 			// passed since the last stop.
-			if (spinLimbIndex >= 0 && spinLimbIndex < 2 && creature.limbs[1 - spinLimbIndex].groundChecker.contactTypeInactiveFrames[0] < 4 && creature.motion.limbs[spinLimbIndex].inputStickShiftAccumulation > spinShiftAccumulationActivateThreshold && TimeCounter.TickID - spinSingleSoundStopTick > spinSingleSoundPlayInterval)
+			if (spinLimbIndex >= 0 && spinLimbIndex < CreatureGoodMotion.LIMB_NUM && creature.limbs[1 - spinLimbIndex].groundChecker.contactTypeInactiveFrames[0] < 4 && creature.motion.limbs[spinLimbIndex].inputStickShiftAccumulation > spinShiftAccumulationActivateThreshold && TimeCounter.TickID - spinSingleSoundStopTick > spinSingleSoundPlayInterval)
 			{
 				spinSingleSoundPlayTag = true;
 				spinSingleSoundPlayTick = TimeCounter.TickID;
@@ -187,7 +187,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 		MonoSingleton<SoundManager>.Instance.SetSoundRTPC(spinSingleSoundAngularSpeedRTPCName, angularSpeedRatio, coreObject);
 		// The deactivate threshold sits lower than the activate one, so a value between them keeps
 		// the current state and does not flicker.
-		if (spinLimbIndex < 0 || spinLimbIndex >= 2 || creature.limbs[1 - spinLimbIndex].groundChecker.contactTypeInactiveFrames[0] >= 4 || creature.motion.limbs[spinLimbIndex].inputStickShiftAccumulation < spinShiftAccumulationDeactivateThreshold)
+		if (spinLimbIndex < 0 || spinLimbIndex >= CreatureGoodMotion.LIMB_NUM || creature.limbs[1 - spinLimbIndex].groundChecker.contactTypeInactiveFrames[0] >= 4 || creature.motion.limbs[spinLimbIndex].inputStickShiftAccumulation < spinShiftAccumulationDeactivateThreshold)
 		{
 			spinSingleSoundPlayTag = false;
 			spinSingleSoundStopTick = TimeCounter.TickID;
@@ -202,8 +202,8 @@ public class CreatureLandSoundEffect : CreatureComponent
 		for (int i = 0; i < 2; i++)
 		{
 			landFrameRuntimes[i]++;
-			// Only contactType value 0 is treated as ground contact here.
-			if (creature.limbs[i].groundChecker.contactType != 0)
+			// Only LAND contact is treated as ground contact here.
+			if (creature.limbs[i].groundChecker.contactType != GroundCheckerContactType.LAND)
 			{
 				continue;
 			}
@@ -220,7 +220,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 				float landSpeedRatio = Mathf.Clamp01((Vector3.Dot(-constDir, avgVelocity) - landSpeedMin) / (landSpeedMax - landSpeedMin));
 				string materialSwitch = "";
 				// Without a contact collider the switch value stays empty.
-				if ((bool)creature.limbs[i].groundChecker.contactCollider)
+				if (creature.limbs[i].groundChecker.contactCollider)
 				{
 					PhysicMaterial contactSharedPhysicalMaterial = creature.limbs[i].groundChecker.contactSharedPhysicalMaterial;
 					BipedMaterialState contactBipedMaterialState = creature.limbs[i].groundChecker.contactBipedMaterialState;
@@ -244,13 +244,13 @@ public class CreatureLandSoundEffect : CreatureComponent
 	private void SlideLandSoundFixedUpdate()
 	{
 		bool sliding = true;
-		// Sliding needs sync state 2.
-		if (creature.motion.body.syncStateInt != 2)
+		// Sliding needs the SQUAT sync state.
+		if (creature.motion.body.syncStateInt != (int)CreatureGoodMotionState.SQUAT)
 		{
 			sliding = false;
 		}
 		// Also stops when both feet are out of contact.
-		if (creature.leftLimb.groundChecker.contactType != 0 && creature.rightLimb.groundChecker.contactType != 0)
+		if (creature.leftLimb.groundChecker.contactType != GroundCheckerContactType.LAND && creature.rightLimb.groundChecker.contactType != GroundCheckerContactType.LAND)
 		{
 			sliding = false;
 		}
@@ -259,7 +259,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 		CreatureLimb[] limbs = creature.limbs;
 		foreach (CreatureLimb creatureLimb in limbs)
 		{
-			if (creatureLimb.groundChecker.contactType != 0)
+			if (creatureLimb.groundChecker.contactType != GroundCheckerContactType.LAND)
 			{
 				continue;
 			}
@@ -267,7 +267,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 			// platform does not count as sliding.
 			Vector3 footVelocity = Vector3.zero;
 			footVelocity = creatureLimb.ragdoll.footPart.velocity;
-			if ((bool)creatureLimb.groundChecker.contactCollider)
+			if (creatureLimb.groundChecker.contactCollider)
 			{
 				if (creatureLimb.groundChecker.contactCollider.attachedRigidbody != null)
 				{
@@ -361,7 +361,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 		// to that body, and feet on static ground use their own velocity.
 		foreach (CreatureLimb creatureLimb in limbs)
 		{
-			if ((bool)creatureLimb.groundChecker.contactCollider)
+			if (creatureLimb.groundChecker.contactCollider)
 			{
 				BipedMaterialState pms = PhyMatConfig.Instance.Query(creatureLimb.groundChecker.contactCollider.sharedMaterial);
 				materialSwitch = GetMaterialGroundEv(pms);

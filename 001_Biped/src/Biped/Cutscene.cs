@@ -28,7 +28,7 @@ namespace Biped
 
 		public override void Tick(int tickID)
 		{
-			if ((bool)tree && (bool)gameAuthority)
+			if (tree && gameAuthority)
 			{
 				BehaviorManager.instance.Tick(tree);
 			}

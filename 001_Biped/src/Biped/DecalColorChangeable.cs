@@ -33,7 +33,7 @@ namespace Biped
 			{
 				render = GetComponentInChildren<ProjectionRenderer>();
 			}
-			if ((bool)render)
+			if (render)
 			{
 				// Start colours are taken once here; later changes to the decal are not picked up.
 				startColor = render.Properties[0].color;
@@ -48,7 +48,7 @@ namespace Biped
 				// Any value of 1 or above selects the target colours; everything below returns to
 				// the start.
 				bool reachedEnd = value >= 1f;
-				if ((bool)render)
+				if (render)
 				{
 					render.SetColor(0, reachedEnd ? endColor : startColor);
 					render.SetColor(1, reachedEnd ? emissiveColor : emissiveStartColor);
@@ -77,7 +77,7 @@ namespace Biped
 
 		private void SetEmissiveColor(Color m_Color)
 		{
-			if ((bool)render)
+			if (render)
 			{
 				render.SetColor(1, m_Color);
 				render.UpdateProperties();
@@ -90,7 +90,7 @@ namespace Biped
 		/// </summary>
 		private void SetColor(Color m_Color)
 		{
-			if ((bool)render)
+			if (render)
 			{
 				render.SetColor(0, m_Color);
 			}

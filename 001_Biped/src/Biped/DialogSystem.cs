@@ -100,7 +100,7 @@ public class DialogSystem : MonoBehaviour
     public static void OnDialogHideMsg(NetHost svr, Message msg)
     {
         DialogHideMessage data=msg as DialogHideMessage;
-        if(data!=null&&(bool)Instance)
+        if(data!=null&&Instance)
         {
             int type=data.handleID>>16;
             // Subtracting one undoes the offset in RegisterHandler; an ID of 0 gives index -1 and
@@ -129,7 +129,7 @@ public class DialogSystem : MonoBehaviour
     public static void OnDialogShowMsg(NetHost svr, Message msg)
     {
         DialogShowMessage data=msg as DialogShowMessage;
-        if(data!=null&&(bool)Instance)
+        if(data!=null&&Instance)
         {
             int type=data.handleID>>16;
             int index=(data.handleID&65535) -1;
