@@ -1095,8 +1095,7 @@ namespace Biped
                 else
                 {
                     var reachLimbStateMul = 2 * reachLimbState - 1;
-                    var squatLimbLegAngleRatio = 0f;
-                    squatLimbLegAngleRatio = Mathf.MoveTowards(body.alignLegAngleRatio, Mathf.Max(limbs[0].inputStickRatio, limbs[1].inputStickRatio) * Mathf.Clamp01(-0.5f * Vector2.Dot(limbs[0].inputStick, limbs[1].inputStick) + 0.5f), body.alignLegSquatAngleRatioStep);
+                    var squatLimbLegAngleRatio = Mathf.MoveTowards(body.alignLegAngleRatio, Mathf.Max(limbs[0].inputStickRatio, limbs[1].inputStickRatio) * Mathf.Clamp01(-0.5f * Vector2.Dot(limbs[0].inputStick, limbs[1].inputStick) + 0.5f), body.alignLegSquatAngleRatioStep);
                     var coreAngle = body.alignCoreAngleBase * reachLimbStateMul;
                     var coreReachDirection = body.alignCoreDirection;
                     var coreReachForward = Quaternion.AngleAxis(coreAngle, body.alignCoreDirection) * -downDirection;

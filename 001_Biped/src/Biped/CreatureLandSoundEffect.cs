@@ -256,8 +256,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 		}
 		Vector3 leftFootVelocity = Vector3.zero;
 		Vector3 rightFootVelocity = Vector3.zero;
-		CreatureLimb[] limbs = creature.limbs;
-		foreach (CreatureLimb creatureLimb in limbs)
+		foreach (CreatureLimb creatureLimb in creature.limbs)
 		{
 			if (creatureLimb.groundChecker.contactType != GroundCheckerContactType.LAND)
 			{
@@ -265,8 +264,7 @@ public class CreatureLandSoundEffect : CreatureComponent
 			}
 			// Feet on a moving rigidbody use velocity relative to that body, so riding a moving
 			// platform does not count as sliding.
-			Vector3 footVelocity = Vector3.zero;
-			footVelocity = creatureLimb.ragdoll.footPart.velocity;
+			Vector3 footVelocity = creatureLimb.ragdoll.footPart.velocity;
 			if (creatureLimb.groundChecker.contactCollider)
 			{
 				if (creatureLimb.groundChecker.contactCollider.attachedRigidbody != null)
@@ -353,20 +351,17 @@ public class CreatureLandSoundEffect : CreatureComponent
 	private void PlaySlidingSound()
 	{
 		string materialSwitch = "";
-		int num = 0;
 		Vector3 leftFootVelocity = Vector3.zero;
 		Vector3 rightFootVelocity = Vector3.zero;
-		CreatureLimb[] limbs = creature.limbs;
 		// The last limb with a collider sets the material; feet on a rigidbody use velocity relative
 		// to that body, and feet on static ground use their own velocity.
-		foreach (CreatureLimb creatureLimb in limbs)
+		foreach (CreatureLimb creatureLimb in creature.limbs)
 		{
 			if (creatureLimb.groundChecker.contactCollider)
 			{
 				BipedMaterialState pms = PhyMatConfig.Instance.Query(creatureLimb.groundChecker.contactCollider.sharedMaterial);
 				materialSwitch = GetMaterialGroundEv(pms);
-				Vector3 footVelocity = Vector3.zero;
-				footVelocity = creatureLimb.ragdoll.footPart.velocity;
+				Vector3 footVelocity = creatureLimb.ragdoll.footPart.velocity;
 				if (creatureLimb.groundChecker.contactCollider.attachedRigidbody != null)
 				{
 					if (creatureLimb.limbIndex == 0)
@@ -377,7 +372,6 @@ public class CreatureLandSoundEffect : CreatureComponent
 					{
 						rightFootVelocity = footVelocity - creatureLimb.groundChecker.contactVelocity;
 					}
-					num++;
 				}
 				else if (creatureLimb.limbIndex == 0)
 				{
