@@ -187,9 +187,9 @@ namespace Biped
             blowCreatureEntityIDList.Clear();
             for(var i = 0; i < blowEventInvokeCount; i++)
             {
-                uint item = 0;
-                stream.ReadUInt(ref item);
-                blowCreatureEntityIDList.Add(item);
+                uint creatureEntityID = 0;
+                stream.ReadUInt(ref creatureEntityID);
+                blowCreatureEntityIDList.Add(creatureEntityID);
             }    
         }
 

@@ -23,10 +23,10 @@ namespace Biped
 
         public override void Decode(ReadStream stream)
         {
-            var temp = 0;
-            stream.ReadInt(ref temp);
+            var stateInt = 0;
+            stream.ReadInt(ref stateInt);
             
-            state = (DoubleLeashLeverState)temp;
+            state = (DoubleLeashLeverState)stateInt;
             stream.ReadFloat(ref pushDistance);
             stream.ReadFloat(ref pushSpeed);
         }
