@@ -36,7 +36,7 @@ namespace Biped
         {
             creature = GetComponent<Creature>();
             // Both legs use part 2's starting length as their rest length and base for the cap.
-            startLength = creature.localRagdoll.GetPart(2).rigidbody.GetComponent<BoxCollider>().size.y;
+            startLength = creature.localRagdoll.GetPart(Creature.ID_FOOT_L).rigidbody.GetComponent<BoxCollider>().size.y;
             endLength = startLength + extendLength;
         }
 
@@ -45,8 +45,8 @@ namespace Biped
             for (int i = 0; i < 2; i++)
             {
                 RagdollPart part = i == 0
-                    ? creature.localRagdoll.GetPart(2)
-                    : creature.localRagdoll.GetPart(4);
+                    ? creature.localRagdoll.GetPart(Creature.ID_FOOT_L)
+                    : creature.localRagdoll.GetPart(Creature.ID_FOOT_R);
                 bool extend = i == 0
                     ? creature.input.LeftButtonOne
                     : creature.input.RightButtonOne;

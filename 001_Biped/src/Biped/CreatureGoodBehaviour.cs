@@ -369,7 +369,7 @@ namespace Biped
             Transform refObj = ai.creature.ragdoll.corePart.transform;//core的抖动视角
             // Turns the avatar's first part when an avatar exists. Otherwise it turns the ragdoll
             // core itself.
-            Transform trans = ai.avatar != null ? ai.avatar.GetPart(0) : refObj;//抽象的视角
+            Transform trans = ai.avatar != null ? ai.avatar.GetPart(Creature.ID_CORE) : refObj;//抽象的视角
             Vector3 forward = trans.forward;
 
             if (state == CreatureLookAtState.INSIDE_FOV)

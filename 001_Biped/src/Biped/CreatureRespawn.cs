@@ -20,7 +20,7 @@ namespace Biped
             base.Init(id, tickID);
             var ent = ECS.Current.GetEntity(id);
             creature = (Creature) ent.GetEntityComponent(EntityComponentType.ECT_Creature);
-            this.respawnPos = creature.localRagdoll.GetPart(0).rigidbody.position;
+            this.respawnPos = creature.localRagdoll.GetPart(Creature.ID_CORE).rigidbody.position;
         }
 
         /// <summary>

@@ -68,11 +68,11 @@ namespace Biped
             // missing leave the matching id or group unbound.
             Register(ref localSkeleton);
 
-            corePart = localSkeleton.GetPart(0);
-            leftLegPart = localSkeleton.GetPart(1);
-            leftFootPart = localSkeleton.GetPart(2);
-            rightLegPart = localSkeleton.GetPart(3);
-            rightFootPart = localSkeleton.GetPart(4);
+            corePart = localSkeleton.GetPart(Creature.ID_CORE);
+            leftLegPart = localSkeleton.GetPart(Creature.ID_LEG_L);
+            leftFootPart = localSkeleton.GetPart(Creature.ID_FOOT_L);
+            rightLegPart = localSkeleton.GetPart(Creature.ID_LEG_R);
+            rightFootPart = localSkeleton.GetPart(Creature.ID_FOOT_R);
 
             leftLimb = new CreatureLimbSkeleton(this, 0);
             rightLimb = new CreatureLimbSkeleton(this, 1);
@@ -83,15 +83,15 @@ namespace Biped
         #region Registration
         public static void Register(ref Skeleton s)
         {
-            s.RegisterPart("CoreBody", 0);
-            s.RegisterPart("LeftLeg", 1);
-            s.RegisterPart("LeftFoot", 2);
-            s.RegisterPart("RightLeg", 3);
-            s.RegisterPart("RightFoot", 4);
+            s.RegisterPart("CoreBody", Creature.ID_CORE);
+            s.RegisterPart("LeftLeg", Creature.ID_LEG_L);
+            s.RegisterPart("LeftFoot", Creature.ID_FOOT_L);
+            s.RegisterPart("RightLeg", Creature.ID_LEG_R);
+            s.RegisterPart("RightFoot", Creature.ID_FOOT_R);
 
-            s.RegisterPartGroup(Creature.NAME_GROUP_ALL, 0);
-            s.RegisterPartGroup(Creature.NAME_GROUP_LIMB_L, 1);
-            s.RegisterPartGroup(Creature.NAME_GROUP_LIMB_R, 2);
+            s.RegisterPartGroup(Creature.NAME_GROUP_ALL, Creature.ID_GROUP_BODY);
+            s.RegisterPartGroup(Creature.NAME_GROUP_LIMB_L, Creature.ID_GROUP_LIMB_L);
+            s.RegisterPartGroup(Creature.NAME_GROUP_LIMB_R, Creature.ID_GROUP_LIMB_R);
         }
         #endregion
 

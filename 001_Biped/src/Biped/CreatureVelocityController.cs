@@ -89,7 +89,7 @@ namespace Biped
                 else
                 {
                     //<---- 空中根据角动量扩展移动速度
-                    var extendValue = Mathf.Lerp(0.0f, MaxAirVelocityExtendValue, Mathf.Clamp01(Mathf.Abs(Vector3.Dot(creature.localRagdoll.GetPart(0).angularVelocity, Vector3.up)) / maxAirVelHExtendAngularVelocity));
+                    var extendValue = Mathf.Lerp(0.0f, MaxAirVelocityExtendValue, Mathf.Clamp01(Mathf.Abs(Vector3.Dot(creature.localRagdoll.GetPart(Creature.ID_CORE).angularVelocity, Vector3.up)) / maxAirVelHExtendAngularVelocity));
                     velH = MaxAirVelocity + extendValue;
                 }
                 

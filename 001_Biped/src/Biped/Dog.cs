@@ -67,7 +67,7 @@ namespace Biped
             // seconds there is about one missile every 13 ticks.
             if (peeAtomlaunchTimeRuntime <= 0)
             {
-                var rigTr = creature.localRagdoll.GetPart(0).rigidbody.transform;
+                var rigTr = creature.localRagdoll.GetPart(Creature.ID_CORE).rigidbody.transform;
                 Quaternion rotation = rigTr.rotation;
                 // Spawned 0.2 units below the core along its local up, then launched along the
                 // missile's own down direction at peeSpeed.
