@@ -378,7 +378,7 @@ namespace Biped
                 Vector3 toTarget = lookAt.position - refObj.position;
                 toTarget.Normalize();
                 //朝向目标
-                forward = Vector3.Slerp(trans.forward, toTarget, toTargetDamp * (1f / 60f));
+                forward = Vector3.Slerp(trans.forward, toTarget, toTargetDamp * TimeUtil.ONE_DIVIDED_BY_SIXTY);
 
             }
             else
@@ -388,7 +388,7 @@ namespace Biped
                 // back toward the core's forward.
                 if (lostTargetAcc > lostFrame)
                 {
-                    forward = Vector3.Slerp(trans.forward, refObj.forward, toSourceDamp * (1f / 60f));
+                    forward = Vector3.Slerp(trans.forward, refObj.forward, toSourceDamp * TimeUtil.ONE_DIVIDED_BY_SIXTY);
                 }
             }
             Vector3 up = refObj.up;

@@ -65,7 +65,7 @@ namespace Biped
             // that move.
             if (currentAtomMove.durationTime > 0f)
             {
-                currentAtomMove.durationTime -= 0.016666668f;
+                currentAtomMove.durationTime -= TimeUtil.ONE_DIVIDED_BY_SIXTY;
                 return;
             }
             if (!HavePath)

@@ -61,7 +61,7 @@ namespace Biped
 
             // delayFrame counts frames at 60 per second, so this converts it to seconds. For
             // example, 90 frames becomes 1.5 s of glow fade.
-            alphaTimer.Reset(delaySwitch.delayFrame * 0.0166666675f);
+            alphaTimer.Reset(delaySwitch.delayFrame * TimeUtil.ONE_DIVIDED_BY_SIXTY);
 
             if (matSelects != null)
             {

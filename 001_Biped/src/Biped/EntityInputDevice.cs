@@ -269,7 +269,7 @@ namespace Biped
                 Vector3 bodyPos = Vector3.zero;
                 // syncStateInt 0 or 1 selects the foot of the other limb (1 - state) as the
                 // mouse-stick origin. Any other value uses the midpoint between both feet.
-                if (creature.motion.body.syncStateInt == 0 || creature.motion.body.syncStateInt == 1)
+                if (creature.motion.body.syncStateInt == (int)CreatureGoodMotionState.STEPLEFT || creature.motion.body.syncStateInt == (int)CreatureGoodMotionState.STEPRIGHT)
                 {
                     bodyPos = Vector3.ProjectOnPlane(camera.WorldToScreenPoint(creature.limbs[1 - creature.motion.body.syncStateInt].footRig.position), Vector3.forward);
                     
