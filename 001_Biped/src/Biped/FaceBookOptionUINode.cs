@@ -345,45 +345,45 @@ namespace Biped
 			{
 				if (MonoSingleton<BipedInputControl>.GetInstance().lastActiveControllerType == Rewired.ControllerType.Joystick)
 				{
-					bool flag = false;
-					bool flag2 = false;
+					bool atFirstEntry = false;
+					bool atLastEntry = false;
 					if (i == 1)
 					{
-						flag = indexLang == 0;
-						flag2 = indexLang == languageDatas.Count - 1;
+						atFirstEntry = indexLang == 0;
+						atLastEntry = indexLang == languageDatas.Count - 1;
 					}
 					if (i == 2)
 					{
-						flag = indexRes == 0;
-						flag2 = indexRes == SimpleSingleton<ScreenResolutionUtils>.GetInstance().supportRsolutionDatas.Count - 1;
+						atFirstEntry = indexRes == 0;
+						atLastEntry = indexRes == SimpleSingleton<ScreenResolutionUtils>.GetInstance().supportRsolutionDatas.Count - 1;
 					}
 					if (i == 3)
 					{
-						flag = indexQuality == 0;
-						flag2 = indexQuality == qualityDatas.Count - 1;
+						atFirstEntry = indexQuality == 0;
+						atLastEntry = indexQuality == qualityDatas.Count - 1;
 					}
 					if (i == 4)
 					{
-						flag = indexWindow == 0;
-						flag2 = indexWindow == windowDatas.Count - 1;
+						atFirstEntry = indexWindow == 0;
+						atLastEntry = indexWindow == windowDatas.Count - 1;
 					}
 					if (i == 5)
 					{
-						flag = indexVibration == 0;
-						flag2 = indexVibration == vibrationDatas.Count - 1;
+						atFirstEntry = indexVibration == 0;
+						atLastEntry = indexVibration == vibrationDatas.Count - 1;
 					}
 					if (i == 6)
 					{
-						flag = indexChineseRegion == 0;
-						flag2 = indexChineseRegion == chineseRegionDatas.Count - 1;
+						atFirstEntry = indexChineseRegion == 0;
+						atLastEntry = indexChineseRegion == chineseRegionDatas.Count - 1;
 					}
 					if ((bool)rows[i].leftArrow)
 					{
-						rows[i].leftArrow.gameObject.SetActive(!flag);
+						rows[i].leftArrow.gameObject.SetActive(!atFirstEntry);
 					}
 					if ((bool)rows[i].rightArrow)
 					{
-						rows[i].rightArrow.gameObject.SetActive(!flag2);
+						rows[i].rightArrow.gameObject.SetActive(!atLastEntry);
 					}
 				}
 				else
@@ -472,18 +472,18 @@ namespace Biped
 
 		private void OnMouseEnter(object sender)
 		{
-			GameObject gameObject = (GameObject)sender;
-			if ((bool)gameObject)
+			GameObject hoveredRow = (GameObject)sender;
+			if ((bool)hoveredRow)
 			{
-				if (gameObject.activeInHierarchy)
+				if (hoveredRow.activeInHierarchy)
 				{
 					// The hover sound plays only for active rows, but indexRow is set even when
 					// the row is inactive.
-					MonoSingleton<SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Select_Vertical", gameObject.gameObject);
+					MonoSingleton<SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Select_Vertical", hoveredRow.gameObject);
 				}
 				for (int i = 0; i < rows.Count; i++)
 				{
-					if (rows[i].gameObject == gameObject)
+					if (rows[i].gameObject == hoveredRow)
 					{
 						indexRow = i;
 						break;
@@ -654,11 +654,11 @@ namespace Biped
 				}
 				// Searching upward stops at the first active row. If none is found, indexRow stays
 				// where it was.
-				for (int num = indexRow - 1; num >= 0; num--)
+				for (int i = indexRow - 1; i >= 0; i--)
 				{
-					if (rows[num].gameObject.activeSelf)
+					if (rows[i].gameObject.activeSelf)
 					{
-						indexRow = num;
+						indexRow = i;
 						break;
 					}
 				}

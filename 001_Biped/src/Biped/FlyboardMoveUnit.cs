@@ -131,17 +131,17 @@ public class FlyboardMoveUnit : MoveUniversalUnit
 	{
 		if (peeAtomlaunchTimeRuntime <= 0f)
 		{
-			Transform transform = rb.transform;
-			Vector3 vector = -transform.up * peeSpeed;
+			Transform footTransform = rb.transform;
+			Vector3 jetVelocity = -footTransform.up * peeSpeed;
 			Vector3 velocity = rb.velocity;
 			// The jet inherits the foot's velocity so it leaves relative to the moving foot.
-			Vector3 vector2 = vector + velocity;
-			UnityEngine.Object.Instantiate(missilePrefab, transform.position, transform.rotation, null).GetComponent<WaterspoutEffect>().Launch(vector2);
+			Vector3 launchVelocity = jetVelocity + velocity;
+			UnityEngine.Object.Instantiate(missilePrefab, footTransform.position, footTransform.rotation, null).GetComponent<WaterspoutEffect>().Launch(launchVelocity);
 			peeAtomlaunchTimeRuntime = peeAtomlaunchTime + power;
 		}
 		else
 		{
-			peeAtomlaunchTimeRuntime -= 0.016666668f;
+			peeAtomlaunchTimeRuntime -= TimeUtil.ONE_DIVIDED_BY_SIXTY;
 		}
 	}
 
@@ -149,60 +149,60 @@ public class FlyboardMoveUnit : MoveUniversalUnit
 	{
 		if (relative)
 		{
-			Rigidbody rigidbody = creature.ragdoll.corePart.rigidbody;
-			Rigidbody rigidbody2 = creature.ragdoll.leftLegPart.rigidbody;
+			Rigidbody coreBody = creature.ragdoll.corePart.rigidbody;
+			Rigidbody leftLeg = creature.ragdoll.leftLegPart.rigidbody;
 			// Input magnitude times pullRadius gives the sideways part and sqrt(1 - x^2) the
 			// downward part, so the target stays a unit vector; for example 0.6 gives a down part
 			// of 0.8. If the product goes above 1, the sqrt is NaN.
-			float num = creature.leftLimb.InputMag * pullRadius;
-			float num2 = 1f - num * num;
-			num2 = Mathf.Sqrt(num2);
-			Vector2 inputDir = creature.leftLimb.InputDir;
+			float leftSideways = creature.leftLimb.InputMag * pullRadius;
+			float leftDownward = 1f - leftSideways * leftSideways;
+			leftDownward = Mathf.Sqrt(leftDownward);
+			Vector2 leftInputDir = creature.leftLimb.InputDir;
 			if (invert)
 			{
-				num = 0f - num;
+				leftSideways = 0f - leftSideways;
 			}
-			Vector3 vector = Vector3.right * num * inputDir.x + Vector3.down * num2 + Vector3.forward * num * inputDir.y;
+			Vector3 leftTargetDir = Vector3.right * leftSideways * leftInputDir.x + Vector3.down * leftDownward + Vector3.forward * leftSideways * leftInputDir.y;
 			// In relative mode the direction is built in core-local axes and then turned into
 			// world space by the core's matrix.
-			vector = rigidbody.transform.localToWorldMatrix * vector;
-			PhysicsUtility.AlignToVector(rigidbody2, -rigidbody2.transform.up, vector, alignSpring, alignTorque);
-			Rigidbody rigidbody3 = creature.ragdoll.rightLegPart.rigidbody;
-			float num3 = creature.rightLimb.InputMag * pullRadius;
-			float num4 = 1f - num3 * num3;
-			num4 = Mathf.Sqrt(num4);
+			leftTargetDir = coreBody.transform.localToWorldMatrix * leftTargetDir;
+			PhysicsUtility.AlignToVector(leftLeg, -leftLeg.transform.up, leftTargetDir, alignSpring, alignTorque);
+			Rigidbody rightLeg = creature.ragdoll.rightLegPart.rigidbody;
+			float rightSideways = creature.rightLimb.InputMag * pullRadius;
+			float rightDownward = 1f - rightSideways * rightSideways;
+			rightDownward = Mathf.Sqrt(rightDownward);
 			if (invert)
 			{
-				num3 = 0f - num3;
+				rightSideways = 0f - rightSideways;
 			}
-			Vector2 inputDir2 = creature.rightLimb.InputDir;
-			Vector3 vector2 = Vector3.right * num3 * inputDir2.x + Vector3.down * num4 + Vector3.forward * num3 * inputDir2.y;
-			vector2 = rigidbody.transform.localToWorldMatrix * vector2;
-			PhysicsUtility.AlignToVector(rigidbody3, -rigidbody3.transform.up, vector2, alignSpring, alignTorque);
+			Vector2 rightInputDir = creature.rightLimb.InputDir;
+			Vector3 rightTargetDir = Vector3.right * rightSideways * rightInputDir.x + Vector3.down * rightDownward + Vector3.forward * rightSideways * rightInputDir.y;
+			rightTargetDir = coreBody.transform.localToWorldMatrix * rightTargetDir;
+			PhysicsUtility.AlignToVector(rightLeg, -rightLeg.transform.up, rightTargetDir, alignSpring, alignTorque);
 		}
 		else
 		{
-			Rigidbody rigidbody4 = creature.ragdoll.leftLegPart.rigidbody;
-			float num5 = creature.leftLimb.InputMag * pullRadius;
-			float num6 = 1f - num5 * num5;
-			num6 = Mathf.Sqrt(num6);
+			Rigidbody leftLeg = creature.ragdoll.leftLegPart.rigidbody;
+			float leftSideways = creature.leftLimb.InputMag * pullRadius;
+			float leftDownward = 1f - leftSideways * leftSideways;
+			leftDownward = Mathf.Sqrt(leftDownward);
 			if (invert)
 			{
-				num5 = 0f - num5;
+				leftSideways = 0f - leftSideways;
 			}
 			// In non-relative mode the world moveDir is used and the core's rotation is ignored.
-			Vector3 vector3 = creature.leftLimb.moveDir * num5 + Vector3.down * num6;
-			PhysicsUtility.AlignToVector(rigidbody4, -rigidbody4.transform.up, vector3, alignSpring, alignTorque);
-			Rigidbody rigidbody5 = creature.ragdoll.rightLegPart.rigidbody;
-			float num7 = creature.rightLimb.InputMag * pullRadius;
-			float num8 = 1f - num7 * num7;
-			num8 = Mathf.Sqrt(num8);
+			Vector3 leftTargetDir = creature.leftLimb.moveDir * leftSideways + Vector3.down * leftDownward;
+			PhysicsUtility.AlignToVector(leftLeg, -leftLeg.transform.up, leftTargetDir, alignSpring, alignTorque);
+			Rigidbody rightLeg = creature.ragdoll.rightLegPart.rigidbody;
+			float rightSideways = creature.rightLimb.InputMag * pullRadius;
+			float rightDownward = 1f - rightSideways * rightSideways;
+			rightDownward = Mathf.Sqrt(rightDownward);
 			if (invert)
 			{
-				num7 = 0f - num7;
+				rightSideways = 0f - rightSideways;
 			}
-			Vector3 vector4 = creature.rightLimb.moveDir * num7 + Vector3.down * num8;
-			PhysicsUtility.AlignToVector(rigidbody5, -rigidbody5.transform.up, vector4, alignSpring, alignTorque);
+			Vector3 rightTargetDir = creature.rightLimb.moveDir * rightSideways + Vector3.down * rightDownward;
+			PhysicsUtility.AlignToVector(rightLeg, -rightLeg.transform.up, rightTargetDir, alignSpring, alignTorque);
 		}
 	}
 
@@ -211,10 +211,8 @@ public class FlyboardMoveUnit : MoveUniversalUnit
 	/// </summary>
 	public override void IdleLimb(Creature creature, CreatureLimb limb)
 	{
-		float movePullForce = 0f;
-		Vector3 value = Vector3.zero;
-		limb.movePullForce = movePullForce;
-		limb.movePullDir.Value = value;
+		limb.movePullForce = 0f;
+		limb.movePullDir.Value = Vector3.zero;
 	}
 
 	public override void AllMove(Creature creature)
@@ -227,70 +225,70 @@ public class FlyboardMoveUnit : MoveUniversalUnit
 	{
 		CreatureRagdoll creatureRagdoll = creature.ragdoll;
 		Vector3 position = creatureRagdoll.corePart.position;
-		Transform transform = creatureRagdoll.leftLegPart.transform;
-		Transform transform2 = creatureRagdoll.rightLegPart.transform;
+		Transform leftLegTransform = creatureRagdoll.leftLegPart.transform;
+		Transform rightLegTransform = creatureRagdoll.rightLegPart.transform;
 		// With no ray hit the distance is maxDistance, so each curve is read at 1.
-		float num = maxDistance;
-		if (Physics.Raycast(transform.position, -transform.up, out var hitInfo, maxDistance, traceLayer))
+		float leftGroundDistance = maxDistance;
+		if (Physics.Raycast(leftLegTransform.position, -leftLegTransform.up, out var hitInfo, maxDistance, traceLayer))
 		{
-			num = hitInfo.distance;
+			leftGroundDistance = hitInfo.distance;
 		}
-		float num2 = maxDistance;
-		if (Physics.Raycast(transform2.position, -transform2.up, out hitInfo, maxDistance, traceLayer))
+		float rightGroundDistance = maxDistance;
+		if (Physics.Raycast(rightLegTransform.position, -rightLegTransform.up, out hitInfo, maxDistance, traceLayer))
 		{
-			num2 = hitInfo.distance;
+			rightGroundDistance = hitInfo.distance;
 		}
 		if (debug)
 		{
-			float num3 = maxDistance;
+			float coreGroundDistance = maxDistance;
 			if (Physics.Raycast(position, -creatureRagdoll.corePart.transform.up, out hitInfo, maxDistance, traceLayer))
 			{
-				num3 = hitInfo.distance;
+				coreGroundDistance = hitInfo.distance;
 			}
 			// The same force is applied twice, so the debug lift is twice rocketForce times the
 			// curve.
-			creatureRagdoll.corePart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(num3 / maxDistance), ForceMode.Force);
-			creatureRagdoll.corePart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(num3 / maxDistance), ForceMode.Force);
+			creatureRagdoll.corePart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(coreGroundDistance / maxDistance), ForceMode.Force);
+			creatureRagdoll.corePart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(coreGroundDistance / maxDistance), ForceMode.Force);
 		}
 		else
 		{
 			if (keepCore)
 			{
-				float num4 = maxDistance;
+				float coreGroundDistance = maxDistance;
 				if (Physics.Raycast(position, -creatureRagdoll.corePart.transform.up, out hitInfo, maxDistance, traceLayer))
 				{
-					num4 = hitInfo.distance;
+					coreGroundDistance = hitInfo.distance;
 				}
 				// Core lift scales with the average of both triggers: 0.5 when one trigger is
 				// fully pressed.
-				creatureRagdoll.corePart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(num4 / maxDistance) * (creature.input.LeftButtonTwo + creature.input.RightButtonTwo) * 0.5f, ForceMode.Force);
+				creatureRagdoll.corePart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(coreGroundDistance / maxDistance) * (creature.input.LeftButtonTwo + creature.input.RightButtonTwo) * 0.5f, ForceMode.Force);
 			}
 			// Simple mode replaces the motion-mode forces and returns, so nothing below runs.
 			if (simple)
 			{
-				creatureRagdoll.leftLegPart.AddForce(transform.up * impluseValue * floatCurve.Evaluate(num / maxDistance) * creature.input.LeftButtonTwo, forceMode);
-				creatureRagdoll.rightLegPart.AddForce(transform2.up * impluseValue * floatCurve.Evaluate(num2 / maxDistance) * creature.input.RightButtonTwo, forceMode);
+				creatureRagdoll.leftLegPart.AddForce(leftLegTransform.up * impluseValue * floatCurve.Evaluate(leftGroundDistance / maxDistance) * creature.input.LeftButtonTwo, forceMode);
+				creatureRagdoll.rightLegPart.AddForce(rightLegTransform.up * impluseValue * floatCurve.Evaluate(rightGroundDistance / maxDistance) * creature.input.RightButtonTwo, forceMode);
 				return;
 			}
 			switch (motionMode)
 			{
 			case MotionMode.MM_ZERO:
-				creatureRagdoll.leftLegPart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(num / maxDistance), ForceMode.Force);
-				creatureRagdoll.rightLegPart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(num2 / maxDistance), ForceMode.Force);
+				creatureRagdoll.leftLegPart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(leftGroundDistance / maxDistance), ForceMode.Force);
+				creatureRagdoll.rightLegPart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(rightGroundDistance / maxDistance), ForceMode.Force);
 				break;
 			case MotionMode.MM_LEFT_LIMB:
 				// A moving leg pushes along its own up axis; an idle leg pushes straight up in
 				// world space.
-				creatureRagdoll.leftLegPart.AddForce(transform.up * rocketForce * rocketCurve.Evaluate(num / maxDistance), ForceMode.Force);
-				creatureRagdoll.rightLegPart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(num2 / maxDistance), ForceMode.Force);
+				creatureRagdoll.leftLegPart.AddForce(leftLegTransform.up * rocketForce * rocketCurve.Evaluate(leftGroundDistance / maxDistance), ForceMode.Force);
+				creatureRagdoll.rightLegPart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(rightGroundDistance / maxDistance), ForceMode.Force);
 				break;
 			case MotionMode.MM_RIGHT_LIMB:
-				creatureRagdoll.leftLegPart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(num / maxDistance), ForceMode.Force);
-				creatureRagdoll.rightLegPart.AddForce(transform2.up * rocketForce * rocketCurve.Evaluate(num2 / maxDistance), ForceMode.Force);
+				creatureRagdoll.leftLegPart.AddForce(Vector3.up * rocketForce * rocketCurve.Evaluate(leftGroundDistance / maxDistance), ForceMode.Force);
+				creatureRagdoll.rightLegPart.AddForce(rightLegTransform.up * rocketForce * rocketCurve.Evaluate(rightGroundDistance / maxDistance), ForceMode.Force);
 				break;
 			case MotionMode.MM_TWO_LIMB:
-				creatureRagdoll.leftLegPart.AddForce(transform.up * rocketForce * rocketCurve.Evaluate(num / maxDistance), ForceMode.Force);
-				creatureRagdoll.rightLegPart.AddForce(transform2.up * rocketForce * rocketCurve.Evaluate(num2 / maxDistance), ForceMode.Force);
+				creatureRagdoll.leftLegPart.AddForce(leftLegTransform.up * rocketForce * rocketCurve.Evaluate(leftGroundDistance / maxDistance), ForceMode.Force);
+				creatureRagdoll.rightLegPart.AddForce(rightLegTransform.up * rocketForce * rocketCurve.Evaluate(rightGroundDistance / maxDistance), ForceMode.Force);
 				break;
 			}
 		}

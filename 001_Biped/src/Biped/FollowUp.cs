@@ -42,7 +42,7 @@ namespace Biped
 		public override void Tick(int tickID)
 		{
 			{
-				Vector3 vector = base.transform.parent.rotation * masterObj.transform.forward;
+				Vector3 forward = base.transform.parent.rotation * masterObj.transform.forward;
 				Vector3 upwards = base.transform.parent.rotation * masterObj.transform.up;
 
 				Rigidbody rigid = GetComponent<Rigidbody>();
@@ -50,16 +50,16 @@ namespace Biped
 				{
                     rigid.velocity = Vector3.zero;
                     rigid.angularVelocity = Vector3.zero;
-					rigid.MoveRotation(Quaternion.Lerp(GetComponent<Rigidbody>().rotation, Quaternion.LookRotation(vector, upwards), 1.0f - damp));
+					rigid.MoveRotation(Quaternion.Lerp(GetComponent<Rigidbody>().rotation, Quaternion.LookRotation(forward, upwards), 1.0f - damp));
 				}
 			}
 		}
 
 		void LateUpdate()
         {
-			Vector3 vector2 = base.transform.parent.rotation * masterObj.transform.forward;
+			Vector3 forward = base.transform.parent.rotation * masterObj.transform.forward;
 			Vector3 upwards = base.transform.parent.rotation * masterObj.transform.up;
-			base.transform.rotation = Quaternion.Lerp(GetComponent<Rigidbody>().rotation, Quaternion.LookRotation(vector2, upwards), 1.0f - damp);
+			base.transform.rotation = Quaternion.Lerp(GetComponent<Rigidbody>().rotation, Quaternion.LookRotation(forward, upwards), 1.0f - damp);
 		}
 	}
 }

@@ -133,20 +133,20 @@ namespace Biped
 			{
 				return;
 			}
-			float num = 0f;
-			Vector3 zero = Vector3.zero;
+			float totalMass = 0f;
+			Vector3 weightedPositionSum = Vector3.zero;
 			foreach (Rigidbody rigidbody in rigidbodyList)
 			{
 				if ((bool)rigidbody && !ignoreRigList.Contains(rigidbody))
 				{
-					num += rigidbody.mass;
-					zero += rigidbody.transform.position * rigidbody.mass;
+					totalMass += rigidbody.mass;
+					weightedPositionSum += rigidbody.transform.position * rigidbody.mass;
 				}
 			}
 			// With zero total mass the previous point is kept, which avoids dividing by zero.
-			if (!(num <= 0f))
+			if (!(totalMass <= 0f))
 			{
-				forcePoint = zero / num;
+				forcePoint = weightedPositionSum / totalMass;
 			}
 		}
 
@@ -160,16 +160,16 @@ namespace Biped
 				}
 				return;
 			}
-			float num = float.PositiveInfinity;
-			int num2 = -1;
+			float nearestHitDistance = float.PositiveInfinity;
+			int bestZoneIndex = -1;
 			if (zoneRaycastTag)
 			{
 				// Layer saved from the first collider only, and every collider is restored to it.
 				// This assumes all own colliders share one layer.
-				int num3 = 0;
+				int savedLayer = 0;
 				if (ignoreRaycastColliderList.Count > 0)
 				{
-					num3 = ignoreRaycastColliderList[0].gameObject.layer;
+					savedLayer = ignoreRaycastColliderList[0].gameObject.layer;
 					foreach (Collider ignoreRaycastCollider in ignoreRaycastColliderList)
 					{
 						// Own colliders go to the raycast-ignored layer so the ray cannot hit the
@@ -182,32 +182,32 @@ namespace Biped
 					RaycastHit hitInfo;
 					// A zone qualifies only if the ray along its force direction hits one of its
 					// own colliders. Higher priority wins, and the nearer hit breaks a tie.
-					if (contactZoneList[i].colliderFilterTag && Physics.Raycast(forcePoint, contactZoneList[i].CalculateForceDirection(forcePoint), out hitInfo, zoneRaycastDistance, zoneRaycastLayerMask, QueryTriggerInteraction.Ignore) && contactZoneList[i].colliderList.Contains(hitInfo.collider) && (num2 < 0 || contactZoneList[num2].priority < contactZoneList[i].priority || (contactZoneList[num2].priority == contactZoneList[i].priority && hitInfo.distance < num)))
+					if (contactZoneList[i].colliderFilterTag && Physics.Raycast(forcePoint, contactZoneList[i].CalculateForceDirection(forcePoint), out hitInfo, zoneRaycastDistance, zoneRaycastLayerMask, QueryTriggerInteraction.Ignore) && contactZoneList[i].colliderList.Contains(hitInfo.collider) && (bestZoneIndex < 0 || contactZoneList[bestZoneIndex].priority < contactZoneList[i].priority || (contactZoneList[bestZoneIndex].priority == contactZoneList[i].priority && hitInfo.distance < nearestHitDistance)))
 					{
-						num2 = i;
-						num = hitInfo.distance;
+						bestZoneIndex = i;
+						nearestHitDistance = hitInfo.distance;
 						zoneRaycastHit = hitInfo;
 					}
 				}
 				if (ignoreRaycastColliderList.Count > 0)
 				{
-					foreach (Collider ignoreRaycastCollider2 in ignoreRaycastColliderList)
+					foreach (Collider ignoreRaycastCollider in ignoreRaycastColliderList)
 					{
-						ignoreRaycastCollider2.gameObject.layer = num3;
+						ignoreRaycastCollider.gameObject.layer = savedLayer;
 					}
 				}
 			}
 			else
 			{
 				// With no filtering zone, the first touched zone is taken.
-				num2 = 0;
-				num = 800f;
+				bestZoneIndex = 0;
+				nearestHitDistance = 800f;
 			}
-			if (num2 >= 0)
+			if (bestZoneIndex >= 0)
 			{
-				if (zone != contactZoneList[num2])
+				if (zone != contactZoneList[bestZoneIndex])
 				{
-					zone = contactZoneList[num2];
+					zone = contactZoneList[bestZoneIndex];
 					// The switch tick is only updated when the zone actually changes.
 					zoneSwitchTick = global::TimeCounter.TickID;
 				}

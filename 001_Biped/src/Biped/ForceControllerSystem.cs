@@ -151,21 +151,21 @@ namespace Biped
 					break;
 				}
 			}
-			float num = 0f;
-			Vector3 zero = Vector3.zero;
+			float totalMass = 0f;
+			Vector3 weightedPositionSum = Vector3.zero;
 			foreach (Rigidbody rigidbody in fC.rigidbodyList)
 			{
 				if ((bool)rigidbody && !fC.ignoreRigList.Contains(rigidbody))
 				{
-					num += rigidbody.mass;
-					zero += rigidbody.position * rigidbody.mass;
+					totalMass += rigidbody.mass;
+					weightedPositionSum += rigidbody.position * rigidbody.mass;
 				}
 			}
 			// Zone choice and force are only refreshed when the rigidbodies have mass. Otherwise
 			// the previous force stays.
-			if (!(num <= 0f))
+			if (!(totalMass <= 0f))
 			{
-				fC.forcePoint = zero / num;
+				fC.forcePoint = weightedPositionSum / totalMass;
 				if (fC.contactZoneList.Count == 0)
 				{
 					if ((bool)fC.zone)
@@ -175,48 +175,48 @@ namespace Biped
 				}
 				else
 				{
-					float num2 = float.PositiveInfinity;
-					int num3 = -1;
+					float nearestHitDistance = float.PositiveInfinity;
+					int bestZoneIndex = -1;
 					if (fC.zoneRaycastTag)
 					{
-						List<int> list = new List<int>();
+						List<int> savedLayers = new List<int>();
 						if (fC.ignoreRaycastColliderList.Count > 0)
 						{
 							foreach (Collider ignoreRaycastCollider in fC.ignoreRaycastColliderList)
 							{
-								list.Add(ignoreRaycastCollider.gameObject.layer);
+								savedLayers.Add(ignoreRaycastCollider.gameObject.layer);
 								ignoreRaycastCollider.gameObject.layer = raycastTargetLayer;
 							}
 						}
 						for (int l = 0; l < fC.contactZoneList.Count; l++)
 						{
 							RaycastHit hitInfo;
-							if (fC.contactZoneList[l].colliderFilterTag && Physics.Raycast(fC.forcePoint, fC.contactZoneList[l].CalculateForceDirection(fC.forcePoint), out hitInfo, zoneRaycastDistance, zoneRaycastLayerMask, QueryTriggerInteraction.Ignore) && fC.contactZoneList[l].colliderList.Contains(hitInfo.collider) && (num3 < 0 || fC.contactZoneList[num3].priority < fC.contactZoneList[l].priority || (fC.contactZoneList[num3].priority == fC.contactZoneList[l].priority && hitInfo.distance < num2)))
+							if (fC.contactZoneList[l].colliderFilterTag && Physics.Raycast(fC.forcePoint, fC.contactZoneList[l].CalculateForceDirection(fC.forcePoint), out hitInfo, zoneRaycastDistance, zoneRaycastLayerMask, QueryTriggerInteraction.Ignore) && fC.contactZoneList[l].colliderList.Contains(hitInfo.collider) && (bestZoneIndex < 0 || fC.contactZoneList[bestZoneIndex].priority < fC.contactZoneList[l].priority || (fC.contactZoneList[bestZoneIndex].priority == fC.contactZoneList[l].priority && hitInfo.distance < nearestHitDistance)))
 							{
-								num3 = l;
-								num2 = hitInfo.distance;
+								bestZoneIndex = l;
+								nearestHitDistance = hitInfo.distance;
 								fC.zoneRaycastHit = hitInfo;
 							}
 						}
 						if (fC.ignoreRaycastColliderList.Count > 0)
 						{
-							int num5 = 0;
-							foreach (Collider ignoreRaycastCollider2 in fC.ignoreRaycastColliderList)
+							int layerIndex = 0;
+							foreach (Collider ignoreRaycastCollider in fC.ignoreRaycastColliderList)
 							{
-								ignoreRaycastCollider2.gameObject.layer = list[num5++];
+								ignoreRaycastCollider.gameObject.layer = savedLayers[layerIndex++];
 							}
 						}
 					}
 					else
 					{
-						num3 = 0;
-						num2 = 800f;
+						bestZoneIndex = 0;
+						nearestHitDistance = 800f;
 					}
-					if (num3 >= 0)
+					if (bestZoneIndex >= 0)
 					{
-						if (fC.zone != fC.contactZoneList[num3])
+						if (fC.zone != fC.contactZoneList[bestZoneIndex])
 						{
-							fC.zone = fC.contactZoneList[num3];
+							fC.zone = fC.contactZoneList[bestZoneIndex];
 							fC.zoneSwitchTick = global::TimeCounter.TickID;
 						}
 					}

@@ -36,39 +36,39 @@ namespace Biped
 		/// </summary>
 		public override Vector3 CalculateForceDirection(Vector3 point)
 		{
-			Vector3 vector = point - (base.transform.position + base.transform.TransformVector(offset));
-			float num = Vector3.Dot(vector, base.transform.right);
-			float num2 = Vector3.Dot(vector, base.transform.up);
-			float num3 = Vector3.Dot(vector, base.transform.forward);
-			Vector3 zero = Vector3.zero;
-			int num4 = 0;
+			Vector3 offsetFromCentre = point - (base.transform.position + base.transform.TransformVector(offset));
+			float alongRight = Vector3.Dot(offsetFromCentre, base.transform.right);
+			float alongUp = Vector3.Dot(offsetFromCentre, base.transform.up);
+			float alongForward = Vector3.Dot(offsetFromCentre, base.transform.forward);
+			Vector3 faceOffset = Vector3.zero;
+			int outsideAxisCount = 0;
 			// Counts the axes on which the point lies outside the half-extent; the clamp
 			// accumulates the matching face offsets.
-			if (num > 0.5f * length || num < -0.5f * length)
+			if (alongRight > 0.5f * length || alongRight < -0.5f * length)
 			{
-				zero += base.transform.right * 0.5f * length * Mathf.Sign(num);
-				num4++;
+				faceOffset += base.transform.right * 0.5f * length * Mathf.Sign(alongRight);
+				outsideAxisCount++;
 			}
-			if (num2 > 0.5f * height || num2 < -0.5f * height)
+			if (alongUp > 0.5f * height || alongUp < -0.5f * height)
 			{
-				zero += base.transform.up * 0.5f * height * Mathf.Sign(num2);
-				num4++;
+				faceOffset += base.transform.up * 0.5f * height * Mathf.Sign(alongUp);
+				outsideAxisCount++;
 			}
-			if (num3 > 0.5f * width || num3 < -0.5f * width)
+			if (alongForward > 0.5f * width || alongForward < -0.5f * width)
 			{
-				zero += base.transform.forward * 0.5f * width * Mathf.Sign(num3);
-				num4++;
+				faceOffset += base.transform.forward * 0.5f * width * Mathf.Sign(alongForward);
+				outsideAxisCount++;
 			}
 			// Outside on two or more axes, the pull is toward the nearest edge or corner. With
 			// length and height 2 and the point at (2,2,0), the pull points toward (1,1,0).
-			if (num4 >= 2)
+			if (outsideAxisCount >= 2)
 			{
-				return -(vector - zero).normalized * inverseDirection;
+				return -(offsetFromCentre - faceOffset).normalized * inverseDirection;
 			}
-			if (num4 == 1)
+			if (outsideAxisCount == 1)
 			{
 				// Outside on one axis only, the pull is straight toward that face's normal.
-				return (-zero).normalized * inverseDirection;
+				return (-faceOffset).normalized * inverseDirection;
 			}
 			return -Vector3.up * inverseDirection;
 		}

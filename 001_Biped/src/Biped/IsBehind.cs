@@ -31,12 +31,12 @@ namespace Biped
                 // Flattening both offsets to the ground plane makes the test a pure heading
                 // comparison.
                 target.y = 0;
-                var player1 = player.Value.transform.position - creature.core.corePart.transform.position;
-                player1.y = 0;
-                // 57.29578 converts radians to degrees; for example, opposite directions give a
+                var toPlayer = player.Value.transform.position - creature.core.corePart.transform.position;
+                toPlayer.y = 0;
+                // Rad2Deg converts radians to degrees; for example, opposite directions give a
                 // dot of -1, acos of pi, and 180 degrees.
-                float num = Mathf.Acos(Vector3.Dot(target.normalized, player1.normalized)) * 57.29578f;
-                if (num > 90f)
+                float angle = Mathf.Acos(Vector3.Dot(target.normalized, toPlayer.normalized)) * Mathf.Rad2Deg;
+                if (angle > 90f)
                     return TaskStatus.Success;
                 else
                     return TaskStatus.Failure;

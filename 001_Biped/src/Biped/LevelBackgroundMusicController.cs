@@ -100,11 +100,10 @@ namespace Biped
 					componentsInChildren = (from e in componentsInChildren
 					where e != null
 					select e).ToArray<AkEnvironment>();
-					AkEnvironment[] array = componentsInChildren;
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < componentsInChildren.Length; i++)
 					{
-						AkEnvironment aef = array[i];
-						if (aef.name.Contains("REV"))
+						AkEnvironment environment = componentsInChildren[i];
+						if (environment.name.Contains("REV"))
 						{
 							SoundManager instance = MonoSingleton<SoundManager>.GetInstance();
 							if (instance != null)
@@ -113,11 +112,11 @@ namespace Biped
 								// but every creature is attached to all matching environments.
 								if (!instance.HasEnviorment())
 								{
-									instance.RegisterEnviorment(aef);
+									instance.RegisterEnviorment(environment);
 								}
-								foreach (Creature current in Level.CurLevel.localCreatures)
+								foreach (Creature creature in Level.CurLevel.localCreatures)
 								{
-									AkGameObj[] components = current.GetComponentsInChildren<AkGameObj>();
+									AkGameObj[] components = creature.GetComponentsInChildren<AkGameObj>();
 									if (components != null)
 									{
 										components = (from o in components
@@ -128,7 +127,7 @@ namespace Biped
 											AkGameObj akGameObj = components[j];
 											if (akGameObj != null)
 											{
-												akGameObj.RegisterToEnvironment(aef);
+												akGameObj.RegisterToEnvironment(environment);
 											}
 										}
 									}
@@ -146,10 +145,10 @@ namespace Biped
 			{
 				// Expects "Group/Switch"; extra segments after the second are ignored. A malformed
 				// value logs once and the flag is still cleared.
-				string[] array = this.bgmSwitchName.Split('/', StringSplitOptions.None);
-				if (array != null && array.Length > 1)
+				string[] switchParts = this.bgmSwitchName.Split('/', StringSplitOptions.None);
+				if (switchParts != null && switchParts.Length > 1)
 				{
-					MonoSingleton<SoundManager>.GetInstance().PlaySwitch(array[0], array[1], base.gameObject);
+					MonoSingleton<SoundManager>.GetInstance().PlaySwitch(switchParts[0], switchParts[1], base.gameObject);
 				}
 				else
 				{
