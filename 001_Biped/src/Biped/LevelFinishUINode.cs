@@ -89,7 +89,7 @@ namespace Biped
                 DeadCount = GameUIDataUtil.GetInstance().GetToTalDeadTimes();
                 // FinishUseTick is scaled by 1/60, so at 60 ticks a second 7260 ticks give 121 s;
                 // the cast drops any fraction.
-                timeSec = (int)(Level.CurLevel.FinishUseTick * 0.01666666666666666666666666666667f);
+                timeSec = (int)(Level.CurLevel.FinishUseTick * TimeUtil.ONE_DIVIDED_BY_SIXTY);
                 BeaconValue = Level.CurLevel.BeaconValue;
                 AvgChallengeScore = GameUIDataUtil.GetInstance().GetAverageChallengeScore();
             }

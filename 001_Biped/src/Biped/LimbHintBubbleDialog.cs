@@ -108,7 +108,7 @@ namespace Biped
                 icon.anchoredPosition = normalVector * iconGap;
                 // Radians to degrees (180/π), so the arrow's local x axis points away from the
                 // pivot. Example: direction (0,1) gives 90.
-                arrow.localEulerAngles = new Vector3(0, 0, 57.29578f * Mathf.Atan2(normalVector.y, normalVector.x));
+                arrow.localEulerAngles = new Vector3(0, 0, Mathf.Rad2Deg * Mathf.Atan2(normalVector.y, normalVector.x));
             }
         }
 
