@@ -86,7 +86,7 @@ namespace Biped
             for (int ii = 0; ii < level.creatures.Count; ii++)
             {
                 var pos = level.creatures[ii].ragdoll.corePart.rigidbody.position;
-                FullViewCenter += (Vector3)pos;
+                FullViewCenter += pos;
 
                 var px = Vector3.Dot(pos, camF);
                 var py = Vector3.Dot(pos, camU);

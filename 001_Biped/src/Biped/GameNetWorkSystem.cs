@@ -192,9 +192,9 @@ public class GameNetWorkSystem : MonoSingleton<GameNetWorkSystem>
             GameNetWorkSystem.SteamLogoutTime = 0f;
         }
 
-        if (prevState != (EGameState)GameState.CurState())
+        if (prevState != GameState.CurState())
         {
-            prevState = (EGameState)GameState.CurState();
+            prevState = GameState.CurState();
             StateChange_RefreshKeepAlive();
         }
         //svr send keep alive

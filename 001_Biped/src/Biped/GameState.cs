@@ -162,7 +162,7 @@ namespace Biped
                 CreatureData data = new CreatureData(SimpleSingleton<GameRoomInfo>.Instance.creatureInfos[i]);
                 msg.creatureInfos.Add(data);
             }
-            GameNetWorkSystem.SendMessage(host,(Message)msg);
+            GameNetWorkSystem.SendMessage(host,msg);
         }
 
         public void BrocastLobbyInfo()

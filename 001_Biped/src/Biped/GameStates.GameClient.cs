@@ -25,13 +25,13 @@ namespace Biped
             // Resets the match index. The host's start message supplies the real value in
             // OnGameStart.
             GameIdx = 0;
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ECreateLocalOp, OnCreateLocal, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELeaveRoomOp, OnLeaveRoom, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ECreateLocalOp, OnCreateLocal, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELeaveRoomOp, OnLeaveRoom, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EForInviteFriends, ForInviteFriends, false);
 
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELostConnect, OnLostConnect, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ESvrStartGame, OnGameStart, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELobbyReadyOp, OnPlayerReady, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELostConnect, OnLostConnect, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ESvrStartGame, OnGameStart, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELobbyReadyOp, OnPlayerReady, false);
 
             // Recomputes the collected unique items here so the room starts with fresh values
             // before the host sends its own list with a level change.
@@ -68,12 +68,12 @@ namespace Biped
             instance = null;
             SimpleSingleton<SnapShotMgr>.Instance.Reset();
 
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ECreateLocalOp, OnCreateLocal);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELeaveRoomOp, OnLeaveRoom);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELostConnect, OnLostConnect);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ESvrStartGame, OnGameStart);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELobbyReadyOp, OnPlayerReady);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ECreateLocalOp, OnCreateLocal);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELeaveRoomOp, OnLeaveRoom);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EForInviteFriends, ForInviteFriends);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELostConnect, OnLostConnect);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ESvrStartGame, OnGameStart);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELobbyReadyOp, OnPlayerReady);
 
             // Ready flags are cleared so that coming back to the room needs a new ready from each
             // player.
@@ -219,16 +219,16 @@ namespace Biped
         protected override void Enter()
         {
             instance = this;
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELeaveGameOp, OnLeaveGame, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELeaveRoomOp, OnLeaveRoom, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELeaveGameOp, OnLeaveGame, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELeaveRoomOp, OnLeaveRoom, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EForInviteFriends, ForInviteFriends, false);
 
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELostConnect, OnLostConnect, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELobbyOtherEnter, OnOtherEnter, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.EGameVaildCheck, OnCheckVaild, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ESteamLogout, OnSteamLogout, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELoadSavePoint, OnLoadSavePoint, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELobbyOtherLeave, OnOtherLeave, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELostConnect, OnLostConnect, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELobbyOtherEnter, OnOtherEnter, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EGameVaildCheck, OnCheckVaild, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ESteamLogout, OnSteamLogout, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELoadSavePoint, OnLoadSavePoint, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELobbyOtherLeave, OnOtherLeave, false);
         }
         void ForInviteFriends(object ev)
         {
@@ -238,15 +238,15 @@ namespace Biped
         protected override void Leave()
         {         
             instance = null;
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELeaveGameOp, OnLeaveGame);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELeaveRoomOp, OnLeaveRoom);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELostConnect, OnLostConnect);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELobbyOtherEnter, OnOtherEnter);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.EGameVaildCheck, OnCheckVaild);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ESteamLogout, OnSteamLogout);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELoadSavePoint, OnLoadSavePoint);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELobbyOtherLeave, OnOtherLeave);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELeaveGameOp, OnLeaveGame);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELeaveRoomOp, OnLeaveRoom);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EForInviteFriends, ForInviteFriends);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELostConnect, OnLostConnect);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELobbyOtherEnter, OnOtherEnter);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EGameVaildCheck, OnCheckVaild);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ESteamLogout, OnSteamLogout);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELoadSavePoint, OnLoadSavePoint);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELobbyOtherLeave, OnOtherLeave);
         }
 
         void OnLeaveRoom(object ev)
@@ -337,20 +337,20 @@ namespace Biped
     {
         protected override void Enter()
         {
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELeaveGameOp, OnLeaveGame, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELeaveRoomOp, OnLeaveRoom, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELostConnect, OnLostConnect, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELeaveGameOp, OnLeaveGame, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EForInviteFriends, ForInviteFriends, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELeaveRoomOp, OnLeaveRoom, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELostConnect, OnLostConnect, false);
 
             instance = this;
         }
 
         protected override void Leave()
         {
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELeaveGameOp, OnLeaveGame);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELeaveRoomOp, OnLeaveRoom);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELostConnect, OnLostConnect);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELeaveGameOp, OnLeaveGame);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EForInviteFriends, ForInviteFriends);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELeaveRoomOp, OnLeaveRoom);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELostConnect, OnLostConnect);
 
 
             // A pending delayed leave is cancelled, so its timer cannot fire after this state has

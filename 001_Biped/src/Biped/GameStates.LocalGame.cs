@@ -16,11 +16,11 @@ namespace Biped
         {
             RoomOwner = 1ul;
             SimpleSingleton<GameRoomInfo>.Instance.creatureInfos.Clear();
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.EStartGameOp, OnGameStart, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EStartGameOp, OnGameStart, false);
 
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELeaveRoomOp, OnLeaveRoom, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.EChangeLevelOp, OnLevelChange, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELeaveRoomOp, OnLeaveRoom, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EForInviteFriends, ForInviteFriends, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EChangeLevelOp, OnLevelChange, false);
             MonoSingleton<Game>.Instance.Clear();
             GlobalCollectItem.CalcUniqueTaken();
             SimpleSingleton<LevelUnlockMgr>.Instance.CalcUnlockFlag();
@@ -28,10 +28,10 @@ namespace Biped
         }
         protected override void Leave()
         {
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.EStartGameOp, OnGameStart);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELeaveRoomOp, OnLeaveRoom);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.EChangeLevelOp, OnLevelChange);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EStartGameOp, OnGameStart);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELeaveRoomOp, OnLeaveRoom);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EForInviteFriends, ForInviteFriends);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EChangeLevelOp, OnLevelChange);
         }
 
         void ForInviteFriends(object ev)
@@ -78,15 +78,15 @@ namespace Biped
     {
         protected override void Enter()
         {
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELeaveGameOp, OnLeaveGame, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends, false);
-            SimpleSingleton<EventManager>.Instance.RegisterEvent((EEvent)EEvent.ELoadSavePoint, OnLoadSavePoint, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELeaveGameOp, OnLeaveGame, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EForInviteFriends, ForInviteFriends, false);
+            SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.ELoadSavePoint, OnLoadSavePoint, false);
         }
         protected override void Leave()
         {
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELeaveGameOp, OnLeaveGame);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.EForInviteFriends, ForInviteFriends);
-            SimpleSingleton<EventManager>.Instance.RemoveEvent((EEvent)EEvent.ELoadSavePoint, OnLoadSavePoint);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELeaveGameOp, OnLeaveGame);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EForInviteFriends, ForInviteFriends);
+            SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.ELoadSavePoint, OnLoadSavePoint);
         }
 
         void ForInviteFriends(object ev)

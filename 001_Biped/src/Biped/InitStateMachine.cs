@@ -17,11 +17,11 @@ namespace Biped
                 // Chooses the immediate or the normal event path for the current menu.
                 if (bImmediately)
                 {
-                    GameMenuManager.GetInstance().SendCurrentMenuEventImmediately(MenuEventType.Evt_AnimState_Init, (int)stateInfo.fullPathHash, animator.name);
+                    GameMenuManager.GetInstance().SendCurrentMenuEventImmediately(MenuEventType.Evt_AnimState_Init, stateInfo.fullPathHash, animator.name);
                 }
                 else
                 {
-                    GameMenuManager.GetInstance().SendCurrentMenuEvent(MenuEventType.Evt_AnimState_Init, (int)stateInfo.fullPathHash, animator.name);
+                    GameMenuManager.GetInstance().SendCurrentMenuEvent(MenuEventType.Evt_AnimState_Init, stateInfo.fullPathHash, animator.name);
                 }
             }
         }

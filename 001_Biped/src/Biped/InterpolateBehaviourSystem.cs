@@ -22,7 +22,7 @@ namespace Biped
             var iter = ecs.GetComponentIterator(EntityComponentType.ECT_InterplateComponent);
             while (iter.MoveNext())
             {
-                InterpolateComponent interpolateLogic = (InterpolateComponent)(EntityComponent)iter.Current;
+                InterpolateComponent interpolateLogic = (InterpolateComponent)iter.Current;
                 // Objects outside the area of interest keep their last rendered pose.
                 if(interpolateLogic.aoiActive)
                 {

@@ -35,7 +35,7 @@ namespace Biped
             var iter = ecs.GetComponentIterator(EntityComponentType.ECT_InterplateComponent);
             while (iter.MoveNext())
             {
-                InterpolateComponent interpolateLogic = (InterpolateComponent)(EntityComponent)iter.Current;
+                InterpolateComponent interpolateLogic = (InterpolateComponent)iter.Current;
                 // Graphics are set up on the tick the component was initialised on, before the
                 // first cur/next shift. Because of that, the first blend starts from the spawn
                 // pose.
