@@ -137,7 +137,7 @@ namespace Biped
             using (www)
             {
                 // Counts as success only when there is no error and the response code is OK.
-                if (!string.IsNullOrEmpty(www.error) || www.responseCode != (long)SyletixHTTPStatusCode.OK)
+                if (!string.IsNullOrEmpty(www.error) || www.responseCode != (long)System.Net.HttpStatusCode.OK)
                 {
                     errStat++;
                 }
