@@ -93,8 +93,7 @@ namespace Biped
 			// ignored layer during the raycast.
 			fC.initializeTag = true;
 			fC.initializeIndex = initializeCount;
-			Collider[] componentsInChildren = fC.GetComponentsInChildren<Collider>();
-			foreach (Collider collider in componentsInChildren)
+			foreach (Collider collider in fC.GetComponentsInChildren<Collider>())
 			{
 				if (!collider.isTrigger)
 				{

@@ -13,8 +13,7 @@ namespace Biped
 		{
 			rig = base.transform.GetComponentInParent<Rigidbody>();
 			colliderList = new System.Collections.Generic.List<Collider>();
-			Collider[] componentsInChildren = base.transform.parent.GetComponentsInChildren<Collider>();
-			foreach (Collider collider in componentsInChildren)
+			foreach (Collider collider in base.transform.parent.GetComponentsInChildren<Collider>())
 			{
 				if (!collider.isTrigger)
 				{

@@ -194,8 +194,7 @@ namespace Biped
             }
             var contactTag = false;
             foreach (var kvp in collisionCollector.collisionInfoDict) {
-                var list = kvp.Value;
-                foreach (var collisionInfo in list) {
+                foreach (var collisionInfo in kvp.Value) {
                     if (collisionInfo.collider == null) continue;
                     // Resting against scenery does not count as being stood on. Only non-scenery
                     // contacts keep the platform in TILT.
@@ -356,8 +355,7 @@ namespace Biped
             cliffCreatureList.Clear();
             foreach (var kvp in collisionCollector.collisionInfoDict)
             {
-                var list = kvp.Value;
-                foreach (var collisionInfo in list)
+                foreach (var collisionInfo in kvp.Value)
                 {
                     if (collisionInfo.collider == null) continue;
                     if (collisionInfo.collider.gameObject.layer == LayerMask.NameToLayer("StaticScene"))
