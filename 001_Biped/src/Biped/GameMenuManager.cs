@@ -273,8 +273,8 @@ namespace Biped
                     GameUIBaseNode node = GetUINode(listShowNode[i]);
                     if (node != null && node.IsVisible())
                     {
-                        bool b = node.UpdateMenuCore();
-                        if (b)
+                        bool isEvtHandled = node.UpdateMenuCore();
+                        if (isEvtHandled)
                         {
                             break;
                         }

@@ -129,9 +129,9 @@ namespace Biped
 		}
 
 
-		public void SetLevelMode(LevelMode coo)
+		public void SetLevelMode(LevelMode mode)
 		{
-			levelMode = coo;
+			levelMode = mode;
 		}
 
 		public void ResetTime()
@@ -553,15 +553,15 @@ namespace Biped
 
         public int GetBadgeNumByLevelId(int lvId)
         {
-            int num = 0;
+            int badgeCount = 0;
             for (int j = 0; j < ArchiveManager.data.collectData.uniqueList.Count; j++)
             {
                 if (ArchiveManager.data.collectData.uniqueList[j].LevelID == (ulong)lvId)
                 {
-                    num++;
+                    badgeCount++;
                 }
             }
-            return num;
+            return badgeCount;
         }
 
         public int GetLevelEnterCountByLevelId(int lvId)
@@ -851,16 +851,16 @@ namespace Biped
 
 		public int GetStarCountByLevelId(int levelId)
 		{			
-			int num = 0;
+			int starCount = 0;
 			for (int j = 0; j < ArchiveManager.data.collectData.uniqueList.Count; j++)
 			{
 				if (ArchiveManager.data.collectData.uniqueList[j].LevelID == (ulong)levelId)
 				{
-					num++;
+					starCount++;
 				}
 			}
 			
-			return num;
+			return starCount;
 		}
 
 		public float GetMatchValueByLevelId(int levelId)

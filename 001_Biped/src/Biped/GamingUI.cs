@@ -149,18 +149,18 @@ namespace Biped {
         {
             listChildren.Clear();
             GetComponentsInChildren(true, listChildren);
-            int num = -1;
+            int ownIndex = -1;
             for (int i = 0; i < listChildren.Count; i++)
             {
                 if (listChildren[i].menuType == menuType)
                 {
-                    num = i;
+                    ownIndex = i;
                     break;
                 }
             }
-            if (num >= 0)
+            if (ownIndex >= 0)
             {
-                listChildren.RemoveAt(num);
+                listChildren.RemoveAt(ownIndex);
             }
         }
     }

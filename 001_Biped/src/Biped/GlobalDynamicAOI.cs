@@ -82,7 +82,7 @@ namespace Biped
 				
 				for( int i = 0; i < trackArr.Length; ++i )
 				{
-					bool flag = false;
+					bool inRange = false;
 
 					// A tracker turns on if any target is within range of any of its transforms;
 					// with no targets every tracker is switched off.
@@ -92,15 +92,15 @@ namespace Biped
 						{
 							if( Vector3.SqrMagnitude(trackArr[i].TrackTransform[k].position - targetList[j]) < trackArr[i].sqrRange_ )
 							{
-								flag = true;
+								inRange = true;
 								break;
 							}
 						}
 
-						if(flag) break;
+						if(inRange) break;
 					}
 
-					trackArr[i].UpdateAOI(flag);
+					trackArr[i].UpdateAOI(inRange);
 				}
 			}
 		}

@@ -12,13 +12,13 @@ namespace Biped
         public Animator[] arrStar;
         public TextMeshProUGUI txtStar;
 
-        private void SetStarMaxCount(int num)
+        private void SetStarMaxCount(int maxCount)
         {
             for(int i = 0;i<arrStar.Length;++i)
             {
                 if (arrStar[i] != null)
                 {
-                    if (i < num)
+                    if (i < maxCount)
                     {
                         arrStar[i].gameObject.SetActive(true);
                     }

@@ -161,7 +161,7 @@ namespace Biped
 		/// The unused-asset sweep runs only after the scene is gone. It is polled every 0.1s with
 		/// no limit, and UnLoadLevelCb runs once it is done.
 		/// </summary>
-		private void UnLoadLevelComplete(string level, bool flag)
+		private void UnLoadLevelComplete(string level, bool isDone)
 		{
 			GameState.strCurLevel = "";
 				
@@ -374,9 +374,9 @@ namespace Biped
 			else if (!MonoSingleton<Biped.Multiplayer.Photon.PhotonClient>.Instance.IsConnected)
 			{
 				StopNetGameLoadFinishCheck();
-				MonoSingleton<LoadSceneManager>.Instance.UnloadSceneAsync(GameState.strCurLevel, (level, flag) =>
+				MonoSingleton<LoadSceneManager>.Instance.UnloadSceneAsync(GameState.strCurLevel, (level, isDone) =>
 				{
-					UnLoadLevelComplete(level, flag);
+					UnLoadLevelComplete(level, isDone);
 					GameState.ChangeState(EGameState.Idle);
 					MonoSingleton<Game>.Instance.EnterFacebookUI("");
 					SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.EUINotify, new UINoitfyParam(UINotifyType.UI_InGame_SteamLogOut));
@@ -385,9 +385,9 @@ namespace Biped
 			else if (GameNetWorkSystem.svr_ == null && GameNetWorkSystem.clients.Count == 0)
 			{
 				StopNetGameLoadFinishCheck();
-				MonoSingleton<LoadSceneManager>.Instance.UnloadSceneAsync(GameState.strCurLevel, (level, flag) =>
+				MonoSingleton<LoadSceneManager>.Instance.UnloadSceneAsync(GameState.strCurLevel, (level, isDone) =>
 				{
-					UnLoadLevelComplete(level, flag);
+					UnLoadLevelComplete(level, isDone);
 
 					if (Game.isServer)
 					{
@@ -476,14 +476,14 @@ namespace Biped
 		}
 
 		/// <summary>
-		/// flag is the load result. Only network games start the polling check, and other games
+		/// isDone is the load result. Only network games start the polling check, and other games
 		/// switch state at once.
 		/// </summary>
-		private void LoadLevelComplete(string level, bool flag)
+		private void LoadLevelComplete(string level, bool isDone)
 		{
-			Logger.LogInfo("LoadLevelComplete " + level + " " + flag);
+			Logger.LogInfo("LoadLevelComplete " + level + " " + isDone);
 			GC.Collect();
-			if (flag)
+			if (isDone)
 			{
 
 				GameState.strCurLevel = level;
