@@ -108,8 +108,8 @@ namespace Biped
                 GameUIBaseNode uiNode = GameMenuManager.GetInstance().GetUINode(GameMenuType.Game_Menu_Facebook);
                 if (uiNode != null)
                 {
-                    GameUIChildNode childNode2 = uiNode.GetChildNodeByChildType(ChildMenuType.ChildMenu_PopUp_RoomId);
-                    PopupRoomIdDialogNode dialog = childNode2 as PopupRoomIdDialogNode;
+                    GameUIChildNode childNode = uiNode.GetChildNodeByChildType(ChildMenuType.ChildMenu_PopUp_RoomId);
+                    PopupRoomIdDialogNode dialog = childNode as PopupRoomIdDialogNode;
                     if (dialog != null && dialog.IsVisible())
                     {
                         dialog.SetTitleText(SimpleSingleton<LocalizationManager>.GetInstance().GetLocalizedString("Connect_To_Host"));

@@ -322,14 +322,14 @@ namespace Biped
             pullAngle = Mathf.MoveTowards(pullAngle, targetPullAngle, pullAngleStep);
             
             {
-                SoftJointLimit limit = new SoftJointLimit();
+                SoftJointLimit lowLimit = new SoftJointLimit();
                 // A ±1° window around pullAngle pins the handle, because the joint limits rather
                 // than a motor drive the rotation.
-                limit.limit = pullAngle - 1f;
-                SoftJointLimit limit2 = new SoftJointLimit();
-                limit2.limit = pullAngle + 1f;
-                handleJoint.lowAngularXLimit = limit;
-                handleJoint.highAngularXLimit = limit2;
+                lowLimit.limit = pullAngle - 1f;
+                SoftJointLimit highLimit = new SoftJointLimit();
+                highLimit.limit = pullAngle + 1f;
+                handleJoint.lowAngularXLimit = lowLimit;
+                handleJoint.highAngularXLimit = highLimit;
             }
             
             // The tiny force keeps the rigidbody from sleeping, so it keeps responding to the

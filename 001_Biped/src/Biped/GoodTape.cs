@@ -315,12 +315,12 @@ namespace Biped
 				// Anchor goal sits above the pad by snapHeight plus 0.075, offset by the current
 				// stretch.
 				var pos = attach.attachMaterial.transform.position + extendDir * (snapHeight + 0.075f) + stickAccumulationJointShiftRuntime - rigPos;
-				var pos1 = Vector3.ProjectOnPlane(pos, extendDir);
-				var pos2 = Vector3.Project(pos, extendDir);
+				var sidewaysOffset = Vector3.ProjectOnPlane(pos, extendDir);
+				var axialOffset = Vector3.Project(pos, extendDir);
 				// Along the axis the anchor reaches the goal directly. Sideways it is dead inside
 				// snapRadius and moves at most snapStep per tick; for example, 0.2 away gives
 				// min(0.15, 0.015) = 0.015.
-				var gap = rigPos + pos2 + pos1.normalized * Mathf.Min(Mathf.Max(pos1.magnitude - snapRadius, 0), snapStep);
+				var gap = rigPos + axialOffset + sidewaysOffset.normalized * Mathf.Min(Mathf.Max(sidewaysOffset.magnitude - snapRadius, 0), snapStep);
 				joint.anchor = attach.attachMaterial.transform.worldToLocalMatrix.MultiplyPoint(gap);
 			}
 		}
