@@ -224,7 +224,7 @@ public class FlyboardMoveUnit : MoveUniversalUnit
 	public void AddImpluse(Creature creature, MotionMode motionMode)
 	{
 		CreatureRagdoll creatureRagdoll = creature.ragdoll;
-		Vector3 position = creatureRagdoll.corePart.position;
+		Vector3 corePosition = creatureRagdoll.corePart.position;
 		Transform leftLegTransform = creatureRagdoll.leftLegPart.transform;
 		Transform rightLegTransform = creatureRagdoll.rightLegPart.transform;
 		// With no ray hit the distance is maxDistance, so each curve is read at 1.
@@ -241,7 +241,7 @@ public class FlyboardMoveUnit : MoveUniversalUnit
 		if (debug)
 		{
 			float coreGroundDistance = maxDistance;
-			if (Physics.Raycast(position, -creatureRagdoll.corePart.transform.up, out hitInfo, maxDistance, traceLayer))
+			if (Physics.Raycast(corePosition, -creatureRagdoll.corePart.transform.up, out hitInfo, maxDistance, traceLayer))
 			{
 				coreGroundDistance = hitInfo.distance;
 			}
@@ -255,7 +255,7 @@ public class FlyboardMoveUnit : MoveUniversalUnit
 			if (keepCore)
 			{
 				float coreGroundDistance = maxDistance;
-				if (Physics.Raycast(position, -creatureRagdoll.corePart.transform.up, out hitInfo, maxDistance, traceLayer))
+				if (Physics.Raycast(corePosition, -creatureRagdoll.corePart.transform.up, out hitInfo, maxDistance, traceLayer))
 				{
 					coreGroundDistance = hitInfo.distance;
 				}
