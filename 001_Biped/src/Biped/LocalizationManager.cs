@@ -73,7 +73,7 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
     this.LoadData();
     if (!fireEvt)
       return;
-    SimpleSingleton<EventManager>.GetInstance().SendEvent(EEvent.ELanguageChange, (object) this.language);
+    SimpleSingleton<EventManager>.GetInstance().SendEvent(EEvent.ELanguageChange, this.language);
   }
 
   private FontMap GetFontMapInformation(string lang)
@@ -112,7 +112,7 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
 
   public void Prepare()
   {
-    string[] strArray = new string[11]
+    string[] languages = new string[11]
     {
       "en",
       "zh",
@@ -126,8 +126,8 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
       "pt",
       "it"
     };
-    for (int index = 0; index < strArray.Length; ++index)
-      this.GetLocalizedTMPFont(false, strArray[index]);
+    for (int index = 0; index < languages.Length; ++index)
+      this.GetLocalizedTMPFont(false, languages[index]);
   }
 
   public TMP_FontAsset GetLocalizedTMPFont(bool anim, string lang = "")
@@ -156,7 +156,7 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
         localizedString = this.dicDataDefault[key];
       return localizedString;
     }
-    Debug.LogError((object) ("Can't find key=" + key + " in file localization_" + this.language));
+    Debug.LogError("Can't find key=" + key + " in file localization_" + this.language);
     return "[E]" + key;
   }
 
@@ -164,7 +164,7 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
   {
     if (key != null && this.voiceData.ContainsKey(key))
       return this.voiceData[key];
-    Debug.LogError((object) ("Can't find key=" + key + " in file voice_" + this.language));
+    Debug.LogError("Can't find key=" + key + " in file voice_" + this.language);
     return "[E]" + key;
   }
 
@@ -176,37 +176,37 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
     if (!data.ContainsKey(key))
       data.Add(key, value);
     else
-      Debug.LogError((object) ("Multiple key=" + key + " find in file localization_" + this.language));
+      Debug.LogError("Multiple key=" + key + " find in file localization_" + this.language);
   }
 
   private void ParseVoice(string strContent)
   {
     this.voiceData.Clear();
-    foreach (string str1 in strContent.Split('\n'))
+    foreach (string line in strContent.Split('\n'))
     {
-      string[] strArray = str1.Split('=');
-      if (strArray.Length >= 2)
-        this.voiceData.Add(strArray[0], strArray[1]);
+      string[] parts = line.Split('=');
+      if (parts.Length >= 2)
+        this.voiceData.Add(parts[0], parts[1]);
     }
   }
 
   private void ParseData(string strContent, Dictionary<string, string> data)
   {
     data.Clear();
-    foreach (string str1 in strContent.Split('\n'))
+    foreach (string line in strContent.Split('\n'))
     {
-      string[] strArray = str1.Split('=');
-      int length = strArray.Length;
+      string[] parts = line.Split('=');
+      int length = parts.Length;
       if (length >= 2)
       {
         if (length == 2)
-          this.AddString(strArray[0], strArray[1], data);
+          this.AddString(parts[0], parts[1], data);
         else if (length > 2)
         {
           List<string> stringList = new List<string>();
           for (int index = 1; index < length; ++index)
-            stringList.Add(strArray[index]);
-          this.AddString(strArray[0], string.Join("=", stringList.ToArray()), data);
+            stringList.Add(parts[index]);
+          this.AddString(parts[0], string.Join("=", stringList.ToArray()), data);
         }
       }
     }

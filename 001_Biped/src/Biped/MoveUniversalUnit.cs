@@ -68,8 +68,8 @@ namespace Biped
 
         public virtual void AddFootForce(Creature creature)
         {
-            creature.ragdoll.leftFootPart.AddForce((Vector3)(creature.leftLimb.movePullDir.Value * creature.leftLimb.movePullForce), ForceMode.Force);
-            creature.ragdoll.rightFootPart.AddForce((Vector3)(creature.rightLimb.movePullDir.Value * creature.rightLimb.movePullForce), ForceMode.Force);
+            creature.ragdoll.leftFootPart.AddForce(creature.leftLimb.movePullDir.Value * creature.leftLimb.movePullForce, ForceMode.Force);
+            creature.ragdoll.rightFootPart.AddForce(creature.rightLimb.movePullDir.Value * creature.rightLimb.movePullForce, ForceMode.Force);
         }
 
         public virtual void CalculateLimbMoveDir(Creature creature)
@@ -83,13 +83,13 @@ namespace Biped
             this.moveNormal = creature.runtimeState.attachDir;
             // Tilts the flat camera-relative input onto the attached surface, e.g. a wall normal
             // turns forward input into upward movement.
-            Quaternion lhs = Quaternion.FromToRotation(Vector3.up, this.moveNormal);
-            Vector2 inputDir = creature.leftLimb.InputDir;
-            Vector3 rhs = (Vector3)(rotation * new Vector3(inputDir.x, 0f, inputDir.y));
-            creature.leftLimb.moveDir = lhs * rhs;
-            Vector2 vector4 = creature.rightLimb.InputDir;
-            Vector3 vector5 = (Vector3)(rotation * new Vector3(vector4.x, 0f, vector4.y));
-            creature.rightLimb.moveDir = lhs * vector5;
+            Quaternion surfaceTilt = Quaternion.FromToRotation(Vector3.up, this.moveNormal);
+            Vector2 leftInputDir = creature.leftLimb.InputDir;
+            Vector3 leftFlatDir = rotation * new Vector3(leftInputDir.x, 0f, leftInputDir.y);
+            creature.leftLimb.moveDir = surfaceTilt * leftFlatDir;
+            Vector2 rightInputDir = creature.rightLimb.InputDir;
+            Vector3 rightFlatDir = rotation * new Vector3(rightInputDir.x, 0f, rightInputDir.y);
+            creature.rightLimb.moveDir = surfaceTilt * rightFlatDir;
         }
 
         public virtual void IdleLimb(Creature creature, CreatureLimb limb)
@@ -133,7 +133,7 @@ namespace Biped
             {
                 // t is the surface's distance from vertical in degrees: a floor (normal up) gives
                 // 90, weight 0 and the land force; a wall gives 0, weight 1 and the wall force.
-                float t = Mathf.Abs((float) (Vector3.Angle(Vector3.up, this.moveNormal) - 90f));
+                float t = Mathf.Abs(Vector3.Angle(Vector3.up, this.moveNormal) - 90f);
                 limb.movePullForce = Mathf.Lerp(this.pullFootReachLandForce, this.pullFootReachWallForce, Mathf.Clamp01(1f - (t / 90f)));
             }
             limb.movePullDir.Value = limb.moveDir * limb.InputMag;
@@ -153,8 +153,8 @@ namespace Biped
             float f = Mathf.Clamp01(-Vector3.Dot((Vector3) creature.leftLimb.movePullDir, (Vector3) creature.rightLimb.movePullDir));
             // Spin direction is chosen by whether the left pull points ahead of or behind the
             // core.
-            float num2 = (Vector3.Dot(creature.ragdoll.corePart.transform.forward, (Vector3) creature.leftLimb.movePullDir) > 0f) ? 1f : -1f;
-            Vector3 torque = ((inAir ? this.spinAirTorque : this.spinLandWallTorque) * f) * num2 * Vector3.up;
+            float spinSign = (Vector3.Dot(creature.ragdoll.corePart.transform.forward, (Vector3) creature.leftLimb.movePullDir) > 0f) ? 1f : -1f;
+            Vector3 torque = ((inAir ? this.spinAirTorque : this.spinLandWallTorque) * f) * spinSign * Vector3.up;
             creature.ragdoll.corePart.AddTorque(torque, ForceMode.Force);
         }
 
@@ -169,8 +169,8 @@ namespace Biped
             }
             // Pushes the core against the summed leg pulls, scaled by balanceCoreRatio, to offset
             // the reaction.
-            Vector3 vector2 = -((creature.leftLimb.movePullForce * creature.leftLimb.movePullDir.Value) + (creature.rightLimb.movePullForce * creature.rightLimb.movePullDir.Value));
-            creature.localRagdoll.AddGroupForce(0, vector2 * this.balanceCoreRatio, ForceMode.Force);
+            Vector3 balanceForce = -((creature.leftLimb.movePullForce * creature.leftLimb.movePullDir.Value) + (creature.rightLimb.movePullForce * creature.rightLimb.movePullDir.Value));
+            creature.localRagdoll.AddGroupForce(0, balanceForce * this.balanceCoreRatio, ForceMode.Force);
         }
 
         public virtual void AddAcc(Creature creature, MotionMode motionMode)

@@ -89,9 +89,9 @@ namespace Biped
 
 
 			string finalPath = "Prefab/Outfit/" + info.strFileName;
-			GameObject result;
-			cached.TryGetValue(finalPath, out result);
-			if (!result)
+			GameObject cachedOutfit;
+			cached.TryGetValue(finalPath, out cachedOutfit);
+			if (!cachedOutfit)
 				return;
 
             GameObject newOutfit;
@@ -100,11 +100,11 @@ namespace Biped
             // creature can wear a given outfit at a time; otherwise a copy is made.
             if (ECS.Current == null)
             {
-                newOutfit = result;
+                newOutfit = cachedOutfit;
             }
             else
             {
-                newOutfit = (GameObject)GameObject.Instantiate(result);
+                newOutfit = GameObject.Instantiate(cachedOutfit);
             }
 
             // equip for temporary mode

@@ -6,6 +6,6 @@ public class PauseUI : MonoBehaviour
 {
   public void LeaveGame()
   {
-    SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELeaveGameOp, (object) ELeaveReason.LevelAbort);
+    SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELeaveGameOp, ELeaveReason.LevelAbort);
   }
 }

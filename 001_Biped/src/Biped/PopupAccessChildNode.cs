@@ -43,7 +43,7 @@ public class PopupAccessChildNode : GameUIChildNode
   private void OnMouseClick(object sender)
   {
     GameObject gameObject = (GameObject) sender;
-    if ((bool) (Object) gameObject)
+    if ((bool) gameObject)
     {
       for (int index = 0; index < this.arrAccessOpt.Length; ++index)
       {
@@ -98,7 +98,7 @@ public class PopupAccessChildNode : GameUIChildNode
       this.OptionRight();
     else if (BipedInputControl.isSubmit)
     {
-      Debug.Log((object) string.Format("StatePhoton: {0} logged: {1} PeerState: {2}", (object) MonoSingleton<PhotonClient>.Instance.CurrentPhotonState, (object) SimpleSingleton<LobbySystem>.Instance.IsLoggedIn(), (object) MonoSingleton<PhotonClient>.Instance.Client.LoadBalancingPeer.PeerState));
+      Debug.Log(string.Format("StatePhoton: {0} logged: {1} PeerState: {2}", MonoSingleton<PhotonClient>.Instance.CurrentPhotonState, SimpleSingleton<LobbySystem>.Instance.IsLoggedIn(), MonoSingleton<PhotonClient>.Instance.Client.LoadBalancingPeer.PeerState));
       if (SimpleSingleton<LobbySystem>.Instance.IsLoggedIn())
       {
         MonoSingleton<SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Confirm", this.gameObject);
@@ -106,7 +106,7 @@ public class PopupAccessChildNode : GameUIChildNode
         this.CreateNewGame(this.nOptionIndex == 0);
         this.timeCreating = Time.time;
         this.SetTitleText(SimpleSingleton<LocalizationManager>.GetInstance().GetLocalizedString("Online_Create_Room"));
-        SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ENavChange, (object) this.gameObject);
+        SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ENavChange, this.gameObject);
       }
     }
     // Checked every input frame; losing the connection or the login closes the panel and leaves
@@ -114,7 +114,7 @@ public class PopupAccessChildNode : GameUIChildNode
     if (!MonoSingleton<PhotonClient>.Instance.IsConnected || !SimpleSingleton<LobbySystem>.Instance.IsLoggedIn())
     {
       GameMenuManager.GetInstance().HideChildMenuByChildType(GameMenuType.Game_Menu_Facebook, ChildMenuType.ChildMenu_Access);
-      SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELeaveRoomOp, (object) null);
+      SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELeaveRoomOp, null);
     }
     else if (BipedInputControl.isCancel && (double) this.timeCreating + (double) PopupAccessChildNode.TIMEOUT_CREATING_ROOM < (double) Time.time && MonoSingleton<PhotonClient>.Instance.CurrentPhotonState != Photon.Realtime.ClientState.ConnectingToGameServer)
       this.HideOnlinePanel();
@@ -127,7 +127,7 @@ public class PopupAccessChildNode : GameUIChildNode
     SimpleSingleton<LobbySystem>.Instance.LeaveRoom();
     MonoSingleton<SoundManager>.GetInstance().PlaySoundEffect("Play_UI_Cancel", this.gameObject);
     GameMenuManager.GetInstance().HideChildMenuByChildType(GameMenuType.Game_Menu_Facebook, ChildMenuType.ChildMenu_Access);
-    SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ENavChange, (object) this.gameObject);
+    SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ENavChange, this.gameObject);
   }
 
   public int GetAccessOption() => this.nOptionIndex;

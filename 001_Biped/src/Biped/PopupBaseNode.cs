@@ -20,7 +20,7 @@ public class PopupBaseNode : GameUIBaseNode
   {
     foreach (KeyValuePair<PopupType, IPopup> popup in this.popups)
     {
-      if (popup.Value is GameUIChildNode gameUiChildNode && (bool) (Object) gameUiChildNode)
+      if (popup.Value is GameUIChildNode gameUiChildNode && (bool) gameUiChildNode)
       {
         gameUiChildNode.SetVisible(false);
         gameUiChildNode.gameObject.SetActive(false);

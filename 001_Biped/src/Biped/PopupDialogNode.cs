@@ -31,7 +31,7 @@ public class PopupDialogNode : GameUIChildNode, IPopup
 
   public void Popup(PopupData data)
   {
-    Debug.Log((object) ("qwe SetPopo Dialogue:" + data.description));
+    Debug.Log("qwe SetPopo Dialogue:" + data.description);
     this.titleTxt.text = data.title;
     this.descTxt.text = data.description;
     // Shares the caller's list, and Close clears it afterwards.
@@ -59,15 +59,15 @@ public class PopupDialogNode : GameUIChildNode, IPopup
   {
     this.descTxt.ForceMeshUpdate();
     // Description height is the text height plus 80, capped at 195; for example text 60 high gives
-    // 140, so num is 55 and both backgrounds lose 55.
+    // 140, so heightShrink is 55 and both backgrounds lose 55.
     this.descTxt.GetComponent<RectTransform>().sizeDelta = new Vector2(this.descTxt.GetComponent<RectTransform>().sizeDelta.x, Mathf.Min(this.descTxt.textBounds.size.y + 80f, 195f));
-    float num = 195f - this.descTxt.GetComponent<RectTransform>().sizeDelta.y;
+    float heightShrink = 195f - this.descTxt.GetComponent<RectTransform>().sizeDelta.y;
     // The title sits just above the description and the bar just below it, so both follow the new
     // height.
     this.titleTxt.GetComponent<RectTransform>().anchoredPosition = new Vector2(this.titleTxt.GetComponent<RectTransform>().anchoredPosition.x, (float) ((double) this.descTxt.GetComponent<RectTransform>().anchoredPosition.y + (double) this.descTxt.GetComponent<RectTransform>().sizeDelta.y * 0.5 + (double) this.titleTxt.GetComponent<RectTransform>().sizeDelta.y * 0.5));
     this.blowBar.anchoredPosition = new Vector2(this.blowBar.anchoredPosition.x, (float) ((double) this.descTxt.GetComponent<RectTransform>().anchoredPosition.y - (double) this.descTxt.GetComponent<RectTransform>().sizeDelta.y * 0.5 - (double) this.blowBar.sizeDelta.y * 0.5));
-    this.backgroundA.sizeDelta = new Vector2(this.backgroundA.sizeDelta.x, this.bgAHeight - num);
-    this.backgroundB.sizeDelta = new Vector2(this.backgroundB.sizeDelta.x, this.bgBHeight - num);
+    this.backgroundA.sizeDelta = new Vector2(this.backgroundA.sizeDelta.x, this.bgAHeight - heightShrink);
+    this.backgroundB.sizeDelta = new Vector2(this.backgroundB.sizeDelta.x, this.bgBHeight - heightShrink);
   }
 
   public void Close()
@@ -84,7 +84,7 @@ public class PopupDialogNode : GameUIChildNode, IPopup
     if (index < this.callback.Count)
       this.callback[index]();
     this.callback.Clear();
-    SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ENavChange, (object) this.gameObject);
+    SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ENavChange, this.gameObject);
   }
 
   public bool AcceptClose()

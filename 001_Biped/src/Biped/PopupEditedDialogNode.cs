@@ -40,11 +40,11 @@ public class PopupEditedDialogNode : GameUIChildNode, IPopup
     // Same resizing as the dialog: height capped at 195, and the backgrounds shrink by the space
     // left over.
     this.descTxt.GetComponent<RectTransform>().sizeDelta = new Vector2(this.descTxt.GetComponent<RectTransform>().sizeDelta.x, Mathf.Min(this.descTxt.textBounds.size.y + 80f, 195f));
-    float num = 195f - this.descTxt.GetComponent<RectTransform>().sizeDelta.y;
+    float heightShrink = 195f - this.descTxt.GetComponent<RectTransform>().sizeDelta.y;
     this.titleTxt.GetComponent<RectTransform>().anchoredPosition = new Vector2(this.titleTxt.GetComponent<RectTransform>().anchoredPosition.x, (float) ((double) this.descTxt.GetComponent<RectTransform>().anchoredPosition.y + (double) this.descTxt.GetComponent<RectTransform>().sizeDelta.y * 0.5 + (double) this.titleTxt.GetComponent<RectTransform>().sizeDelta.y * 0.5));
     this.blowBar.anchoredPosition = new Vector2(this.blowBar.anchoredPosition.x, (float) ((double) this.descTxt.GetComponent<RectTransform>().anchoredPosition.y - (double) this.descTxt.GetComponent<RectTransform>().sizeDelta.y * 0.5 - (double) this.blowBar.sizeDelta.y * 0.5));
-    this.backgroundA.sizeDelta = new Vector2(this.backgroundA.sizeDelta.x, this.bgAHeight - num);
-    this.backgroundB.sizeDelta = new Vector2(this.backgroundB.sizeDelta.x, this.bgBHeight - num);
+    this.backgroundA.sizeDelta = new Vector2(this.backgroundA.sizeDelta.x, this.bgAHeight - heightShrink);
+    this.backgroundB.sizeDelta = new Vector2(this.backgroundB.sizeDelta.x, this.bgBHeight - heightShrink);
   }
 
   public void Close()

@@ -163,20 +163,20 @@ namespace Biped
 
         public void ReadQuaternion(ref Quaternion q, int FixedNum=0)
         {
-            int val=0;
-            int val1 = 0;
-            int val2 = 0;
-            byte us = 0;
+            int packedX=0;
+            int packedY = 0;
+            int packedZ = 0;
+            byte sel = 0;
            
             // The signed byte from WriteQuaternion is read unsigned here.
-            ReadUInt8(ref us);
-            ReadInt(ref val);
-            ReadInt(ref val1);
-            ReadInt(ref val2);
-            qu.x = val;
-            qu.y = val1;
-            qu.z = val2;
-            qu.sel = us;
+            ReadUInt8(ref sel);
+            ReadInt(ref packedX);
+            ReadInt(ref packedY);
+            ReadInt(ref packedZ);
+            qu.x = packedX;
+            qu.y = packedY;
+            qu.z = packedZ;
+            qu.sel = sel;
             q = qu.Dequantize();
         }
 

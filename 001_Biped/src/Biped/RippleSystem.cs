@@ -135,7 +135,7 @@ namespace Biped{
                 {
                     var camera = tempConfig.cameras[0].thisCamera;
                     var lookAtPoint = camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 10f));
-                    int num = 0;
+                    int visibleCount = 0;
                     for (int i = 0; i < RippleObjs.Count; i++)
                     {
                         if(RippleObjs[i].coreObj)
@@ -147,13 +147,13 @@ namespace Biped{
                             if (dist <= orthographicSize && viewportPoint.x >= -0.1f && viewportPoint.x <= 1.1f && viewportPoint.y >= -0.1f && viewportPoint.y <= 1.1f)
                             {
                                 center += RippleObjs[i].render.transform.position;
-                                num++;
+                                visibleCount++;
                             }
                         }
                     }
-                    if (num > 0)
+                    if (visibleCount > 0)
                     {
-                        center = center * 1.0f / (float)num;
+                        center = center * 1.0f / (float)visibleCount;
                         // Averages the object centroid with the look point so the map doesn't
                         // drift fully away from the view.
                         center = (center + lookAtPoint) * 0.5f;

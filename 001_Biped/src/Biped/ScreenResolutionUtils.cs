@@ -70,10 +70,10 @@ namespace Biped
             {
                 var screenRes = new Vector2(supportRsolutionDatas[i].Value.Key, supportRsolutionDatas[i].Value.Value);
                 var diff = screenRes - res;
-                var num = diff.magnitude;
-                if (num < minErr)
+                var err = diff.magnitude;
+                if (err < minErr)
                 {
-                    minErr = num;
+                    minErr = err;
                     findIndex = i;
                 }
             }
