@@ -104,7 +104,7 @@ namespace Biped
         /// <summary>
         /// Unmanaged 32 KiB send buffer shared by every send; a package must fit in it.
         /// </summary>
-        private System.IntPtr ptn = Marshal.AllocHGlobal(32 * 1024);
+        private System.IntPtr sendBufferPtr = Marshal.AllocHGlobal(32 * 1024);
 
         private ReadStream stream = new ReadStream();
 
@@ -194,8 +194,8 @@ namespace Biped
             if (!isReady)
                 return;
             int sendLen = len;
-            Marshal.Copy(data, 0, ptn, sendLen);
-            easyp2sp.SendPackageToUserX(LocalUID, host.peerID, ptn, sendLen, true, 0, 1);
+            Marshal.Copy(data, 0, sendBufferPtr, sendLen);
+            easyp2sp.SendPackageToUserX(LocalUID, host.peerID, sendBufferPtr, sendLen, true, 0, 1);
         }
 
         public override void SendUnreliable(NetHost host, byte[] data, int orglen)
@@ -210,8 +210,8 @@ namespace Biped
             else
             {
                 int newLen = len;
-                Marshal.Copy(data, 0, ptn, newLen);
-                easyp2sp.SendPackageToUserX(LocalUID, host.peerID, ptn, newLen, false, 0, 1);
+                Marshal.Copy(data, 0, sendBufferPtr, newLen);
+                easyp2sp.SendPackageToUserX(LocalUID, host.peerID, sendBufferPtr, newLen, false, 0, 1);
             }
         }
 
@@ -260,8 +260,8 @@ namespace Biped
                 bunchSendstream.Start(bunchSend, BunchQueue.BUNCHSIZE + 256);
                 msg.Encode(bunchSendstream);
                 int sendLen = bunchSendstream.DataLen();
-                Marshal.Copy(bunchSend, 0, ptn, sendLen);
-                easyp2sp.SendPackageToUserX(LocalUID, host.peerID, ptn, sendLen, reliable, 0, 1);
+                Marshal.Copy(bunchSend, 0, sendBufferPtr, sendLen);
+                easyp2sp.SendPackageToUserX(LocalUID, host.peerID, sendBufferPtr, sendLen, reliable, 0, 1);
 
                 Message.ResetMessage(msg);
 

@@ -44,8 +44,8 @@ namespace Biped
 
         public Vector3 DeQuantize()
         {
-            return new Vector3(x / (float) NetVector3.FixeNum, y / (float) NetVector3.FixeNum,
-                z / (float) NetVector3.FixeNum);
+            return new Vector3(x / NetVector3.FixeNum, y / NetVector3.FixeNum,
+                z / NetVector3.FixeNum);
         }
 
         public override string ToString()
@@ -95,20 +95,20 @@ namespace Biped
             this.y = y;
         }
 
-        public NetVector2(Vector2 v3)
+        public NetVector2(Vector2 v2)
         {
-            this.x = (int) (v3.x * NetVector2.FixeNum);
-            this.y = (int) (v3.y * NetVector2.FixeNum);
+            this.x = (int) (v2.x * NetVector2.FixeNum);
+            this.y = (int) (v2.y * NetVector2.FixeNum);
         }
 
-        public static NetVector2 Quantize(Vector2 v3)
+        public static NetVector2 Quantize(Vector2 v2)
         {
-            return new NetVector2(v3);
+            return new NetVector2(v2);
         }
 
         public Vector2 DeQuantize()
         {
-            return new Vector2(x / (float) NetVector2.FixeNum, y / (float) NetVector2.FixeNum
+            return new Vector2(x / NetVector2.FixeNum, y / NetVector2.FixeNum
                 
                 );
         }

@@ -24,8 +24,8 @@ public class OnlinePlayerListChildNode : GameUIChildNode
 
     public UnityEngine.Sprite _defaultSprite;
 
-    private UnityEngine.Sprite def1_;
-    private UnityEngine.Sprite def2_;
+    private UnityEngine.Sprite player1Sprite_;
+    private UnityEngine.Sprite player2Sprite_;
 
     public override ChildMenuType menuType
     {
@@ -44,8 +44,8 @@ public class OnlinePlayerListChildNode : GameUIChildNode
         if (Game.inNetRoom || Game.isNetGame)
         {
             MonoSingleton<Game>.Instance.CurrentGameMode = Game.GameMode.ONLINE_COOP;
-            def1_ = _defaultSprite;
-            def2_ = _defaultSprite;
+            player1Sprite_ = _defaultSprite;
+            player2Sprite_ = _defaultSprite;
             Root.SetActive(true);
         }
         else
@@ -59,7 +59,7 @@ public class OnlinePlayerListChildNode : GameUIChildNode
     }
 
     /// <summary>
-    /// nIndex is 1-based: 1 uses def1_, any other value uses def2_. An index above the creature
+    /// nIndex is 1-based: 1 uses player1Sprite_, any other value uses player2Sprite_. An index above the creature
     /// count hides the icon, so with one player listed the second icon is hidden.
     /// </summary>
     public void RefreshPlayerData(UnityEngine.UI.Image imgIcon, uint nIndex)
@@ -71,7 +71,7 @@ public class OnlinePlayerListChildNode : GameUIChildNode
                 if (SimpleSingleton<GameRoomInfo>.Instance.creatureInfos.Count > 0)
                 {
                     imgIcon.gameObject.SetActive(true);
-                    imgIcon.sprite = nIndex == 1 ? def1_ : def2_;
+                    imgIcon.sprite = nIndex == 1 ? player1Sprite_ : player2Sprite_;
                     CreatureInfo p = SimpleSingleton<GameRoomInfo>.Instance.GetCreatureByCreatureIdx(nIndex);
                     if (p != null)
                     {
@@ -93,7 +93,7 @@ public class OnlinePlayerListChildNode : GameUIChildNode
     }
 
     /// <summary>
-    /// Downloads an avatar and caches it as def1_ or def2_, then redraws that slot; an empty url or
+    /// Downloads an avatar and caches it as player1Sprite_ or player2Sprite_, then redraws that slot; an empty url or
     /// failed request leaves the current sprite.
     /// </summary>
     IEnumerator GetTexture(uint nIndex, string avatarUrl)
@@ -117,12 +117,12 @@ public class OnlinePlayerListChildNode : GameUIChildNode
 
                 if (nIndex == 1)
                 {
-                    def1_ = reSpt;
+                    player1Sprite_ = reSpt;
                     RefreshPlayerData(iconPlayer01, 1);
                 }
                 else
                 {
-                    def2_ = reSpt;
+                    player2Sprite_ = reSpt;
                     RefreshPlayerData(iconPlayer02, 2);
                 }
             }

@@ -39,7 +39,7 @@ namespace Biped
             indicatorRenderer = o.transform.Find("Indicator Decal").GetComponent<ProjectionRenderer>();
         }
 
-        private RhythmBeat test;
+        private RhythmBeat lastQueuedBeat;
         public void Render()
         {
             Color circleFinalColor = rhythmEffect.centerColor;
@@ -68,7 +68,7 @@ namespace Biped
 
             if (queuedBeat != null)
             {
-                test = queuedBeat;
+                lastQueuedBeat = queuedBeat;
                 if (queuedBeat.targetType == RhythmBeatTargetType.SPIN)
                 {
                     alpha = rhythmEffect.centerSpinAlpha;
@@ -93,8 +93,8 @@ namespace Biped
             }
             else
             {
-                if (test != null)
-                    test = null;
+                if (lastQueuedBeat != null)
+                    lastQueuedBeat = null;
             }
 
             circleFinalColor = new Color(circleFinalColor.r, circleFinalColor.g, circleFinalColor.b, alpha);

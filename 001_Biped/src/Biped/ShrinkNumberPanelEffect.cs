@@ -147,7 +147,7 @@ namespace Biped
             // update ui
             if (!popchatTrans)
                 return;
-            if (popchatTrans.gameObject.activeInHierarchy && CreatureRegister.IsNearestInDistance2D(popchatTrans.position, (float)popchatVisibleDistance))
+            if (popchatTrans.gameObject.activeInHierarchy && CreatureRegister.IsNearestInDistance2D(popchatTrans.position, popchatVisibleDistance))
             {
                 if (!popChat)
                 {
