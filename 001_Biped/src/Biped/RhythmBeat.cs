@@ -215,7 +215,7 @@ namespace Biped
 
                 // Index 2 is taken as the VANISH state's slot, so the shake lasts only the first
                 // evaluationCrossShakeFrame frames of vanishing.
-                if (stateActiveFrames[2] < rhythmEffect.evaluationCrossShakeFrame)
+                if (stateActiveFrames[(int)RhythmBeatState.VANISH] < rhythmEffect.evaluationCrossShakeFrame)
                 {
                     shakeValue = Random.onUnitSphere;
                     // Dropping y and renormalising keeps the shake on the floor plane at a fixed
@@ -255,7 +255,7 @@ namespace Biped
 
             // Normalised progress through the evaluation animation, e.g. frame 15 of a 30-frame
             // GOOD gives 0.5; it keeps growing past 1, so the curves decide the end state.
-            float frame = ((float)stateActiveFrames[2]) / maxFrame;
+            float frame = ((float)stateActiveFrames[(int)RhythmBeatState.VANISH]) / maxFrame;
             Color lerpedColor = Color.Lerp(evaluationSymbolRenderer.Properties[0].color, evaluationSymbolColor, rhythmEffect.colorLerp);
             float evaluationSprAlpha = alphaCurve.Evaluate(frame);
             float evaluationSprScale = Mathf.LerpUnclamped(scaleX, scaleY, scaleCurve.Evaluate(frame));

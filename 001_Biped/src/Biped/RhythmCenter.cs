@@ -115,8 +115,8 @@ namespace Biped
 
             // Contact type 0 is read as grounded here; the indicator shows only when exactly one
             // foot is grounded.
-            bool isLeftGround = player.leftLimb.groundChecker.contactType == 0 && player.rightLimb.groundChecker.contactType != 0;
-            bool isRightGround = player.leftLimb.groundChecker.contactType != 0 && player.rightLimb.groundChecker.contactType == 0;
+            bool isLeftGround = player.leftLimb.groundChecker.contactType == GroundCheckerContactType.LAND && player.rightLimb.groundChecker.contactType != GroundCheckerContactType.LAND;
+            bool isRightGround = player.leftLimb.groundChecker.contactType != GroundCheckerContactType.LAND && player.rightLimb.groundChecker.contactType == GroundCheckerContactType.LAND;
 
             if (isShowIndicator && (isLeftGround || isRightGround))
             {

@@ -67,7 +67,7 @@ namespace Biped
             float evaluationFrame = GetEvaluationFrame(this.evaluationType);
             // Rated fade with evaluationFrame = 40: 20 frames in gives progress 0.5, scale 2.5 and
             // alpha 0.5 × baseAlpha × 0.3. Progress holds at 1 after the end.
-            float progress0 = Mathf.Min(1f, stateActiveFrames[2] / evaluationFrame);
+            float progress0 = Mathf.Min(1f, stateActiveFrames[(int)RhythmBeatState.VANISH] / evaluationFrame);
             float scale = 1f + progress0 * 3f;
             ringSide.transform.localScale = new Vector3(scale, scale, scale);
             float alphaTemp = 1f - progress0;

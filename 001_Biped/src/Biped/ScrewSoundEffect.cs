@@ -118,18 +118,18 @@ namespace Biped
 			}
 			else if (spinIndex != spinCounterEntity.syncSpinIndex)
 			{
-				// Rumble only every fifth blocked frame, and only on the local player's hands that
-				// have no ground contact (contactType 0).
+				// Rumble only every fifth blocked frame, and only on the local player's hands whose
+				// contact type is LAND.
 				if (invalideFrame % 5 == 0)
 				{
 					Creature interactiveCreature = spinCounterEntity.GetInteractiveCreature();
 					if ((bool)interactiveCreature && interactiveCreature.IsLocalPlayer)
 					{
-						if (interactiveCreature.leftLimb.groundChecker.contactType == 0 && (bool)interactiveCreature.vibration)
+						if (interactiveCreature.leftLimb.groundChecker.contactType == GroundCheckerContactType.LAND && (bool)interactiveCreature.vibration)
 						{
 							interactiveCreature.vibration.Vibrate(vibrationFrame, vibrationIntensity, 0, 0f, VibrationPriority.MEDIUM);
 						}
-						if (interactiveCreature.rightLimb.groundChecker.contactType == 0 && (bool)interactiveCreature.vibration)
+						if (interactiveCreature.rightLimb.groundChecker.contactType == GroundCheckerContactType.LAND && (bool)interactiveCreature.vibration)
 						{
 							interactiveCreature.vibration.Vibrate(0, 0f, vibrationFrame, vibrationIntensity, VibrationPriority.MEDIUM);
 						}

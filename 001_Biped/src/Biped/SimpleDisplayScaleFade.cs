@@ -79,13 +79,13 @@ namespace Biped
 			// The fade curves map elapsed state time to a 0..1 ratio. SLEEP uses ratio 0, which is
 			// the fade-in scale.
 			if (state == SimpleDisplayFadeState.FADEIN) {
-				curTargetScaleRatio = fadeInCurve.Evaluate( Mathf.Clamp01( stateActiveTimes[0] / fadeInTime));
+				curTargetScaleRatio = fadeInCurve.Evaluate( Mathf.Clamp01( stateActiveTimes[(int)SimpleDisplayFadeState.FADEIN] / fadeInTime));
 				
 			} else if (state == SimpleDisplayFadeState.SUSTAIN) {
 				curTargetScaleRatio = 1.0f;
 				
 			} else if (state == SimpleDisplayFadeState.FADEOUT) {
-				curTargetScaleRatio = fadeOutCurve.Evaluate(Mathf.Clamp01(stateActiveTimes[2] / fadeOutTime));
+				curTargetScaleRatio = fadeOutCurve.Evaluate(Mathf.Clamp01(stateActiveTimes[(int)SimpleDisplayFadeState.FADEOUT] / fadeOutTime));
 			} else {
 				curTargetScaleRatio = 0.0f;
 			}
