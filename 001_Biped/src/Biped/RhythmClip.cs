@@ -24,8 +24,8 @@ namespace Biped
             startTime = sT;
             endTime = eT;
             // Example: 2.0s divided by 1/60 floors to frame 120.
-            startFrame = Mathf.FloorToInt(startTime / 0.016666668f);
-            endFrame = Mathf.FloorToInt(endTime / 0.016666668f);
+            startFrame = Mathf.FloorToInt(startTime / TimeCounter.FixedDeltaTime);
+            endFrame = Mathf.FloorToInt(endTime / TimeCounter.FixedDeltaTime);
         }
     }
 }

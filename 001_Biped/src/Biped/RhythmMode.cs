@@ -328,7 +328,7 @@ namespace Biped
             {
                 case RhythmControllerState.PREPARATION:
                     if (countDownCounter)
-                        countDownCounter.Set(timeLoop.phaseTickCount / 60 - Mathf.FloorToInt(timeLoop.GetTime(tickID)));
+                        countDownCounter.Set(timeLoop.phaseTickCount / TimeCounter.FramePreSecond - Mathf.FloorToInt(timeLoop.GetTime(tickID)));
 
                     if (timeLoop.IsEnd(tickID))
                     {
@@ -366,7 +366,7 @@ namespace Biped
                     groove.startFrame = tickID - baseTick;
 
                     if (timeCounter)
-                        timeCounter.time = groove.startFrame * 0.016666668f;
+                        timeCounter.time = groove.startFrame * TimeCounter.FixedDeltaTime;
 
                     // The level ends 120 ticks after the last beat's input frame, which leaves
                     // time for late input on that beat. This reads the last element, so beatList

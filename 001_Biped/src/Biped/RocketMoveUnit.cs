@@ -63,7 +63,7 @@ namespace Biped
             {
                 // Fuel drains per tick as costFuel times 1/60. For example, a costFuel of 6
                 // removes 0.1 per tick.
-                currentRocketFuel -= costFuel * (1.0f / 60.0f);
+                currentRocketFuel -= costFuel * TimeCounter.FixedDeltaTime;
                 if (currentRocketFuel <= 0.0f)
                 {
                     rocketEnable = false;

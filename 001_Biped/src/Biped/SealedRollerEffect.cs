@@ -135,12 +135,12 @@ namespace Biped
                     {
                         // Treats each active frame as 1/60 s, so p is seconds in state, normalized
                         // by the open or close time.
-                        float p = 0.016666668f * cover.stateActiveFrames[(int)SealedRollerCoverState.OPEN];
+                        float p = TimeCounter.FixedDeltaTime * cover.stateActiveFrames[(int)SealedRollerCoverState.OPEN];
                         targetA = Mathf.Lerp(this.coverAngle, this.coverAngle + this.coverAngleExtend, this.coverOpenCurve.Evaluate(Mathf.Clamp01(p / this.coverOpenTime)));
                     }
                     else
                     {
-                        float p = 0.016666668f * cover.stateActiveFrames[(int)SealedRollerCoverState.CLOSE];
+                        float p = TimeCounter.FixedDeltaTime * cover.stateActiveFrames[(int)SealedRollerCoverState.CLOSE];
                         // Closing uses the same angle range; the close curve must run from 1 back
                         // to 0 for the cover to shut.
                         targetA = Mathf.Lerp(this.coverAngle, this.coverAngle + this.coverAngleExtend, this.coverCloseCurve.Evaluate(Mathf.Clamp01(p / this.coverCloseTime)));
