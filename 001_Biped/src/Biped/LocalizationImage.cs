@@ -7,7 +7,7 @@ public class LocalizationImage : MonoBehaviour
 {
   public Sprite defaultImage;
   public Sprite zhImage;
-  private string lastStr = "";
+  private string lastLanguage = "";
   private Image imageSlot;
 
   private void Start()
@@ -19,13 +19,13 @@ public class LocalizationImage : MonoBehaviour
   {
     // Runs only when the language has changed since the last swap and an Image was found, so the
     // sprite is set once per language change instead of every frame.
-    if (!(lastStr != SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage()) || !((Object) imageSlot != (Object) null))
+    if (!(lastLanguage != SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage()) || !((Object) imageSlot != (Object) null))
       return;
     // Both Chinese variants share the single zhImage; every other language uses defaultImage.
     if (SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage() == "zh" || SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage() == "zh_tw")
       imageSlot.sprite = zhImage;
     else
       imageSlot.sprite = defaultImage;
-    lastStr = SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage();
+    lastLanguage = SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage();
   }
 }

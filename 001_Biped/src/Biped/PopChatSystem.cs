@@ -63,8 +63,7 @@ namespace Biped
         public void DestoryPopChat(Transform targetTransform, int delayFrame = DelayDestoryTickCount)
         {
             PopChat popChat = null;
-            bool ret = dicPopchat.TryGetValue(targetTransform, out popChat);
-            if (!ret)
+            if (!dicPopchat.TryGetValue(targetTransform, out popChat))
             {
                 return;
             }
@@ -134,8 +133,7 @@ namespace Biped
         public PopChat GetPopChat(Transform targetTransform, GameObject prefabPopChat = null, PopChatType type = PopChatType.PopChatType_Overlay)
         {
             PopChat popChat = null;
-            bool ret = dicPopchat.TryGetValue(targetTransform, out popChat);
-            if (ret)
+            if (dicPopchat.TryGetValue(targetTransform, out popChat))
             {
                 return popChat;
             }

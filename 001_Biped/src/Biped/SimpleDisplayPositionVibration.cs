@@ -79,8 +79,8 @@ namespace Biped
 			}
 			// The shake size is random between 0 and the intensity each frame, in local units
 			// around the position captured in Awake.
-			var v2 = v * UnityEngine.Random.Range(0f, vibrationIntensity);
-			anchorTrans.localPosition = anchorPositionBase + v2;
+			var shakeOffset = v * UnityEngine.Random.Range(0f, vibrationIntensity);
+			anchorTrans.localPosition = anchorPositionBase + shakeOffset;
 		}
 
 		public void SetVibrationUpdateTag(bool b)
