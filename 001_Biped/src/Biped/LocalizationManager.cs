@@ -233,10 +233,10 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
   private void LoadData()
   {
     string strContent = "";
-    string path1 = this.dataPath + "localization_" + this.language + ".txt";
-    if (path1.Contains("://"))
+    string dataFilePath = this.dataPath + "localization_" + this.language + ".txt";
+    if (dataFilePath.Contains("://"))
     {
-      UnityWebRequest www = UnityWebRequest.Get(path1);
+      UnityWebRequest www = UnityWebRequest.Get(dataFilePath);
       UnityWebRequestAsyncOperation requestAsyncOperation = www.SendWebRequest();
       do
         ;
@@ -246,13 +246,13 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
     }
     else
     {
-      strContent = File.ReadAllText(path1);
+      strContent = File.ReadAllText(dataFilePath);
       this.ParseData(strContent, this.dicData);
     }
-    string path2 = this.voicePath + "voice_en.txt";
-    if (path2.Contains("://"))
+    string voiceFilePath = this.voicePath + "voice_en.txt";
+    if (voiceFilePath.Contains("://"))
     {
-      UnityWebRequest www = UnityWebRequest.Get(path2);
+      UnityWebRequest www = UnityWebRequest.Get(voiceFilePath);
       UnityWebRequestAsyncOperation requestAsyncOperation = www.SendWebRequest();
       do
         ;
@@ -262,7 +262,7 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
     }
     else
     {
-      strContent = File.ReadAllText(path2);
+      strContent = File.ReadAllText(voiceFilePath);
       this.ParseVoice(strContent);
     }
   }
@@ -270,10 +270,10 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
   private void LoadDefaultData()
   {
     string strContent = "";
-    string path1 = this.dataPath + "localization_en.txt";
-    if (path1.Contains("://"))
+    string dataFilePath = this.dataPath + "localization_en.txt";
+    if (dataFilePath.Contains("://"))
     {
-      UnityWebRequest www = UnityWebRequest.Get(path1);
+      UnityWebRequest www = UnityWebRequest.Get(dataFilePath);
       UnityWebRequestAsyncOperation requestAsyncOperation = www.SendWebRequest();
       do
         ;
@@ -283,13 +283,13 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
     }
     else
     {
-      strContent = File.ReadAllText(path1);
+      strContent = File.ReadAllText(dataFilePath);
       this.ParseData(strContent, this.dicDataDefault);
     }
-    string path2 = this.voicePath + "voice_en.txt";
-    if (path2.Contains("://"))
+    string voiceFilePath = this.voicePath + "voice_en.txt";
+    if (voiceFilePath.Contains("://"))
     {
-      UnityWebRequest www = UnityWebRequest.Get(path2);
+      UnityWebRequest www = UnityWebRequest.Get(voiceFilePath);
       UnityWebRequestAsyncOperation requestAsyncOperation = www.SendWebRequest();
       do
         ;
@@ -299,7 +299,7 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
     }
     else
     {
-      strContent = File.ReadAllText(path2);
+      strContent = File.ReadAllText(voiceFilePath);
       this.ParseVoice(strContent);
     }
   }

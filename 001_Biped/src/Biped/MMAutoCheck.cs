@@ -41,9 +41,9 @@ public class MMAutoCheck : MonoSingleton<MMAutoCheck>
 
     void OnSearchRet(object ev)
     {
-        LobbyRoomSearchResult ev2 = ev as LobbyRoomSearchResult;
+        LobbyRoomSearchResult searchResult = ev as LobbyRoomSearchResult;
         // The cast gives null for another payload type, and the next line would throw.
-        roomID = ev2.roomID;
+        roomID = searchResult.roomID;
     }
 
     public List<uint> testLevelList = new List<uint>();

@@ -784,24 +784,24 @@ namespace Biped
             // 碰撞流程
             if (TimeCounter.TickID - bumpTick > bumpFrame)
             {
-                foreach (var v1 in collisionCollector.collisionInfoDict)
+                foreach (var colliderContacts in collisionCollector.collisionInfoDict)
                 {
-                    foreach (var v2 in v1.Value)
+                    foreach (var contact in colliderContacts.Value)
                     {
-                        if (v2.collider == null) continue;
+                        if (contact.collider == null) continue;
                         // Only contacts that began this tick count. Contacts that persist across
                         // ticks never re-trigger a bump.
-                        if (v2.enterTick != TimeCounter.TickID) continue;
-                        if (v2.collider.CompareTag(TAG_BOAT_ROPE)) continue;
-                        if (v2.collider.gameObject.layer == LayerMask.NameToLayer("Creature")) continue;
+                        if (contact.enterTick != TimeCounter.TickID) continue;
+                        if (contact.collider.CompareTag(TAG_BOAT_ROPE)) continue;
+                        if (contact.collider.gameObject.layer == LayerMask.NameToLayer("Creature")) continue;
                         // bumpTick can change inside this loop, but the break below only leaves
                         // the inner loop. Once a bump registers this tick, TickID minus bumpTick
                         // is 0, so the check stops further bumps on other collider entries.
                         if (TimeCounter.TickID - bumpTick >= bumpFrame)
                         {
-                            Vector3 speed = Vector3.ProjectOnPlane(v2.relativeVelocity, bouyancyBody.submergeDirection);
+                            Vector3 speed = Vector3.ProjectOnPlane(contact.relativeVelocity, bouyancyBody.submergeDirection);
                             float speedClamp = speed.magnitude;
-                            Vector3 bumpDirection = Vector3.ProjectOnPlane(v2.point - plateRig.transform.position, bouyancyBody.submergeDirection);
+                            Vector3 bumpDirection = Vector3.ProjectOnPlane(contact.point - plateRig.transform.position, bouyancyBody.submergeDirection);
                             // Hit speed is the relative velocity in the surface plane, mapped
                             // between the min and max hit speeds. With a min of 0 and a max of
                             // 6.4, a 3.2 hit gives 0.5.
@@ -809,7 +809,7 @@ namespace Biped
                             float bumpVelocity = Mathf.Lerp(bumpVelocityMin, bumpVelocityMax, bumpRatio);
                             this.bumpTick = TimeCounter.TickID;
                             this.bumpRatio = bumpRatio;
-                            this.bumpRig = v2.collider.attachedRigidbody;
+                            this.bumpRig = contact.collider.attachedRigidbody;
                             break;
                         }
                     }

@@ -106,16 +106,16 @@ namespace Biped
             portBoatList.Add(nB);
 
             //ignore collider
-            Collider[] colliderList2 = nB.GetComponentsInChildren<Collider>();
-            for(int tempI = 0; tempI < colliderList2.Length; tempI++)
+            Collider[] boatColliderList = nB.GetComponentsInChildren<Collider>();
+            for(int tempI = 0; tempI < boatColliderList.Length; tempI++)
             {
-                if(!colliderList2[tempI].isTrigger)
+                if(!boatColliderList[tempI].isTrigger)
                 {
                     for(int tempJ = 0; tempJ < portColliderList.Count; tempJ++)
                     {
                         // Stops the boat's solid colliders from pushing against the port, so they
                         // cannot fight the joint.
-                        Physics.IgnoreCollision(colliderList2[tempI], portColliderList[tempJ],true);
+                        Physics.IgnoreCollision(boatColliderList[tempI], portColliderList[tempJ],true);
                     }
                     
                 }

@@ -211,19 +211,19 @@ namespace Biped
             currBoatDriveDirection /= (float)boatDriveDirectionHistoryProperty.Count;
 
             boatVelocityDirection = currBoatVelocityDirection;
-            Vector3 currBoatVelocityDirection2 = Vector3.zero;
+            Vector3 avgBoatVelocityDirection = Vector3.zero;
             for (int tempI = 0; tempI < boatVelocityDirectionHistoryProperty.Count; tempI++)
             {
-                currBoatVelocityDirection2 += boatVelocityDirectionHistoryProperty.PrevValue(tempI);
+                avgBoatVelocityDirection += boatVelocityDirectionHistoryProperty.PrevValue(tempI);
             }
-            currBoatVelocityDirection2 /= (float)boatVelocityDirectionHistoryProperty.Count;
+            avgBoatVelocityDirection /= (float)boatVelocityDirectionHistoryProperty.Count;
 
 
             // Below this speed the velocity direction is too small to trust for LookRotation, so
             // the model keeps its last rotation.
             if (projBoatSpeed > rotateSpeedProjThreshold)
             {
-                Quaternion platModelDestRotation = Quaternion.LookRotation(currBoatVelocityDirection2, niceBoat.plateRig.transform.up);
+                Quaternion platModelDestRotation = Quaternion.LookRotation(avgBoatVelocityDirection, niceBoat.plateRig.transform.up);
                 Quaternion rotationQuaternion = Quaternion.Inverse(plateGraphicsTrans.rotation)*platModelDestRotation;
                 // Keeps only the yaw relative to the Inner transform. Pitch and roll from the
                 // velocity would tip the model.

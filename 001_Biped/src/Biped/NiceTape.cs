@@ -190,11 +190,11 @@ namespace Biped
 				var joint = attach.attachJoint;
 				var rigPos = attach.ragdoll.footPart.position;
 				var pos = attach.attachMaterial.transform.position + extendDir * (snapHeight + 0.075f) + stickAccumulationJointShiftRuntime - rigPos;
-				var pos1 = Vector3.ProjectOnPlane(pos, extendDir);
-				var pos2 = Vector3.Project(pos, extendDir);
+				var sideOffset = Vector3.ProjectOnPlane(pos, extendDir);
+				var axialOffset = Vector3.Project(pos, extendDir);
 				// Sideways anchor motion has a dead zone of snapRadius and moves at most snapStep
 				// per tick. Along the axis it moves directly.
-				var gap = rigPos + pos2 + pos1.normalized * Mathf.Min(Mathf.Max(pos1.magnitude - snapRadius, 0), snapStep);
+				var gap = rigPos + axialOffset + sideOffset.normalized * Mathf.Min(Mathf.Max(sideOffset.magnitude - snapRadius, 0), snapStep);
 				joint.anchor = attach.attachMaterial.transform.worldToLocalMatrix.MultiplyPoint(gap);
 			}
 		}

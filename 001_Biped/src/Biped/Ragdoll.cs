@@ -75,7 +75,7 @@ namespace Biped
         /// Returns the group id used by GetPartGroup: 1 for a name in the left limb list, 2 for the
         /// right, 0 otherwise. Left is checked first, so a name in both lists counts as left.
         /// </summary>
-        private int GetPartGoupName(string name)
+        private int GetPartGroupIdByName(string name)
         {
             for (int i = 0; i < Creature.NAME_GROUP_LIMB_L.Length; i++)
             {
@@ -133,7 +133,7 @@ namespace Biped
             RagdollPart part = new RagdollPart(this, nameId, rb);
             partList[partId] = part;
 
-            int groupId = GetPartGoupName(nameId);
+            int groupId = GetPartGroupIdByName(nameId);
             if (groupId == 2)
             {
                 group_limb_right.Add(part);
@@ -156,7 +156,7 @@ namespace Biped
         /// </summary>
         public void RemovePart(int partId)
         {
-            int groupId = GetPartGoupName(partList[partId].nameId);
+            int groupId = GetPartGroupIdByName(partList[partId].nameId);
             if (groupId == 2)
             {
                 group_limb_right.Remove(partList[partId]);

@@ -15,7 +15,7 @@ namespace Biped
             get
             {
                 // Equals bps / 1024; 2048 gives 2.
-                return (((float)bps * 10 / 1024) * 0.1f);
+                return ((bps * 10 / 1024) * 0.1f);
             }
         }
 

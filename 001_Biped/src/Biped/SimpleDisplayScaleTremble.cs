@@ -65,7 +65,7 @@ namespace Biped
 			// The last frame can pass 1, so the curve should hold its value past 1.
 			if (scaleTrembleTimeRuntime < scaleTrembleTime) {
 				scaleTrembleTimeRuntime += Time.deltaTime;
-				var lerp = (float)scaleTrembleTimeRuntime / scaleTrembleTime;
+				var lerp = scaleTrembleTimeRuntime / scaleTrembleTime;
 				scaleMultiplier = Mathf.Lerp(1.0f, scaleTrembleMultiplier, scaleTrembleCurve.Evaluate(lerp));
 				if (scaleTrembleTimeRuntime >= scaleTrembleTime) {
 					scaleUpdatePendingTag = false;
