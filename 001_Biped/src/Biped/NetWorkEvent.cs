@@ -10,7 +10,7 @@ namespace Biped
     public struct NetWorkEvent
     {
         public long debugId;
-        public NetEventType ty;
+        public NetEventType type;
         public object arg1;
         public object arg2;
         public object arg3;
@@ -22,7 +22,7 @@ namespace Biped
         public NetWorkEvent(NetEventType ev, object arg1_, object arg2_, object arg3_)
         {
             debugId = 0;
-            ty = ev;
+            type = ev;
             arg1 = arg1_;
             arg2 = arg2_;
             arg3 = arg3_;
@@ -48,7 +48,7 @@ namespace Biped
         {
             return new string[]{
                 linePrefix + $"debugId: {debugId}",
-                linePrefix + "Type: " + ty.ToString(),
+                linePrefix + "Type: " + type.ToString(),
                 linePrefix + $"arg1: {arg1}",
                 linePrefix + $"arg2: {arg2}",
                 linePrefix + $"arg3: {arg3}",
