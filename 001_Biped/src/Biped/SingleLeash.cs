@@ -84,10 +84,10 @@ namespace Biped
 				this.UpdateColider(this.itemColider_);
 				foreach (TriggerCollector.TriggerColliderData triggerColliderData in this.collector.currentTriggerInfoList)
 				{
-					LeashReactor component = triggerColliderData.triggerCol.gameObject.GetComponent<LeashReactor>();
-					if (component)
+					LeashReactor reactor = triggerColliderData.triggerCol.gameObject.GetComponent<LeashReactor>();
+					if (reactor)
 					{
-						component.OnAct();
+						reactor.OnAct();
 					}
 				}
 				return;
@@ -113,12 +113,12 @@ namespace Biped
 		{
 			if (collider && this.attachCreature)
 			{
-				Vector3 vector = this.headPointTran.position - this.part.rigidbody.position;
+				Vector3 footToHead = this.headPointTran.position - this.part.rigidbody.position;
 				// The collider sits halfway between the head point and the foot and turns so its
 				// local X axis runs along the leash. X scale becomes the leash length, and all
 				// axes are divided by the parent scale so world size is not scaled twice.
 				collider.gameObject.transform.position = (this.headPointTran.position + this.part.rigidbody.position) * 0.5f;
-				collider.gameObject.transform.rotation = Quaternion.FromToRotation(Vector3.right, vector);
+				collider.gameObject.transform.rotation = Quaternion.FromToRotation(Vector3.right, footToHead);
 				collider.gameObject.transform.localScale = new Vector3(this.runtimeDis / base.gameObject.transform.localScale.x, 1f / base.gameObject.transform.localScale.y, 1f / base.gameObject.transform.localScale.z);
 			}
 		}
@@ -186,68 +186,68 @@ namespace Biped
 				CreatureInput creatureInput = ECS.Current.GetEntityComponent(creature.entityID, EntityComponentType.ECT_CreatureInput) as CreatureInput;
 				if (creatureInput && creatureInput.LeftSingleStandFrame > this.GetAttachFrame(creature))
 				{
-					RagdollPart part = creature.localRagdoll.GetPart("RightFoot");
-					if (part.leashAttached)
+					RagdollPart rightFoot = creature.localRagdoll.GetPart("RightFoot");
+					if (rightFoot.leashAttached)
 					{
 						continue;
 					}
-					LeashEvent item = default(LeashEvent);
-					item.leash = this;
-					item.DeatchFrame = this.deattachFrame;
-					item.footIdx = 1;
-					item.creature = creature.entityID;
-					item.part = part;
-					item.avatar = creature.GetComponent<CreatureAvatar>().GetPart(4);
-					MonoSingleton<SingleLeashMgr>.Instance.LeashPreAttach(item);
+					LeashEvent leashEvent = default(LeashEvent);
+					leashEvent.leash = this;
+					leashEvent.DeatchFrame = this.deattachFrame;
+					leashEvent.footIdx = 1;
+					leashEvent.creature = creature.entityID;
+					leashEvent.part = rightFoot;
+					leashEvent.avatar = creature.GetComponent<CreatureAvatar>().GetPart(4);
+					MonoSingleton<SingleLeashMgr>.Instance.LeashPreAttach(leashEvent);
 					return;
 				}
 				else if (creatureInput && creatureInput.RightSingleStandFrame > this.GetAttachFrame(creature))
 				{
-					RagdollPart part2 = creature.localRagdoll.GetPart("LeftFoot");
-					if (part2.leashAttached)
+					RagdollPart leftFoot = creature.localRagdoll.GetPart("LeftFoot");
+					if (leftFoot.leashAttached)
 					{
 						continue;
 					}
-					LeashEvent item2 = default(LeashEvent);
-					item2.leash = this;
-					item2.DeatchFrame = this.deattachFrame;
-					item2.footIdx = 0;
-					item2.creature = creature.entityID;
-					item2.part = part2;
-					item2.avatar = creature.GetComponent<CreatureAvatar>().GetPart(2);
-					MonoSingleton<SingleLeashMgr>.Instance.LeashPreAttach(item2);
+					LeashEvent leashEvent = default(LeashEvent);
+					leashEvent.leash = this;
+					leashEvent.DeatchFrame = this.deattachFrame;
+					leashEvent.footIdx = 0;
+					leashEvent.creature = creature.entityID;
+					leashEvent.part = leftFoot;
+					leashEvent.avatar = creature.GetComponent<CreatureAvatar>().GetPart(2);
+					MonoSingleton<SingleLeashMgr>.Instance.LeashPreAttach(leashEvent);
 					return;
 				}
 				else if (creature.localRagdoll.GetPart("LeftFoot").leashAttached && creatureInput && creatureInput.StickActivatedFrame[1] > this.GetAttachFrame(creature))
 				{
-					RagdollPart part3 = creature.localRagdoll.GetPart("RightFoot");
-					if (part3.leashAttached)
+					RagdollPart rightFoot = creature.localRagdoll.GetPart("RightFoot");
+					if (rightFoot.leashAttached)
 					{
 						continue;
 					}
-					LeashEvent item3 = default(LeashEvent);
-					item3.leash = this;
-					item3.DeatchFrame = this.deattachFrame;
-					item3.footIdx = 1;
-					item3.creature = creature.entityID;
-					item3.part = part3;
-					item3.avatar = creature.GetComponent<CreatureAvatar>().GetPart(4);
-					MonoSingleton<SingleLeashMgr>.Instance.LeashPreAttach(item3);
+					LeashEvent leashEvent = default(LeashEvent);
+					leashEvent.leash = this;
+					leashEvent.DeatchFrame = this.deattachFrame;
+					leashEvent.footIdx = 1;
+					leashEvent.creature = creature.entityID;
+					leashEvent.part = rightFoot;
+					leashEvent.avatar = creature.GetComponent<CreatureAvatar>().GetPart(4);
+					MonoSingleton<SingleLeashMgr>.Instance.LeashPreAttach(leashEvent);
 					return;
 				}
 				else if (creature.localRagdoll.GetPart("RightFoot").leashAttached && creatureInput && creatureInput.StickActivatedFrame[0] > this.GetAttachFrame(creature))
 				{
-					RagdollPart part4 = creature.localRagdoll.GetPart("LeftFoot");
-					if (!part4.leashAttached)
+					RagdollPart leftFoot = creature.localRagdoll.GetPart("LeftFoot");
+					if (!leftFoot.leashAttached)
 					{
-						LeashEvent item4 = default(LeashEvent);
-						item4.leash = this;
-						item4.DeatchFrame = this.deattachFrame;
-						item4.footIdx = 0;
-						item4.creature = creature.entityID;
-						item4.part = part4;
-						item4.avatar = creature.GetComponent<CreatureAvatar>().GetPart(2);
-						MonoSingleton<SingleLeashMgr>.Instance.LeashPreAttach(item4);
+						LeashEvent leashEvent = default(LeashEvent);
+						leashEvent.leash = this;
+						leashEvent.DeatchFrame = this.deattachFrame;
+						leashEvent.footIdx = 0;
+						leashEvent.creature = creature.entityID;
+						leashEvent.part = leftFoot;
+						leashEvent.avatar = creature.GetComponent<CreatureAvatar>().GetPart(2);
+						MonoSingleton<SingleLeashMgr>.Instance.LeashPreAttach(leashEvent);
 						return;
 					}
 				}
@@ -282,35 +282,35 @@ namespace Biped
 		/// </summary>
 		private void LeashSpeedModeUpdate()
 		{
-			float d = 0.5f;
+			float pullSpeed = 0.5f;
 			this.runtimeDis = Vector3.Distance(this.headPointTran.position, this.part.rigidbody.position);
 			if (this.runtimeDis > this.addDistance)
 			{
-				Vector3 normalized = (this.headPointTran.position - this.part.rigidbody.position).normalized;
+				Vector3 leashDir = (this.headPointTran.position - this.part.rigidbody.position).normalized;
 				RagdollPart[] allParts = this.attachCreature.localRagdoll.GetAllParts();
 				// An angle over 90° between lastSpeed and the direction from head to foot means
 				// the head is moving away from the foot.
-				if (this.lastSpeed != Vector3.zero && Vector3.Angle(this.lastSpeed, -normalized) > 90f)
+				if (this.lastSpeed != Vector3.zero && Vector3.Angle(this.lastSpeed, -leashDir) > 90f)
 				{
-					Vector3 a = Vector3.Project(this.lastSpeed, normalized);
+					Vector3 headSpeedAlongLeash = Vector3.Project(this.lastSpeed, leashDir);
 					for (int i = 0; i < allParts.Length; i++)
 					{
-						Vector3 a2 = Vector3.Project(allParts[i].rigidbody.velocity, normalized);
-						allParts[i].rigidbody.velocity = allParts[i].rigidbody.velocity - a2 + a + normalized * d;
+						Vector3 partVelocityAlongLeash = Vector3.Project(allParts[i].rigidbody.velocity, leashDir);
+						allParts[i].rigidbody.velocity = allParts[i].rigidbody.velocity - partVelocityAlongLeash + headSpeedAlongLeash + leashDir * pullSpeed;
 						if (this.runtimeDis > this.maxDistance)
 						{
-							allParts[i].rigidbody.velocity += normalized * d;
+							allParts[i].rigidbody.velocity += leashDir * pullSpeed;
 						}
 					}
 					return;
 				}
 				for (int j = 0; j < allParts.Length; j++)
 				{
-					Vector3 a3 = Vector3.Project(allParts[j].rigidbody.velocity, normalized);
-					allParts[j].rigidbody.velocity = allParts[j].rigidbody.velocity - a3 + normalized * d;
+					Vector3 partVelocityAlongLeash = Vector3.Project(allParts[j].rigidbody.velocity, leashDir);
+					allParts[j].rigidbody.velocity = allParts[j].rigidbody.velocity - partVelocityAlongLeash + leashDir * pullSpeed;
 					if (this.runtimeDis > this.maxDistance)
 					{
-						allParts[j].rigidbody.velocity += normalized * d;
+						allParts[j].rigidbody.velocity += leashDir * pullSpeed;
 					}
 				}
 			}
@@ -326,9 +326,9 @@ namespace Biped
 			this.runtimeDis = Vector3.Distance(this.headPointTran.position, this.part.rigidbody.position);
 			if (this.runtimeDis > this.addDistance)
 			{
-				Vector3 a = (this.headPointTran.position - this.part.rigidbody.position).normalized;
-				Debug.DrawRay(this.part.rigidbody.position, a, Color.red);
-				this.part.rigidbody.AddForce(a * (this.runtimeDis - this.addDistance) * this.AddForce * this.disFactor, ForceMode.Force);
+				Vector3 leashDir = (this.headPointTran.position - this.part.rigidbody.position).normalized;
+				Debug.DrawRay(this.part.rigidbody.position, leashDir, Color.red);
+				this.part.rigidbody.AddForce(leashDir * (this.runtimeDis - this.addDistance) * this.AddForce * this.disFactor, ForceMode.Force);
 			}
 		}
 
@@ -336,22 +336,22 @@ namespace Biped
 		{
 			if (this.oldLeashFlag)
 			{
-				CreatureGoodMotion component = this.attachCreature.GetComponent<CreatureGoodMotion>();
+				CreatureGoodMotion goodMotion = this.attachCreature.GetComponent<CreatureGoodMotion>();
 				if (this.attachStatus.location == LocationStatus.AIR)
 				{
-					component.body.accHAir = this.airACC;
+					goodMotion.body.accHAir = this.airACC;
 				}
 				else
 				{
-					component.body.accHAir = this.defaultACC;
+					goodMotion.body.accHAir = this.defaultACC;
 				}
 			}
 			this.CalcHeadSpeed();
-			RagdollPart part = this.attachCreature.localRagdoll.GetPart("LeftFoot");
-			RagdollPart part2 = this.attachCreature.localRagdoll.GetPart("RightFoot");
+			RagdollPart leftFoot = this.attachCreature.localRagdoll.GetPart("LeftFoot");
+			RagdollPart rightFoot = this.attachCreature.localRagdoll.GetPart("RightFoot");
 			if (this.oldLeashFlag)
 			{
-				if (part.leashAttached && part2.leashAttached)
+				if (leftFoot.leashAttached && rightFoot.leashAttached)
 				{
 					this.LeashForceModeUpdate();
 				}
@@ -368,19 +368,19 @@ namespace Biped
 				this.OnDeattach();
 				// This reads part positions after OnDeattach, which is why part is cleared only at
 				// the end.
-				Vector3 to = (this.headPointTran.position - this.part.rigidbody.position).normalized;
-				float f = Vector3.Angle(to, Vector3.up);
-				Logger.LogInfo("leash deattach angle ----" + f.ToString(), null);
+				Vector3 leashDir = (this.headPointTran.position - this.part.rigidbody.position).normalized;
+				float leashAngle = Vector3.Angle(leashDir, Vector3.up);
+				Logger.LogInfo("leash deattach angle ----" + leashAngle.ToString(), null);
 				// On release, if the leash lies between 25° and 90° from vertical, the held foot's
 				// velocity is scaled along the leash and across it, giving it a fling.
-				if (f > this.speedAddAngleMin && this.speedAddAngleMax > f && this.oldLeashFlag)
+				if (leashAngle > this.speedAddAngleMin && this.speedAddAngleMax > leashAngle && this.oldLeashFlag)
 				{
 					RagdollPart[] allParts = this.attachCreature.localRagdoll.GetAllParts();
 					for (int i = 0; i < allParts.Length; i++)
 					{
-						Vector3 vector = Vector3.Project(this.part.rigidbody.velocity, to);
-						Vector3 vector2 = this.part.rigidbody.velocity - vector;
-						this.part.rigidbody.velocity = vector * this.deattachLineSpeedFactor + vector2 * this.deattachTangentSpeedFactor;
+						Vector3 velocityAlongLeash = Vector3.Project(this.part.rigidbody.velocity, leashDir);
+						Vector3 velocityAcrossLeash = this.part.rigidbody.velocity - velocityAlongLeash;
+						this.part.rigidbody.velocity = velocityAlongLeash * this.deattachLineSpeedFactor + velocityAcrossLeash * this.deattachTangentSpeedFactor;
 						break;
 					}
 				}
