@@ -628,8 +628,7 @@ namespace Biped
 		{
 			// Only the base tick is compared. Any authority change goes through RecordInfo and
 			// advances it, so no state change is skipped.
-			bool s0 = targetNetState.moveUpdateTick == moveUpdateTick;
-			return s0;
+			return targetNetState.moveUpdateTick == moveUpdateTick;
 		}
 		//复制状态内容到当前时序值，通常是同步触发后，拷贝要同步的状态值
 		public override void Assign(SimpleMoveObjectNetState targetNetState)

@@ -393,9 +393,9 @@ namespace Biped
 			case SimpleSingleLeashState.DISCONNECT:
 				if (stateHistoryProperty.Prev != SimpleSingleLeashState.DISCONNECT)
 				{
-					foreach (SimpleRopeSegment segment2 in rope.segmentList)
+					foreach (SimpleRopeSegment segment in rope.segmentList)
 					{
-						segment2.col.enabled = false;
+						segment.col.enabled = false;
 					}
 				}
 				break;

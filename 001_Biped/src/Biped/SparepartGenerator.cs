@@ -106,10 +106,10 @@ namespace Biped
         {
             base.Init(id, tickID);
             var list = GetComponentsInChildren<Sparepart>();
-            foreach (var i in list)
+            foreach (var sparepart in list)
             {
-                i.generator = this;
-                i.status.Die();
+                sparepart.generator = this;
+                sparepart.status.Die();
             }
             this.assembleTag = this.assembleStartTag;
         }

@@ -115,24 +115,24 @@ namespace Biped
             int tempSign = 0;
             // Both angles go to 0..359 whole degrees; a jump of more than 270 between ticks counts
             // as crossing the 0/360 seam and adds or removes one full round.
-            int p1 = (int)(pointAngle + 360) % 360;
-            int p2 = (int)(angle + 360) % 360;
-            float deltaAngle2 = 0;
-            if (p2 != p1)
+            int prevDegree = (int)(pointAngle + 360) % 360;
+            int curDegree = (int)(angle + 360) % 360;
+            float tickDeltaAngle = 0;
+            if (curDegree != prevDegree)
             {
-                tempSign = p1 < p2 ? 1 : -1;
-                if(Mathf.Abs(p1-p2)>270)
+                tempSign = prevDegree < curDegree ? 1 : -1;
+                if(Mathf.Abs(prevDegree-curDegree)>270)
                 {
                     tempSign *= -1;
                     pointRound += tempSign;
                 }
-                deltaAngle2 = angle - pointAngle;
+                tickDeltaAngle = angle - pointAngle;
                 pointAngle = angle;
             }
 
             // Wind-up fraction; with 720, one full round plus 180 degrees gives (360+180)/720 =
             // 0.75.
-            percent = (pointRound * 360 + p2) * 1f / springAngle;
+            percent = (pointRound * 360 + curDegree) * 1f / springAngle;
 
             float stickDegree = 0;
             float autoDegree = 0;
@@ -215,9 +215,9 @@ namespace Biped
 
                 // Rumble strength follows rotation this tick; 30 degrees or more gives full scale
                 // 1, times 0.4.
-                var scale2 = Mathf.Clamp01(12 * Mathf.Abs(deltaAngle2) / 360);
+                var rumbleScale = Mathf.Clamp01(12 * Mathf.Abs(tickDeltaAngle) / 360);
 
-                curGoodMotion.creature.vibration.Vibrate(0, 0, 4, scale2 * 0.4f, VibrationPriority.MEDIUM);
+                curGoodMotion.creature.vibration.Vibrate(0, 0, 4, rumbleScale * 0.4f, VibrationPriority.MEDIUM);
 
                 // Another pulse needs a percent change of 5% when fully wound up to 10% at zero.
                 float minRatio = 0.05f + 0.05f * (1f - percent);

@@ -25,10 +25,10 @@ namespace Biped
 				return;
 			}
 			// Remaining steps are count+1-step; count 4, step 1 shows 4.
-			int num = stepCountDown.count + 1 - stepCountDown.step;
-			if (count != num)
+			int remaining = stepCountDown.count + 1 - stepCountDown.step;
+			if (count != remaining)
 			{
-				count = num;
+				count = remaining;
 				displayNumber.SetNumber(count);
 				displayNumber.Pop(8, 1.08f);
 			}

@@ -42,21 +42,21 @@ namespace Biped
 		{
 			// lerp 1 jumps straight to the source percent; smaller values ease toward it over
 			// ticks.
-			float num = Mathf.Lerp(percent, spinCounter.GetPercent(), lerp);
+			float syncedPercent = Mathf.Lerp(percent, spinCounter.GetPercent(), lerp);
 			// Platforms within 0.001 of the target are left alone.
-			if ((bool)moveable && Mathf.Abs(num - moveable.Ratio) > 0.001f)
+			if ((bool)moveable && Mathf.Abs(syncedPercent - moveable.Ratio) > 0.001f)
 			{
-				moveable.DoPercent(num);
+				moveable.DoPercent(syncedPercent);
 			}
-			if ((bool)rotateble && Mathf.Abs(num - rotateble.Ratio) > 0.001f)
+			if ((bool)rotateble && Mathf.Abs(syncedPercent - rotateble.Ratio) > 0.001f)
 			{
-				rotateble.DoPercent(num);
+				rotateble.DoPercent(syncedPercent);
 			}
-			if ((bool)scaleble && Mathf.Abs(num - scaleble.Ratio) > 0.001f)
+			if ((bool)scaleble && Mathf.Abs(syncedPercent - scaleble.Ratio) > 0.001f)
 			{
-				scaleble.DoPercent(num);
+				scaleble.DoPercent(syncedPercent);
 			}
-			percent = num;
+			percent = syncedPercent;
 		}
 
 		public override void Tick(int tickID)
@@ -91,12 +91,12 @@ namespace Biped
 						// Expects at least one platform to be set; the smaller of the moveable and
 						// rotatable looper ratios (or the scale platform's when it is the only one)
 						// is written back as the source percent.
-						float a = (bool)moveable ? moveable.timeLooper.GetRatioTime(tickID) : ((bool)rotateble ? rotateble.timeLooper.GetRatioTime(tickID) : scaleble.timeLooper.GetRatioTime(tickID));
+						float recoveredPercent = (bool)moveable ? moveable.timeLooper.GetRatioTime(tickID) : ((bool)rotateble ? rotateble.timeLooper.GetRatioTime(tickID) : scaleble.timeLooper.GetRatioTime(tickID));
 						if ((bool)rotateble)
 						{
-							a = Mathf.Min(a, rotateble.timeLooper.GetRatioTime(tickID));
+							recoveredPercent = Mathf.Min(recoveredPercent, rotateble.timeLooper.GetRatioTime(tickID));
 						}
-						spinCounter.SetPercent(Mathf.Clamp01(a));
+						spinCounter.SetPercent(Mathf.Clamp01(recoveredPercent));
 					}
 					else
 					{

@@ -121,9 +121,9 @@ namespace Biped
         #region NetState
         public INetState CaptureState(SnapShot frameSnap)
         {
-            var state1 = frameSnap.AllocStatus(StatusType.SimpleInt) as SimpleIntState;
-            state1.simpleValue = playRef;
-            return state1;
+            var state = frameSnap.AllocStatus(StatusType.SimpleInt) as SimpleIntState;
+            state.simpleValue = playRef;
+            return state;
         }
 
         public override void RecvState(INetState state, int remoteTick)
@@ -137,17 +137,17 @@ namespace Biped
         /// </summary>
         public void ApplyState(INetState state, int remoteTick)
         {
-            SimpleIntState s1 = (state as SimpleIntState);
-            if (playRef != s1.simpleValue)
+            SimpleIntState intState = (state as SimpleIntState);
+            if (playRef != intState.simpleValue)
             {
-                if (s1.simpleValue == 1 && playRef == 0)
+                if (intState.simpleValue == 1 && playRef == 0)
                 {
                     Do();
                 }
-                else if (s1.simpleValue == 0 && playRef ==1)
+                else if (intState.simpleValue == 0 && playRef ==1)
                 {
                     ReDo();
-                }else if (s1.simpleValue == 2 && playRef == 0)
+                }else if (intState.simpleValue == 2 && playRef == 0)
                 {
                     DoLoop();
                 }

@@ -209,10 +209,10 @@ namespace Biped
 			if (simpleIntState.simpleValue2 != levelTimerStopTick)
 			{
 				levelTimerStopTick = simpleIntState.simpleValue2;
-				CoopMode coopMode2 = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode2)
+				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
+				if ((bool)coopMode)
 				{
-					coopMode2.countDownTimer.time = 0;
+					coopMode.countDownTimer.time = 0;
 				}
 			}
 		}
@@ -232,10 +232,10 @@ namespace Biped
 			if (simpleIntState.simpleValue2 != levelTimerStopTick)
 			{
 				levelTimerStopTick = simpleIntState.simpleValue2;
-				CoopMode coopMode2 = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode2)
+				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
+				if ((bool)coopMode)
 				{
-					coopMode2.countDownTimer.time = 0;
+					coopMode.countDownTimer.time = 0;
 				}
 			}
 		}

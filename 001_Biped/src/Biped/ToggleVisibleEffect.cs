@@ -31,11 +31,11 @@ namespace Biped
 		{
 			if (toggle != null && toggleBody != null)
 			{
-				bool flag = toggle.value == 1;
-				toggleBody.gameObject.SetActive(flag);
-				if (visible != flag)
+				bool isOn = toggle.value == 1;
+				toggleBody.gameObject.SetActive(isOn);
+				if (visible != isOn)
 				{
-					visible = flag;
+					visible = isOn;
 					if (visible)
 					{
 						onVisibleEvent.Invoke();

@@ -78,13 +78,13 @@ namespace Biped
         /// </summary>
         public int GetChallengeScoreCount(int Score)
         {
-            int num = 0;
+            int count = 0;
             for (int i = challengeStat.Count - 1; i >= 0; --i)
             {
                 if (challengeStat[i].Score >= Score)
-                    num++;
+                    count++;
             }
-            return num;
+            return count;
         }
 
         /// <summary>

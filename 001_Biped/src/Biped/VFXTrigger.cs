@@ -193,15 +193,15 @@ namespace Biped
         public GameObject PlayEffect(Vector3 position, Quaternion rotation)
         {
             CreateEffect();
-            GameObject v = null;
+            GameObject effectObject = null;
             if (particleSys)
             {
                 particleSys.gameObject.transform.position = position;
                 particleSys.gameObject.transform.rotation = rotation;
-                assoicateObj.TryGetValue(particleSys, out v);
+                assoicateObj.TryGetValue(particleSys, out effectObject);
             }
             DoPlayEffect();
-            return v;
+            return effectObject;
         }
         //生成特效实体
         public void PlayEffect()

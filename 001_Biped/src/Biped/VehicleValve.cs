@@ -52,11 +52,11 @@ namespace Biped
 
 		public void LimitValveHandle()
 		{
-			SoftJointLimit softJointLimit = default(SoftJointLimit);
+			SoftJointLimit lowLimit = default(SoftJointLimit);
 			// With fullAngle 240 the joint is limited to -120..+120 degrees.
-			softJointLimit.limit = -0.5f * fullAngle;
-			SoftJointLimit softJointLimit2 = default(SoftJointLimit);
-			softJointLimit2.limit = 0.5f * fullAngle;
+			lowLimit.limit = -0.5f * fullAngle;
+			SoftJointLimit highLimit = default(SoftJointLimit);
+			highLimit.limit = 0.5f * fullAngle;
 			if (fullAngle % 360f == 0f)
 			{
 				valveRig.GetComponent<ConfigurableJoint>().angularXMotion = ConfigurableJointMotion.Free;
@@ -65,8 +65,8 @@ namespace Biped
 			{
 				valveRig.GetComponent<ConfigurableJoint>().angularXMotion = ConfigurableJointMotion.Limited;
 			}
-			valveRig.GetComponent<ConfigurableJoint>().lowAngularXLimit = softJointLimit;
-			valveRig.GetComponent<ConfigurableJoint>().highAngularXLimit = softJointLimit2;
+			valveRig.GetComponent<ConfigurableJoint>().lowAngularXLimit = lowLimit;
+			valveRig.GetComponent<ConfigurableJoint>().highAngularXLimit = highLimit;
 		}
 
 		public void FreeValveHandle()
@@ -76,15 +76,15 @@ namespace Biped
 
 		public void StickValveHandle()
 		{
-			SoftJointLimit softJointLimit = default(SoftJointLimit);
+			SoftJointLimit lowLimit = default(SoftJointLimit);
 			// Locks the joint within one degree either side of the last angle so a released valve
 			// stays where it was left; the minus sign matches the joint's X-axis convention.
-			softJointLimit.limit = 0f - pointAngle - 1f;
-			SoftJointLimit softJointLimit2 = default(SoftJointLimit);
-			softJointLimit2.limit = 0f - pointAngle + 1f;
+			lowLimit.limit = 0f - pointAngle - 1f;
+			SoftJointLimit highLimit = default(SoftJointLimit);
+			highLimit.limit = 0f - pointAngle + 1f;
 			valveRig.GetComponent<ConfigurableJoint>().angularXMotion = ConfigurableJointMotion.Limited;
-			valveRig.GetComponent<ConfigurableJoint>().lowAngularXLimit = softJointLimit;
-			valveRig.GetComponent<ConfigurableJoint>().highAngularXLimit = softJointLimit2;
+			valveRig.GetComponent<ConfigurableJoint>().lowAngularXLimit = lowLimit;
+			valveRig.GetComponent<ConfigurableJoint>().highAngularXLimit = highLimit;
 			// Clears leftover spin so the valve does not push against the tight limits.
 			valveRig.angularVelocity = Vector3.zero;
 		}
