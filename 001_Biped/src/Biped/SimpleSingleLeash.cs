@@ -363,7 +363,7 @@ namespace Biped
 				break;
 			// DISCONNECTING: after detachDisconnectFrame ticks the head is released too.
 			default:
-				if (stateActiveFrames[1] > detachDisconnectFrame)
+				if (stateActiveFrames[(int)SimpleSingleLeashState.DISCONNECTING] > detachDisconnectFrame)
 				{
 					rope.DisconnectHead();
 					state = SimpleSingleLeashState.DISCONNECT;
@@ -411,7 +411,7 @@ namespace Biped
 			if (state != SimpleSingleLeashState.CONNECT)
 			{
 				// Resets swing values once, on the first tick after leaving CONNECT.
-				if (stateInactiveFrames[0] == 0)
+				if (stateInactiveFrames[(int)SimpleSingleLeashState.CONNECT] == 0)
 				{
 					info.swingTag = false;
 					info.swingHorizontalSign = 0f;
@@ -494,10 +494,10 @@ namespace Biped
 
 		private void BoostFixedUpdate()
 		{
-			if (initializeTag && (state == SimpleSingleLeashState.DISCONNECTING || state == SimpleSingleLeashState.DISCONNECT) && stateActiveFrames[2] < detachBoostFrame)
+			if (initializeTag && (state == SimpleSingleLeashState.DISCONNECTING || state == SimpleSingleLeashState.DISCONNECT) && stateActiveFrames[(int)SimpleSingleLeashState.DISCONNECT] < detachBoostFrame)
 			{
 				// Boost falls linearly to zero over detachBoostFrame ticks from release.
-				Vector3 force = info.detachBoostVector * info.detachBoostForce * Mathf.Clamp01((float)(detachBoostFrame - stateActiveFrames[2]) / (float)detachBoostFrame);
+				Vector3 force = info.detachBoostVector * info.detachBoostForce * Mathf.Clamp01((float)(detachBoostFrame - stateActiveFrames[(int)SimpleSingleLeashState.DISCONNECT]) / (float)detachBoostFrame);
 				info.creature.localRagdoll.AddGroupForce(0, force, ForceMode.Force);
 			}
 		}

@@ -45,7 +45,7 @@ namespace Biped {
         public float CalcPrevTickJit(int Tick)
         {
             if (isSnapExist(Tick) && isSnapExist(Tick - 1))
-                return Mathf.Abs(recvTime[(Tick) % size_] - recvTime[(Tick - 1) % size_] - 0.016666668f);
+                return Mathf.Abs(recvTime[(Tick) % size_] - recvTime[(Tick - 1) % size_] - TimeUtil.ONE_DIVIDED_BY_SIXTY);
             return 0.083333336f;
         }
         bool isSnapExist(int tick)
@@ -83,13 +83,13 @@ namespace Biped {
             begin = null;
             end = null;
             mix = 1;
-            curJit = (int)(JitTime / 0.016666668f);
+            curJit = (int)(JitTime / TimeUtil.ONE_DIVIDED_BY_SIXTY);
             int curTick = (TimeCounter.TickID - StartTick);
             int target = System.Math.Max(RemoteStart + curTick - curJit, LastUse + 1);
             if (target > MaxTick || target < MaxTick - 5)
             {
                 ReStart(MaxTick);
-                curJit = (int)(JitTime / 0.016666668f);
+                curJit = (int)(JitTime / TimeUtil.ONE_DIVIDED_BY_SIXTY);
                 curTick = (TimeCounter.TickID - StartTick);
                 target = System.Math.Max(RemoteStart + curTick - curJit, LastUse + 1);
             }

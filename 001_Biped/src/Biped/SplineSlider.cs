@@ -212,7 +212,7 @@ namespace Biped
                             // This keeps only the velocity component along the last shift and adds
                             // the shift turned into a velocity at a 60 Hz step. For example, a
                             // shift of 0.02 per frame adds 1.2 m/s.
-                            ragdollPart.rigidbody.velocity = Vector3.Project(ragdollPart.rigidbody.velocity, moveDir) + track.movePositionShift / (1.0f / 60.0f);
+                            ragdollPart.rigidbody.velocity = Vector3.Project(ragdollPart.rigidbody.velocity, moveDir) + track.movePositionShift / TimeUtil.ONE_DIVIDED_BY_SIXTY;
                         }
                         // limbs holds two entries, so 1 - limbIndex selects the other limb of the
                         // same creature.
@@ -221,7 +221,7 @@ namespace Biped
                         {
                             foreach(Rigidbody holdRig in anotherLimb.attachRigList)
                             {
-                                holdRig.velocity = Vector3.Project(holdRig.velocity, moveDir) + track.movePositionShift / (1.0f / 60.0f);
+                                holdRig.velocity = Vector3.Project(holdRig.velocity, moveDir) + track.movePositionShift / TimeUtil.ONE_DIVIDED_BY_SIXTY;
                             }
                         }
                         // Stunning the creature for detachStunFrame ticks lets the push play out.

@@ -157,7 +157,7 @@ namespace Biped {
                 if ( spInfo != null ) {
                     // Adds one fixed step of 1/60 s per tick, so stay time assumes a 60 Hz tick
                     // rather than measured time.
-                    spInfo.fStayTime += 0.016666668f;
+                    spInfo.fStayTime += TimeUtil.ONE_DIVIDED_BY_SIXTY;
                     // Deaths are taken as the difference from the creature's running death
                     // counter, so the section only gains deaths that happened while it was active.
                     // Example: prev 4, now 6 adds 2.
@@ -330,7 +330,7 @@ namespace Biped {
             if ( bLevelEnd && fDelayTime >= 0 ) {
                 // One 60 Hz step per tick; completion fires on the tick the remaining time goes
                 // below zero. Example: 1.0 s takes about 61 ticks.
-                fDelayTime -= 0.016666668f;
+                fDelayTime -= TimeUtil.ONE_DIVIDED_BY_SIXTY;
                 if ( fDelayTime < 0 ) {
                     SetGameLevelGameLevelComplete();
                     fDelayTime = -1;
@@ -424,7 +424,7 @@ namespace Biped {
         public bool IsStayToEnd() {
             // True during the last tick of the countdown (at most one step left and still
             // positive).
-            return fDelayTime > 0 && (Mathf.Approximately(fDelayTime, 0.016666668f) || fDelayTime < 0.016666668f);
+            return fDelayTime > 0 && (Mathf.Approximately(fDelayTime, TimeUtil.ONE_DIVIDED_BY_SIXTY) || fDelayTime < TimeUtil.ONE_DIVIDED_BY_SIXTY);
         }
 
         // プレイヤーがゴールの階層へ入った時に通関カウントダウン開始

@@ -30,7 +30,7 @@ namespace Biped
             playableDirector.extrapolationMode = DirectorWrapMode.Hold;
             doAsset = playableDirector.playableAsset;
             // Duration in ticks at 60 per second, e.g. 2.5 s gives 150.
-            phaseTickCount = (int)(playableDirector.playableAsset.duration / (1f / 60f));
+            phaseTickCount = (int)(playableDirector.playableAsset.duration / TimeUtil.ONE_DIVIDED_BY_SIXTY);
         }
 
         public override void UpdateAOIFlag(bool flag)

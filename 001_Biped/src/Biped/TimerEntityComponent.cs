@@ -72,7 +72,7 @@ namespace Biped
 				if (timeLooper.loopType != 0)
 				{
 					// Ticks to seconds at 60 per second, rounded up; 61 ticks gives 2.
-					return Mathf.CeilToInt(timeLooper.GetTickOffset(TimeCounter.TickID) * 0.016666668f);
+					return Mathf.CeilToInt(timeLooper.GetTickOffset(TimeCounter.TickID) * TimeUtil.ONE_DIVIDED_BY_SIXTY);
 				}
 				return 0;
 			}

@@ -298,7 +298,7 @@ namespace Biped
                                         // a load, turned into whole seconds at 60 ticks a second;
                                         // e.g. 5400 ticks give 90 seconds, which passes a limit of
                                         // 90.
-                                        if(time >= (int)((TimeCounter.TickID + SaveLoadSystem.prevTick) * 0.016666668f))
+                                        if(time >= (int)((TimeCounter.TickID + SaveLoadSystem.prevTick) * TimeUtil.ONE_DIVIDED_BY_SIXTY))
                                         {
                                             UnLockTrophy(trophyTable.TrophyID);
                                         }

@@ -31,12 +31,12 @@ namespace Biped
 		}
 
 		/// <summary>
-		/// Index 162 is taken as the vehicle component slot; hasVehicle is never cleared again, so
+		/// Only the vehicle component slot is checked; hasVehicle is never cleared again, so
 		/// once set the per-tick work keeps running.
 		/// </summary>
 		public override void OnPendingComment(SortedDictionary<EntityID, EntityComponent>[] pendingComoents)
 		{
-			if (!hasVehicle && pendingComoents[162].Count > 0)
+			if (!hasVehicle && pendingComoents[(int)EntityComponentType.ECT_Vehicle].Count > 0)
 			{
 				hasVehicle = true;
 			}

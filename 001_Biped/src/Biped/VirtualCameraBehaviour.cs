@@ -77,7 +77,7 @@ namespace Biped
             }
             virtualCamera.Priority = activePriority;
             virtualCamera.MoveToTopOfPrioritySubqueue();
-            activeDurationTimer.Reset((int)(time / 0.016666668f));
+            activeDurationTimer.Reset((int)(time / TimeUtil.ONE_DIVIDED_BY_SIXTY));
         }
 
         [SwitchSynchronizeMethodAttribute]
@@ -91,7 +91,7 @@ namespace Biped
         {
             virtualCamera.Priority = 0;
             virtualCamera.MoveToTopOfPrioritySubqueue();
-            wakeupTimer.Reset((int)(time / 0.016666668f));
+            wakeupTimer.Reset((int)(time / TimeUtil.ONE_DIVIDED_BY_SIXTY));
         }
 
         //Deprecated 统一接口名并由对方负责管理
