@@ -91,7 +91,7 @@ namespace Biped
 				return;
 			}
 			Transform graphicsTrans = base.transform.Find("Graphics");
-			if ((bool)graphicsTrans)
+			if (graphicsTrans)
 			{
 				Transform segmentGroupTrans = graphicsTrans.Find("SegmentGroup");
 				segmentTransList = new List<Transform>();

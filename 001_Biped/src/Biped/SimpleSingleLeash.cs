@@ -188,7 +188,7 @@ namespace Biped
 			Creature creature = null;
 			// With no anchor set, the first creature flagged as player is used; initialization is
 			// retried each tick until one is found.
-			if ((bool)anchorCreature)
+			if (anchorCreature)
 			{
 				creature = anchorCreature;
 			}
@@ -205,7 +205,7 @@ namespace Biped
 					}
 				}
 			}
-			if ((bool)creature)
+			if (creature)
 			{
 				info = new SimpleSingleLeashInfo();
 				info.creature = creature;
@@ -267,7 +267,7 @@ namespace Biped
 					// A point is skipped while another leash holds it and for
 					// detachDisconnectFrame ticks after its release, so it is not grabbed again at
 					// once.
-					if ((bool)point && !point.connectLeash && TimeCounter.TickID - point.disconnectTick >= detachDisconnectFrame)
+					if (point && !point.connectLeash && TimeCounter.TickID - point.disconnectTick >= detachDisconnectFrame)
 					{
 						Vector2 pointDirection = ((Vector2)thisCamera.WorldToScreenPoint(point.transform.position) - footScreenPoint).normalized;
 						bool otherLimbGrounded = info.creature.limbs[1 - anchorLimbIndex].groundChecker.contactTypeInactiveFrames[0] < 2;

@@ -29,7 +29,7 @@ namespace Biped
 		{
 			// Only the authority advances; step may reach count, so the counter can go one past
 			// count to total.
-			if ((bool)gameAuthority && step <= count && (bool)counter)
+			if (gameAuthority && step <= count && counter)
 			{
 				counter.Select();
 			}
@@ -37,7 +37,7 @@ namespace Biped
 
 		public void Reset()
 		{
-			if ((bool)gameAuthority)
+			if (gameAuthority)
 			{
 				step = 0;
 				counter.Reset();
@@ -47,7 +47,7 @@ namespace Biped
 		public override void Init(EntityID id, int tickID)
 		{
 			base.Init(id, tickID);
-			if ((bool)counter)
+			if (counter)
 			{
 				// count is total minus one; e.g. total 5 gives count 4.
 				count = counter.total - 1;

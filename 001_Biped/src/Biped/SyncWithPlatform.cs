@@ -29,7 +29,7 @@ namespace Biped
 		public override void Init(EntityID id, int tickID)
 		{
 			base.Init(id, tickID);
-			if ((bool)rotateble)
+			if (rotateble)
 			{
 				// Scales the end angle once at init, so calling Init again would multiply it
 				// again.
@@ -44,15 +44,15 @@ namespace Biped
 			// ticks.
 			float syncedPercent = Mathf.Lerp(percent, spinCounter.GetPercent(), lerp);
 			// Platforms within 0.001 of the target are left alone.
-			if ((bool)moveable && Mathf.Abs(syncedPercent - moveable.Ratio) > 0.001f)
+			if (moveable && Mathf.Abs(syncedPercent - moveable.Ratio) > 0.001f)
 			{
 				moveable.DoPercent(syncedPercent);
 			}
-			if ((bool)rotateble && Mathf.Abs(syncedPercent - rotateble.Ratio) > 0.001f)
+			if (rotateble && Mathf.Abs(syncedPercent - rotateble.Ratio) > 0.001f)
 			{
 				rotateble.DoPercent(syncedPercent);
 			}
-			if ((bool)scaleble && Mathf.Abs(syncedPercent - scaleble.Ratio) > 0.001f)
+			if (scaleble && Mathf.Abs(syncedPercent - scaleble.Ratio) > 0.001f)
 			{
 				scaleble.DoPercent(syncedPercent);
 			}
@@ -76,23 +76,23 @@ namespace Biped
 				{
 					if (!spinCounter.HasRecoverAurthur())
 					{
-						if ((bool)moveable)
+						if (moveable)
 						{
 							moveable.UnDo();
 						}
-						if ((bool)rotateble)
+						if (rotateble)
 						{
 							rotateble.UnDo();
 						}
-						if ((bool)scaleble)
+						if (scaleble)
 						{
 							scaleble.UnDo();
 						}
 						// Expects at least one platform to be set; the smaller of the moveable and
 						// rotatable looper ratios (or the scale platform's when it is the only one)
 						// is written back as the source percent.
-						float recoveredPercent = (bool)moveable ? moveable.timeLooper.GetRatioTime(tickID) : ((bool)rotateble ? rotateble.timeLooper.GetRatioTime(tickID) : scaleble.timeLooper.GetRatioTime(tickID));
-						if ((bool)rotateble)
+						float recoveredPercent = moveable ? moveable.timeLooper.GetRatioTime(tickID) : (rotateble ? rotateble.timeLooper.GetRatioTime(tickID) : scaleble.timeLooper.GetRatioTime(tickID));
+						if (rotateble)
 						{
 							recoveredPercent = Mathf.Min(recoveredPercent, rotateble.timeLooper.GetRatioTime(tickID));
 						}
@@ -105,15 +105,15 @@ namespace Biped
 					return;
 				}
 				// Neither syncing nor recovering: halt every platform.
-				if ((bool)moveable)
+				if (moveable)
 				{
 					moveable.Stop();
 				}
-				if ((bool)rotateble)
+				if (rotateble)
 				{
 					rotateble.Stop();
 				}
-				if ((bool)scaleble)
+				if (scaleble)
 				{
 					scaleble.Stop();
 				}

@@ -30,7 +30,7 @@ namespace Biped
 		public override void Init(EntityID id, int tickID)
 		{
 			base.Init(id, tickID);
-			if ((bool)timer)
+			if (timer)
 			{
 				// Starts from the timer's current second so Init does not raise a tick event.
 				seconds = timer.second;
@@ -107,7 +107,7 @@ namespace Biped
 		{
 			if (gameAuthority)
 			{
-				if ((bool)timer)
+				if (timer)
 				{
 					timer.Active();
 					ResetLevelTimer();
@@ -125,7 +125,7 @@ namespace Biped
 			if (gameAuthority)
 			{
 				seconds = 0;
-				if ((bool)timer)
+				if (timer)
 				{
 					timer.Stop();
 					StopLevelTimer();
@@ -147,7 +147,7 @@ namespace Biped
 			if (gameAuthority)
 			{
 				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode)
+				if (coopMode)
 				{
 					coopMode.countDownTimer.Reset();
 					// Records the tick so clients see a changed value and reset their own level
@@ -162,7 +162,7 @@ namespace Biped
 			if (gameAuthority)
 			{
 				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode)
+				if (coopMode)
 				{
 					coopMode.countDownTimer.time = 0;
 					// Same for stop: a new tick value makes clients zero their level timer.
@@ -173,10 +173,10 @@ namespace Biped
 
 		private void SyncLevelTimer(int tickID)
 		{
-			if ((bool)Level.CurLevel && (bool)Level.CurLevel.levelMode && timer.remain >= 0)
+			if (Level.CurLevel && Level.CurLevel.levelMode && timer.remain >= 0)
 			{
 				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode)
+				if (coopMode)
 				{
 					coopMode.countDownTimer.time = timer.timeLooper.phaseTickCount;
 					// Remaining ticks; e.g. 600-tick phase at ratio 0.25 leaves 450.
@@ -201,7 +201,7 @@ namespace Biped
 			{
 				levelTimerResetTick = simpleIntState.simpleValue1;
 				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode)
+				if (coopMode)
 				{
 					coopMode.countDownTimer.Reset();
 				}
@@ -210,7 +210,7 @@ namespace Biped
 			{
 				levelTimerStopTick = simpleIntState.simpleValue2;
 				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode)
+				if (coopMode)
 				{
 					coopMode.countDownTimer.time = 0;
 				}
@@ -224,7 +224,7 @@ namespace Biped
 			{
 				levelTimerResetTick = simpleIntState.simpleValue1;
 				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode)
+				if (coopMode)
 				{
 					coopMode.countDownTimer.Reset();
 				}
@@ -233,7 +233,7 @@ namespace Biped
 			{
 				levelTimerStopTick = simpleIntState.simpleValue2;
 				CoopMode coopMode = Level.CurLevel.levelMode as CoopMode;
-				if ((bool)coopMode)
+				if (coopMode)
 				{
 					coopMode.countDownTimer.time = 0;
 				}

@@ -47,7 +47,7 @@ namespace Biped
 
 		public void Select()
 		{
-			if ((bool)gameAuthority)
+			if (gameAuthority)
 			{
 				if (!randomly)
 				{

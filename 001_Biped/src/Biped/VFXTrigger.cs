@@ -68,7 +68,7 @@ namespace Biped
             if (particlePrefab != null)
             {
                 // Every play makes a new instance, so quick repeated hits stack up effects.
-                GameObject go = (GameObject)Instantiate(particlePrefab, root);
+                GameObject go = Instantiate(particlePrefab, root);
                 go.gameObject.SetActive(true);
                 go.transform.localPosition = Vector3.zero;
                 go.transform.localRotation = Quaternion.identity;

@@ -23,11 +23,11 @@ namespace Biped
 		/// </summary>
 		public void StartElevator()
 		{
-			if ((bool)area1)
+			if (area1)
 			{
 				area1.enabled = true;
 			}
-			if ((bool)area2)
+			if (area2)
 			{
 				area2.enabled = true;
 			}
@@ -42,11 +42,11 @@ namespace Biped
 		/// </summary>
 		public void StopElevator()
 		{
-			if ((bool)area1)
+			if (area1)
 			{
 				area1.enabled = false;
 			}
-			if ((bool)area2)
+			if (area2)
 			{
 				area2.enabled = false;
 			}
