@@ -854,7 +854,7 @@ namespace Biped
         /// There is one pool for each StatusType value. The size must cover every StatusType cast
         /// to int.
         /// </summary>
-        public StatePool[] statePool = new StatePool[34];
+        public StatePool[] statePool = new StatePool[(int)StatusType.Max];
         public Stack<EntityNetState> entityPool = new Stack<EntityNetState>();
         /// <summary>
         /// When ECS.entityNetStatusComponentList is null, allComponentState stays null. Reset

@@ -24,7 +24,7 @@ namespace Biped
         /// <summary>
         /// Fixed at 34 entries, matching the length StatusCapData.OnValidate enforces.
         /// </summary>
-        public int[] statusCap = new int[34];
+        public int[] statusCap = new int[(int)StatusType.Max];
         private SnapShot[] snapHistory = new SnapShot[mSize];
         private SnapShot[] snapHistorySend = new SnapShot[mSize];
         /// <summary>
@@ -39,7 +39,7 @@ namespace Biped
 
         Thread worker;
         private List<SnapShot> curALL = new List<SnapShot>();
-        public int[] componentCap = new int[174];
+        public int[] componentCap = new int[(int)EntityComponentType.ECT_COUNT];
 
         private Queue<SnapShot> svrPushQueue = new Queue<SnapShot>();
         private MessageEncoder encoder = new MessageEncoder();
@@ -636,9 +636,9 @@ namespace Biped
         {
             // Keeps the asset's array exactly 34 long; a wrong length is replaced by a zeroed
             // array, losing its values.
-            if (this.StatusCap == null || this.StatusCap.Length != 34)
+            if (this.StatusCap == null || this.StatusCap.Length != (int)StatusType.Max)
             {
-                this.StatusCap = new int[34];
+                this.StatusCap = new int[(int)StatusType.Max];
             }
         }
     }
