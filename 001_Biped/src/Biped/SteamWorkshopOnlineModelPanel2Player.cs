@@ -21,7 +21,7 @@ namespace Biped
         /// Sprite assigned in the editor, kept so every refresh starts from it before the avatar is
         /// loaded.
         /// </summary>
-        private Sprite def_;
+        private Sprite defaultIcon;
 
         public override ChildMenuType menuType => ChildMenuType.ChildMenu_2Player;
 
@@ -31,9 +31,9 @@ namespace Biped
 
             // Captured only on the first show, so later shows do not store an avatar that replaced
             // the default.
-            if (def_ == null)
+            if (defaultIcon == null)
             {
-                def_ = imgIcon.sprite;
+                defaultIcon = imgIcon.sprite;
             }
 
             RefreshPlayerData();
@@ -138,7 +138,7 @@ namespace Biped
                 {
                     // Restores the default sprite first so a failed avatar load does not leave the
                     // previous player's picture.
-                    imgIcon.sprite = def_;
+                    imgIcon.sprite = defaultIcon;
 
                     string username;
                     GameMenuManager.GetInstance().RefreshPlayerData(imgIcon, out username, player2.userID);

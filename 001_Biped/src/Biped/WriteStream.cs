@@ -20,7 +20,7 @@ namespace Biped
         /// This buffer is shared by all instances, and a string's UTF-8 form must fit in these 1024
         /// bytes or GetBytes throws.
         /// </summary>
-        private static byte[] array = new byte[1024];
+        private static byte[] stringBytes = new byte[1024];
 
         public void Start(Byte[] buffer, int len)
         {
@@ -133,9 +133,9 @@ namespace Biped
         {
             if (!String.IsNullOrEmpty(str))
             {
-                var length = System.Text.Encoding.UTF8.GetBytes(str, 0, str.Length, array, 0);
+                var length = System.Text.Encoding.UTF8.GetBytes(str, 0, str.Length, stringBytes, 0);
                 WriteInt16((Int16) length);
-                writeBuf.writeBytes(ref array, length);
+                writeBuf.writeBytes(ref stringBytes, length);
             }
             else
             {
