@@ -129,9 +129,9 @@ namespace Biped
             }
             lock (IdleResouce)
             {
-                foreach (var i in IdleResouce)
+                foreach (var snap in IdleResouce)
                 {
-                    i.EnsureCap(this.StatusCapData.StatusCap);
+                    snap.EnsureCap(this.StatusCapData.StatusCap);
                 }
             }
         }

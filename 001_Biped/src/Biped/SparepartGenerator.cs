@@ -259,10 +259,10 @@ namespace Biped
                         this.anchorList[sawAnchorIndex].sparepartList.Add(spr);
                         this.deadSparepartList.Remove(spr);
                     }
-                    foreach (var i in this.anchorList[sawAnchorIndex].sparepartList)
+                    foreach (var sparepart in this.anchorList[sawAnchorIndex].sparepartList)
                     {
-                        i.Lock();
-                        i.status.Respawn();
+                        sparepart.Lock();
+                        sparepart.status.Respawn();
                     }
                     this.anchorList[sawAnchorIndex].state = SparepartAnchorState.LOAD;
                 }
@@ -339,15 +339,15 @@ namespace Biped
         /// </summary>
         void TimeFixedUpdate()
         {
-            foreach (var i in this.anchorList)
+            foreach (var anchor in this.anchorList)
             {
-                for (int j = 0; j < i.stateInactiveFrames.Length; j++)
+                for (int j = 0; j < anchor.stateInactiveFrames.Length; j++)
                 {
-                    i.stateInactiveFrames[j] = i.state == (SparepartAnchorState)j ? 0 : i.stateInactiveFrames[j] + 1;
+                    anchor.stateInactiveFrames[j] = anchor.state == (SparepartAnchorState)j ? 0 : anchor.stateInactiveFrames[j] + 1;
                 }
-                for (int j = 0; j < i.stateActiveFrames.Length; j++)
+                for (int j = 0; j < anchor.stateActiveFrames.Length; j++)
                 {
-                    i.stateActiveFrames[j] = i.state == (SparepartAnchorState)j ? i.stateActiveFrames[j] + 1 : 0;
+                    anchor.stateActiveFrames[j] = anchor.state == (SparepartAnchorState)j ? anchor.stateActiveFrames[j] + 1 : 0;
                 }
             }
         }

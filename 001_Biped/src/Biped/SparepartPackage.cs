@@ -156,9 +156,9 @@ namespace Biped
         {
             // Gravity is restored on last tick's segments first, so a segment that left the
             // trigger falls normally again.
-            foreach (var i in absorbSparepartList)
+            foreach (var sparepart in absorbSparepartList)
             {
-                i.rig.useGravity = true;
+                sparepart.rig.useGravity = true;
             }
             this.absorbSparepartList.Clear();
             if (this.state == ESparepartPackageState.ACTIVE)
@@ -175,9 +175,9 @@ namespace Biped
                             // velocity, so players cannot hold on to it while it is pulled in.
                             if (spr.attachMat.limbList.Count > 0)
                             {
-                                foreach (var l in spr.attachMat.limbList)
+                                foreach (var limb in spr.attachMat.limbList)
                                 {
-                                    GameObject.DestroyImmediate(l.attach.attachJoint);
+                                    GameObject.DestroyImmediate(limb.attach.attachJoint);
                                 }
                                 spr.rig.velocity = Vector3.zero;
                             }
@@ -189,19 +189,19 @@ namespace Biped
                 }
             }
 
-            foreach (var i in absorbSparepartList)
+            foreach (var sparepart in absorbSparepartList)
             {
                 if (onAbsorbEvent != null)
                 {
                     // The event and the move start only while the segment's target differs from
                     // the absorb point, so each segment counts once unless its target changes
                     // again.
-                    if (i.targetPos != absorbTargetPoint.position)
+                    if (sparepart.targetPos != absorbTargetPoint.position)
                     {
                         Logger.LogInfo("onAbsorbEvent invoke ", this.gameObject);
                         absorbSeq++;
                         this.onAbsorbEvent.Invoke();
-                        i.StartTargetMove(absorbTargetPoint.position, absorbMoveFrame);
+                        sparepart.StartTargetMove(absorbTargetPoint.position, absorbMoveFrame);
                     }
                 }
             }

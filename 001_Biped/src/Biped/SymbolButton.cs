@@ -24,11 +24,11 @@ namespace Biped
 
             attachMat = rig.GetComponent<CreatureAttachMaterial>();
 
-            foreach (var i in rig.GetComponentsInChildren<MeshCollider>())
+            foreach (var meshCollider in rig.GetComponentsInChildren<MeshCollider>())
             {
-                if (!i.isTrigger)
+                if (!meshCollider.isTrigger)
                 {
-                    this.meshCol = i;
+                    this.meshCol = meshCollider;
                 }
             }
         }

@@ -23,22 +23,22 @@ namespace Biped
             realTime = UnityEngine.Time.realtimeSinceStartup;
             // Cancellations run at the start of the next Update; a timer that fires in this same
             // Update still calls back.
-            foreach (var i in pendingRemoveList)
+            foreach (var timerId in pendingRemoveList)
             {
-                timerList.Remove(i);
+                timerList.Remove(timerId);
             }
             pendingRemoveList.Clear();
             expireList.Clear();
             repeatList.Clear();
             // Expired timers are collected first, because callbacks that add timers would change
             // the dictionary while it is being iterated.
-            foreach (var i in timerList)
+            foreach (var entry in timerList)
             {
                 // Uses strictly later, and firing is polled per frame, so a timer can fire up to a
                 // frame late.
-                if (i.Value.add_time + i.Value.expire_Time < realTime)
+                if (entry.Value.add_time + entry.Value.expire_Time < realTime)
                 {
-                    expireList.Add(i.Value);
+                    expireList.Add(entry.Value);
                 }
             }
             for (int i = 0; i < expireList.Count; ++i)
