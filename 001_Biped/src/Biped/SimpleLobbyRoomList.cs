@@ -56,7 +56,7 @@ public class SimpleLobbyRoomList : MonoBehaviour {
 	/// Results that arrive after the list has been hidden are dropped, so no refresh coroutine
 	/// starts on an inactive object.
 	/// </summary>
-	private void OnReveiceRoomInfoList(List<LobbyRoomInfo> obj)
+	private void OnReveiceRoomInfoList(List<LobbyRoomInfo> roomInfos)
 	{
         if (!gameObject.activeInHierarchy) {
             return;
@@ -65,9 +65,9 @@ public class SimpleLobbyRoomList : MonoBehaviour {
 		ArchiveManager.data.GetPSOnlyValue();
 		mRoomList.Clear();
 		
-		for(int x = 0 ; x < obj.Count ; x++)
+		for(int x = 0 ; x < roomInfos.Count ; x++)
 		{
-			var info = obj[x];
+			var info = roomInfos[x];
 			// Custom properties are cast directly; a room missing any of these keys throws here.
 			string szPBasic_U = (string)info.RoomInfo.CustomProperties["C4"];
 			string szPState_C = (string)info.RoomInfo.CustomProperties["C1"];
