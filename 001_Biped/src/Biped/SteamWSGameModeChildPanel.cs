@@ -150,7 +150,7 @@ namespace Biped
             // The loading menu is shown first so its level name can be set before the start events
             // are sent.
             GameMenuManager.GetInstance().ShowMenu(GameMenuType.Game_Menu_Loading);
-            ((GameMenuManager.GetInstance().GetUINode(GameMenuType.Game_Menu_Loading) as LoadingViewUI).LevelName as TMPro.TMP_Text).text = ItemArgs.Item.Name;
+            (GameMenuManager.GetInstance().GetUINode(GameMenuType.Game_Menu_Loading) as LoadingViewUI).LevelName.text = ItemArgs.Item.Name;
             //start create room
             SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ECreateLocalOp);
             //change select level
@@ -223,7 +223,7 @@ namespace Biped
             Level.SceneName = "LevelBaseSingle";
 
             GameMenuManager.GetInstance().ShowMenu(GameMenuType.Game_Menu_Loading);
-            ((GameMenuManager.GetInstance().GetUINode(GameMenuType.Game_Menu_Loading) as LoadingViewUI).LevelName as TMPro.TMP_Text).text = ItemArgs.Item.Name;
+            (GameMenuManager.GetInstance().GetUINode(GameMenuType.Game_Menu_Loading) as LoadingViewUI).LevelName.text = ItemArgs.Item.Name;
             //start create room
             SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ECreateLocalOp);
             //change select level

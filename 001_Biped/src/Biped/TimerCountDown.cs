@@ -180,7 +180,7 @@ namespace Biped
 				{
 					coopMode.countDownTimer.time = timer.timeLooper.phaseTickCount;
 					// Remaining ticks; e.g. 600-tick phase at ratio 0.25 leaves 450.
-					coopMode.countDownTimer.timer = (int)((1f - timer.timeLooper.GetRatioTime(tickID)) * (float)timer.timeLooper.phaseTickCount);
+					coopMode.countDownTimer.timer = (int)((1f - timer.timeLooper.GetRatioTime(tickID)) * timer.timeLooper.phaseTickCount);
 				}
 			}
 		}

@@ -84,7 +84,7 @@ namespace Biped
 			{
 				if (timeLooper.loopType != 0)
 				{
-					return (int)((1f - timeLooper.GetRatioTime(TimeCounter.TickID)) * (float)timeLooper.phaseTickCount);
+					return (int)((1f - timeLooper.GetRatioTime(TimeCounter.TickID)) * timeLooper.phaseTickCount);
 				}
 				// A stopped looper (loopType 0) reports the whole phase as remaining.
 				return timeLooper.phaseTickCount;

@@ -67,7 +67,7 @@ namespace Biped
         public override TimerState ReDelta(TimerState delta, SnapShot reDeltaTo)
         {
             TimerState ret = reDeltaTo.AllocStatus(StatusType.Timer) as TimerState;
-            ret.state_.loopType = (LooperType)(this.state_.loopType + (int)delta.state_.loopType);
+            ret.state_.loopType = this.state_.loopType + (int)delta.state_.loopType;
             ret.state_.startTick = this.state_.startTick + delta.state_.startTick;
             ret.state_.phaseTickCount = state_.phaseTickCount + delta.state_.phaseTickCount;
             ret.state_.phaseRatio = this.state_.phaseRatio + delta.state_.phaseRatio;
