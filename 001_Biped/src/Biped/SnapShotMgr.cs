@@ -90,9 +90,9 @@ namespace Biped
             worker = new Thread(Worker);
             worker.IsBackground = true;
             worker.Start();
-            worker2 = new Thread(SvrSendSSThread);
-            worker2.IsBackground = true;
-            worker2.Start();
+            svrSendWorker = new Thread(SvrSendSSThread);
+            svrSendWorker.IsBackground = true;
+            svrSendWorker.Start();
 
 
 
@@ -234,7 +234,7 @@ namespace Biped
         }
 
 
-        Thread worker2;
+        Thread svrSendWorker;
 
         public void SvrSendSSThread()
         {
