@@ -523,10 +523,10 @@ namespace Biped
             {
                 // Swaps a fresh snapshot into the message so the decoder can reuse the message
                 // while the received one goes to the worker.
-                var s = SimpleSingleton<SnapShotMgr>.Instance.Alloc();
-                var o = ss.shot;
-                ss.shot = s;
-                SimpleSingleton<SnapShotMgr>.Instance.ClientPush(o);
+                var freshShot = SimpleSingleton<SnapShotMgr>.Instance.Alloc();
+                var receivedShot = ss.shot;
+                ss.shot = freshShot;
+                SimpleSingleton<SnapShotMgr>.Instance.ClientPush(receivedShot);
 
                 recentRecv = 0;
                 DoAckSnapShot(1);
@@ -553,11 +553,11 @@ namespace Biped
             }
             if (ss.shot.GameIdx == GameState.GameIdx)
             {
-                var s = SimpleSingleton<SnapShotMgr>.Instance.Alloc();
-                var o = ss.shot;
-                o.recvTime = message.recvTime;
-                ss.shot = s;
-                SimpleSingleton<SnapShotMgr>.Instance.ClientPush(o);
+                var freshShot = SimpleSingleton<SnapShotMgr>.Instance.Alloc();
+                var receivedShot = ss.shot;
+                receivedShot.recvTime = message.recvTime;
+                ss.shot = freshShot;
+                SimpleSingleton<SnapShotMgr>.Instance.ClientPush(receivedShot);
             }
         }
         public SnapShot Alloc()
