@@ -25,16 +25,16 @@ public class OpenSection : MonoBehaviour
 		/// </summary>
 		public void State(bool show)
 		{
-			bool flag = false;
+			bool active = false;
 			if (show)
 			{
-				flag = curr_state;
+				active = curr_state;
 			}
 			else
 			{
-				flag = false;
+				active = false;
 			}
-			obj.SetActive(flag);
+			obj.SetActive(active);
 		}
 	}
 
@@ -59,16 +59,16 @@ public class OpenSection : MonoBehaviour
 				for (int j = 0; j < section[i].transform.childCount; j++)
 				{
 					Transform child = section[i].transform.GetChild(j);
-					bool flag = true;
+					bool keep = true;
 					for (int k = 0; k < tag.Length; k++)
 					{
 						if (child.tag.Equals(tag[k]))
 						{
-							flag = false;
+							keep = false;
 							break;
 						}
 					}
-					if (flag)
+					if (keep)
 					{
 						obj.Add(new SectionInChildObject
 						{
@@ -86,24 +86,24 @@ public class OpenSection : MonoBehaviour
 		/// </summary>
 		public void Active(int[] id)
 		{
-			bool flag = false;
+			bool levelMatches = false;
 			for (int i = 0; i < id.Length; i++)
 			{
 				for (int j = 0; j < levelID.Length; j++)
 				{
 					if (id[i] == levelID[j])
 					{
-						flag = true;
+						levelMatches = true;
 					}
 				}
-				if (flag)
+				if (levelMatches)
 				{
 					break;
 				}
 			}
 			for (int k = 0; k < obj.Count; k++)
 			{
-				obj[k].State(flag);
+				obj[k].State(levelMatches);
 			}
 		}
 	}
@@ -190,10 +190,10 @@ public class OpenSection : MonoBehaviour
 
 	private void Start()
 	{
-		bool flag = false;
+		bool forceEnable = false;
 		// Only runs on low quality; otherwise the component deactivates itself and no section is
 		// ever toggled.
-		if (Optimizer.IsLowQuality() || flag)
+		if (Optimizer.IsLowQuality() || forceEnable)
 		{
 			InitCheckTypeComplete();
 			InitSectionList();
@@ -214,15 +214,15 @@ public class OpenSection : MonoBehaviour
 	/// </summary>
 	private void InitCheckTypeComplete()
 	{
-		string name = typeof(CreatureNPC).ToString();
-		string name2 = typeof(Cutscene).ToString();
-		if (!IgnoreTypeStr.Contains(name))
+		string npcTypeName = typeof(CreatureNPC).ToString();
+		string cutsceneTypeName = typeof(Cutscene).ToString();
+		if (!IgnoreTypeStr.Contains(npcTypeName))
 		{
-			IgnoreTypeStr.Add(name);
+			IgnoreTypeStr.Add(npcTypeName);
 		}
-		if (!IgnoreTypeStr.Contains(name2))
+		if (!IgnoreTypeStr.Contains(cutsceneTypeName))
 		{
-			IgnoreTypeStr.Add(name2);
+			IgnoreTypeStr.Add(cutsceneTypeName);
 		}
 		IgnoreType = new Type[IgnoreTypeStr.Count];
 		for (int i = 0; i < IgnoreTypeStr.Count; i++)
@@ -260,21 +260,21 @@ public class OpenSection : MonoBehaviour
 			{
 				component.FindRigidBodies();
 			}
-			Transform transform = Section[i].transform;
-			List<Transform> list = new List<Transform>();
+			Transform sectionTransform = Section[i].transform;
+			List<Transform> keptChildren = new List<Transform>();
 			SectionObject.Add(i, new List<SectionInChildObject>());
-			bool flag = false;
-			for (int j = 0; j < transform.transform.childCount; j++)
+			bool ignored = false;
+			for (int j = 0; j < sectionTransform.transform.childCount; j++)
 			{
-				flag = false;
-				Transform child = transform.GetChild(j);
+				ignored = false;
+				Transform child = sectionTransform.GetChild(j);
 				for (int k = 0; k < IgnoreType.Length; k++)
 				{
 					// A child is skipped if it or any of its descendants carries an ignored type,
 					// so that whole subtree is never toggled.
 					if (child.GetComponentInChildren(IgnoreType[k]) != null)
 					{
-						flag = true;
+						ignored = true;
 						break;
 					}
 				}
@@ -284,19 +284,19 @@ public class OpenSection : MonoBehaviour
 					{
 						if (child.tag.Equals(IgnoreTag[l]))
 						{
-							flag = true;
+							ignored = true;
 							break;
 						}
 					}
 				}
-				if (!flag)
+				if (!ignored)
 				{
 					SectionObject[i].Add(new SectionInChildObject
 					{
 						obj = child.gameObject,
 						curr_state = child.gameObject.activeSelf
 					});
-					list.Add(child);
+					keptChildren.Add(child);
 				}
 			}
 		}
@@ -316,17 +316,17 @@ public class OpenSection : MonoBehaviour
 		if (!skip)
 		{
 			Debug.Log("[OpenSection] Section " + CurrentSectionID + " is open");
-			int num = CurrentSectionID - LastValue;
-			int num2 = CurrentSectionID + NextValue;
-			if (num < 0)
+			int previousSectionID = CurrentSectionID - LastValue;
+			int nextSectionID = CurrentSectionID + NextValue;
+			if (previousSectionID < 0)
 			{
-				num = -1;
+				previousSectionID = -1;
 			}
-			if (num2 >= Section.Length)
+			if (nextSectionID >= Section.Length)
 			{
-				num2 = -1;
+				nextSectionID = -1;
 			}
-			ActiveSection(num, num2, CurrentSectionID);
+			ActiveSection(previousSectionID, nextSectionID, CurrentSectionID);
 		}
 	}
 
@@ -337,19 +337,19 @@ public class OpenSection : MonoBehaviour
 	{
 		for (int i = 0; i < Section.Length; i++)
 		{
-			bool flag = false;
+			bool isOpen = false;
 			for (int j = 0; j < openLevelID.Length; j++)
 			{
 				if (openLevelID[j] == i)
 				{
-					flag = true;
+					isOpen = true;
 					break;
 				}
 			}
 			// Only sections before the lowest opened id have StartWhenEnabled turned off, and only
 			// when every section has an entry. Mathf.Min includes any -1, which then disables this
 			// branch.
-			if (openControlBT && sectionBehaviorTrees.Count >= Section.Length && !flag && i < Mathf.Min(openLevelID))
+			if (openControlBT && sectionBehaviorTrees.Count >= Section.Length && !isOpen && i < Mathf.Min(openLevelID))
 			{
 				SectionBehaviorTree sectionBehaviorTree = sectionBehaviorTrees[i];
 				if (sectionBehaviorTree == null)
@@ -364,18 +364,18 @@ public class OpenSection : MonoBehaviour
 					}
 				}
 			}
-			if (SectionObject.TryGetValue(i, out var value))
+			if (SectionObject.TryGetValue(i, out var sectionChildren))
 			{
-				for (int l = 0; l < value.Count; l++)
+				for (int l = 0; l < sectionChildren.Count; l++)
 				{
-					value[l].State(flag);
+					sectionChildren[l].State(isOpen);
 				}
 			}
 			Biped.Section section = Section[i].GetComponent<Biped.Section>();
 			if ((bool)section && !section.skipUpdateActive)
 			{
-				section.UpdateActive(flag);
-				section.EnablePhysics(flag);
+				section.UpdateActive(isOpen);
+				section.EnablePhysics(isOpen);
 			}
 		}
 		for (int m = 0; m < attachSection.Count; m++)
@@ -392,10 +392,10 @@ public class OpenSection : MonoBehaviour
 	{
 		for (int i = 0; i < levelID.Length; i++)
 		{
-			List<SectionInChildObject> value = new List<SectionInChildObject>();
-			if (SectionObject.TryGetValue(levelID[i], out value))
+			List<SectionInChildObject> sectionChildren = new List<SectionInChildObject>();
+			if (SectionObject.TryGetValue(levelID[i], out sectionChildren))
 			{
-				Biped.Section componentInParent = ((value.Count > 0) ? value[0].obj.transform : Section[levelID[i]].transform).GetComponentInParent<Biped.Section>();
+				Biped.Section componentInParent = ((sectionChildren.Count > 0) ? sectionChildren[0].obj.transform : Section[levelID[i]].transform).GetComponentInParent<Biped.Section>();
 				if ((bool)componentInParent)
 				{
 					componentInParent.UpdateActive(state);
@@ -444,13 +444,13 @@ public class OpenSection : MonoBehaviour
 		sectionBehaviorTrees.Clear();
 		for (int i = 0; i < Section.Length; i++)
 		{
-			BehaviorTree[] componentsInChildren = Section[i].GetComponentsInChildren<BehaviorTree>(includeInactive: true);
-			List<CompleteBehaviorTree> list = new List<CompleteBehaviorTree>();
-			for (int j = 0; j < componentsInChildren.Length; j++)
+			BehaviorTree[] behaviorTrees = Section[i].GetComponentsInChildren<BehaviorTree>(includeInactive: true);
+			List<CompleteBehaviorTree> trees = new List<CompleteBehaviorTree>();
+			for (int j = 0; j < behaviorTrees.Length; j++)
 			{
-				list.Add(new CompleteBehaviorTree(componentsInChildren[j]));
+				trees.Add(new CompleteBehaviorTree(behaviorTrees[j]));
 			}
-			sectionBehaviorTrees.Add(new SectionBehaviorTree(list));
+			sectionBehaviorTrees.Add(new SectionBehaviorTree(trees));
 		}
 	}
 }

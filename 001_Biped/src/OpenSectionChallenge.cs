@@ -27,18 +27,18 @@ public class OpenSectionChallenge : MonoBehaviour
 			{
 				for (int j = 0; j < section[i].transform.childCount; j++)
 				{
-					bool flag = false;
+					bool keep = false;
 					Transform child = section[i].transform.GetChild(j);
 					for (int k = 0; k < viewIgnore.Length; k++)
 					{
 						if (child.tag.Equals(viewIgnore[k]))
 						{
-							flag = false;
+							keep = false;
 							break;
 						}
-						flag = true;
+						keep = true;
 					}
-					if (flag)
+					if (keep)
 					{
 						sectionObject.Add(child.gameObject);
 					}

@@ -138,7 +138,7 @@ public class OpenSectionTrigger : MonoBehaviour
 	public void RunningSectionCodeState()
 	{
 		// DEFAULT (0) leaves the code state alone. CLOSE passes false and OPEN passes true.
-		if (closeLastCode != 0)
+		if (closeLastCode != CodeState.DEFAULT)
 		{
 			bool state = closeLastCode != CodeState.CLOSE;
 			OpenSection.Instance.UpdateSectionCodeState(closeID, state);
@@ -169,46 +169,46 @@ public class OpenSectionTrigger : MonoBehaviour
 	{
 		for (int i = 0; i < envirunment.openAttach.Count; i++)
 		{
-			GameObject gameObject = envirunment.openAttach[i];
-			if (gameObject != null)
+			GameObject attachObject = envirunment.openAttach[i];
+			if (attachObject != null)
 			{
-				Section componentInChildren = gameObject.GetComponentInChildren<Section>();
-				bool flag = gameObject.activeSelf;
+				Section section = attachObject.GetComponentInChildren<Section>();
+				bool active = attachObject.activeSelf;
 				bool sectionAc = true;
-				GetControlAttachCode(ref flag, ref sectionAc, def: true);
-				gameObject.SetActive(flag);
-				if (componentInChildren != null)
+				GetControlAttachCode(ref active, ref sectionAc, def: true);
+				attachObject.SetActive(active);
+				if (section != null)
 				{
-					componentInChildren.UpdateActive(sectionAc);
-					if (flag)
+					section.UpdateActive(sectionAc);
+					if (active)
 					{
-						componentInChildren.EnablePhysics(state: true);
+						section.EnablePhysics(state: true);
 						// Reactivates every direct child, overriding any state it had before.
-						for (int j = 0; j < componentInChildren.transform.childCount; j++)
+						for (int j = 0; j < section.transform.childCount; j++)
 						{
-							componentInChildren.transform.GetChild(j).gameObject.SetActive(value: true);
+							section.transform.GetChild(j).gameObject.SetActive(value: true);
 						}
 					}
-					componentInChildren.manualControlActive = manualControlActive;
+					section.manualControlActive = manualControlActive;
 				}
 			}
 		}
 		for (int k = 0; k < envirunment.closeAttach.Count; k++)
 		{
-			GameObject gameObject2 = envirunment.closeAttach[k];
-			if (gameObject2 == null)
+			GameObject attachObject = envirunment.closeAttach[k];
+			if (attachObject == null)
 			{
 				continue;
 			}
-			Section componentInChildren2 = gameObject2.GetComponentInChildren<Section>();
-			bool flag2 = gameObject2.activeSelf;
-			bool sectionAc2 = true;
-			GetControlAttachCode(ref flag2, ref sectionAc2, def: false);
-			gameObject2.SetActive(flag2);
-			if (componentInChildren2 != null)
+			Section section = attachObject.GetComponentInChildren<Section>();
+			bool active = attachObject.activeSelf;
+			bool sectionAc = true;
+			GetControlAttachCode(ref active, ref sectionAc, def: false);
+			attachObject.SetActive(active);
+			if (section != null)
 			{
-				componentInChildren2.UpdateActive(sectionAc2);
-				componentInChildren2.manualControlActive = manualControlActive;
+				section.UpdateActive(sectionAc);
+				section.manualControlActive = manualControlActive;
 			}
 		}
 	}
