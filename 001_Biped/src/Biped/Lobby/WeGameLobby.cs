@@ -271,12 +271,12 @@ namespace Biped.Lobby
 
         public bool IsFriendsWithLocalPlayer(ulong friendId)
         {
-            List<rail.RailFriendInfo> list = new List<rail.RailFriendInfo>();
-            friendHelper.GetFriendsList(list);
+            List<rail.RailFriendInfo> friends = new List<rail.RailFriendInfo>();
+            friendHelper.GetFriendsList(friends);
             bool isfrirend = false;
-            foreach (var friend in list)
+            foreach (var friend in friends)
             {
-                if (friend.friend_rail_id.id_ == friendId && friend.friend_type == (rail.EnumRailFriendType)1) 
+                if (friend.friend_rail_id.id_ == friendId && friend.friend_type == rail.EnumRailFriendType.kRailFriendTypeTwoWay) 
                 {
                     isfrirend = true;
                     break;
@@ -388,7 +388,7 @@ namespace Biped.Lobby
         void OnJoinRequestResponse(rail.RAILEventID id, rail.EventBase data)
         {
             var refuse_data = (data as rail.RailUsersRespondInvitation);
-            if (refuse_data.response == (rail.EnumRailUsersInviteResponseType)1)
+            if (refuse_data.response == rail.EnumRailUsersInviteResponseType.kRailInviteResponseTypeAccepted)
             {
                 if (curRoom == null && curTask == null)
                 {
@@ -495,7 +495,7 @@ namespace Biped.Lobby
             if (cmkd.room_id == room.GetRoomID())
             {
                 Logger.LogInfo("member change notify uid:" + cmkd.id_for_making_change.id_ + "  event:"+cmkd.state_change);
-                if (cmkd.state_change == (rail.EnumRoomMemberActionStatus)1)
+                if (cmkd.state_change == rail.EnumRoomMemberActionStatus.kMemberEnteredRoom)
                 {
                     LobbyRoomEnterEvent cur = new LobbyRoomEnterEvent();
                     cur.response = EnterResponse.k_EChatRoomEnterResponseSuccess;
@@ -504,7 +504,7 @@ namespace Biped.Lobby
                     cur.UserPlatformIDWhoEntersInTheRoom = cmkd.id_for_making_change.id_;
                     SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELobbyOtherEnter, cur);
                 }
-                else if(cmkd.state_change == (rail.EnumRoomMemberActionStatus)2)
+                else if(cmkd.state_change == rail.EnumRoomMemberActionStatus.kMemberLeftRoom)
                 {
                     LobbyRoomLeaveEvent cur = new LobbyRoomLeaveEvent();
                     cur.RoomID = RoomId();
@@ -670,7 +670,7 @@ namespace Biped.Lobby
             rail.RailCallBackHelper.Instance.RegisterCallback(rail.RAILEventID.kRailEventRoomSetRoomMetadataResult, OnMetaUpdate);
 
             rail.RoomOptions new_room_options = new rail.RoomOptions();
-            new_room_options.type = (rail.EnumRoomType)2;
+            new_room_options.type = rail.EnumRoomType.kRailRoomTypePublic;
             new_room_options.max_members = 2;
 
             createdRoom_ = roomHelper.AsyncCreateRoom(new_room_options, roomSeq, taskID.ToString());
@@ -774,17 +774,17 @@ namespace Biped.Lobby
 
             {
                 rail.RoomInfoListFilterKey filterkey = new rail.RoomInfoListFilterKey();
-                filterkey.comparison_type = (rail.EnumRailComparisonType)3;
+                filterkey.comparison_type = rail.EnumRailComparisonType.kRailComparisonTypeEqual;
                 filterkey.key_name = "SEQ";
                 filterkey.filter_value = roomSeq;
-                filterkey.value_type = (rail.EnumRailPropertyValueType)1;
+                filterkey.value_type = rail.EnumRailPropertyValueType.kRailPropertyValueTypeString;
 
 
                 rail.RoomInfoListFilter dummyFilter = new rail.RoomInfoListFilter();
                 dummyFilter.key_filters.Add(filterkey);
-                dummyFilter.filter_password = (rail.EnumRailOptionalValue)2;
-                dummyFilter.filter_friends_owned = (rail.EnumRailOptionalValue)2;
-                dummyFilter.filter_friends_in_room = (rail.EnumRailOptionalValue)2;
+                dummyFilter.filter_password = rail.EnumRailOptionalValue.kRailOptionalValueAny;
+                dummyFilter.filter_friends_owned = rail.EnumRailOptionalValue.kRailOptionalValueAny;
+                dummyFilter.filter_friends_in_room = rail.EnumRailOptionalValue.kRailOptionalValueAny;
                 filters.Add(dummyFilter);
 
                 Logger.LogInfo("user "+SimpleSingleton<LobbySystem>.Instance.LocalUID() + " try async roomList:" + filterkey.key_name + " "+ filterkey.filter_value + " taskID:"+ taskID);
@@ -845,7 +845,7 @@ namespace Biped.Lobby
                 bool isfriend = false;
                 foreach (rail.RailFriendInfo f in friendList)
                 {
-                    if (f.friend_rail_id == room.owner_id && f.friend_type == (rail.EnumRailFriendType)1)
+                    if (f.friend_rail_id == room.owner_id && f.friend_type == rail.EnumRailFriendType.kRailFriendTypeTwoWay)
                     {
                         isfriend = true;
                     }
