@@ -57,16 +57,16 @@ public static class MathUtils
     public static uint Clamp(uint value, uint min, uint max)
     {
         // If min is greater than max, max wins. Example: value 1, min 5, max 3 returns 3.
-        uint num = value;
-        if (num < min)
+        uint result = value;
+        if (result < min)
         {
-            num = min;
+            result = min;
         }
-        if (num > max)
+        if (result > max)
         {
-            num = max;
+            result = max;
         }
-        return num;
+        return result;
     }
     public static Vector2 ToVector2XZ(Vector3 v)
     {

@@ -138,7 +138,6 @@ public class PintableSystem : MonoBehaviour
         var mesh = new Mesh();
 
         var numTriangles = size * size;
-        var num = numTriangles;
         var numQuad = (size + 1) * (size + 1);
         // 内底面，外侧面
         var numOutQuad = numTriangles * 4;
@@ -157,7 +156,7 @@ public class PintableSystem : MonoBehaviour
         }
 
 
-        int numIndices = num * numIndex * 4;
+        int numIndices = numTriangles * numIndex * 4;
 
         // The vertex count must stay at or under 65535, the limit of the mesh's default 16-bit
         // index format. Size 128 with bevel would need 147713.

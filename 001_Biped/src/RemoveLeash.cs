@@ -8,14 +8,14 @@ public class RemoveLeash : MonoBehaviour
 
     public void DoFunc()
     {
-        System.Collections.Generic.List<SimpleSingleLeash>.Enumerator num = list_rope.GetEnumerator();
+        System.Collections.Generic.List<SimpleSingleLeash>.Enumerator leashes = list_rope.GetEnumerator();
         // The loop stops at the first leash whose anchor is already null, so leashes after it stay
         // attached.
-        while (num.MoveNext() && num.Current.anchorCreature != null)
+        while (leashes.MoveNext() && leashes.Current.anchorCreature != null)
         {
-            var item = num.Current;
-            item.initializeTag = false;
-            item.anchorCreature = null;
+            var leash = leashes.Current;
+            leash.initializeTag = false;
+            leash.anchorCreature = null;
         }
     }
     void OnTriggerEnter(Collider other)

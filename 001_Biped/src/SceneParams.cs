@@ -75,8 +75,8 @@ public class SceneParams : MonoSingleton<SceneParams>
 	{
 		for (int i = 0; i < 10; i++)
 		{
-			int num = 1 << i;
-			if (((int)motion & num) == num)
+			int bit = 1 << i;
+			if (((int)motion & bit) == bit)
 			{
 				UpdateGoodMotionParams(c: true, i);
 			}

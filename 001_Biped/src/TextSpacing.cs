@@ -25,9 +25,9 @@ public class TextSpacing : BaseMeshEffect
         int count = vh.currentIndexCount;
         UIVertex uIVertex;
         // Each glyph quad is two triangles, six indices, so this is the glyph count.
-        int num = count / 6;
+        int glyphCount = count / 6;
         bool isJiShu = false;
-        if (num % 2 == 0)
+        if (glyphCount % 2 == 0)
         {
             isJiShu = true;
         }
@@ -35,11 +35,11 @@ public class TextSpacing : BaseMeshEffect
         // -1.5, -0.5, 0.5 and 1.5.
         if (isJiShu)
         {
-            int num2 = num / 2;
+            int halfGlyphCount = glyphCount / 2;
             for (int i = 0; i < count; i++)
             {
                 uIVertex = verts[i];
-                uIVertex.position += new Vector3(_textSpacing * ((float)(i / 6) - (float)num2 + 0.5f), 0f, 0f);
+                uIVertex.position += new Vector3(_textSpacing * ((float)(i / 6) - (float)halfGlyphCount + 0.5f), 0f, 0f);
                 verts[i] = uIVertex;
                 // A quad's stream order is 0,1,2,2,3,0, so slots 0-2 map to quad vertices 0-2 and
                 // slot 4 to vertex 3. Slots 3 and 5 are repeats and are skipped.
@@ -56,11 +56,11 @@ public class TextSpacing : BaseMeshEffect
         }
         // For an odd count the offset is (glyph - n/2) * spacing. With 3 glyphs that is -1, 0 and
         // 1.
-        int num1 = num / 2;
+        int middleGlyph = glyphCount / 2;
         for (int i = 0; i < count; i++)
         {
             uIVertex = verts[i];
-            uIVertex.position += new Vector3(_textSpacing * ((float)(i / 6) - (float)num1), 0f, 0f);
+            uIVertex.position += new Vector3(_textSpacing * ((float)(i / 6) - (float)middleGlyph), 0f, 0f);
             verts[i] = uIVertex;
             if (i % 6 <= 2)
             {

@@ -34,10 +34,10 @@ namespace Biped.PlatformInterface {
    SimpleSingleton<EventManager>.Instance.RegisterEvent(EEvent.EQuickGame, OnQuitGame, false);
 
    var rand = new System.Random();
-   byte[] array = new byte[4];
-   rand.NextBytes(array);
+   byte[] randomBytes = new byte[4];
+   rand.NextBytes(randomBytes);
    // Four random bytes keep the id between 0 and 4294967295 despite the ulong type.
-   mCachedLocalUID = System.BitConverter.ToUInt32(array, 0);
+   mCachedLocalUID = System.BitConverter.ToUInt32(randomBytes, 0);
    // Upper bound is exclusive: "Player 1000" to "Player 9999".
    mNickname = $"Player {rand.Next(1000, 10000)}";
 
