@@ -68,7 +68,7 @@ public class DissolveEffect : MonoBehaviour
         copyedRenderers.Clear();
         for (int i = 0; i < renderers.Count; i++)
         {
-            var clone = (GameObject)Instantiate(renderers[i].gameObject, renderers[i].transform.parent);
+            var clone = Instantiate(renderers[i].gameObject, renderers[i].transform.parent);
             copyedRenderers.Add(clone.GetComponent<MeshRenderer>());
         }
     }

@@ -97,7 +97,7 @@ namespace Biped.GameCmd
             MapTypeToCmd();
             // Depends on the command types from CMD_HELP to 15 being contiguous; two commands
             // sharing a header make Add throw.
-            for (Biped.GameCmd.GameCommadType type = Biped.GameCmd.GameCommadType.CMD_HELP; (int)type < 16; ++type)
+            for (Biped.GameCmd.GameCommadType type = Biped.GameCmd.GameCommadType.CMD_HELP; type < Biped.GameCmd.GameCommadType.CMD_COUNT; ++type)
             {
                 dicGameCmd.Add(mapGameCmd[type].CommadHeader().ToLower(), (IGameCommand)mapGameCmd[type]);
             }

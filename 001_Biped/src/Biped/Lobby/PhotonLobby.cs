@@ -235,7 +235,7 @@ namespace Biped.Lobby
                     response = (CreateResponse) response.ResultCode,
                     RoomID = ulong.Parse(response.Room.Name),
                     Seq = (string) response.Room.CustomProperties["SEQ"],
-                    RoomOwner = (ulong) ulong.Parse((string)response.Room.CustomProperties["OWNER"])
+                    RoomOwner = ulong.Parse((string)response.Room.CustomProperties["OWNER"])
                 };
 
                 Logger.LogInfo($"### mCachedRoomName: {mCachedRoomName}");
