@@ -41,7 +41,7 @@ public class AlphaDecalReceiverData
 public class AlphaDecalSystem
 {
     private static AlphaDecalSystem sys;
-    private List<AlphaDecalReceiverData> list = new List<AlphaDecalReceiverData>();
+    private List<AlphaDecalReceiverData> receivers = new List<AlphaDecalReceiverData>();
     private List<MeshRenderer> listMr = new List<MeshRenderer>();
     private bool bUpdate = false;
     MaterialPropertyBlock block = new MaterialPropertyBlock();
@@ -68,9 +68,9 @@ public class AlphaDecalSystem
     public void AddAlphaDecal(AlphaDecalReceiver receiver)
     {
         bool bAdd = false;
-        for(int i = 0;i< list.Count;i++)
+        for(int i = 0;i< receivers.Count;i++)
         {
-            if(list[i].receiver == receiver)
+            if(receivers[i].receiver == receiver)
             {
                 bAdd = true;
                 break;
@@ -82,7 +82,7 @@ public class AlphaDecalSystem
             ari.receiver = receiver;
             ari.render = receiver.GetComponent<Renderer>();
             ari.dm = receiver.GetComponent<PelbeRa.Decals.DynamicDecalMask>();
-            list.Add(ari);
+            receivers.Add(ari);
         }
         bUpdate = true;
     }
@@ -90,9 +90,9 @@ public class AlphaDecalSystem
     public void RemoveAlphaDecal(AlphaDecalReceiver receiver)
     {
         int finIndex = -1;
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < receivers.Count; i++)
         {
-            if (list[i].receiver == receiver)
+            if (receivers[i].receiver == receiver)
             {
                 finIndex = i;
                 break;
@@ -101,7 +101,7 @@ public class AlphaDecalSystem
 
         if (finIndex >= 0)
         {
-            list.RemoveAt(finIndex);
+            receivers.RemoveAt(finIndex);
         }
         bUpdate = true;
     }
@@ -149,16 +149,16 @@ public class AlphaDecalSystem
             // Colour goes to rt and depth goes to the camera's depth target. Masks are tested
             // against scene depth.
             cmd.SetRenderTarget(rt, BuiltinRenderTextureType.CameraTarget);
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < receivers.Count; i++)
             {
-                if (list[i] == null || list[i].receiver.ms == null || writeDepth == null || list[i].receiver.gameObject == null)
+                if (receivers[i] == null || receivers[i].receiver.ms == null || writeDepth == null || receivers[i].receiver.gameObject == null)
                 {
                     continue;
                 }
-                Renderer render = list[i].render;
+                Renderer render = receivers[i].render;
                 // Without a DynamicDecalMask the mask defaults to full strength, 1.
                 float Maskbase = 1;
-                PelbeRa.Decals.DynamicDecalMask dm = list[i].dm;
+                PelbeRa.Decals.DynamicDecalMask dm = receivers[i].dm;
                 if (dm != null)
                 {
                     Maskbase = dm.GetCurrentMaskValue();
@@ -168,7 +168,7 @@ public class AlphaDecalSystem
                 {
                     block.Clear();
                     block.SetFloat("_Maskbase", Maskbase);
-                    cmd.DrawMesh(list[i].receiver.ms, list[i].receiver.transform.localToWorldMatrix, writeDepth, 0, 0, block);
+                    cmd.DrawMesh(receivers[i].receiver.ms, receivers[i].receiver.transform.localToWorldMatrix, writeDepth, 0, 0, block);
                 }
             }
         }

@@ -100,26 +100,26 @@ public class CheatOptimizer : MonoBehaviour
 		MonoSingleton<PhotonClient>.Instance.KickPlayer(PS5WebAPI.Kick.Game);
 	}
 
-	private Action myDelegate;
+	private Action joinLobbyHandler;
 
 	/// <summary>
 	/// The old handler is removed first, so repeated presses leave a single subscription.
 	/// </summary>
 	private void DefferedJoinRoom(bool arg0)
 	{
-		PhotonClient.OnJoinLobby -= myDelegate;
-		myDelegate = () =>
+		PhotonClient.OnJoinLobby -= joinLobbyHandler;
+		joinLobbyHandler = () =>
 		{
 			DefferedInvite("3143580511108591909");
 		};
-		PhotonClient.OnJoinLobby += myDelegate;
+		PhotonClient.OnJoinLobby += joinLobbyHandler;
 	}
 
 	private void DefferedInvite(string roomName)
 	{
 		Logger.LogInfo($"qwe DefferedInvite");
 		// The handler removes itself, so it runs only on the first lobby join after the press.
-		PhotonClient.OnJoinLobby -= myDelegate;
+		PhotonClient.OnJoinLobby -= joinLobbyHandler;
 		JoinRoom(roomName);
 	}
 

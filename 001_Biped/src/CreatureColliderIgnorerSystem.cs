@@ -26,10 +26,10 @@ public class CreatureColliderIgnorerSystem : EntityLogicSystem
             CreatureColliderIgnorer colliderIgnorer = it.Current as CreatureColliderIgnorer;
             if (colliderIgnorer && !colliderIgnorer.handled)
             {
-                var it2 = ECS.Current.GetComponentIterator(EntityComponentType.ECT_Creature);
-                while (it2.MoveNext())
+                var creatureIt = ECS.Current.GetComponentIterator(EntityComponentType.ECT_Creature);
+                while (creatureIt.MoveNext())
                 {
-                    Creature creature = it2.Current as Creature;
+                    Creature creature = creatureIt.Current as Creature;
                     if (creature != null)
                     {
                         if (creature.playerType == colliderIgnorer.creatureType)

@@ -14,16 +14,16 @@ public class NetLoop
 	/// <summary>
 	/// One tick lasts 1/30 s, about 33.3 ms.
 	/// </summary>
-	private float x = 1f / 30f;
+	private float tickInterval = 1f / fps;
 
 	public void Update()
 	{
 		time += Time.unscaledDeltaTime;
 		// Runs as many ticks as the elapsed time covers; a long frame of 0.1 s runs 3 ticks and
 		// carries the remainder forward.
-		while (time > x)
+		while (time > tickInterval)
 		{
-			time -= x;
+			time -= tickInterval;
 			Tick();
 		}
 	}

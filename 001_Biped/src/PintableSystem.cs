@@ -228,10 +228,10 @@ public class PintableSystem : MonoBehaviour
                 indices[offset++] = innerOffset + index * 4;
 
 
-                int[] temp0 = new int[]{
+                int[] innerEdge = new int[]{
                     innerOffset + index * 4, innerOffset + index * 4 + 1,innerOffset + index * 4 + 2, innerOffset + index * 4 + 3,
                 };
-                int[] temp1 = new int[]{
+                int[] outerEdge = new int[]{
                     GetOutVertexIndex(i, j, size), GetOutVertexIndex(i + 1, j, size),GetOutVertexIndex(i + 1, j + 1, size), GetOutVertexIndex(i, j + 1, size)
                 };
                
@@ -241,62 +241,62 @@ public class PintableSystem : MonoBehaviour
                 // directly.
                 if (bevel)
                 {
-                     temp1[0] = bevelOffset + index * 4;
-                     temp1[1] = bevelOffset + index * 4 + 1;
-                     temp1[2] = bevelOffset + index * 4 + 2;
-                     temp1[3] = bevelOffset + index * 4 + 3;
+                     outerEdge[0] = bevelOffset + index * 4;
+                     outerEdge[1] = bevelOffset + index * 4 + 1;
+                     outerEdge[2] = bevelOffset + index * 4 + 2;
+                     outerEdge[3] = bevelOffset + index * 4 + 3;
 
-                        indices[offset++] = temp1[0];
-                        indices[offset++] = temp0[0];
-                        indices[offset++] = temp0[1];
-                        indices[offset++] = temp1[1];
+                        indices[offset++] = outerEdge[0];
+                        indices[offset++] = innerEdge[0];
+                        indices[offset++] = innerEdge[1];
+                        indices[offset++] = outerEdge[1];
 
 
-                        indices[offset++] = temp1[1];
-                        indices[offset++] = temp0[1];
-                        indices[offset++] = temp0[2];
-                        indices[offset++] = temp1[2];
+                        indices[offset++] = outerEdge[1];
+                        indices[offset++] = innerEdge[1];
+                        indices[offset++] = innerEdge[2];
+                        indices[offset++] = outerEdge[2];
 
-                        indices[offset++] = temp1[2];
-                        indices[offset++] = temp0[2];
-                        indices[offset++] = temp0[3];
-                        indices[offset++] = temp1[3];
+                        indices[offset++] = outerEdge[2];
+                        indices[offset++] = innerEdge[2];
+                        indices[offset++] = innerEdge[3];
+                        indices[offset++] = outerEdge[3];
 
-                        indices[offset++] = temp1[3];
-                        indices[offset++] = temp0[3];
-                        indices[offset++] = temp0[0];
-                        indices[offset++] = temp1[0];
+                        indices[offset++] = outerEdge[3];
+                        indices[offset++] = innerEdge[3];
+                        indices[offset++] = innerEdge[0];
+                        indices[offset++] = outerEdge[0];
 
                     for (int m = 0; m < 4; m++)
                     {
-                        temp0[m] = temp1[m];
+                        innerEdge[m] = outerEdge[m];
                     }
 
-                    temp1[0] = GetOutVertexIndex(i, j, size);
-                    temp1[1] = GetOutVertexIndex(i + 1, j, size);
-                    temp1[2] = GetOutVertexIndex(i + 1, j + 1, size);
-                    temp1[3] = GetOutVertexIndex(i, j + 1, size);
+                    outerEdge[0] = GetOutVertexIndex(i, j, size);
+                    outerEdge[1] = GetOutVertexIndex(i + 1, j, size);
+                    outerEdge[2] = GetOutVertexIndex(i + 1, j + 1, size);
+                    outerEdge[3] = GetOutVertexIndex(i, j + 1, size);
                 }
-                indices[offset++] = temp1[0];
-                indices[offset++] = temp0[0];
-                indices[offset++] = temp0[1];
-                indices[offset++] = temp1[1];
+                indices[offset++] = outerEdge[0];
+                indices[offset++] = innerEdge[0];
+                indices[offset++] = innerEdge[1];
+                indices[offset++] = outerEdge[1];
 
 
-                indices[offset++] = temp1[1];
-                indices[offset++] = temp0[1];
-                indices[offset++] = temp0[2];
-                indices[offset++] = temp1[2];
+                indices[offset++] = outerEdge[1];
+                indices[offset++] = innerEdge[1];
+                indices[offset++] = innerEdge[2];
+                indices[offset++] = outerEdge[2];
 
-                indices[offset++] = temp1[2];
-                indices[offset++] = temp0[2];
-                indices[offset++] = temp0[3];
-                indices[offset++] = temp1[3];
+                indices[offset++] = outerEdge[2];
+                indices[offset++] = innerEdge[2];
+                indices[offset++] = innerEdge[3];
+                indices[offset++] = outerEdge[3];
 
-                indices[offset++] = temp1[3];
-                indices[offset++] = temp0[3];
-                indices[offset++] = temp0[0];
-                indices[offset++] = temp1[0];
+                indices[offset++] = outerEdge[3];
+                indices[offset++] = innerEdge[3];
+                indices[offset++] = innerEdge[0];
+                indices[offset++] = outerEdge[0];
             }
         }
         mesh.subMeshCount = 1;

@@ -18,9 +18,9 @@ public class PlayerView : MonoBehaviour
 
 	public bool checkCollider;
 
-	private Renderer[] arrey_childObjs;
+	private Renderer[] childRenderers;
 
-	private List<Renderer> list_gameobject;
+	private List<Renderer> managedRenderers;
 
 	private void OnWillRenderObject()
 	{
@@ -33,13 +33,13 @@ public class PlayerView : MonoBehaviour
 	/// </summary>
 	public bool IsInView(Vector3 worldPos, Camera camera)
 	{
-		Transform transform = camera.transform;
+		Transform cameraTransform = camera.transform;
 		camera.fieldOfView += 5f;
-		Vector2 vector = camera.WorldToViewportPoint(worldPos);
+		Vector2 viewportPoint = camera.WorldToViewportPoint(worldPos);
 		camera.fieldOfView -= 5f;
-		Vector3 normalized = (worldPos - transform.position).normalized;
-		double num = Vector3.Dot(transform.forward, normalized);
-		if (num > 0.0 && (double)vector.x >= 0.0 && (double)vector.x <= 1.0 && (double)vector.y >= 0.0 && (double)vector.y <= 1.0)
+		Vector3 toPoint = (worldPos - cameraTransform.position).normalized;
+		double facing = Vector3.Dot(cameraTransform.forward, toPoint);
+		if (facing > 0.0 && (double)viewportPoint.x >= 0.0 && (double)viewportPoint.x <= 1.0 && (double)viewportPoint.y >= 0.0 && (double)viewportPoint.y <= 1.0)
 		{
 			return true;
 		}
@@ -63,17 +63,17 @@ public class PlayerView : MonoBehaviour
 
 	private void Start()
 	{
-		arrey_childObjs = base.transform.GetComponentsInChildren<Renderer>();
-		list_gameobject = new List<Renderer>();
-		for (int i = 0; i < arrey_childObjs.Length; i++)
+		childRenderers = base.transform.GetComponentsInChildren<Renderer>();
+		managedRenderers = new List<Renderer>();
+		for (int i = 0; i < childRenderers.Length; i++)
 		{
-			Renderer item = arrey_childObjs[i];
-			GameObject gameObject = arrey_childObjs[i].gameObject;
+			Renderer renderer = childRenderers[i];
+			GameObject gameObject = childRenderers[i].gameObject;
 			// Only mesh renderers not tagged ViewIgnore are managed. With checkCollider set,
 			// objects that have colliders are skipped.
 			if (!gameObject.CompareTag("ViewIgnore") && (bool)gameObject.GetComponent<MeshFilter>() && (!checkCollider || !gameObject.GetComponent<Collider>()))
 			{
-				list_gameobject.Add(item);
+				managedRenderers.Add(renderer);
 			}
 		}
 		UpdateRender();
@@ -82,10 +82,10 @@ public class PlayerView : MonoBehaviour
 
 	public void UpdateRender()
 	{
-		for (int i = 0; i < list_gameobject.Count; i++)
+		for (int i = 0; i < managedRenderers.Count; i++)
 		{
-			Renderer renderer = list_gameobject[i];
-			GameObject gameObject = list_gameobject[i].gameObject;
+			Renderer renderer = managedRenderers[i];
+			GameObject gameObject = managedRenderers[i].gameObject;
 			if (IsVisible(renderer.bounds, camera_))
 			{
 				gameObject.SetActive(true);
@@ -105,22 +105,22 @@ public class PlayerView : MonoBehaviour
 	{
 		while (true)
 		{
-			if (list_gameobject.Count <= 0)
+			if (managedRenderers.Count <= 0)
 			{
 				yield break;
 			}
-			List<Renderer> array_temp = new List<Renderer>();
-			for (int i = 0; i < list_gameobject.Count; i++)
+			List<Renderer> nearRenderers = new List<Renderer>();
+			for (int i = 0; i < managedRenderers.Count; i++)
 			{
-				if (Vector3.Distance(list_gameobject[i].transform.position, camera_.transform.position) < checkLength)
+				if (Vector3.Distance(managedRenderers[i].transform.position, camera_.transform.position) < checkLength)
 				{
-					array_temp.Add(list_gameobject[i]);
+					nearRenderers.Add(managedRenderers[i]);
 				}
 			}
-			for (int j = 0; j < array_temp.Count; j++)
+			for (int j = 0; j < nearRenderers.Count; j++)
 			{
-				Renderer renderer = array_temp[j];
-				GameObject gameObject = array_temp[j].gameObject;
+				Renderer renderer = nearRenderers[j];
+				GameObject gameObject = nearRenderers[j].gameObject;
 				if (IsVisible(renderer.bounds, camera_))
 				{
 					gameObject.SetActive(true);
