@@ -18,13 +18,11 @@ public class BugReport
 
 	public static bool SetExtRptFilePath(string strAppName, string strExtRptFilePath) 
 	{
-	  bool ret = BugReportPINVOKE.SetExtRptFilePath(strAppName, strExtRptFilePath);
-	  return ret;
+	  return BugReportPINVOKE.SetExtRptFilePath(strAppName, strExtRptFilePath);
 	}
 
 	public static bool SetBugReportPath(string strModulePath) {
-	  bool ret = BugReportPINVOKE.SetBugReportPath(strModulePath);
-	  return ret;
+	  return BugReportPINVOKE.SetBugReportPath(strModulePath);
 	}
  
 }

@@ -13,7 +13,7 @@ public class BugReportTest : UnityEngine.MonoBehaviour
         }
         strPath += "\\output_log.txt";
 
-        BugReport.InitBugReport("biped", "biped", UnityEngine.Application.dataPath, "", 1, 0, (uint)1, (uint)1033);
+        BugReport.InitBugReport("biped", "biped", UnityEngine.Application.dataPath, "", 1, 0, 1, 1033);
         BugReport.SetExtRptFilePath("biped", strPath);
 
     }
