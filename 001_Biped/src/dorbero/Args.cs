@@ -128,16 +128,14 @@ public class Args : tsf4g_csharp_interface, IPackable, IUnpackable {
     }
 
     public string getLastLostRequiredFields() {
-        string szRet = "";
-        return szRet;
+        return "";
     }
 
     public Args() {
     }
 
     public TdrError.ErrorType construct() {
-        TdrError.ErrorType tdrRet = TdrError.ErrorType.TDR_NO_ERROR;
-        return tdrRet;
+        return TdrError.ErrorType.TDR_NO_ERROR;
     }
 
     /// <summary>

@@ -53,8 +53,7 @@ namespace dorbero
          /// </summary>
          public string getLastLostRequiredFields()
          {
-             string strLastLostRequiredFields = "";
-             return strLastLostRequiredFields;
+             return "";
          }
 
 

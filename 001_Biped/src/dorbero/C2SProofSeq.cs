@@ -296,8 +296,7 @@ namespace dorbero
 		
 		public int requiredFieldNum()
 		{
-			int iRequireCount = 0;
-			return iRequireCount;
+			return 0;
 		}
 
 		public string getLastLostRequiredFields() { return ""; }

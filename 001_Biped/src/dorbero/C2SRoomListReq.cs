@@ -64,8 +64,7 @@ namespace dorbero
 	    }
         public string getLastLostRequiredFields()
 		{
-			string ret_string = "";
-			return ret_string;
+			return "";
 		}
 
     	/// <summary>

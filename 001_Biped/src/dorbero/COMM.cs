@@ -430,8 +430,7 @@ namespace dorbero {
 		}
 
 		public string getLastLostRequiredFields(){
-		  string fields = "";
-		  return fields;
+		  return "";
 		}
 	}
 
@@ -826,8 +825,7 @@ namespace dorbero {
 		}
 
 		public string getLastLostRequiredFields(){
-		  string fields = "";
-		  return fields;
+		  return "";
 		}
 	}
 }

@@ -84,8 +84,7 @@ namespace dorbero
 		/// </summary>
 		public int requiredFieldNum()
 		{
-			 int seq = 0;
-			return seq ;
+			return 0;
 		}
 		
 		public string getLastLostRequiredFields()
@@ -106,8 +105,7 @@ namespace dorbero
 		
 		public tsf4g_tdr_csharp.TdrError.ErrorType construct ()
 		{
-			 tsf4g_tdr_csharp.TdrError.ErrorType errnum =	TdrError.ErrorType.TDR_NO_ERROR;
-			 return errnum;
+			 return TdrError.ErrorType.TDR_NO_ERROR;
 		}
 
 		/// <summary>

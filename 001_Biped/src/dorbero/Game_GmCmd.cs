@@ -342,8 +342,7 @@ namespace dorbero
 		
 		public int requiredFieldNum()
 		{
-			int iRequireCount = 0;
-			return iRequireCount;
+			return 0;
 		}
 
 		public string getLastLostRequiredFields() { return ""; }
@@ -734,8 +733,7 @@ namespace dorbero
 		
 		public int requiredFieldNum()
 		{
-			int iRequireCount = 0;
-			return iRequireCount;
+			return 0;
 		}
 
 		public string getLastLostRequiredFields() { return ""; }

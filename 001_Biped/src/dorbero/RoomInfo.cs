@@ -1124,8 +1124,7 @@ namespace dorbero
         /// </summary>
         public int requiredFieldNum () 
         {
-            int num = (int)(0);
-            return num;
+            return 0;
         }
         /// <summary>
         /// With no required fields, there is never a missing field to report, so this always
@@ -1133,8 +1132,7 @@ namespace dorbero
         /// </summary>
         public string getLastLostRequiredFields ()
         {
-            string info="";
-            return info;
+            return "";
         }
     }
 }

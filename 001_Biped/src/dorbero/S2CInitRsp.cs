@@ -62,14 +62,12 @@ public class S2CInitRsp : tsf4g_csharp_interface, IPackable, IUnpackable
 		return (has_bits_[0] & (uint)(1U<<2)) != 0;
 	}
 	public int requiredFieldNum() {
-		int count=0;
-		return count;
+		return 0;
 	}
 	
 	public string getLastLostRequiredFields()
 	{
-		string errorField="";
-		return errorField;
+		return "";
 	}
 	
 	private uint[] has_bits_ = new uint[1];

@@ -94,8 +94,7 @@ namespace dorbero
          /// </summary>
          public string getLastLostRequiredFields()
          {
-             string strLastLostRequiredFields = "";
-             return strLastLostRequiredFields;
+             return "";
          }
 
 

@@ -45,14 +45,12 @@ namespace dorbero
 
 		public string getLastLostRequiredFields()
 		{
-			string result = "";
-			return result;
+			return "";
 		}
 
 		public TdrError.ErrorType construct()
 		{
-			TdrError.ErrorType result = TdrError.ErrorType.TDR_NO_ERROR;
-			return result;
+			return TdrError.ErrorType.TDR_NO_ERROR;
 		}
 
 		/// <summary>
@@ -66,8 +64,7 @@ namespace dorbero
 			if (buffer == null || (int)buffer.GetLength(0) == 0 || size > (int)buffer.GetLength(0))
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
 			}
 			TdrWriteBuf tdrWriteBuf = new TdrWriteBuf(ref buffer, size);
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
@@ -82,8 +79,7 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			// Remember where the length slot starts so it can be filled in once the body size is
 			// known.
@@ -92,15 +88,13 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			errorType = this.packTLV(ref tdrWriteBuf, useVarInt);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			// The stored length counts the whole message, magic byte and length slot included, not
 			// just the body. For example, a 1-byte magic, a 4-byte slot and a 3-byte body store 8.
@@ -123,15 +117,13 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				errorType = destBuf.writeVarUInt64(this.ullMatchSeq);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			else
@@ -141,15 +133,13 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				errorType = destBuf.writeUInt64(this.ullMatchSeq);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			return errorType;
@@ -164,14 +154,12 @@ namespace dorbero
 			if (buffer == null || (int)buffer.GetLength(0) == 0 || size > (int)buffer.GetLength(0))
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
 			}
 			if (size < (int)TdrTLV.TLV_MSG_MIN_SIZE)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
 			}
 			TdrReadBuf tdrReadBuf = new TdrReadBuf(ref buffer, size);
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
@@ -181,8 +169,7 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			if (b == 170)
 			{
@@ -193,8 +180,7 @@ namespace dorbero
 				if (b != 153)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_BAD_TLV_MAGIC;
-					return result;
+					return TdrError.ErrorType.TDR_ERR_BAD_TLV_MAGIC;
 				}
 				useVarInt = false;
 			}
@@ -205,8 +191,7 @@ namespace dorbero
 			if (size < num)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
 			}
 			// The body length is the declared total minus the header. This assumes
 			// TLV_MSG_MIN_SIZE equals the magic byte plus the length slot.
@@ -214,8 +199,7 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			used = tdrReadBuf.getUsedSize();
 			return errorType;
@@ -232,8 +216,7 @@ namespace dorbero
 			if (srcBuf == null || length <= 0)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_ARG_IS_NULL;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_ARG_IS_NULL;
 			}
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
 			UInt32 num = 0u;
@@ -247,8 +230,7 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				if (TdrTLV.getFieldId(num) == 1u)
 				{
@@ -262,8 +244,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 					else
@@ -272,8 +253,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 				}
@@ -284,8 +264,7 @@ namespace dorbero
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
 						TdrDebug.tdrTrace();
-						TdrError.ErrorType result = errorType;
-						return result;
+						return errorType;
 					}
 				}
 			}
@@ -293,14 +272,12 @@ namespace dorbero
 			if (srcBuf.getUsedSize() > usedSize + length)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
 			}
 			if (num2 < this.requiredFieldNum())
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_LOST_REQUIRED_FIELD;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_LOST_REQUIRED_FIELD;
 			}
 			return errorType;
 		}
@@ -323,8 +300,7 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			return errorType;
 		}

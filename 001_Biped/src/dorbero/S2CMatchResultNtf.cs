@@ -101,14 +101,12 @@ namespace dorbero
 
 		public string getLastLostRequiredFields()
 		{
-			string result = "";
-			return result;
+			return "";
 		}
 
 		public TdrError.ErrorType construct()
 		{
-			TdrError.ErrorType result = TdrError.ErrorType.TDR_NO_ERROR;
-			return result;
+			return TdrError.ErrorType.TDR_NO_ERROR;
 		}
 
 		/// <summary>
@@ -119,8 +117,7 @@ namespace dorbero
 			if (buffer == null || (int)buffer.GetLength(0) == 0 || size > (int)buffer.GetLength(0))
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
 			}
 			TdrWriteBuf tdrWriteBuf = new TdrWriteBuf(ref buffer, size);
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
@@ -135,23 +132,20 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			int usedSize = tdrWriteBuf.getUsedSize();
 			errorType = tdrWriteBuf.reserve(4);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			errorType = this.packTLV(ref tdrWriteBuf, useVarInt);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			used = tdrWriteBuf.getUsedSize();
 			tdrWriteBuf.writeInt32(used, usedSize);
@@ -172,15 +166,13 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				errorType = destBuf.writeVarUInt64(this.ullMatchSeq);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			else
@@ -190,15 +182,13 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				errorType = destBuf.writeUInt64(this.ullMatchSeq);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			if (useVarInt)
@@ -208,15 +198,13 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				errorType = destBuf.writeVarUInt64(this.ullOwnerUID);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			else
@@ -226,15 +214,13 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				errorType = destBuf.writeUInt64(this.ullOwnerUID);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			if (useVarInt)
@@ -244,15 +230,13 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				errorType = destBuf.writeVarInt32(this.iUserCnt);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			else
@@ -262,15 +246,13 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				errorType = destBuf.writeInt32(this.iUserCnt);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			// A count outside 0..14 would index past UserInfo or produce a length the reader
@@ -278,14 +260,12 @@ namespace dorbero
 			if (this.iUserCnt < 0)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_MINUS_REFER_VALUE;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_MINUS_REFER_VALUE;
 			}
 			if (this.iUserCnt > 14)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_REFER_SURPASS_COUNT;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_REFER_SURPASS_COUNT;
 			}
 			// When there are no users, field 4 is left out entirely. The reader treats a
 			// zero-length field 4 as an error, so it must never be written empty.
@@ -298,8 +278,7 @@ namespace dorbero
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
 						TdrDebug.tdrTrace();
-						TdrError.ErrorType result = errorType;
-						return result;
+						return errorType;
 					}
 					// Field 4 carries its own 4-byte length, filled in after the elements are
 					// written. For example, 3 users in fixed-width mode give a length of 24.
@@ -308,8 +287,7 @@ namespace dorbero
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
 						TdrDebug.tdrTrace();
-						TdrError.ErrorType result = errorType;
-						return result;
+						return errorType;
 					}
 					int num = 0;
 					for (int i = 0; i < this.iUserCnt; i++)
@@ -318,8 +296,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 					// The length excludes the 4-byte slot itself, so only the element bytes are
@@ -329,8 +306,7 @@ namespace dorbero
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
 						TdrDebug.tdrTrace();
-						TdrError.ErrorType result = errorType;
-						return result;
+						return errorType;
 					}
 				}
 			}
@@ -341,16 +317,14 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				int usedSize = destBuf.getUsedSize();
 				errorType = destBuf.reserve(4);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				if (this.iUserCnt > 0)
 				{
@@ -364,8 +338,7 @@ namespace dorbero
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
 						TdrDebug.tdrTrace();
-						TdrError.ErrorType result = errorType;
-						return result;
+						return errorType;
 					}
 				}
 				int num = destBuf.getUsedSize() - usedSize - 4;
@@ -373,8 +346,7 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			return errorType;
@@ -385,14 +357,12 @@ namespace dorbero
 			if (buffer == null || (int)buffer.GetLength(0) == 0 || size > (int)buffer.GetLength(0))
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
 			}
 			if (size < (int)TdrTLV.TLV_MSG_MIN_SIZE)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
 			}
 			TdrReadBuf tdrReadBuf = new TdrReadBuf(ref buffer, size);
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
@@ -402,8 +372,7 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			if (b == 170)
 			{
@@ -414,8 +383,7 @@ namespace dorbero
 				if (b != 153)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_BAD_TLV_MAGIC;
-					return result;
+					return TdrError.ErrorType.TDR_ERR_BAD_TLV_MAGIC;
 				}
 				useVarInt = false;
 			}
@@ -424,15 +392,13 @@ namespace dorbero
 			if (size < num)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
 			}
 			errorType = this.unpackTLV(ref tdrReadBuf, num - (int)TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			used = tdrReadBuf.getUsedSize();
 			return errorType;
@@ -447,8 +413,7 @@ namespace dorbero
 			if (srcBuf == null || length <= 0)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_ARG_IS_NULL;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_ARG_IS_NULL;
 			}
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
 			UInt32 num = 0u;
@@ -463,8 +428,7 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 				num2 = TdrTLV.getFieldId(num);
 				switch (num2)
@@ -480,8 +444,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 					else
@@ -490,8 +453,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 					break;
@@ -506,8 +468,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 					else
@@ -516,8 +477,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 					break;
@@ -532,8 +492,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 					else
@@ -542,8 +501,7 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 					}
 					break;
@@ -560,16 +518,14 @@ namespace dorbero
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = errorType;
-							return result;
+							return errorType;
 						}
 						// An empty array is rejected; this matches packTLV, which never writes
 						// field 4 when the count is 0.
 						if (num4 == 0)
 						{
 							TdrDebug.tdrTrace();
-							TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_NULL_ARRAY;
-							return result;
+							return TdrError.ErrorType.TDR_ERR_NULL_ARRAY;
 						}
 						int usedSize2 = srcBuf.getUsedSize();
 						if (useVarInt)
@@ -584,16 +540,14 @@ namespace dorbero
 								if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 								{
 									TdrDebug.tdrTrace();
-									TdrError.ErrorType result = errorType;
-									return result;
+									return errorType;
 								}
 								// An element that crosses the declared field end means a corrupt
 								// length.
 								if (srcBuf.getUsedSize() > usedSize2 + num4)
 								{
 									TdrDebug.tdrTrace();
-									TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
-									return result;
+									return TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
 								}
 								if (srcBuf.getUsedSize() == usedSize2 + num4)
 								{
@@ -611,28 +565,24 @@ namespace dorbero
 							if (num5 < 0)
 							{
 								TdrDebug.tdrTrace();
-								TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_MINUS_REFER_VALUE;
-								return result;
+								return TdrError.ErrorType.TDR_ERR_MINUS_REFER_VALUE;
 							}
 							if (num5 > this.UserInfo.Length * 8)
 							{
 								TdrDebug.tdrTrace();
-								TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_REFER_SURPASS_COUNT;
-								return result;
+								return TdrError.ErrorType.TDR_ERR_REFER_SURPASS_COUNT;
 							}
 							if (num5 % 8 != 0)
 							{
 								TdrDebug.tdrTrace();
-								TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
-								return result;
+								return TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
 							}
 							byte[] array = new byte[num5];
 							errorType = srcBuf.readBytes(ref array, num5);
 							if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 							{
 								TdrDebug.tdrTrace();
-								TdrError.ErrorType result = errorType;
-								return result;
+								return errorType;
 							}
 							// Undo the per-element byte-order swap done by the writer before
 							// copying the bytes into the array.
@@ -648,8 +598,7 @@ namespace dorbero
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
 						TdrDebug.tdrTrace();
-						TdrError.ErrorType result = errorType;
-						return result;
+						return errorType;
 					}
 					break;
 				}
@@ -660,14 +609,12 @@ namespace dorbero
 			if (srcBuf.getUsedSize() > usedSize + length)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
 			}
 			if (num3 < this.requiredFieldNum())
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_LOST_REQUIRED_FIELD;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_LOST_REQUIRED_FIELD;
 			}
 			return errorType;
 		}
@@ -690,8 +637,7 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			errorType = TdrBufUtil.printVariable(ref destBuf, indent, separator, "[ullOwnerUID]", "{0:d}", new object[]
 			{
@@ -700,8 +646,7 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			errorType = TdrBufUtil.printVariable(ref destBuf, indent, separator, "[iUserCnt]", "{0:d}", new object[]
 			{
@@ -710,29 +655,25 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			// The count is range-checked before printing so the loop below cannot index past
 			// UserInfo.
 			if (this.iUserCnt < 0)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_MINUS_REFER_VALUE;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_MINUS_REFER_VALUE;
 			}
 			if (this.iUserCnt > 14)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = TdrError.ErrorType.TDR_ERR_REFER_SURPASS_COUNT;
-				return result;
+				return TdrError.ErrorType.TDR_ERR_REFER_SURPASS_COUNT;
 			}
 			errorType = TdrBufUtil.printArray(ref destBuf, indent, separator, "[UserInfo]", this.iUserCnt);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			// All elements are printed on one line with no separator between them; the separator
 			// follows the last one.
@@ -745,8 +686,7 @@ namespace dorbero
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
-					TdrError.ErrorType result = errorType;
-					return result;
+					return errorType;
 				}
 			}
 			errorType = destBuf.sprintf("{0}", new object[]
@@ -756,8 +696,7 @@ namespace dorbero
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
-				TdrError.ErrorType result = errorType;
-				return result;
+				return errorType;
 			}
 			return errorType;
 		}

@@ -25,14 +25,12 @@ public class S2CUDPPing : tsf4g_csharp_interface, IPackable, IUnpackable
 	}
 	
 	public int requiredFieldNum() {
-		int count=0;
-		return count;
+		return 0;
 	}
 	
 	public string getLastLostRequiredFields()
 	{
-		string errorField="";
-		return errorField;
+		return "";
 	}
 	
 	private uint[] has_bits_ = new uint[1];

@@ -72,8 +72,7 @@ public class Var:tsf4g_csharp_interface, IPackable, IUnpackable
 
 	public string getLastLostRequiredFields()
 	{
-		string lastLostFields = "";
-		return lastLostFields;
+		return "";
 	}
 
 	public Var()

@@ -54,8 +54,7 @@ public class Vars:tsf4g_csharp_interface, IPackable, IUnpackable
 
 	public string getLastLostRequiredFields()
 	{
-		string lastLostFields = "";
-		return lastLostFields;
+		return "";
 	}
 
 	/// <summary>

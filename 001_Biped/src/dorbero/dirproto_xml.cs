@@ -60,19 +60,16 @@ namespace dorbero
 		}
 		public int requiredFieldNum()
 		{
-			int	num = 0;
-			return num;
+			return 0;
 		}
 		public string getLastLostRequiredFields()
 		{
-			string result = "";
-			return result;
+			return "";
 		}
 		
 		public tsf4g_tdr_csharp.TdrError.ErrorType construct()
 		{
-			tsf4g_tdr_csharp.TdrError.ErrorType ret = tsf4g_tdr_csharp.TdrError.ErrorType.TDR_NO_ERROR;
-			return ret;
+			return tsf4g_tdr_csharp.TdrError.ErrorType.TDR_NO_ERROR;
 		}
 		
 		/// <summary>

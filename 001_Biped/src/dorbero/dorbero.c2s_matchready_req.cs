@@ -36,8 +36,7 @@ public  class C2SMatchReadyReq : tsf4g_csharp_interface, IPackable, IUnpackable
 
     public string getLastLostRequiredFields()
     {
-        string sLostFields = "";
-        return sLostFields;
+        return "";
     }
 
     public C2SMatchReadyReq()

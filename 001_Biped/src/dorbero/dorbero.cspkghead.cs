@@ -65,8 +65,7 @@ public  class CsPkgHead : tsf4g_csharp_interface, IPackable, IUnpackable
 
     public string getLastLostRequiredFields()
     {
-        string sLostFields = "";
-        return sLostFields;
+        return "";
     }
 
     public CsPkgHead()
