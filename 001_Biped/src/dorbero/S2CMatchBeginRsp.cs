@@ -19,7 +19,7 @@ namespace dorbero
 
 		public void set_has_MatchSeq()
 		{
-			this.has_bits_[0] |= (uint)(1u);
+			this.has_bits_[0] |= 1u;
 		}
 
 		private void clear_has_MatchSeq()
@@ -61,7 +61,7 @@ namespace dorbero
 		{
 			// A null or empty buffer, or a size larger than the array, is rejected before anything
 			// is written.
-			if (buffer == null || (int)buffer.GetLength(0) == 0 || size > (int)buffer.GetLength(0))
+			if (buffer == null || buffer.GetLength(0) == 0 || size > buffer.GetLength(0))
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
@@ -151,12 +151,12 @@ namespace dorbero
 		/// </summary>
 		public TdrError.ErrorType unpackTLV(ref byte[] buffer, int size, ref int used)
 		{
-			if (buffer == null || (int)buffer.GetLength(0) == 0 || size > (int)buffer.GetLength(0))
+			if (buffer == null || buffer.GetLength(0) == 0 || size > buffer.GetLength(0))
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
 			}
-			if (size < (int)TdrTLV.TLV_MSG_MIN_SIZE)
+			if (size < TdrTLV.TLV_MSG_MIN_SIZE)
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
@@ -195,7 +195,7 @@ namespace dorbero
 			}
 			// The body length is the declared total minus the header. This assumes
 			// TLV_MSG_MIN_SIZE equals the magic byte plus the length slot.
-			errorType = this.unpackTLV(ref tdrReadBuf, num - (int)TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
+			errorType = this.unpackTLV(ref tdrReadBuf, num - TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();

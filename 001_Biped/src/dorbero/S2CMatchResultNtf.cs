@@ -27,7 +27,7 @@ namespace dorbero
 
 		public void set_has_MatchSeq()
 		{
-			this.has_bits_[0] |= (uint)(1u);
+			this.has_bits_[0] |= 1u;
 		}
 
 		private void clear_has_MatchSeq()
@@ -42,7 +42,7 @@ namespace dorbero
 
 		public void set_has_OwnerUID()
 		{
-			this.has_bits_[0] |= (uint)(2u);
+			this.has_bits_[0] |= 2u;
 		}
 
 		private void clear_has_OwnerUID()
@@ -59,7 +59,7 @@ namespace dorbero
 
 		public void set_has_UserCnt()
 		{
-			this.has_bits_[0] |= (uint)(4u);
+			this.has_bits_[0] |= 4u;
 		}
 
 		private void clear_has_UserCnt()
@@ -74,7 +74,7 @@ namespace dorbero
 
 		public void set_has_UserInfo()
 		{
-			this.has_bits_[0] |= (uint)(8u);
+			this.has_bits_[0] |= 8u;
 		}
 
 		private void clear_has_UserInfo()
@@ -114,7 +114,7 @@ namespace dorbero
 		/// </summary>
 		public TdrError.ErrorType packTLV(ref byte[] buffer, int size, ref int used, bool useVarInt)
 		{
-			if (buffer == null || (int)buffer.GetLength(0) == 0 || size > (int)buffer.GetLength(0))
+			if (buffer == null || buffer.GetLength(0) == 0 || size > buffer.GetLength(0))
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
@@ -354,12 +354,12 @@ namespace dorbero
 
 		public TdrError.ErrorType unpackTLV(ref byte[] buffer, int size, ref int used)
 		{
-			if (buffer == null || (int)buffer.GetLength(0) == 0 || size > (int)buffer.GetLength(0))
+			if (buffer == null || buffer.GetLength(0) == 0 || size > buffer.GetLength(0))
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_INVALID_BUFFER_PARAMETER;
 			}
-			if (size < (int)TdrTLV.TLV_MSG_MIN_SIZE)
+			if (size < TdrTLV.TLV_MSG_MIN_SIZE)
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
@@ -394,7 +394,7 @@ namespace dorbero
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
 			}
-			errorType = this.unpackTLV(ref tdrReadBuf, num - (int)TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
+			errorType = this.unpackTLV(ref tdrReadBuf, num - TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
