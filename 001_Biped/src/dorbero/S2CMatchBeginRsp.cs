@@ -163,21 +163,21 @@ namespace dorbero
 			}
 			TdrReadBuf tdrReadBuf = new TdrReadBuf(ref buffer, size);
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
-			byte b = 0;
+			byte magic = 0;
 			bool useVarInt = true;
-			errorType = tdrReadBuf.readUInt8(ref b);
+			errorType = tdrReadBuf.readUInt8(ref magic);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
 				return errorType;
 			}
-			if (b == 170)
+			if (magic == TdrTLV.TDR_TLV_MAGIC_VARINT)
 			{
 				useVarInt = true;
 			}
 			else
 			{
-				if (b != 153)
+				if (magic != TdrTLV.TDR_TLV_MAGIC)
 				{
 					TdrDebug.tdrTrace();
 					return TdrError.ErrorType.TDR_ERR_BAD_TLV_MAGIC;
@@ -186,16 +186,16 @@ namespace dorbero
 			}
 			// The result of this read is not checked; a short buffer is already ruled out by the
 			// TLV_MSG_MIN_SIZE check above.
-			int num = 0;
-			tdrReadBuf.readInt32(ref num);
-			if (size < num)
+			int totalSize = 0;
+			tdrReadBuf.readInt32(ref totalSize);
+			if (size < totalSize)
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
 			}
 			// The body length is the declared total minus the header. This assumes
 			// TLV_MSG_MIN_SIZE equals the magic byte plus the length slot.
-			errorType = this.unpackTLV(ref tdrReadBuf, num - TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
+			errorType = this.unpackTLV(ref tdrReadBuf, totalSize - TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
@@ -219,20 +219,20 @@ namespace dorbero
 				return TdrError.ErrorType.TDR_ERR_ARG_IS_NULL;
 			}
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
-			UInt32 num = 0u;
+			UInt32 tag = 0u;
 			// Counts required fields that were seen; it is never incremented, which holds only
 			// while requiredFieldNum returns 0.
-			int num2 = 0;
+			int requiredCount = 0;
 			int usedSize = srcBuf.getUsedSize();
 			while (srcBuf.getUsedSize() < usedSize + length)
 			{
-				errorType = srcBuf.readVarUInt32(ref num);
+				errorType = srcBuf.readVarUInt32(ref tag);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
 					return errorType;
 				}
-				if (TdrTLV.getFieldId(num) == 1u)
+				if (TdrTLV.getFieldId(tag) == 1u)
 				{
 					if (!this.has_MatchSeq())
 					{
@@ -259,7 +259,7 @@ namespace dorbero
 				}
 				else
 				{
-					TdrTLV.TdrTLVTypeId typeId = (TdrTLV.TdrTLVTypeId)TdrTLV.getTypeId(num);
+					TdrTLV.TdrTLVTypeId typeId = (TdrTLV.TdrTLVTypeId)TdrTLV.getTypeId(tag);
 					errorType = TdrTLV.skipUnknownFields(ref srcBuf, typeId);
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
@@ -274,7 +274,7 @@ namespace dorbero
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
 			}
-			if (num2 < this.requiredFieldNum())
+			if (requiredCount < this.requiredFieldNum())
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_LOST_REQUIRED_FIELD;

@@ -289,7 +289,7 @@ namespace dorbero
 						TdrDebug.tdrTrace();
 						return errorType;
 					}
-					int num = 0;
+					int fieldLength = 0;
 					for (int i = 0; i < this.iUserCnt; i++)
 					{
 						errorType = destBuf.writeVarUInt64(this.UserInfo[i]);
@@ -301,8 +301,8 @@ namespace dorbero
 					}
 					// The length excludes the 4-byte slot itself, so only the element bytes are
 					// counted.
-					num = destBuf.getUsedSize() - usedSize - 4;
-					errorType = destBuf.writeInt32(num, usedSize);
+					fieldLength = destBuf.getUsedSize() - usedSize - 4;
+					errorType = destBuf.writeInt32(fieldLength, usedSize);
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
 						TdrDebug.tdrTrace();
@@ -330,19 +330,19 @@ namespace dorbero
 				{
 					// Fixed-width mode copies the raw array and then swaps each 8-byte element's
 					// byte order. For example, 5 users give 40 bytes.
-					int num2 = this.iUserCnt * 8;
-					byte[] array = new byte[num2];
-					Buffer.BlockCopy(this.UserInfo, 0, array, 0, num2);
-					TdrBufUtil.covertBytesOrder(array, 8);
-					errorType = destBuf.writeBytes(ref array, num2);
+					int byteCount = this.iUserCnt * 8;
+					byte[] bytes = new byte[byteCount];
+					Buffer.BlockCopy(this.UserInfo, 0, bytes, 0, byteCount);
+					TdrBufUtil.covertBytesOrder(bytes, 8);
+					errorType = destBuf.writeBytes(ref bytes, byteCount);
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
 						TdrDebug.tdrTrace();
 						return errorType;
 					}
 				}
-				int num = destBuf.getUsedSize() - usedSize - 4;
-				errorType = destBuf.writeInt32(num, usedSize);
+				int fieldLength = destBuf.getUsedSize() - usedSize - 4;
+				errorType = destBuf.writeInt32(fieldLength, usedSize);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
@@ -366,35 +366,35 @@ namespace dorbero
 			}
 			TdrReadBuf tdrReadBuf = new TdrReadBuf(ref buffer, size);
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
-			byte b = 0;
+			byte magic = 0;
 			bool useVarInt = true;
-			errorType = tdrReadBuf.readUInt8(ref b);
+			errorType = tdrReadBuf.readUInt8(ref magic);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
 				return errorType;
 			}
-			if (b == 170)
+			if (magic == TdrTLV.TDR_TLV_MAGIC_VARINT)
 			{
 				useVarInt = true;
 			}
 			else
 			{
-				if (b != 153)
+				if (magic != TdrTLV.TDR_TLV_MAGIC)
 				{
 					TdrDebug.tdrTrace();
 					return TdrError.ErrorType.TDR_ERR_BAD_TLV_MAGIC;
 				}
 				useVarInt = false;
 			}
-			int num = 0;
-			tdrReadBuf.readInt32(ref num);
-			if (size < num)
+			int totalSize = 0;
+			tdrReadBuf.readInt32(ref totalSize);
+			if (size < totalSize)
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_SHORT_BUF_FOR_READ;
 			}
-			errorType = this.unpackTLV(ref tdrReadBuf, num - TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
+			errorType = this.unpackTLV(ref tdrReadBuf, totalSize - TdrTLV.TLV_MSG_MIN_SIZE, useVarInt);
 			if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 			{
 				TdrDebug.tdrTrace();
@@ -416,22 +416,22 @@ namespace dorbero
 				return TdrError.ErrorType.TDR_ERR_ARG_IS_NULL;
 			}
 			TdrError.ErrorType errorType = TdrError.ErrorType.TDR_NO_ERROR;
-			UInt32 num = 0u;
+			UInt32 tag = 0u;
 			// Holds the field id of the current tag.
-			UInt32 num2 = 0u;
+			UInt32 fieldId = 0u;
 			// Never incremented; this check passes only while requiredFieldNum returns 0.
-			int num3 = 0;
+			int requiredCount = 0;
 			int usedSize = srcBuf.getUsedSize();
 			while (srcBuf.getUsedSize() < usedSize + length)
 			{
-				errorType = srcBuf.readVarUInt32(ref num);
+				errorType = srcBuf.readVarUInt32(ref tag);
 				if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 				{
 					TdrDebug.tdrTrace();
 					return errorType;
 				}
-				num2 = TdrTLV.getFieldId(num);
-				switch (num2)
+				fieldId = TdrTLV.getFieldId(tag);
+				switch (fieldId)
 				{
 				case 1u:
 					if (!this.has_MatchSeq())
@@ -513,8 +513,8 @@ namespace dorbero
 					{
 						// The length prefix of field 4 is always a fixed 4-byte int, even in
 						// varint mode, matching how packTLV writes it.
-						int num4 = 0;
-						errorType = srcBuf.readInt32(ref num4);
+						int fieldLength = 0;
+						errorType = srcBuf.readInt32(ref fieldLength);
 						if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 						{
 							TdrDebug.tdrTrace();
@@ -522,7 +522,7 @@ namespace dorbero
 						}
 						// An empty array is rejected; this matches packTLV, which never writes
 						// field 4 when the count is 0.
-						if (num4 == 0)
+						if (fieldLength == 0)
 						{
 							TdrDebug.tdrTrace();
 							return TdrError.ErrorType.TDR_ERR_NULL_ARRAY;
@@ -544,12 +544,12 @@ namespace dorbero
 								}
 								// An element that crosses the declared field end means a corrupt
 								// length.
-								if (srcBuf.getUsedSize() > usedSize2 + num4)
+								if (srcBuf.getUsedSize() > usedSize2 + fieldLength)
 								{
 									TdrDebug.tdrTrace();
 									return TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
 								}
-								if (srcBuf.getUsedSize() == usedSize2 + num4)
+								if (srcBuf.getUsedSize() == usedSize2 + fieldLength)
 								{
 									this.iUserCnt = i + 1;
 									break;
@@ -561,24 +561,23 @@ namespace dorbero
 							// In fixed-width mode the byte length must be a multiple of 8 and at
 							// most 112 (14 × 8). iUserCnt is not updated here, so it must come
 							// from field 3.
-							int num5 = num4;
-							if (num5 < 0)
+							if (fieldLength < 0)
 							{
 								TdrDebug.tdrTrace();
 								return TdrError.ErrorType.TDR_ERR_MINUS_REFER_VALUE;
 							}
-							if (num5 > this.UserInfo.Length * 8)
+							if (fieldLength > this.UserInfo.Length * 8)
 							{
 								TdrDebug.tdrTrace();
 								return TdrError.ErrorType.TDR_ERR_REFER_SURPASS_COUNT;
 							}
-							if (num5 % 8 != 0)
+							if (fieldLength % 8 != 0)
 							{
 								TdrDebug.tdrTrace();
 								return TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
 							}
-							byte[] array = new byte[num5];
-							errorType = srcBuf.readBytes(ref array, num5);
+							byte[] bytes = new byte[fieldLength];
+							errorType = srcBuf.readBytes(ref bytes, fieldLength);
 							if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 							{
 								TdrDebug.tdrTrace();
@@ -586,14 +585,14 @@ namespace dorbero
 							}
 							// Undo the per-element byte-order swap done by the writer before
 							// copying the bytes into the array.
-							TdrBufUtil.covertBytesOrder(array, 8);
-							Buffer.BlockCopy(array, 0, this.UserInfo, 0, num5);
+							TdrBufUtil.covertBytesOrder(bytes, 8);
+							Buffer.BlockCopy(bytes, 0, this.UserInfo, 0, fieldLength);
 						}
 					}
 					break;
 				default:
 				{
-					TdrTLV.TdrTLVTypeId typeId = (TdrTLV.TdrTLVTypeId)TdrTLV.getTypeId(num);
+					TdrTLV.TdrTLVTypeId typeId = (TdrTLV.TdrTLVTypeId)TdrTLV.getTypeId(tag);
 					errorType = TdrTLV.skipUnknownFields(ref srcBuf, typeId);
 					if (errorType != TdrError.ErrorType.TDR_NO_ERROR)
 					{
@@ -611,7 +610,7 @@ namespace dorbero
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_UNMATCHED_LENGTH;
 			}
-			if (num3 < this.requiredFieldNum())
+			if (requiredCount < this.requiredFieldNum())
 			{
 				TdrDebug.tdrTrace();
 				return TdrError.ErrorType.TDR_ERR_LOST_REQUIRED_FIELD;
