@@ -21,18 +21,18 @@ public class DynamicAOI : MonoBehaviour
         sqrRange_ = aoiRange * aoiRange;
     }
 
-    public void UpdateAOI(bool flag)
+    public void UpdateAOI(bool active)
     {
         // Nothing is done when the state is unchanged, so repeated calls are cheap. entity and aoi
         // must be assigned before the first change.
-        if (aoiActive != flag)
+        if (aoiActive != active)
         {
-            aoiActive = flag;
+            aoiActive = active;
             for (int i = 0; i < entity.Length; i++)
             {
                 if (entity[i].aoiFlag)
                 {
-                    entity[i].AOIUpdate(flag);
+                    entity[i].AOIUpdate(active);
                 }
             }
 
@@ -40,7 +40,7 @@ public class DynamicAOI : MonoBehaviour
             {
                 if (aoi[i].AOIFlag)
                 {
-                    aoi[i].UpdateAOI(flag);
+                    aoi[i].UpdateAOI(active);
                 }
             }
         }

@@ -326,20 +326,20 @@ namespace Battlehub.UIControls
         /// </summary>
         public void RemoveFromList(string name)
         {
-            int tmp = -1;
+            int matchIndex = -1;
             if (dataItems != null)
             {
                 for (int i = 0; i < dataItems.Count; i++)
                 {
                     if (dataItems[i] != null && dataItems[i].name.Equals(name))
                     {
-                        tmp = i;
+                        matchIndex = i;
                         this.TreeView.Remove(dataItems[i]);
                     }
                 }
-                if (tmp != -1)
+                if (matchIndex != -1)
                 {
-                    dataItems.RemoveAt(tmp);
+                    dataItems.RemoveAt(matchIndex);
                     // Reassigning Items rebinds the tree view to the shortened list.
                     this.TreeView.Items = dataItems;
                 }

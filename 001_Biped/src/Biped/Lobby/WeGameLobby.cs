@@ -581,9 +581,9 @@ namespace Biped.Lobby
         }
 
 
-        public void SetRoomJoinable(bool flag)
+        public void SetRoomJoinable(bool joinable)
         {
-            room.SetRoomJoinable(flag);
+            room.SetRoomJoinable(joinable);
         }
 
     }
