@@ -71,7 +71,7 @@ public class GameplayJobsTests
         Run(1);
     }
 
-    // Jobs 1 and 9: the level's fixed tick drives a timer switch, whose event counts a counter up until the
+    // The level's fixed tick drives a timer switch, whose event counts a counter up until the
     // counter's switch matches.
     [Fact]
     public void LevelTickDrivesATimerSwitchIntoACounterMatch()
@@ -98,7 +98,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 10: a switch's Do starts a platform's looper; each tick moves its kinematic body along the curve.
+    // A switch's Do starts a platform's looper; each tick moves its kinematic body along the curve.
     [Fact]
     public void PlatformMovesToItsEndOffsetAfterDo()
     {
@@ -176,7 +176,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 16: the console's challenge command starts the challenge of its group and later ends it; the challenge
+    // The console's challenge command starts the challenge of its group and later ends it; the challenge
     // area system scores and records it.
     [Fact]
     public void ChallengeCommandStartsAndEndsAChallengeThatIsScored()
@@ -200,7 +200,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 5: a body's trigger collector enters a plane zone; the force controller system turns its gravity
+    // A body's trigger collector enters a plane zone; the force controller system turns its gravity
     // toward the zone's floor, and back to world gravity when it leaves.
     [Fact]
     public void ForceZoneEnteredTurnsTheBodysGravity()
@@ -312,7 +312,7 @@ public class GameplayJobsTests
 
     static CreatureRegister Register => (CreatureRegister)ECS.Current.GetGlobalComponent(GlobalComponentType.GCT_CreatureRegister);
 
-    // Jobs 2 and 20: the level spawns the room's players from its prefab at the born point; they register on the
+    // The level spawns the room's players from its prefab at the born point; they register on the
     // first tick and get the level's camera, whose view turns a stick pushed up into a step away from it.
     [Fact]
     public void PlayerIsSpawnedAtTheBornPointAndRegistered()
@@ -328,7 +328,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 20: in a per-player camera mode each player gets a camera of its own, and the screen is split between them.
+    // In a per-player camera mode each player gets a camera of its own, and the screen is split between them.
     [Fact]
     public void EachPlayerGetsItsOwnCameraInPerPlayerMode()
     {
@@ -343,7 +343,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 2: a level loaded at a save point spawns the room's players there, two players with one born point too.
+    // A level loaded at a save point spawns the room's players there, two players with one born point too.
     [Fact]
     public void PlayersLoadedAtASavePointSpawnThere()
     {
@@ -367,7 +367,7 @@ public class GameplayJobsTests
         return trigger;
     }
 
-    // Job 7: a player who reached a checkpoint and then falls into a dead area dies, is counted, and
+    // A player who reached a checkpoint and then falls into a dead area dies, is counted, and
     // respawns at the checkpoint.
     [Fact]
     public void PlayerDyingInADeadAreaRespawnsAtTheCheckpoint()
@@ -396,7 +396,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Jobs 4 and 18: sticks written on the creature's AI input reach its input each tick, and the motion steps
+    // Sticks written on the creature's AI input reach its input each tick, and the motion steps
     // with the leg whose stick is held.
     [Fact]
     public void HeldStickMakesTheBodyStepWithThatLeg()
@@ -416,7 +416,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Jobs 3 and 23: a local player is driven through an input device; a rumble asked of the creature is merged
+    // A local player is driven through an input device; a rumble asked of the creature is merged
     // by the vibration system for that device until its frames run out.
     [Fact]
     public void LocalPlayersRumbleIsMergedUntilItRunsOut()
@@ -435,7 +435,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 14: a player whose core enters a coin's area takes it; the coins count in the player's items, and a moon
+    // A player whose core enters a coin's area takes it; the coins count in the player's items, and a moon
     // stays in the archive only if the run is kept.
     [Fact]
     public void PlayerTakesTheCoinWhoseAreaItEnters()
@@ -464,7 +464,7 @@ public class GameplayJobsTests
         Assert.Equal(0u, ArchiveManager.data.collectData.UniqueCnt());
     }
 
-    // Jobs 15 and 17: a co-op level plays once its welcome timer is up; a player reaching the goal sub-level's
+    // A co-op level plays once its welcome timer is up; a player reaching the goal sub-level's
     // checkpoint, and the goal's call to SetLevelComplete, finish the level and its mode after its closing delay.
     [Fact]
     public void LevelIsCompleteAfterThePlayerReachedTheGoal()
@@ -513,7 +513,7 @@ public class GameplayJobsTests
         return new Collision { collider = other, relativeVelocity = velocity ?? Vector3.down, contacts = new[] { new ContactPoint { thisCollider = own, otherCollider = other, point = own.transform.position, normal = normal } } };
     }
 
-    // Job 11: a plate counts the feet standing on it (contacts of both sides, fed each physics step); its count
+    // A plate counts the feet standing on it (contacts of both sides, fed each physics step); its count
     // switch turns on while a foot stands there and off when it leaves.
     [Fact]
     public void FootOnAPlateTurnsItsLimbCountSwitchOn()
@@ -544,7 +544,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 11: a plate that asks for more than one foot stays asleep under one foot and wakes under two.
+    // A plate that asks for more than one foot stays asleep under one foot and wakes under two.
     [Fact]
     public void PlateAskingForMoreThanOneFootWakesOnlyUnderTwo()
     {
@@ -578,7 +578,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 11: a detachable joint anchored to the world (no connected body) goes through every phase of each
+    // A detachable joint anchored to the world (no connected body) goes through every phase of each
     // physics step without an error.
     [Fact]
     public void WorldAnchoredDetachableJointIsSteppedWithoutError()
@@ -599,7 +599,7 @@ public class GameplayJobsTests
         Run(1);
     }
 
-    // Job 8: a squatting player whose core bumps into another player fast enough knocks it and stuns it.
+    // A squatting player whose core bumps into another player fast enough knocks it and stuns it.
     [Fact]
     public void SquattingBumpStunsTheOtherPlayer()
     {
@@ -620,7 +620,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 12: a rolling rock records a hard bump, dies in a dead area (and stops colliding) and comes back alive at
+    // A rolling rock records a hard bump, dies in a dead area (and stops colliding) and comes back alive at
     // its start.
     [Fact]
     public void RollingRockBumpsDiesAndRespawns()
@@ -659,7 +659,7 @@ public class GameplayJobsTests
     // The intro's timeline asset (asset data, not shipped).
     class IntroAsset : UnityEngine.Playables.PlayableAsset { }
 
-    // Job 19: the level plays its intro camera timeline on tick 2, and the timeline switches itself off once played.
+    // The level plays its intro camera timeline on tick 2, and the timeline switches itself off once played.
     [Fact]
     public void IntroTimelinePlaysOnTickTwoAndSwitchesOff()
     {
@@ -681,7 +681,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 19: a timeline played, undone and then looped loops its own clip and stays on for its phase.
+    // A timeline played, undone and then looped loops its own clip and stays on for its phase.
     [Fact]
     public void TimelineLoopedAfterUndoLoopsItsClipAndStaysOn()
     {
@@ -726,7 +726,7 @@ public class GameplayJobsTests
         return leash;
     }
 
-    // Jobs 13 and 22: the leash between the two players lies between their cores, its buzz follows its stretch,
+    // The leash between the two players lies between their cores, its buzz follows its stretch,
     // and a reactor its trigger keeps touching turns on and runs its event sequence.
     [Fact]
     public void LeashBetweenThePlayersTurnsOnTheReactorItTouches()
@@ -754,7 +754,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 18: a walk-to command turns into virtual sticks on the creature's AI input, and the creature steps.
+    // A walk-to command turns into virtual sticks on the creature's AI input, and the creature steps.
     [Fact]
     public void WalkToCommandDrivesTheSticks()
     {
@@ -773,7 +773,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 18: a double-foot spin at the creature's own spot squats it there.
+    // A double-foot spin at the creature's own spot squats it there.
     [Fact]
     public void DoubleFootSpinCommandSquatsAtItsSpot()
     {
@@ -788,7 +788,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 21: between ticks the avatar's graphics are placed between the previous and the current pose of
+    // Between ticks the avatar's graphics are placed between the previous and the current pose of
     // each ragdoll part, and settle on the current one.
     [Fact]
     public void AvatarGraphicsFollowTheRagdollPose()
@@ -809,7 +809,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 17: the level's mode puts each registered player in a team and gives it the mode's creature UI.
+    // The level's mode puts each registered player in a team and gives it the mode's creature UI.
     [Fact]
     public void LevelModeTakesThePlayerIntoATeamWithItsUI()
     {
@@ -827,7 +827,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 25: a player's foot on a boat's plate wakes the boat up; it answers to that player, and its plate is
+    // A player's foot on a boat's plate wakes the boat up; it answers to that player, and its plate is
     // pinned as its lock asks, an empty dock slot too.
     [Fact]
     public void PlayerSteppingOnTheBoatActivatesIt()
@@ -863,7 +863,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 25: the vehicle system watches each vehicle; one left upside down for 240 ticks dies, and its seats
+    // The vehicle system watches each vehicle; one left upside down for 240 ticks dies, and its seats
     // and valves stop taking feet.
     [Fact]
     public void VehicleLeftUpsideDownDiesAndReleasesItsSeats()
@@ -895,7 +895,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 24: the level's bubble system spawns a world-space icon's bubble on the root's world-space layer
+    // The level's bubble system spawns a world-space icon's bubble on the root's world-space layer
     // and shows it over the icon's target.
     [Fact]
     public void IconBubbleIsShownThroughThePopChatSystem()
@@ -932,7 +932,7 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // Job 19: a bird that takes off flies along its path; the path carries it to the path's end, where it goes.
+    // A bird that takes off flies along its path; the path carries it to the path's end, where it goes.
     [Fact]
     public void FlyPathCarriesTheBirdToItsEnd()
     {

@@ -19,7 +19,7 @@ public class ToolsJobsTests
         for (int i = 0; i < frames; i++)
             EngineHost.RunFrame(dt);
     }
-    // Job 19: the 60 Hz clock the level drives each frame, and the tick timers and loopers built on it.
+    // The 60 Hz clock the level drives each frame, and the tick timers and loopers built on it.
     [Fact]
     public void ClockGivesDueTicksAndBlend()
     {
@@ -41,7 +41,7 @@ public class ToolsJobsTests
         Assert.Equal(1f, timer.RemainTime, 3);
     }
 
-    // Job 20: the snapshot ring buffer reads back in write order and refuses a write when full; the sequence
+    // The snapshot ring buffer reads back in write order and refuses a write when full; the sequence
     // buffers give a sequence its slot and refuse one older than their window; request signing gives MD5's hex
     // digest; gzip packs and unpacks.
     [Fact]
@@ -75,7 +75,7 @@ public class ToolsJobsTests
         Assert.Equal(raw, packed.Decompress());
     }
 
-    // Job 21: math and mesh helpers.
+    // Math and mesh helpers.
     [Fact]
     public void MathAndMeshHelpers()
     {
@@ -98,7 +98,7 @@ public class ToolsJobsTests
                 Assert.True(Vector2.Distance(points[i], points[j]) >= 0.2f);
     }
 
-    // Job 15: a level-editor save file's '#'-separated Base64 sections.
+    // A level-editor save file's '#'-separated Base64 sections.
     [Fact]
     public void EditorSaveSectionsAreSplit()
     {
@@ -118,7 +118,7 @@ public class ToolsJobsTests
         Assert.Equal(new byte[] { 3, 4 }, data[1]);
     }
 
-    // Job 2: an atlas decal shows its first cell from the start and then the cell it picks, and a nine-sliced
+    // An atlas decal shows its first cell from the start and then the cell it picks, and a nine-sliced
     // projection places its corner piece.
     [Fact]
     public void DecalAtlasCellAndSlicedCorner()
@@ -147,7 +147,7 @@ public class ToolsJobsTests
         Assert.Equal(new Vector3(-1.75f, 0, -1.75f), sliced.leftTop.transform.localPosition);
     }
 
-    // Job 22: the vertical gradient and the four-way outline on a UI graphic's vertices.
+    // The vertical gradient and the four-way outline on a UI graphic's vertices.
     [Fact]
     public void UiVertexEffects()
     {
@@ -176,7 +176,7 @@ public class ToolsJobsTests
 
     static UIVertex Vert(float y) { return new UIVertex { position = new Vector3(0, y, 0) }; }
 
-    // Job 23: the rhythm HUD's clock and score count-up, and the countdown.
+    // The rhythm HUD's clock and score count-up, and the countdown.
     [Fact]
     public void CountersShowTimeAndSteps()
     {
@@ -215,7 +215,7 @@ public class ToolsJobsTests
         Assert.Equal("00:00", tmp.text);
     }
 
-    // Job 25: light-probe points over the cells a box volume touches.
+    // Light-probe points over the cells a box volume touches.
     [Fact]
     public void LightProbePointsCoverTouchedCells()
     {
@@ -229,7 +229,7 @@ public class ToolsJobsTests
         Assert.False(group.lightProbe.enabled);
     }
 
-    // Job 3: the decal texture-array registry read from StreamingAssets.
+    // The decal texture-array registry read from StreamingAssets.
     [Fact]
     public void DecalTexArrayLooksUpSlices()
     {
@@ -240,7 +240,7 @@ public class ToolsJobsTests
         Assert.Equal("Decal_DecalDiffuse", registry.GetShaderTexArrayName(0));
     }
 
-    // Job 6: the top-down height camera's box; job 7: the pin-table's shared tile mesh.
+    // The top-down height camera's box; the pin-table's shared tile mesh.
     [Fact]
     public void HeightBoxAndPinTableMesh()
     {
@@ -269,7 +269,7 @@ public class ToolsJobsTests
         Assert.Equal(new Vector2(1, 1), new Vector2(pin.localPosition.x, pin.localPosition.z));
     }
 
-    // Job 14: the FPS label, object toggles and rock spawner; job 16: the level editor's save metadata.
+    // The FPS label, object toggles and rock spawner; the level editor's save metadata.
     [Fact]
     public void DebugPanelsAndSaveMetadata()
     {
@@ -301,7 +301,7 @@ public class ToolsJobsTests
         Assert.Equal("31", save.LevelMetaData["LevelIndex"]);
     }
 
-    // Job 5: one grass instance per cell that the terrain map marks, every fourth one casting shadows.
+    // One grass instance per cell that the terrain map marks, every fourth one casting shadows.
     [Fact]
     public void GrassFillsMarkedCells()
     {
@@ -337,7 +337,7 @@ public class ToolsJobsTests
         return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
     }
 
-    // Job 13: low quality hides the listed objects and swaps shaders until the optimizer goes.
+    // Low quality hides the listed objects and swaps shaders until the optimizer goes.
     [Fact]
     public void LowQualitySimplifiesScene()
     {
@@ -359,7 +359,7 @@ public class ToolsJobsTests
         finally { QualitySettings.SetQualityLevel(5); }
     }
 
-    // Job 1: decals are grouped into one draw batch per texture each frame.
+    // Decals are grouped into one draw batch per texture each frame.
     [Fact]
     public void DecalsBatchByTexture()
     {
@@ -383,7 +383,7 @@ public class ToolsJobsTests
         Assert.Single(Assert.Single(system.diffuseDecalBatches).decals);
     }
 
-    // Job 4: back-face renderers get one "SSS Buffer" on the main camera before transparent objects.
+    // Back-face renderers get one "SSS Buffer" on the main camera before transparent objects.
     [Fact]
     public void BackFaceBufferOnMainCamera()
     {
@@ -397,7 +397,7 @@ public class ToolsJobsTests
         Assert.Equal("SSS Buffer", Assert.Single(cam.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.BeforeForwardAlpha)).name);
     }
 
-    // Job 17: the editor's hierarchy tree lists a placed object and selects it in the editor.
+    // The editor's hierarchy tree lists a placed object and selects it in the editor.
     [Fact]
     public void EditorTreeListsPlacedObject()
     {
@@ -421,7 +421,7 @@ public class ToolsLevelJobsTests
 {
     public ToolsLevelJobsTests(BootedGame game) { }
 
-    // Job 11: each frame the level renders its player camera through the brain, which runs the live virtual
+    // Each frame the level renders its player camera through the brain, which runs the live virtual
     // camera's stages: the player camera's framer keeps both players in view, and a shot, while it is active, sits
     // on its crane and looks at a player.
     [Fact]
@@ -457,7 +457,7 @@ public class ToolsLevelJobsTests
         Destroy(level);
     }
 
-    // Job 12: once a local player is in, the level's reverb environment (named "REV") becomes the sound manager's,
+    // Once a local player is in, the level's reverb environment (named "REV") becomes the sound manager's,
     // and a player's voice object joins it as a send when the player first speaks.
     [Fact]
     public void SoundObjectJoinsEnvironment()
@@ -490,7 +490,7 @@ public class ToolsLevelJobsTests
         Destroy(level);
     }
 
-    // Job 10: each frame the leash's rope mesh is bent along the curve between the two players' avatars: its end
+    // Each frame the leash's rope mesh is bent along the curve between the two players' avatars: its end
     // rings sit by the avatars, its middle ring halfway, turned across the rope.
     [Fact]
     public void LeashRopeBendsAlongTheCurveBetweenThePlayers()
