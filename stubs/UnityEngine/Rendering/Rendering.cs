@@ -580,10 +580,10 @@ namespace UnityEngine
     {
         public static string ToHtmlStringRGBA(Color color)
         {
-            return $"{B(color.r):X2}{B(color.g):X2}{B(color.b):X2}{B(color.a):X2}";
+            return $"{ToByte(color.r):X2}{ToByte(color.g):X2}{ToByte(color.b):X2}{ToByte(color.a):X2}";
         }
 
-        private static int B(float v) { return (int)Math.Round(Mathf.Clamp01(v) * 255f); }
+        private static int ToByte(float v) { return (int)Math.Round(Mathf.Clamp01(v) * 255f); }
     }
 }
 
