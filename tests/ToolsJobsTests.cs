@@ -204,15 +204,15 @@ public class ToolsJobsTests
         Assert.Equal("110", label.text);
 
         var countdown = new GameObject("countdown").AddComponent<CountdownTimer>();
-        var tmp = countdown.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
-        typeof(CountdownTimer).GetField("m_TimeText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(countdown, tmp);
+        var timeText = countdown.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+        typeof(CountdownTimer).GetField("m_TimeText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(countdown, timeText);
         bool done = false;
         countdown.Init(10f, () => done = true);
         Run(1, 0.7f);
-        Assert.Equal("00:10", tmp.text);
+        Assert.Equal("00:10", timeText.text);
         Run(20, 0.7f);
         Assert.True(done);
-        Assert.Equal("00:00", tmp.text);
+        Assert.Equal("00:00", timeText.text);
     }
 
     // Light-probe points over the cells a box volume touches.
