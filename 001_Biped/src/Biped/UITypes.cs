@@ -38,12 +38,4 @@ namespace Biped
     {
         UI = 2,
     }
-
-    /// <summary>
-    /// HTTP status codes of report requests.
-    /// </summary>
-    public enum SyletixHTTPStatusCode
-    {
-        OK = 200,
-    }
 }

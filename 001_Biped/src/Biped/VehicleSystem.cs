@@ -115,7 +115,7 @@ namespace Biped
 					}
 					// 57.29578 converts radians to degrees; more than 120 degrees from world up
 					// counts as upside down.
-					if (Mathf.Acos(Vector3.Dot(vehicle.transform.up, Vector3.up)) * 57.29578f > 120f)
+					if (Mathf.Acos(Vector3.Dot(vehicle.transform.up, Vector3.up)) * Mathf.Rad2Deg > 120f)
 					{
 						vehicle.upSideDownFrame++;
 					}
