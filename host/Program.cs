@@ -17,9 +17,9 @@ public static class Program
     public static int Main(string[] args)
     {
         string root = FindRoot();
-        EngineHost.DataPath = Path.Combine(root, "001_Biped");
-        EngineHost.StreamingAssetsPath = Path.Combine(root, "001_Biped", "StreamingAssets");
-        EngineHost.ResourcesPath = Path.Combine(root, "001_Biped", "Resources");
+        EngineHost.DataPath = Path.Combine(root, "Assets");
+        EngineHost.StreamingAssetsPath = Path.Combine(root, "Assets", "StreamingAssets");
+        EngineHost.ResourcesPath = Path.Combine(root, "Assets", "Resources");
         // GAME_PERSISTENT_DATA: where saves, prefs and settings are kept.
         EngineHost.PersistentDataPath = Environment.GetEnvironmentVariable("GAME_PERSISTENT_DATA")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-data");

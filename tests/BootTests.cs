@@ -17,8 +17,8 @@ public class BootedGame : System.IDisposable
     {
         EngineHost.Reset();
         string root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));
-        EngineHost.StreamingAssetsPath = Path.Combine(root, "001_Biped", "StreamingAssets");
-        EngineHost.ResourcesPath = Path.Combine(root, "001_Biped", "Resources");
+        EngineHost.StreamingAssetsPath = Path.Combine(root, "Assets", "StreamingAssets");
+        EngineHost.ResourcesPath = Path.Combine(root, "Assets", "Resources");
         EngineHost.PersistentDataPath = dataPath;
         File.WriteAllText(SettingsFile, "keep.distance=20\n"); // the player's settings from an earlier run
 

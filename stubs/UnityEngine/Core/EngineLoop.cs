@@ -27,17 +27,17 @@ namespace UnityEngine
 
         // The paths default to the project's folders found above the running program (the host sets its own); the
         // persistent folder defaults to one of this process's own under the temp folder.
-        public static string DataPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped");
-        public static string StreamingAssetsPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped", "StreamingAssets");
+        public static string DataPath { get; set; } = Path.Combine(ProjectRoot(), "Assets");
+        public static string StreamingAssetsPath { get; set; } = Path.Combine(ProjectRoot(), "Assets", "StreamingAssets");
         public static string PersistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-persistent-" + Environment.ProcessId);
 
         /// <summary>Folder that Resources.Load reads (text assets and JSON settings files).</summary>
-        public static string ResourcesPath { get; set; } = Path.Combine(ProjectRoot(), "001_Biped", "Resources");
+        public static string ResourcesPath { get; set; } = Path.Combine(ProjectRoot(), "Assets", "Resources");
 
         static string ProjectRoot()
         {
             for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
-                if (Directory.Exists(Path.Combine(dir, "001_Biped"))) return dir;
+                if (Directory.Exists(Path.Combine(dir, "Assets"))) return dir;
             return Directory.GetCurrentDirectory();
         }
 
