@@ -8,12 +8,12 @@ public class RemoveLeash : MonoBehaviour
 
     public void DoFunc()
     {
-        System.Collections.Generic.List<SimpleSingleLeash>.Enumerator leashes = list_rope.GetEnumerator();
+        System.Collections.Generic.List<SimpleSingleLeash>.Enumerator leashEnumerator = list_rope.GetEnumerator();
         // The loop stops at the first leash whose anchor is already null, so leashes after it stay
         // attached.
-        while (leashes.MoveNext() && leashes.Current.anchorCreature != null)
+        while (leashEnumerator.MoveNext() && leashEnumerator.Current.anchorCreature != null)
         {
-            var leash = leashes.Current;
+            var leash = leashEnumerator.Current;
             leash.initializeTag = false;
             leash.anchorCreature = null;
         }

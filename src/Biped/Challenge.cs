@@ -38,7 +38,7 @@ namespace Biped
 
         /// <summary>
         /// Elapsed seconds of the run. On the authority it is worked out from ticks while running,
-        /// for example 600 ticks * 0.016666668 is about 10 s. Other peers return the value received
+        /// for example 600 ticks of 1/60 s are 10 s. Other peers return the value received
         /// over the network.
         /// </summary>
         public float fProcessTime

@@ -160,7 +160,7 @@ namespace Biped
 				}
 				return;
 			}
-			float nearestHitDistance = float.PositiveInfinity;
+			float bestHitDistance = float.PositiveInfinity;
 			int bestZoneIndex = -1;
 			if (zoneRaycastTag)
 			{
@@ -182,10 +182,10 @@ namespace Biped
 					RaycastHit hitInfo;
 					// A zone qualifies only if the ray along its force direction hits one of its
 					// own colliders. Higher priority wins, and the nearer hit breaks a tie.
-					if (contactZoneList[i].colliderFilterTag && Physics.Raycast(forcePoint, contactZoneList[i].CalculateForceDirection(forcePoint), out hitInfo, zoneRaycastDistance, zoneRaycastLayerMask, QueryTriggerInteraction.Ignore) && contactZoneList[i].colliderList.Contains(hitInfo.collider) && (bestZoneIndex < 0 || contactZoneList[bestZoneIndex].priority < contactZoneList[i].priority || (contactZoneList[bestZoneIndex].priority == contactZoneList[i].priority && hitInfo.distance < nearestHitDistance)))
+					if (contactZoneList[i].colliderFilterTag && Physics.Raycast(forcePoint, contactZoneList[i].CalculateForceDirection(forcePoint), out hitInfo, zoneRaycastDistance, zoneRaycastLayerMask, QueryTriggerInteraction.Ignore) && contactZoneList[i].colliderList.Contains(hitInfo.collider) && (bestZoneIndex < 0 || contactZoneList[bestZoneIndex].priority < contactZoneList[i].priority || (contactZoneList[bestZoneIndex].priority == contactZoneList[i].priority && hitInfo.distance < bestHitDistance)))
 					{
 						bestZoneIndex = i;
-						nearestHitDistance = hitInfo.distance;
+						bestHitDistance = hitInfo.distance;
 						zoneRaycastHit = hitInfo;
 					}
 				}
@@ -201,7 +201,7 @@ namespace Biped
 			{
 				// With no filtering zone, the first touched zone is taken.
 				bestZoneIndex = 0;
-				nearestHitDistance = 800f;
+				bestHitDistance = 800f;
 			}
 			if (bestZoneIndex >= 0)
 			{

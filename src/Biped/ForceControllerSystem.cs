@@ -174,7 +174,7 @@ namespace Biped
 				}
 				else
 				{
-					float nearestHitDistance = float.PositiveInfinity;
+					float bestHitDistance = float.PositiveInfinity;
 					int bestZoneIndex = -1;
 					if (fC.zoneRaycastTag)
 					{
@@ -190,10 +190,10 @@ namespace Biped
 						for (int l = 0; l < fC.contactZoneList.Count; l++)
 						{
 							RaycastHit hitInfo;
-							if (fC.contactZoneList[l].colliderFilterTag && Physics.Raycast(fC.forcePoint, fC.contactZoneList[l].CalculateForceDirection(fC.forcePoint), out hitInfo, zoneRaycastDistance, zoneRaycastLayerMask, QueryTriggerInteraction.Ignore) && fC.contactZoneList[l].colliderList.Contains(hitInfo.collider) && (bestZoneIndex < 0 || fC.contactZoneList[bestZoneIndex].priority < fC.contactZoneList[l].priority || (fC.contactZoneList[bestZoneIndex].priority == fC.contactZoneList[l].priority && hitInfo.distance < nearestHitDistance)))
+							if (fC.contactZoneList[l].colliderFilterTag && Physics.Raycast(fC.forcePoint, fC.contactZoneList[l].CalculateForceDirection(fC.forcePoint), out hitInfo, zoneRaycastDistance, zoneRaycastLayerMask, QueryTriggerInteraction.Ignore) && fC.contactZoneList[l].colliderList.Contains(hitInfo.collider) && (bestZoneIndex < 0 || fC.contactZoneList[bestZoneIndex].priority < fC.contactZoneList[l].priority || (fC.contactZoneList[bestZoneIndex].priority == fC.contactZoneList[l].priority && hitInfo.distance < bestHitDistance)))
 							{
 								bestZoneIndex = l;
-								nearestHitDistance = hitInfo.distance;
+								bestHitDistance = hitInfo.distance;
 								fC.zoneRaycastHit = hitInfo;
 							}
 						}
@@ -209,7 +209,7 @@ namespace Biped
 					else
 					{
 						bestZoneIndex = 0;
-						nearestHitDistance = 800f;
+						bestHitDistance = 800f;
 					}
 					if (bestZoneIndex >= 0)
 					{

@@ -113,8 +113,7 @@ namespace Biped
 					{
 						vehicle.motorValve.TickValveUnHandle();
 					}
-					// 57.29578 converts radians to degrees; more than 120 degrees from world up
-					// counts as upside down.
+					// More than 120 degrees from world up counts as upside down.
 					if (Mathf.Acos(Vector3.Dot(vehicle.transform.up, Vector3.up)) * Mathf.Rad2Deg > 120f)
 					{
 						vehicle.upSideDownFrame++;

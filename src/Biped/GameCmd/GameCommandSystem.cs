@@ -95,7 +95,7 @@ namespace Biped.GameCmd
         public override void Init()
         {
             MapTypeToCmd();
-            // Depends on the command types from CMD_HELP to 15 being contiguous; two commands
+            // Depends on the command types before CMD_COUNT being contiguous; two commands
             // sharing a header make Add throw.
             for (Biped.GameCmd.GameCommadType type = Biped.GameCmd.GameCommadType.CMD_HELP; type < Biped.GameCmd.GameCommadType.CMD_COUNT; ++type)
             {
