@@ -56,7 +56,7 @@ public class LobbyRoomList : MonoBehaviour
 		m_items = new LobbyRoomSingleButton[count];
 		for (int i = 0; i < count; i++)
 		{
-			m_items[i] = GameObject.Instantiate(item_prefab) as LobbyRoomSingleButton;
+			m_items[i] = GameObject.Instantiate(item_prefab);
 			m_items[i].gameObject.SetActive(true);
 
 			m_items[i].name = roomList[i].szName;

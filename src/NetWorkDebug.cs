@@ -86,8 +86,8 @@ public class NetWorkDebug : MonoBehaviour
             curNetStat.AppendFormat("jit_wait: {0}\n", System.Math.Round(instance.jitWait, 3));
             curNetStat.AppendFormat("input_delay: {0}\n", System.Math.Round(instance.inputDelay, 3));
             curNetStat.AppendFormat("recv_proc_delay: {0}\n", instance.RecvProcDelay);
-            curNetStat.AppendFormat("jit_avg: {0}\n", System.Math.Round((SnapShotMgr.Instance as SnapShotMgr).buffer.jitStat.Value, 3));
-            curNetStat.AppendFormat("jit_max: {0}\n", System.Math.Round((SnapShotMgr.Instance as SnapShotMgr).buffer.jitStat.Max, 3));
+            curNetStat.AppendFormat("jit_avg: {0}\n", System.Math.Round(SnapShotMgr.Instance.buffer.jitStat.Value, 3));
+            curNetStat.AppendFormat("jit_max: {0}\n", System.Math.Round(SnapShotMgr.Instance.buffer.jitStat.Max, 3));
         }
         else if (Game.isServer)
         {

@@ -130,7 +130,7 @@ public class SimpleDisplayUIElement : MonoBehaviour
 	void StateUpdate()
 	{	
 		// State Machine
-		if( (int)state == (int)SimpleDisplayUIImageState.FADEIN)
+		if( state == (int)SimpleDisplayUIImageState.FADEIN)
 		{
 			if(stateActiveTimes[(int)SimpleDisplayUIImageState.FADEIN]>=fadeInTime)
 			{
@@ -175,7 +175,7 @@ public class SimpleDisplayUIElement : MonoBehaviour
 
 		// scale depends on state
 		float scaleState=0;
-		if((int)state==(int)SimpleDisplayUIImageState.FADEIN)
+		if(state==(int)SimpleDisplayUIImageState.FADEIN)
 		{
 			scaleState=scaleFadeInCurve.Evaluate(Mathf.Clamp01(stateActiveTimes[(int)SimpleDisplayUIImageState.FADEIN]/fadeInTime));
 		}
@@ -243,7 +243,7 @@ public class SimpleDisplayUIElement : MonoBehaviour
 		Color colorBaseTmp=Color.Lerp(colorRuntime,colorTarget,colorLerp);
 
 		float alphaState=0;
-		if((int)state==(int)SimpleDisplayUIImageState.FADEIN)
+		if(state==(int)SimpleDisplayUIImageState.FADEIN)
 		{
 			alphaState=alphaFadeInCurve.Evaluate(Mathf.Clamp01(stateActiveTimes[(int)SimpleDisplayUIImageState.FADEIN]/fadeInTime));
 		}

@@ -146,7 +146,7 @@ public class TimeCounter
         Debug.Log("#################### Set TickID = " + TickID + " <-- svrframe"+ (delta>0? string.Format("    Went BACK in time {0} frames.",delta): delta<0? string.Format("    Went FORTH in time {0} frames.", Mathf.Abs(delta)):"" ));
                 
         // RemainTime was just zeroed, so this is always 0.
-        MixValue    = (float)RemainTime/(float)TimeCounter.FixedDeltaTime;
+        MixValue    = RemainTime/TimeCounter.FixedDeltaTime;
         LastTick    = TickID;
     }
 

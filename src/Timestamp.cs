@@ -32,7 +32,7 @@ public class Timestamp : MonoSingleton<Timestamp>
         {
             // Milliseconds since system start as an int. It wraps to negative after about 24.9
             // days, and the cast keeps that sign.
-            return (long)Environment.TickCount;
+            return Environment.TickCount;
         }
     }
     

@@ -146,7 +146,7 @@ namespace Biped
             isAlreadyClear = false;
             // Messages map to one of 16 queues by Seq; a negative remainder is shifted into range
             // so e.g. Seq -3 uses slot 13.
-            int slot = (int)(bunch.Seq % BUNCHQUEUE);
+            int slot = bunch.Seq % BUNCHQUEUE;
             if (slot < 0)
                 slot += BUNCHQUEUE;
             return waitQueues[slot].RecvNew(bunch);

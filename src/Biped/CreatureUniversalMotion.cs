@@ -55,25 +55,25 @@ namespace Biped
             liftMotionUnit = moveUnit.GetComponent<ILiftMotionUnit>();
             //按照运动信息排序过的单位
 
-            if ((Object)physicMatUnit)
+            if (physicMatUnit)
             {
-                motionUnits.Add((CreatureMotionUnit)physicMatUnit);
+                motionUnits.Add(physicMatUnit);
             }
-            if ((Object)attachUnit)
+            if (attachUnit)
             {
-                motionUnits.Add((CreatureMotionUnit)attachUnit);
+                motionUnits.Add(attachUnit);
             }
-            if ((Object)gravityUnit)
+            if (gravityUnit)
             {
-                motionUnits.Add((CreatureMotionUnit)gravityUnit);
+                motionUnits.Add(gravityUnit);
             }
-            if ((Object)liftMotionUnit)
+            if (liftMotionUnit)
             {
-                motionUnits.Add((CreatureMotionUnit)liftMotionUnit);
+                motionUnits.Add(liftMotionUnit);
             }
-            if ((Object)moveMotionUnit)
+            if (moveMotionUnit)
             {
-                motionUnits.Add((CreatureMotionUnit)moveMotionUnit);
+                motionUnits.Add(moveMotionUnit);
             }
             //未排序过的单位，按照加载的先后循序添加
             foreach (var o in tempMotionUnits)

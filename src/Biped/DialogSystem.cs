@@ -30,7 +30,7 @@ public class DialogSystem : MonoBehaviour
     /// looks up prefabs here.
     /// </summary>
     public void Init(Transform root) {
-        GameObject canvas = GameObject.Instantiate(Resources.Load(DIRECTORY_DIALOGCANVAS) as GameObject,root) as GameObject;
+        GameObject canvas = GameObject.Instantiate(Resources.Load(DIRECTORY_DIALOGCANVAS) as GameObject,root);
         rootTrans = canvas.transform;
 
         overlayDialogHandler = canvas.GetComponent<OverlayBubbleDialogHandler>();

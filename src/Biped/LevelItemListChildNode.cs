@@ -133,7 +133,7 @@ namespace Biped
                 {
                     for (int i = 0; i < levData.GetSheetDataLength(); ++i)
                     {
-                        LevelDataTableItem curLvData = (LevelDataTableItem)levData.GetSheetRecord(i);
+                        LevelDataTableItem curLvData = levData.GetSheetRecord(i);
                         // nLevelPreId makes this block run once per new host selection instead of
                         // on every update. Focus and sound are therefore not replayed each frame.
                         if ((long)SimpleSingleton<GameRoomInfo>.Instance.curLevelSelected == curLvData.levelId
@@ -472,7 +472,7 @@ namespace Biped
                 int nGroupLen = levelGroupReader.GetSheetDataLength();
                 for (int i = 0; i < nGroupLen; ++i)
                 {
-                    LevelGroupDataTableItem curLevelGroup = (LevelGroupDataTableItem)levelGroupReader.GetSheetRecord(i);
+                    LevelGroupDataTableItem curLevelGroup = levelGroupReader.GetSheetRecord(i);
                     if (curLevelGroup != null)
                     {
                         if (curLevelGroup.bShow)
@@ -481,7 +481,7 @@ namespace Biped
                             int nLevelLen = levelReader.GetSheetDataLength();
                             for (int j = 0; j < nLevelLen; ++j)
                             {
-                                LevelDataTableItem levelItem = (LevelDataTableItem)levelReader.GetSheetRecord(j);
+                                LevelDataTableItem levelItem = levelReader.GetSheetRecord(j);
                                 LevelListPlayMode curListMode = GameMenuManager.GetInstance().GetPlayerMode();
                                 // use screen to solo or coop
                                 int nPlayMode = curListMode == LevelListPlayMode.Level_Coop_Mode ? 2 : 1;

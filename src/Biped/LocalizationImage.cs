@@ -19,7 +19,7 @@ public class LocalizationImage : MonoBehaviour
   {
     // Runs only when the language has changed since the last swap and an Image was found, so the
     // sprite is set once per language change instead of every frame.
-    if (!(lastLanguage != SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage()) || !((Object) imageSlot != (Object) null))
+    if (!(lastLanguage != SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage()) || !(imageSlot != null))
       return;
     // Both Chinese variants share the single zhImage; every other language uses defaultImage.
     if (SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage() == "zh" || SimpleSingleton<LocalizationManager>.GetInstance().GetLanguage() == "zh_tw")

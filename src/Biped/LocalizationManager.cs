@@ -83,7 +83,7 @@ public class LocalizationManager : SimpleSingleton<LocalizationManager>
       if (this.fontConfig.config[index].lang == lang)
         return this.fontConfig.config[index];
     }
-    return (FontMap) null;
+    return null;
   }
 
   /// <summary>

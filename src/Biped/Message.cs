@@ -114,13 +114,13 @@ namespace Biped
 		public static readonly int magic = 107;
 		public static void ResetMessage(Message msg)
         {
-			SimpleSingleton<MessageCreator>.Instance.Reset(msg as Message);
+			SimpleSingleton<MessageCreator>.Instance.Reset(msg);
         }
 		public static Message CreateMessage(NetMsgId id, bool reuse=true)
 		{
 			Message msg = null;
 			if (reuse)
-				msg = SimpleSingleton<MessageCreator>.Instance.Alloc(id) as Message;
+				msg = SimpleSingleton<MessageCreator>.Instance.Alloc(id);
 			else{
 				switch (id)
 				{

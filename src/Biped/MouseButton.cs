@@ -38,7 +38,7 @@ public class MouseButton : MonoBehaviour
 
   private void Refresh()
   {
-    if (!((Object) this.button != (Object) null))
+    if (!(this.button != null))
       return;
     this.button.gameObject.SetActive(this.display && MonoSingleton<BipedInputControl>.GetInstance().lastActiveControllerType != ControllerType.Joystick);
   }

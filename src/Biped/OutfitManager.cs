@@ -154,7 +154,7 @@ namespace Biped
 			{
 				// The second socket always gets a fresh instance loaded from resources, with the
 				// same offset and rotation as the first.
-				newOutfit = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/Outfit/" + info.strFileName)) as GameObject;
+				newOutfit = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/Outfit/" + info.strFileName));
 				newOutfit.transform.parent = creatureOutfit.sockets[info.nSecondSocket];
 
 				if (offset.Length == 3 && rotation.Length == 3)

@@ -45,7 +45,7 @@ namespace Biped
         public void Init()
         {
             GameObject t = Instantiate(Resources.Load("Prefab/Express/PopChatMgr") as GameObject,new Vector3(0, 0, 0),Quaternion.identity, this.transform);
-            objRoot = t as GameObject;
+            objRoot = t;
             popChatRoot = objRoot.GetComponent<PopChatRoot>();
         }
 
@@ -91,7 +91,7 @@ namespace Biped
             {
                 if (prefabPopChat != null)
                 {
-                    GameObject obj = GameObject.Instantiate(prefabPopChat, popChatRoot.overlayObj.transform) as GameObject;
+                    GameObject obj = GameObject.Instantiate(prefabPopChat, popChatRoot.overlayObj.transform);
                     curPopChat = obj.GetComponent<PopChat>();
                     dicPopchat[targetTransform] = curPopChat;
                 }
@@ -108,13 +108,13 @@ namespace Biped
             {
                 if (prefabPopChat != null)
                 {
-                    GameObject obj = GameObject.Instantiate(prefabPopChat, popChatRoot.worldSpaceObj.transform) as GameObject;
+                    GameObject obj = GameObject.Instantiate(prefabPopChat, popChatRoot.worldSpaceObj.transform);
                     curPopChat = obj.GetComponent<PopChat>();
                     dicPopchat[targetTransform] = curPopChat;
                 }
                 else
                 {
-                    GameObject obj = GameObject.Instantiate(Resources.Load(DIRECTORY_WORLD_POPCHATOBJECT) as GameObject, popChatRoot.worldSpaceObj.transform) as GameObject;
+                    GameObject obj = GameObject.Instantiate(Resources.Load(DIRECTORY_WORLD_POPCHATOBJECT) as GameObject, popChatRoot.worldSpaceObj.transform);
                     curPopChat = obj.GetComponent<PopChat>();
                     dicPopchat[targetTransform] = curPopChat;
                 }

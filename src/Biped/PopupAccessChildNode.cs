@@ -25,7 +25,7 @@ public class PopupAccessChildNode : GameUIChildNode
     {
       // Adds a click listener only once, so reopening the panel does not register duplicate
       // handlers.
-      if ((Object) this.arrAccessOpt[index].gameObject.GetComponent<UIEventListener>() == (Object) null)
+      if (this.arrAccessOpt[index].gameObject.GetComponent<UIEventListener>() == null)
         this.arrAccessOpt[index].gameObject.AddComponent<UIEventListener>().OnClick += new UIEventListener.UIEventProxy(this.OnMouseClick);
     }
     // Registration is undone in ExitHideMenu; a UI reset leaves the room and closes the panel.
@@ -47,7 +47,7 @@ public class PopupAccessChildNode : GameUIChildNode
     {
       for (int index = 0; index < this.arrAccessOpt.Length; ++index)
       {
-        if ((Object) this.arrAccessOpt[index].gameObject == (Object) gameObject)
+        if (this.arrAccessOpt[index].gameObject == gameObject)
         {
           this.nOptionIndex = index;
           break;
@@ -142,7 +142,7 @@ public class PopupAccessChildNode : GameUIChildNode
 
   public void SetTitleText(string tex)
   {
-    if (!((Object) this.titleTxt != (Object) null))
+    if (!(this.titleTxt != null))
       return;
     this.titleTxt.text = tex;
   }

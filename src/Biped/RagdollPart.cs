@@ -69,7 +69,7 @@ namespace Biped
                 if (!c.isTrigger)
                 {
                     if (c.gameObject.activeInHierarchy)
-                        this.colliderList.Add(c as Collider);
+                        this.colliderList.Add(c);
                 }
             }
 

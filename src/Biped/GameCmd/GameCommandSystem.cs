@@ -99,7 +99,7 @@ namespace Biped.GameCmd
             // sharing a header make Add throw.
             for (Biped.GameCmd.GameCommadType type = Biped.GameCmd.GameCommadType.CMD_HELP; type < Biped.GameCmd.GameCommadType.CMD_COUNT; ++type)
             {
-                dicGameCmd.Add(mapGameCmd[type].CommadHeader().ToLower(), (IGameCommand)mapGameCmd[type]);
+                dicGameCmd.Add(mapGameCmd[type].CommadHeader().ToLower(), mapGameCmd[type]);
             }
 
             RegisterCommand("exec", CmdExec, "Executes commands from file");

@@ -52,7 +52,7 @@ namespace Biped.Lobby
 
             InitCallBack();
             // asyn load local user info
-            local_ = new rail.RailID((factory_.RailPlayer().GetRailID() as rail.RailComparableID).id_);
+            local_ = new rail.RailID(factory_.RailPlayer().GetRailID().id_);
             curState_ = rail.RailSystemState.kSystemStatePlatformOnline;
             isRunning = true;
 
