@@ -16,9 +16,6 @@ public class BootedGame : System.IDisposable
     public BootedGame()
     {
         EngineHost.Reset();
-        string root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));
-        EngineHost.StreamingAssetsPath = Path.Combine(root, "Assets", "StreamingAssets");
-        EngineHost.ResourcesPath = Path.Combine(root, "Assets", "Resources");
         EngineHost.PersistentDataPath = dataPath;
         File.WriteAllText(SettingsFile, "keep.distance=20\n"); // the player's settings from an earlier run
 
