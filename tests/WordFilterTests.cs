@@ -39,4 +39,20 @@ public class WordFilterTests
         Assert.True(signMatches);
         Assert.Equal(0, (await answer).checkret);
     }
+
+    [Fact]
+    public async Task AFormPostedOverPlainHttpCarriesNoAccount()
+    {
+        using var server = LocalServer(out int port);
+        var service = new DirtyWordsService { serviceUrl = $"http://127.0.0.1:{port}/JudgeName" };
+        var request = (HttpWebRequest)WebRequest.Create(service.BuildURL());
+
+        Task<HttpWebResponse> answer = Task.Run(() => service.PostForm(request, "Agent", "application/json", Encoding.UTF8.GetBytes("hello")));
+        HttpListenerContext call = await server.GetContextAsync();
+        string authorization = call.Request.Headers["Authorization"];
+        call.Response.Close();
+
+        Assert.Null(authorization);
+        Assert.Equal(HttpStatusCode.OK, (await answer).StatusCode);
+    }
 }
