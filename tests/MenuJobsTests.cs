@@ -127,6 +127,19 @@ public class MenuJobsTests
         Assert.Equal(new uint[] { 2, 1 }, sent);
     }
 
+    // A second handler registered for a menu event that already has one hears it too.
+    [Fact]
+    public void EveryHandlerOfAMenuEventHearsIt()
+    {
+        var node = new GameObject("menu").AddComponent<PopupBaseNode>();
+        var heard = new System.Collections.Generic.List<int>();
+        node.RegisterMenuEvent(MenuEventType.Evt_Button_Down, (evt, n, s) => heard.Add(1));
+        node.RegisterMenuEvent(MenuEventType.Evt_Button_Down, (evt, n, s) => heard.Add(2));
+        node.SendMenuEvent(MenuEventType.Evt_Button_Down, 0, "");
+        Object.Destroy(node.gameObject);
+        Assert.Equal(new[] { 1, 2 }, heard);
+    }
+
     // A level that is no longer loaded (a stale name) is still reported as unloaded, so the loading moves on.
     [Fact]
     public void UnloadingALevelThatIsNotLoadedStillReportsBack()

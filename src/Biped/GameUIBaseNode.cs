@@ -213,6 +213,7 @@ namespace Biped
                     msg = new HandleEventMessage(param);
                 
                 msg += param;
+                dicEvtData.SetValueDataByIndex(nIndex, msg);
             }
             else
             {
