@@ -61,10 +61,10 @@ public class PopupBaseNode : GameUIBaseNode
       // must also accept the close.
       if ((double) (Timestamp.CurrentMs - popupData.timeStamp) >= 300.0 && this.popups[popupData.type].AcceptClose())
       {
-        // The stack advances before the popup's own Close runs, so the dialog callback runs after
-        // the next popup is shown.
-        this.Close();
+        // The popup's own Close runs its callback before the stack advances, so the next popup
+        // cannot replace the callbacks first.
         this.popups[popupData.type].Close();
+        this.Close();
       }
     }
     return false;
