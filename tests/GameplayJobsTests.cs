@@ -896,7 +896,7 @@ public class GameplayJobsTests
     }
 
     // The level's bubble system spawns a world-space icon's bubble on the root's world-space layer
-    // and shows it over the icon's target.
+    // and shows it over the icon's target; a fade-in scale set on the bubble reaches its anchor's fade.
     [Fact]
     public void IconBubbleIsShownThroughThePopChatSystem()
     {
@@ -929,6 +929,9 @@ public class GameplayJobsTests
         Assert.Equal(PopChatDisplayState.DISPLAY, icon.popChat.state);
         Assert.Equal("WorldSpace", icon.popChat.transform.parent.name);
         Assert.Equal(new Vector3(3, 2, 0), icon.popChat.anchor.transform.position);
+        icon.popChat.SetScaleFadeIn(0.5f);
+        var fade = icon.popChat.anchor.displayScaleFade;
+        Assert.Equal((0.5f, 1f), (fade.scaleFadeIn, fade.scaleFadeOut));
         Destroy(level);
     }
 

@@ -78,12 +78,9 @@ namespace Biped
             displayPositionOffset.offset = (Vector3)o;
         }
 
-        /// <summary>
-        /// Passes the value to SetScaleFadeOut, the same as SetScaleFadeOut below.
-        /// </summary>
         public void SetScaleFadeIn(float s)
         {
-            displayScaleFade.SetScaleFadeOut(s);
+            displayScaleFade.SetScaleFadeIn(s);
         }
 
         public void SetScaleFadeOut(float s)

@@ -172,12 +172,9 @@ namespace Biped
             emoji.SetColor(c);
         }
 
-        /// <summary>
-        /// This calls the fade-out setter on the anchor, the same as SetScaleFadeOut.
-        /// </summary>
         public void SetScaleFadeIn(float s)
         {
-            anchor.SetScaleFadeOut(s);
+            anchor.SetScaleFadeIn(s);
         }
 
         public void SetScaleFadeOut(float s)
