@@ -362,7 +362,7 @@ namespace Biped
         {
             // The input is consumed once the reveal is done, even for players who cannot submit,
             // so it never reaches the base handler.
-            if (BipedInputControl.isCancel && transitionDone)
+            if (BipedInputControl.isSubmit && transitionDone)
             {
                 if (GameState.IsLocalRoom() || GameState.IsRoomOwner)
                 {
