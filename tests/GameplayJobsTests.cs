@@ -788,6 +788,41 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // A creature driven by the simple AI (as an NPC's prefab holds it) tilts its sticks toward a
+    // walk goal, and a dog on a universal motion ticks beside it.
+    [Fact]
+    public void SimpleAIWalkTiltsTheSticksAndADogTicks()
+    {
+        var level = BuildLevel();
+        var prefab = CreaturePrefab(level.transform.parent);
+        foreach (var type in new[] { typeof(CreatureAIInput), typeof(CreatureDefaultMotion), typeof(CreatureSimpleAI), typeof(CreatureUniversalMotion), typeof(Dog) })
+            prefab.AddComponent(type);
+        prefab.GetComponent<CreatureUniversalMotion>().moveUnit = prefab.transform;
+        var unit = prefab.AddComponent<CreatureDefaultMotionUnifiedUnit>(); // one unit for every pair of limb states
+        var row = new CreatureDefaultMotionUnitMatrix.CreatureDefaultMotionUnitRow { columns = new CreatureDefaultMotionUnit[] { unit, unit, unit, unit } };
+        prefab.GetComponent<CreatureDefaultMotion>().unitMatrix = new CreatureDefaultMotionUnitMatrix { rows = new[] { row, row, row, row } };
+        level.playerPrefab.Add(prefab);
+        level.bornPoint.Add(new GameObject("born").transform);
+        var players = SimpleSingleton<GameRoomInfo>.Instance.creatureInfos;
+        players.Add(new CreatureInfo(0, "p1", 0) { creatureIdx = 1 });
+        try { Start(level); Run(3); }
+        finally { players.Clear(); }
+        var creature = Register.players[0];
+        var ai = creature.GetComponent<CreatureSimpleAI>();
+        ai.walkAI.navPathTag = false;
+        ai.walkAI.walkDestination = creature.core.corePart.position + new Vector3(0, 0, 5);
+        ai.state = CreatureSimpleAIState.WALK;
+        Run(20);
+        var sticks = creature.GetComponent<CreatureAIInput>();
+        Assert.NotEqual(Vector2.zero, sticks.leftStick + sticks.rightStick);
+
+        creature.GetComponent<CreatureUniversalMotion>().LastMotionMode = MotionMode.MM_LEFT_LIMB; // moving on one limb
+        Run(5);
+        var dog = creature.GetComponent<Dog>();
+        Assert.True(dog.peeTimeRuntime < dog.peeTime);
+        Destroy(level);
+    }
+
     // Between ticks the avatar's graphics are placed between the previous and the current pose of
     // each ragdoll part, and settle on the current one.
     [Fact]

@@ -61,9 +61,7 @@ namespace Biped {
             ragdoll = creature.ragdoll;
             skeleton = creature.skeleton;
 
-            // motion stays null here, so it must be assigned before a WALK, POINT, SPIN or SLIDE
-            // tick reaches StepToStick or SquatToStick.
-            motion = null;
+            motion = GetComponent<CreatureDefaultMotion>();
 
             leftLimb = new CreatureSimpleLimbAI(this, 0);
             rightLimb = new CreatureSimpleLimbAI(this, 1);

@@ -36,7 +36,7 @@ namespace Biped
         public override void Init(EntityID id, int tickID)
         {
             base.Init(id, tickID);
-            motion = null;
+            motion = GetComponent<CreatureUniversalMotion>();
             peeTimeRuntime = peeTime;
         }
         public override void Tick(int tickID)
