@@ -22,8 +22,6 @@ public class CreatureRegisterSystem : EntityLogicSystem
 {
     public CreatureRegister register;
 
-    private int prevEntityCount = 0;
-
     public override void Init(ECS _ecs)
     {
         base.Init(_ecs);
@@ -32,7 +30,6 @@ public class CreatureRegisterSystem : EntityLogicSystem
     public override void LevelInit(Level level)
     {
         register = ecs.GetGlobalComponent(GlobalComponentType.GCT_CreatureRegister) as CreatureRegister;
-        prevEntityCount = 0;
         register.loadDeadCnt = 0;
         register.curDeadCnt = 0;
     }
@@ -44,26 +41,22 @@ public class CreatureRegisterSystem : EntityLogicSystem
 
     public override void Tick(int tickID)
     {
-        // Creatures are only scanned when the total entity count changes. An add and a remove
-        // within the same tick leave the count unchanged, so that scan is skipped.
-        if (prevEntityCount != ECS.Current.entities.Count)
+        // Creatures are scanned every tick: an add and a remove within the same tick leave the
+        // total entity count unchanged, so the count cannot tell when to scan.
+        ECS.EntityComponentIterator itr = ecs.GetComponentIterator(EntityComponentType.ECT_Creature);
+        while (itr.MoveNext())
         {
-            ECS.EntityComponentIterator itr = ecs.GetComponentIterator(EntityComponentType.ECT_Creature);
-            while (itr.MoveNext())
+            Creature creature = itr.Current as Creature;
+            if (creature.initTick == tickID)
             {
-                Creature creature = itr.Current as Creature;
-                if (creature.initTick == tickID)
-                {
-                    Level.CurLevel.AddCreature(creature);
-                    AddCreature(creature);
-                }
-                if (creature.removeTick == tickID)
-                {
-                    Level.CurLevel.RemoveCreature(creature);
-                    RemoveCreature(creature);
-                }
+                Level.CurLevel.AddCreature(creature);
+                AddCreature(creature);
             }
-            prevEntityCount = ECS.Current.entities.Count;
+            if (creature.removeTick == tickID)
+            {
+                Level.CurLevel.RemoveCreature(creature);
+                RemoveCreature(creature);
+            }
         }
     }
 

@@ -328,6 +328,21 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // A player who joins on the tick another leaves (the same number of entities) is registered too.
+    [Fact]
+    public void PlayerJoiningAsAnotherLeavesIsRegistered()
+    {
+        var level = BuildLevel();
+        var leaving = StartWithPlayers(level, 2)[1];
+        foreach (var entity in leaving.GetComponentsInChildren<Entity>())
+            ECS.Current.DestroyEntity(entity.entityID);
+        var spawn = (EntitySpawnSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_SpawnSystem);
+        spawn.SpawnPlayer(new CreatureInfo(0, "p3", 0) { creatureIdx = 3 }, 0, level.playerPrefab[0]);
+        Run(2);
+        Assert.Contains(Register.players, p => p.creatureIdx == 3);
+        Destroy(level);
+    }
+
     // In a per-player camera mode each player gets a camera of its own, and the screen is split between them.
     [Fact]
     public void EachPlayerGetsItsOwnCameraInPerPlayerMode()
