@@ -226,7 +226,7 @@ public class LeashController : EntityLogicComponent, ILeash
 		}
 	}
 	/// <summary>
-	/// Returns the index of the creature whose core is farther from pos, and 0 until both players
+	/// Returns the index of the creature whose core is nearer to pos, and 0 until both players
 	/// are assigned.
 	/// </summary>
 	public int GetNearyByCreatureIdx(Vector3 pos)
@@ -235,7 +235,7 @@ public class LeashController : EntityLogicComponent, ILeash
 		{
 			float disA = Vector3.Distance(corePartA.rigidbody.position, pos);
 			float disB = Vector3.Distance(corePartB.rigidbody.position, pos);
-			if (disA > disB)
+			if (disA < disB)
 				return (int)creatureA.creatureIdx;
 			else
 				return (int)creatureB.creatureIdx;

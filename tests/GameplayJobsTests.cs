@@ -760,6 +760,7 @@ public class GameplayJobsTests
         Run(2);
         Assert.Equal(new Vector3(4.5f, 0.5f, 0), leash.leashColider_.transform.position); // between (4,0,0) and (5,1,0)
         Assert.Equal(Mathf.Sqrt(2) / leash.maxDistance, AkSoundEngine.RTPCValues["Leash_Buzz"], 4);
+        Assert.Equal((int)leash.creatureA.creatureIdx, leash.GetNearyByCreatureIdx(leash.creatureA.core.corePart.rigidbody.position));
         touch.gameObject.SendMessage("OnTriggerEnter", reactorTrigger);
         Run(3);
         Assert.Equal(ReactorStatus.KEEP, reactor.status);
