@@ -431,6 +431,25 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
+    // A skating foot pulls with the skate's land force while on the ground and its non-land force
+    // while it touches nothing.
+    [Fact]
+    public void SkatingFootPullsWithTheForceOfItsContact()
+    {
+        var level = BuildLevel();
+        var creature = StartWithPlayer(level);
+        var skate = creature.gameObject.AddComponent<SkateMoveUnit>();
+        skate.pullFootSkateLandForce = 10;
+        skate.pullFootSkateNonLandForce = 2;
+        creature.leftLimb.groundChecker.contactType = GroundCheckerContactType.NONE;
+        skate.CalculateSkateFootForce(creature.leftLimb);
+        Assert.Equal(2, creature.leftLimb.movePullForce);
+        creature.leftLimb.groundChecker.contactType = GroundCheckerContactType.LAND;
+        skate.CalculateSkateFootForce(creature.leftLimb);
+        Assert.Equal(10, creature.leftLimb.movePullForce);
+        Destroy(level);
+    }
+
     // A local player is driven through an input device; a rumble asked of the creature is merged
     // by the vibration system for that device until its frames run out.
     [Fact]

@@ -26,7 +26,7 @@ namespace Biped
             // The pull direction scales with input magnitude, so zero input gives zero pull.
             limb.movePullDir.Value = limb.moveDir * limb.InputMag;
             // The force is chosen by whether the limb has ground contact.
-            if (limb.groundChecker.contactType == GroundCheckerContactType.NONE)
+            if (limb.groundChecker.contactType != GroundCheckerContactType.NONE)
             {
                 limb.movePullForce = this.pullFootSkateLandForce;
             }
