@@ -199,6 +199,10 @@ public class NetworkJobsTests
         ready.ReadyUID = 9;
         Raise(guest, ready);
         RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.S2CReady) != null; });
+        var chat = (QuickChatMessage)Message.CreateMessage(NetMsgId.QuickChat, false);
+        chat.head.msgReliable = false;
+        GameNetWorkSystem.BroadcastMessage(chat);
+        RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.QuickChat) != null; });
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.RoomCancel) != null; });
         guest.Disconnect();
@@ -206,6 +210,7 @@ public class NetworkJobsTests
         Assert.NotNull(Received(inbox, NetMsgId.RoomCancel));
         var broadcast = (S2CReady)Received(inbox, NetMsgId.S2CReady);
         Assert.Equal((9ul, true), (broadcast.ReadyUID, broadcast.ReadyFlag));
+        Assert.Equal(chat.head.sendSeq, Received(inbox, NetMsgId.QuickChat).head.sendSeq); // an unreliable broadcast carries its own sequence number
     }
 
     [Fact]

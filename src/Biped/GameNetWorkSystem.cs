@@ -579,15 +579,12 @@ public class GameNetWorkSystem : MonoSingleton<GameNetWorkSystem>
                 {
                     if (!inLevel || clients[i].inLevel)
                     {
-                        // Encoding happens before the sequence numbers are assigned, so the sent
-                        // bytes carry the previous head values.
-                        int curMsgLen = encoder.EncodeMessage(msg, ref packSendBuffer);
-
                         if (!msg.head.msgReliable)
                         {
                             stat_.NextSeq(out msg.head.sendSeq, out msg.head.ackSeq, Timestamp.curRealTime);
                             stat_.OnSend(msg.head.sendSeq);
                         }
+                        int curMsgLen = encoder.EncodeMessage(msg, ref packSendBuffer);
                         sendCounter.ReportByte(curMsgLen);
 
                         if (msg.head.msgReliable)
