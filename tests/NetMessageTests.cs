@@ -16,4 +16,12 @@ public class NetMessageTests
         CameraChange c = Assert.Single(back.changeList);
         Assert.Equal((42u, -3, 1.5f), (c.entityId, c.Priority, c.time));
     }
+
+    [Fact]
+    public void ALeaveMessageDecodesAsTheStopThatDropsThePeer()
+    {
+        byte[] buf = new byte[4096];
+        int len = new MessageEncoder().EncodeMessage(new LeaveMessage(), ref buf);
+        Assert.IsType<StopMessage>(new MessageDecoder().DeCodeMessage(ref buf, len));
+    }
 }

@@ -353,7 +353,7 @@ namespace Biped
 
 	public class LeaveMessage : Message
 	{
-		public LeaveMessage() : base(NetMsgId.C2SHello)
+		public LeaveMessage() : base(NetMsgId.Stop)
 		{
 			name = "LeaveMessage";
 		}
