@@ -203,6 +203,11 @@ public class NetworkJobsTests
         chat.head.msgReliable = false;
         GameNetWorkSystem.BroadcastMessage(chat);
         RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.QuickChat) != null; });
+        guest.LocalPlayer.SetCustomProperties(new Hashtable { { "Platform", Platform.XBOX } });
+        var panel2 = new GameObject("2Player").AddComponent<OnlineModelPanel2Player>();
+        RunFramesUntil(() => { guest.Service(); return panel2.Platform() == Platform.XBOX; });
+        Platform secondPlatform = panel2.Platform();
+        Object.Destroy(panel2.gameObject);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         RunFramesUntil(() => { guest.Service(); return Received(inbox, NetMsgId.RoomCancel) != null; });
         guest.Disconnect();
@@ -211,6 +216,7 @@ public class NetworkJobsTests
         var broadcast = (S2CReady)Received(inbox, NetMsgId.S2CReady);
         Assert.Equal((9ul, true), (broadcast.ReadyUID, broadcast.ReadyFlag));
         Assert.Equal(chat.head.sendSeq, Received(inbox, NetMsgId.QuickChat).head.sendSeq); // an unreliable broadcast carries its own sequence number
+        Assert.Equal(Platform.XBOX, secondPlatform); // the slot 2 panel names the joiner's platform
     }
 
     [Fact]

@@ -209,12 +209,11 @@ namespace Biped
         }
 
         /// <summary>
-        /// Looks up creature slot 1, not slot 2, so this returns the same platform as the slot 1
-        /// panel.
+        /// Reads the platform of the creature in slot 2.
         /// </summary>
         public Platform Platform()
         {
-            CreatureInfo creatureInfo = SimpleSingleton<GameRoomInfo>.Instance.GetCreatureByCreatureIdx(1);
+            CreatureInfo creatureInfo = SimpleSingleton<GameRoomInfo>.Instance.GetCreatureByCreatureIdx(2);
             var currentPlayer = PhotonClient.Instance.GetPlayer(creatureInfo.userID.ToString());
             return (Platform)currentPlayer.CustomProperties["Platform"];
         }
