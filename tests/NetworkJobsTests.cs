@@ -366,10 +366,16 @@ public class NetworkJobsTests
 
         button.OnClick();
         RunFramesUntil(() => Code.EOS.EOSSDK.IsInitialized);
+        var platform = Code.EOS.EOSSDK.PlatformInterface;
+        Code.EOS.EOSSDK.Logout(); // then signs in again
+        RunFramesUntil(() => Code.EOS.EOSSDK.LocalUserId == null);
+        button.OnClick();
+        RunFramesUntil(() => Code.EOS.EOSSDK.IsInitialized);
         Object.Destroy(button.gameObject);
 
         Assert.True(Code.EOS.EOSSDK.ProductUserId.IsValid());
         Assert.Equal(1, PlayerPrefs.GetInt(Code.EOS.EOSSDK.AUTOLOGIN_KEY));
+        Assert.Same(platform, Code.EOS.EOSSDK.PlatformInterface); // logout keeps the platform for the next login
     }
 
     // What the scene wires into a component's serialized references: a child object, or a child that holds the component.

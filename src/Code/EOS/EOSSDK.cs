@@ -196,7 +196,7 @@ namespace Code.EOS
         public static void Login(LoginCredentialType loginType) {
             print("loginType : " + loginType);
 
-            // Logout drops the platform reference, so a later login creates a fresh platform here.
+            // The platform is created here only if none exists yet; logout keeps it for the next login.
             if (s_PlatformInterface == null) {
                 CreatePlatform();
             }
@@ -372,12 +372,11 @@ namespace Code.EOS
             OnLogout?.Invoke();
             PlayerPrefs.SetInt(AUTOLOGIN_KEY, 0);
 
-            // Credentials, the platform and the account id are cleared only when the SDK reports
-            // completion.
+            // Credentials and the account id are cleared only when the SDK reports completion; the
+            // platform stays until quit, which releases it and shuts the SDK down.
             s_PlatformInterface.GetAuthInterface().Logout(ref _LogoutOptions, null, (ref LogoutCallbackInfo logoutCallbackInfo) => {
                 m_LoginCredentialId = null;
                 m_LoginCredentialToken = null;
-                s_PlatformInterface = null;
                 LocalUserId = null;
                 Logger.LogInfo("Logout result: " + logoutCallbackInfo.ResultCode);
             });
