@@ -169,6 +169,27 @@ public class NetworkJobsTests
         Assert.Equal(EGameState.RoomClient, state);
     }
 
+    // The WeGame lobby's search by code, on a room made by a game of another version.
+    [Fact]
+    public void WeGameSearchRefusesARoomOfAnotherVersion()
+    {
+        rail.rail_api.RailInitialize();
+        var factory = rail.rail_api.RailFactory();
+        var room = factory.RailRoomHelper().AsyncCreateRoom(new rail.RoomOptions { max_members = 2 }, "ZZ9", "");
+        room.AsyncSetRoomMetadata(new List<rail.RailKeyValue> { new rail.RailKeyValue { key = "SEQ", value = "ZZ9" }, new rail.RailKeyValue { key = "Version", value = Game.gameVersion.Version + ".old" } }, "");
+        rail.rail_api.RailFireEvents();
+        var results = new List<SearchRet>();
+        OnEventDelegate searched = e => results.Add(((LobbyRoomSearchResult)e).ret_);
+        Events.RegisterEvent(EEvent.ELobbySearch, searched);
+
+        new SearchRoomTask(factory.RailRoomHelper(), factory.RailFriends(), "ZZ9");
+        rail.rail_api.RailFireEvents();
+        Events.RemoveEvent(EEvent.ELobbySearch, searched);
+        room.Leave();
+
+        Assert.Equal(new[] { SearchRet.VersionMatchFail }, results);
+    }
+
     static Message Received(Inbox inbox, NetMsgId id) { return inbox.messages.Find(m => m.head.msgId == id); }
 
     // A second player ("nick#uid", Photon user uid) enters the game's room and says hello, as LobbyConnectState does.

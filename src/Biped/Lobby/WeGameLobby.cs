@@ -829,6 +829,7 @@ namespace Biped.Lobby
             if (versionStr != Game.gameVersion.Version)
             {
                 Logger.LogInfo("SearchLobby CallBack ID:" + room.room_id + " versionMatchFail " + versionStr + " " + Game.gameVersion.Version);
+                return SearchRet.VersionMatchFail;
             }
 
 
