@@ -240,6 +240,21 @@ public class NetworkJobsTests
         Assert.Equal(Platform.XBOX, secondPlatform); // the slot 2 panel names the joiner's platform
     }
 
+    // The lobby is stopped as Game.BeforeDestroy stops it at quit, while hosting; it is started again after.
+    [Fact]
+    public void StoppingTheLobbyLeavesTheRoomItHosts()
+    {
+        HostAnOnlineRoom();
+        Lobby.Stop();
+        RunFramesUntil(() => !MonoSingleton<PhotonClient>.Instance.IsInRoom);
+        bool inRoom = MonoSingleton<PhotonClient>.Instance.IsInRoom;
+        var started = Lobby.Start();
+        RunFramesUntil(() => started.IsCompleted);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
+
+        Assert.False(inRoom);
+    }
+
     [Fact]
     public void HostKeepsAJoinerAliveAndDropsItOnItsStop()
     {

@@ -111,7 +111,7 @@ namespace Biped.Lobby
                 instance.OtherPlayerLeftRoom -= OnOtherPlayerLeftRoom;
                 SimpleSingleton<EventManager>.Instance.RemoveEvent(EEvent.EQuickGame, OnQuitGame);
 
-                if (!string.IsNullOrEmpty(mCachedRoomName) && int.TryParse(mCachedRoomName, out int roomId) && roomId > 0)
+                if (!string.IsNullOrEmpty(mCachedRoomName) && ulong.TryParse(mCachedRoomName, out ulong roomId) && roomId > 0)
                 {
                     LeaveRoom();
                 }
