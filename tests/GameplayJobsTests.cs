@@ -177,13 +177,27 @@ public class GameplayJobsTests
     }
 
     // The console's challenge command starts the challenge of its group and later ends it; the challenge
-    // area system scores and records it.
+    // area system scores and records it. The marker on an end zone turns active only when it ends.
     [Fact]
     public void ChallengeCommandStartsAndEndsAChallengeThatIsScored()
     {
         var level = BuildLevel();
         var challenge = Child<Challenge>(level, "challenge");
         challenge.groupID = 7;
+        var endZone = Child<ChallengeArea>(level, "end zone");
+        endZone.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        endZone.challengeAreaType = ChallengeAreaType.Challenge_End_Area;
+        var marker = new GameObject("marker");
+        marker.transform.SetParent(endZone.transform);
+        var animator = marker.AddComponent<Animator>();
+        animator.runtimeAnimatorController = new RuntimeAnimatorController { states = {
+            new AnimatorState { name = "init", trigger = "init" }, new AnimatorState { name = "active", trigger = "active" } } };
+        var decal = marker.AddComponent<PelbeRa.Decals.Sliced9Projection>();
+        var display = marker.AddComponent<ChallengeAreaDisplay>();
+        display.challenge = challenge;
+        display.initTrigger = "init";
+        display.activeTrigger = "active";
+        display.completeDelay.time = 1;
         Start(level);
         Run(2);
 
@@ -191,12 +205,16 @@ public class GameplayJobsTests
         Run(30);
         Assert.Equal(ChallengeState.CS_START, challenge.state);
         Assert.InRange(challenge.fProcessTime, 0.4f, 0.6f);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("init"));
         SimpleSingleton<GameCommandSystem>.Instance.ExecuteGameCommand("challenge 7 1");
 
         var areas = (ChallengeAreaSystem)ECS.Current.GetEntitySystem(EntitySystemType.EST_ChallengeAreaSystem);
         Assert.Equal(ChallengeState.CS_COMPLETE, challenge.state);
         Assert.Equal(100f, challenge.fScore);
         Assert.Equal(100, areas.CalcAverageScore());
+        Run(1);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("active"));
+        Assert.True(decal.ColorUpdate); // until the complete delay has passed
         Destroy(level);
     }
 

@@ -181,8 +181,11 @@ namespace Biped
             {
                 slice9Decals.activeCnt = displayArea.accessNum;
             }
-            // Only UpdateStart is called, so UpdateEnd never runs from Update.
-            UpdateStart();
+            // A display on an end-zone area follows the challenge's end; any other follows its start.
+            if (displayArea && displayArea.challengeAreaType == ChallengeAreaType.Challenge_End_Area)
+                UpdateEnd();
+            else
+                UpdateStart();
         }
 
         
