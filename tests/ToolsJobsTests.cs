@@ -490,6 +490,32 @@ public class ToolsLevelJobsTests
         Destroy(level);
     }
 
+    // A colour platform's projected patches show while their sensor triggers are on.
+    [Fact]
+    public void PlatformEffectsFollowTheirObjects()
+    {
+        var platform = new GameObject("platform");
+        platform.SetActive(false);
+        new GameObject("Core").transform.SetParent(platform.transform);
+        new GameObject("Body", typeof(Rigidbody)).transform.SetParent(platform.transform);
+        var sensors = new GameObject("ProjectSensor").transform;
+        sensors.SetParent(platform.transform);
+        var patchObject = new GameObject("patch", typeof(BoxCollider));
+        patchObject.transform.SetParent(sensors);
+        var patch = patchObject.AddComponent<SimpleDisplayScaleFade>();
+        patch.anchorTrans = patch.transform;
+        var vanish = platform.AddComponent<ColorVanishObject>();
+        platform.AddComponent<ColorPlatformEffect>();
+        platform.SetActive(true);
+        vanish.Init(default, 0);
+        Run(1);
+        Assert.Equal(SimpleDisplayFadeState.FADEIN, patch.state);
+        patch.GetComponent<BoxCollider>().enabled = false;
+        Run(1);
+        Assert.Equal(SimpleDisplayFadeState.FADEOUT, patch.state);
+        Object.Destroy(platform);
+    }
+
     // Each frame the leash's rope mesh is bent along the curve between the two players' avatars: its end
     // rings sit by the avatars, its middle ring halfway, turned across the rope.
     [Fact]

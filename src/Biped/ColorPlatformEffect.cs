@@ -164,10 +164,17 @@ namespace Biped
             }
 
             // Indexes the effect list by the trigger count, so ProjectSensor must hold at least as
-            // many scale fades as box colliders.
+            // many scale fades as box colliders. Each fade shows while its trigger is enabled.
             for(int i = 0; i < vanishObject.projectSenseBoxTriggerList.Count; ++i)
             {
-                projectSensorScaleFadeList[i].Disappear();
+                if(vanishObject.projectSenseBoxTriggerList[i].enabled)
+                {
+                    projectSensorScaleFadeList[i].Appear();
+                }
+                else
+                {
+                    projectSensorScaleFadeList[i].Disappear();
+                }
             }
         }
         private void ScaleUpdate()
