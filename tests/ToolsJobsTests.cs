@@ -490,7 +490,8 @@ public class ToolsLevelJobsTests
         Destroy(level);
     }
 
-    // A colour platform's projected patches show while their sensor triggers are on.
+    // A colour platform's projected patches show while their sensor triggers are on; a wood generator's door
+    // follows its saw anchor, and moves the wood on once the sawn anchor loads again.
     [Fact]
     public void PlatformEffectsFollowTheirObjects()
     {
@@ -513,7 +514,29 @@ public class ToolsLevelJobsTests
         patch.GetComponent<BoxCollider>().enabled = false;
         Run(1);
         Assert.Equal(SimpleDisplayFadeState.FADEOUT, patch.state);
+
+        var machine = new GameObject("generator");
+        machine.SetActive(false);
+        var generator = machine.AddComponent<SparepartGenerator>();
+        generator.anchorCount = 0;
+        generator.saw = machine.AddComponent<Saw>();
+        var effect = machine.AddComponent<SparepartGeneratorEffect>();
+        effect.generator = generator;
+        effect.animator = machine.AddComponent<Animator>();
+        effect.animator.runtimeAnimatorController = new RuntimeAnimatorController { states = { new AnimatorState { name = "closed" },
+            new AnimatorState { name = "stop", trigger = "Stop" }, new AnimatorState { name = "open", trigger = "Open" }, new AnimatorState { name = "move", trigger = "Move" } } };
+        machine.SetActive(true);
+        var anchor = new SparepartAnchor(null);
+        generator.anchorList.Add(anchor);
+        anchor.state = SparepartAnchorState.SAW;
+        Run(1);
+        Assert.True(effect.animator.GetCurrentAnimatorStateInfo(0).IsName("stop"));
+        anchor.state = SparepartAnchorState.LOAD;
+        anchor.stateActiveFrames[(int)SparepartAnchorState.LOAD] = generator.sawLoadFrame + 1; // past the loading window
+        Run(1);
+        Assert.True(effect.animator.GetCurrentAnimatorStateInfo(0).IsName("move"));
         Object.Destroy(platform);
+        Object.Destroy(machine);
     }
 
     // Each frame the leash's rope mesh is bent along the curve between the two players' avatars: its end

@@ -51,9 +51,6 @@ namespace Biped
 
             if (this.prevState != this.curState)
             {
-                // prevState is overwritten here, so the later check for prevState == SAW can never
-                // see SAW once it has been compared against curState.
-                this.prevState = this.curState;
                 // On assemble or anchor rotation the door closes and the effect switches to
                 // following the new saw anchor.
                 if (this.generator.isSparepartAssembleing || curSawAnchor != this.generator.sawAnchorIndex)
@@ -95,6 +92,8 @@ namespace Biped
                         }
                     }
                 }
+                // Recorded after the checks above, so they still see the state it changed from.
+                this.prevState = this.curState;
             }
         }
 
