@@ -39,6 +39,11 @@ public class ToolsJobsTests
         for (int i = 0; i < 60; i++)
             timer.Tick();
         Assert.Equal(1f, timer.RemainTime, 3);
+
+        var platform = new GameObject("platform").AddComponent<UniformPlatform>();
+        platform.timeLooper = new TimeLooper { loopType = LooperType.LT_ONCE, phaseTickCount = 60, phaseRatio = 1f };
+        platform.Init(default, 0);
+        Assert.True(platform.isMoving); // tick 0 of its 60
     }
 
     // The snapshot ring buffer reads back in write order and refuses a write when full; the sequence

@@ -21,8 +21,6 @@ namespace Biped
         public override void Init(EntityID id, int tickID)
         {
             base.Init(id, tickID);
-            // The phase length is zeroed on every Init, overriding whatever the inspector held.
-            timeLooper.phaseTickCount = 0;
         }
 
         public override EntityComponentType ComponentType
