@@ -97,10 +97,6 @@ public class PopupBaseNode : GameUIBaseNode
     gameUiChildNode.gameObject.GetComponent<Animator>().SetTrigger("Popup");
     gameUiChildNode.transform.SetAsLastSibling();
     this.popups[data.type].Popup(data);
-    // A dialog sizes its description and backgrounds in OnEnable, which ran before the new text
-    // was set (or not at all when it was already shown), so it is sized again from the new text.
-    if (gameUiChildNode is PopupDialogNode popupDialogNode)
-      popupDialogNode.OnEnable();
   }
 
   private void HidePopup(PopupData data)

@@ -53,6 +53,9 @@ public class PopupDialogNode : GameUIChildNode, IPopup
         this.mouseButtons[index].display = true;
       }
     }
+    // OnEnable sized the layout before this text was set (or not at all when the dialog was
+    // already shown), so it is sized again from the new text.
+    this.OnEnable();
   }
 
   public void OnEnable()
