@@ -59,7 +59,7 @@ public class DirtyWordsService
         chat.rolename = msg;
         chat.msg = msg;
 
-        return System.Text.RegularExpressions.Regex.Unescape(JsonUtility.ToJson(chat));
+        return JsonUtility.ToJson(chat);
     }
 
     public async System.Threading.Tasks.Task<RecvJsonObject> CheckValidFullWords(string msg)

@@ -27,8 +27,9 @@ public class WordFilterTests
         using var server = LocalServer(out int port);
         var service = new DirtyWordsService { serviceUrl = $"http://127.0.0.1:{port}/JudgeName" };
 
-        Task<RecvJsonObject> answer = service.CheckValidFullWords("hello");
+        Task<RecvJsonObject> answer = service.CheckValidFullWords("say \"hello\"");
         HttpListenerContext call = await server.GetContextAsync();
+        string sent = new System.IO.StreamReader(call.Request.InputStream).ReadToEnd();
         var query = call.Request.QueryString;
         string signed = "appid=" + query["appid"] + "&timestamp=" + query["timestamp"] + "&uin=" + query["uin"];
         bool signMatches = query["sign"] == System.Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(signed))).ToLowerInvariant();
@@ -37,6 +38,7 @@ public class WordFilterTests
         call.Response.Close();
 
         Assert.True(signMatches);
+        Assert.Equal("say \"hello\"", UnityEngine.JsonUtility.FromJson<SendJsonObject>(sent).msg);
         Assert.Equal(0, (await answer).checkret);
     }
 
