@@ -10,8 +10,6 @@ public class DirtyWordsService
     public string appID = "1";
     public string userID = "1001";
     public string serviceUrl = "http://203.0.113.10:8888/JudgeName";
-    public string authUser = "username";
-    public string authPassword = "password";
 
     string BuildSign(string timestamp)
     {
@@ -120,7 +118,7 @@ public class DirtyWordsService
 
         if (request.RequestUri.Scheme == Uri.UriSchemeHttps)
             request.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(
-                System.Text.Encoding.Default.GetBytes(authUser + ":" + authPassword)));  // basic authentication, only over https
+                System.Text.Encoding.Default.GetBytes("username" + ":" + "password")));  // basic authentication, only over https
 
         using (var stream = request.GetRequestStream())
         {

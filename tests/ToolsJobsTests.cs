@@ -495,10 +495,9 @@ public class ToolsLevelJobsTests
         Destroy(level);
     }
 
-    // A colour platform's projected patches show while their sensor triggers are on; a wood generator's door
-    // follows its saw anchor, and moves the wood on once the sawn anchor loads again.
+    // A colour platform's projected patches show while their sensor triggers are on.
     [Fact]
-    public void PlatformEffectsFollowTheirObjects()
+    public void ColorPlatformPatchesShowWhileTheirSensorsAreOn()
     {
         var platform = new GameObject("platform");
         platform.SetActive(false);
@@ -519,7 +518,13 @@ public class ToolsLevelJobsTests
         patch.GetComponent<BoxCollider>().enabled = false;
         Run(1);
         Assert.Equal(SimpleDisplayFadeState.FADEOUT, patch.state);
+        Object.Destroy(platform);
+    }
 
+    // A wood generator's door follows its saw anchor, and moves the wood on once the sawn anchor loads again.
+    [Fact]
+    public void WoodGeneratorMovesTheWoodOnceTheSawnAnchorLoads()
+    {
         var machine = new GameObject("generator");
         machine.SetActive(false);
         var generator = machine.AddComponent<SparepartGenerator>();
@@ -540,7 +545,6 @@ public class ToolsLevelJobsTests
         anchor.stateActiveFrames[(int)SparepartAnchorState.LOAD] = generator.sawLoadFrame + 1; // past the loading window
         Run(1);
         Assert.True(effect.animator.GetCurrentAnimatorStateInfo(0).IsName("move"));
-        Object.Destroy(platform);
         Object.Destroy(machine);
     }
 
