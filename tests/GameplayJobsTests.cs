@@ -300,7 +300,7 @@ public class GameplayJobsTests
         return StartWithPlayers(level, 1, aiInput, local)[0];
     }
 
-    internal static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false, bool goodAI = false, bool creatureUI = false)
+    internal static System.Collections.Generic.List<Creature> StartWithPlayers(Level level, int count, bool aiInput = false, bool local = false, bool goodAI = false, bool creatureUI = false, bool simpleAI = false)
     {
         for (int i = 0; i < count; i++) // one prefab per player, as the boy and the girl
         {
@@ -312,6 +312,16 @@ public class GameplayJobsTests
             level.playerPrefab[0].AddComponent<CreatureGoodInputAI>();
         if (creatureUI)
             level.playerPrefab[0].AddComponent<CreatureUI>();
+        if (simpleAI) // the simple AI on a default motion, as an NPC's prefab holds it, and a dog on a universal motion
+        {
+            var prefab = level.playerPrefab[0];
+            foreach (var type in new[] { typeof(CreatureDefaultMotion), typeof(CreatureSimpleAI), typeof(CreatureUniversalMotion), typeof(Dog) })
+                prefab.AddComponent(type);
+            prefab.GetComponent<CreatureUniversalMotion>().moveUnit = prefab.transform;
+            var unit = prefab.AddComponent<CreatureDefaultMotionUnifiedUnit>(); // one unit for every pair of limb states
+            var row = new CreatureDefaultMotionUnitMatrix.CreatureDefaultMotionUnitRow { columns = new CreatureDefaultMotionUnit[] { unit, unit, unit, unit } };
+            prefab.GetComponent<CreatureDefaultMotion>().unitMatrix = new CreatureDefaultMotionUnitMatrix { rows = new[] { row, row, row, row } };
+        }
         var born = new GameObject("born");
         born.transform.position = new Vector3(5, 1, 0);
         level.bornPoint.Add(born.transform);
@@ -841,26 +851,12 @@ public class GameplayJobsTests
         Destroy(level);
     }
 
-    // A creature driven by the simple AI (as an NPC's prefab holds it) tilts its sticks toward a
-    // walk goal, and a dog on a universal motion ticks beside it.
+    // A creature driven by the simple AI tilts its sticks toward a walk goal, and a dog ticks beside it.
     [Fact]
     public void SimpleAIWalkTiltsTheSticksAndADogTicks()
     {
         var level = BuildLevel();
-        var prefab = CreaturePrefab(level.transform.parent);
-        foreach (var type in new[] { typeof(CreatureAIInput), typeof(CreatureDefaultMotion), typeof(CreatureSimpleAI), typeof(CreatureUniversalMotion), typeof(Dog) })
-            prefab.AddComponent(type);
-        prefab.GetComponent<CreatureUniversalMotion>().moveUnit = prefab.transform;
-        var unit = prefab.AddComponent<CreatureDefaultMotionUnifiedUnit>(); // one unit for every pair of limb states
-        var row = new CreatureDefaultMotionUnitMatrix.CreatureDefaultMotionUnitRow { columns = new CreatureDefaultMotionUnit[] { unit, unit, unit, unit } };
-        prefab.GetComponent<CreatureDefaultMotion>().unitMatrix = new CreatureDefaultMotionUnitMatrix { rows = new[] { row, row, row, row } };
-        level.playerPrefab.Add(prefab);
-        level.bornPoint.Add(new GameObject("born").transform);
-        var players = SimpleSingleton<GameRoomInfo>.Instance.creatureInfos;
-        players.Add(new CreatureInfo(0, "p1", 0) { creatureIdx = 1 });
-        try { Start(level); Run(3); }
-        finally { players.Clear(); }
-        var creature = Register.players[0];
+        var creature = StartWithPlayers(level, 1, aiInput: true, simpleAI: true)[0];
         var ai = creature.GetComponent<CreatureSimpleAI>();
         ai.walkAI.navPathTag = false;
         ai.walkAI.walkDestination = creature.core.corePart.position + new Vector3(0, 0, 5);
