@@ -419,6 +419,28 @@ public class ToolsJobsTests
         Assert.Contains(crate.gameObject, tree.Items.Cast<object>());
         Assert.Same(crate, editor.SelectedObject);
     }
+
+    // A mask whose child renderer was destroyed while it was on takes that renderer out of the refraction
+    // masks when turned off, so the rebuild for the next mask draws no destroyed mesh.
+    [Fact]
+    public void RefractionMaskDropsItsDestroyedRenderer()
+    {
+        new GameObject("cam", typeof(Camera)).AddComponent<RefractionSystem>();
+        var mask = new GameObject("mask");
+        var glass = new GameObject("glass", typeof(MeshFilter), typeof(MeshRenderer));
+        glass.transform.SetParent(mask.transform);
+        mask.AddComponent<RefractionMaskObj>();
+        Object.Destroy(glass);
+        Run(1, 0.02f);
+        mask.GetComponent<RefractionMaskObj>().enabled = false;
+        new GameObject("pane", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<RefractionMaskObj>();
+        var errors = new List<string>();
+        Application.LogCallback seen = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+        Application.logMessageReceived += seen;
+        try { Run(1, 0.02f); }
+        finally { Application.logMessageReceived -= seen; }
+        Assert.Empty(errors);
+    }
 }
 
 [Collection("Game")]

@@ -7,10 +7,11 @@ namespace Biped
 	/// </summary>
 	public class RefractionMaskObj : MonoBehaviour
 	{
+		MeshRenderer[] renderers;
 
 		void OnEnable()
 		{
-			var renderers = GetComponentsInChildren<MeshRenderer>();
+			renderers = GetComponentsInChildren<MeshRenderer>();
 			foreach (var r in renderers)
 			{
 				RefractionSystem.AddMaskMesh(r);
@@ -19,9 +20,7 @@ namespace Biped
 	
 		void OnDisable()
 		{
-			// Child renderers are looked up again here, so a renderer added after OnEnable is also
-			// passed to RemoveMaskMesh.
-			var renderers = GetComponentsInChildren<MeshRenderer>();
+			// The renderers registered in OnEnable are removed, even those since deactivated or destroyed.
 			foreach (var r in renderers)
 			{
 				RefractionSystem.RemoveMaskMesh(r);
