@@ -441,6 +441,26 @@ public class ToolsJobsTests
         finally { Application.logMessageReceived -= seen; }
         Assert.Empty(errors);
     }
+
+    // An effect kept after it finishes (no destruction on done) is hidden, then shown and replayed by the
+    // next play instead of a new copy piling up beside it.
+    [Fact]
+    public void KeptEffectIsReplayedNotCopied()
+    {
+        var trigger = new GameObject("fx").AddComponent<VFXTrigger>();
+        trigger.particlePrefab = new GameObject("spark", typeof(ParticleSystem));
+        trigger.destructOnDone = false;
+        var spark = trigger.PlayEffect(Vector3.zero, Quaternion.identity);
+        spark.GetComponent<ParticleSystem>().Stop();
+        Run(1, 0.02f);
+        Assert.False(spark.activeSelf);
+        Assert.Same(spark, trigger.PlayEffect(Vector3.zero, Quaternion.identity));
+        Assert.True(spark.activeSelf);
+        Assert.Equal(1, trigger.transform.childCount);
+        spark.GetComponent<ParticleSystem>().Stop();
+        Run(1, 0.02f);
+        Assert.False(spark.activeSelf);
+    }
 }
 
 [Collection("Game")]

@@ -65,9 +65,10 @@ namespace Biped
 
         void CreateEffect()
         {
-            if (particlePrefab != null)
+            // Without destructOnDone the one instance is kept and replayed; otherwise every play makes a
+            // new instance, so quick repeated hits stack up effects.
+            if (particlePrefab != null && (destructOnDone || particleSys == null))
             {
-                // Every play makes a new instance, so quick repeated hits stack up effects.
                 GameObject go = Instantiate(particlePrefab, root);
                 go.gameObject.SetActive(true);
                 go.transform.localPosition = Vector3.zero;
@@ -128,7 +129,7 @@ namespace Biped
                         else
                         {
                             // Without destruction, the system is hidden but its key stays in
-                            // assoicateObj.
+                            // assoicateObj, and the next play shows and replays it.
                             activeParticleSys[j].gameObject.SetActive(false);
                         }
                         activeParticleSys.RemoveAt(j);
@@ -173,6 +174,10 @@ namespace Biped
             if (particleSys)
             {
                 particleSys.gameObject.SetActive(true);
+                if (!activeParticleSys.Contains(particleSys))
+                {
+                    activeParticleSys.Add(particleSys);
+                }
                 if (isLoop)
                 {
                     ParticleSystem.MainModule main = particleSys.main;
