@@ -1046,4 +1046,26 @@ public class GameplayJobsTests
         Assert.False(bird.gameObject.activeSelf);
         Destroy(level);
     }
+
+    // A rocket's fuel refills only while a limb touches something, not while both hang in the air.
+    [Fact]
+    public void RocketRefillsOnlyWhenALimbTouches()
+    {
+        var level = BuildLevel();
+        var creature = StartWithPlayer(level);
+        var rocket = creature.gameObject.AddComponent<RocketMoveUnit>();
+        creature.runtimeState = new CreatureRuntimeState(); // nothing in the sources creates it
+        rocket.rocketTotalFuel = 5;
+        rocket.rocketEnable = false;
+        creature.leftLimb.groundChecker.contactType = GroundCheckerContactType.NONE;
+        creature.rightLimb.groundChecker.contactType = GroundCheckerContactType.NONE;
+        rocket.Process(creature, MotionMode.MM_ZERO);
+        Assert.Equal(0f, rocket.currentRocketFuel);
+        Assert.False(rocket.rocketEnable);
+        creature.leftLimb.groundChecker.contactType = GroundCheckerContactType.LAND;
+        rocket.Process(creature, MotionMode.MM_ZERO);
+        Assert.Equal(5f, rocket.currentRocketFuel);
+        Assert.True(rocket.rocketEnable);
+        Destroy(level);
+    }
 }

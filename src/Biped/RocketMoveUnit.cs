@@ -69,8 +69,8 @@ namespace Biped
                     rocketEnable = false;
                 }
             }
-            else if (creature.leftLimb.groundChecker.contactType == GroundCheckerContactType.NONE ||
-                     creature.rightLimb.groundChecker.contactType == GroundCheckerContactType.NONE)
+            else if (creature.leftLimb.groundChecker.contactType != GroundCheckerContactType.NONE ||
+                     creature.rightLimb.groundChecker.contactType != GroundCheckerContactType.NONE)
             {
                 currentRocketFuel = rocketTotalFuel;
                 rocketEnable = true;
