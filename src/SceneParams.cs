@@ -67,9 +67,9 @@ public class SceneParams : MonoSingleton<SceneParams>
 	}
 
 	/// <summary>
-	/// Checks bits 0 to 9 of motion. Bit i maps to the enum value equal to i, not to the bit's
-	/// value, so bit 0 hits no case. Default (1024) is bit 10, which is never read, so every flag
-	/// is set to false.
+	/// Checks bits 0 to 9 of motion, as the flags field sets them: bit i is the enum value i + 1,
+	/// so bit 9 is All, which sets every flag when set and is skipped when clear. Default (1024)
+	/// is bit 10, which is never read, so every flag is set to false.
 	/// </summary>
 	public void SetGoodParams(IgnoreGoodMotion motion)
 	{
@@ -80,7 +80,7 @@ public class SceneParams : MonoSingleton<SceneParams>
 			{
 				UpdateGoodMotionParams(c: true, i);
 			}
-			else
+			else if (i < 9)
 			{
 				UpdateGoodMotionParams(c: false, i);
 			}
@@ -89,7 +89,7 @@ public class SceneParams : MonoSingleton<SceneParams>
 
 	private void UpdateGoodMotionParams(bool c, int i)
 	{
-		switch ((IgnoreGoodMotion)i)
+		switch ((IgnoreGoodMotion)(i + 1))
 		{
 		case IgnoreGoodMotion.LimbFixedUpdate:
 			goodMotionParams.LimbFixedUpdate = c;

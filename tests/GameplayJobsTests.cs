@@ -1068,4 +1068,18 @@ public class GameplayJobsTests
         Assert.True(rocket.rocketEnable);
         Destroy(level);
     }
+
+    // A flags mask sets bit i for the i-th motion name: All sets every flag, other bits set exactly their own.
+    [Fact]
+    public void GoodMotionMaskSetsTheFlagsItNames()
+    {
+        var scene = new GameObject("params").AddComponent<SceneParams>();
+        var flags = scene.goodMotionParams;
+        scene.SetGoodParams((SceneParams.IgnoreGoodMotion)(1 << 9)); // All
+        Assert.True(flags.LimbFixedUpdate && flags.StateFixedUpdate && flags.SumFixedUpdate);
+        scene.SetGoodParams((SceneParams.IgnoreGoodMotion)(1 << 0 | 1 << 8)); // Limb and Sum
+        Assert.True(flags.LimbFixedUpdate && flags.SumFixedUpdate);
+        Assert.False(flags.StateFixedUpdate || flags.GravityFixedUpdate);
+        Object.Destroy(scene.gameObject);
+    }
 }
