@@ -184,10 +184,18 @@ public class NetworkJobsTests
 
         new SearchRoomTask(factory.RailRoomHelper(), factory.RailFriends(), "ZZ9");
         rail.rail_api.RailFireEvents();
+        WeGameLobby.curRoom = new WeGameRoom(room);
+        new WeGameLobby().PrivateRoom(); // a private room is not found by its code, a public one is
+        new SearchRoomTask(factory.RailRoomHelper(), factory.RailFriends(), "ZZ9");
+        rail.rail_api.RailFireEvents();
+        new WeGameLobby().PublicRoom();
+        new SearchRoomTask(factory.RailRoomHelper(), factory.RailFriends(), "ZZ9");
+        rail.rail_api.RailFireEvents();
         Events.RemoveEvent(EEvent.ELobbySearch, searched);
-        room.Leave();
+        WeGameLobby.curRoom.Release();
+        WeGameLobby.curRoom = null;
 
-        Assert.Equal(new[] { SearchRet.VersionMatchFail }, results);
+        Assert.Equal(new[] { SearchRet.VersionMatchFail, SearchRet.NotFound, SearchRet.VersionMatchFail }, results);
     }
 
     static Message Received(Inbox inbox, NetMsgId id) { return inbox.messages.Find(m => m.head.msgId == id); }

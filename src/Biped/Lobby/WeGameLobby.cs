@@ -226,7 +226,7 @@ namespace Biped.Lobby
             if (curRoom != null)
             {
 
-                curRoom.SetRoomJoinable(true);
+                curRoom.SetRoomJoinable(false);
             }
         }
 
@@ -234,7 +234,7 @@ namespace Biped.Lobby
         {
             if (curRoom != null)
             {
-                curRoom.SetRoomJoinable(false);
+                curRoom.SetRoomJoinable(true);
             }
         }
 
