@@ -163,7 +163,22 @@ public class NetworkJobsTests
         Object.Destroy(panel.gameObject);
         Events.SendEvent(EEvent.ELeaveRoomOp, null);
         host.Disconnect();
+        ulong? left = null; // a player whose platform did not start (no "nick#uid", no platform) enters the game's room and leaves
+        OnEventDelegate leaves = e => left = ((LobbyRoomLeaveEvent)e).UserPlatformIDWhoLeftTheRoom;
+        Events.RegisterEvent(EEvent.ELobbyOtherLeave, leaves);
+        HostAnOnlineRoom();
+        var bare = new LoadBalancingClient();
+        bare.ConnectToRegionMaster("");
+        bare.Service();
+        bare.OpJoinRoom(new EnterRoomParams { RoomName = GameState.RoomID.ToString() });
+        RunFramesUntil(() => Lobby.GetRoomData(LobbySystem.ALLOW_CONN) == "0");
+        string allowed = Lobby.GetRoomData(LobbySystem.ALLOW_CONN);
+        bare.Disconnect();
+        RunFramesUntil(() => left != null);
+        Events.RemoveEvent(EEvent.ELobbyOtherLeave, leaves);
+        Events.SendEvent(EEvent.ELeaveRoomOp, null);
 
+        Assert.Equal(("0", (ulong?)0), (allowed, left));
         Assert.Equal(new[] { SearchRet.DiffRegion, SearchRet.NoSlot, SearchRet.SearchSucc }, results);
         Assert.Equal(new[] { EnterResponse.k_EChatRoomEnterResponseSuccess }, entered);
         Assert.Equal(EGameState.RoomClient, state);

@@ -474,9 +474,9 @@ namespace Biped.Lobby
                 response = EnterResponse.k_EChatRoomEnterResponseSuccess,
                 RoomID = ulong.Parse(room.Name),
                 OwnerID = ulong.Parse((string)room.CustomProperties["OWNER"]),
-                PlatformID = (Platform)newPlayer.CustomProperties["Platform"],
-                UserPlatformIDWhoEntersInTheRoom = ulong.Parse(nickName.Substring(separatorIndex + 1)),
-                userPlatformNick = nickName.Substring(0, separatorIndex)
+                PlatformID = (Platform)(newPlayer.CustomProperties["Platform"] ?? Platform.PC),
+                UserPlatformIDWhoEntersInTheRoom = separatorIndex < 0 ? 0 : ulong.Parse(nickName.Substring(separatorIndex + 1)),
+                userPlatformNick = separatorIndex < 0 ? nickName : nickName.Substring(0, separatorIndex)
             };
 
             SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELobbyOtherEnter, e);
@@ -491,7 +491,7 @@ namespace Biped.Lobby
 
             var e = new LobbyRoomLeaveEvent()
             {
-                UserPlatformIDWhoLeftTheRoom = ulong.Parse(nickName.Substring(separatorIndex + 1))
+                UserPlatformIDWhoLeftTheRoom = separatorIndex < 0 ? 0 : ulong.Parse(nickName.Substring(separatorIndex + 1))
             };
 
             SimpleSingleton<EventManager>.Instance.SendEvent(EEvent.ELobbyOtherLeave, e);
