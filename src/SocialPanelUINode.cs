@@ -42,9 +42,9 @@ public class SocialPanelUINode : GameUIChildNode
 
             selectedButton = buttons.GetButton(buttons.GetButtonIndex(buttons.selectNum));
             selectedButton.Select();
-
-            selectedRigthPanel = false;
         }
+
+        selectedRigthPanel = false;
 
         m_FriendListChildNode = friendsPage.GetComponent<FriendListChildNode>();
         m_BlockedUserdChildNode = blockedPage.GetComponent<BlockedUserdChildNode>();

@@ -522,12 +522,16 @@ public class NetworkJobsTests
 
         popup.InitShowMenu();
         var listed = System.Array.ConvertAll(friendsPage.parentList.GetComponentsInChildren<FriendListEntry>(), e => e.Friend);
+        popup.selectedRigthPanel = true; // focus went right to the list and Cancel closed the popup there
+        popup.InitShowMenu(); // reopened on the first button
+        bool focusRight = popup.selectedRigthPanel;
         System.Environment.SetEnvironmentVariable("STEAM_FRIENDS", friends);
         System.Environment.SetEnvironmentVariable("STEAM_BLOCKED", blocked);
         Object.Destroy(popup.gameObject);
 
         Assert.Equal(new[] { ("Ann", "76561198000000002"), ("Bob", "76561198000000003") },
             System.Array.ConvertAll(listed, u => (u.UserNick, u.UserId)));
+        Assert.False(focusRight); // input goes to the left column again
     }
 
     [Fact]
