@@ -238,9 +238,9 @@ public class EOSFriends
       Debug.Log("Friend: " + friendData.Name + " Status : " + presenceInfo?.Status);
 
       friendData.IsOnline = ((presenceInfo == null)? false : (presenceInfo.GetValueOrDefault().Status == Status.Online));
-      // Any non-empty product id in the presence counts as playing this game, e.g. "abc" gives
-      // true and "" gives false.
-      friendData.PlayThisGame = (presenceInfo == null) ? false : presenceInfo.GetValueOrDefault().ProductId.Length > 0;
+      // Only a presence in this game's product counts as playing this game; another product id or
+      // none gives false.
+      friendData.PlayThisGame = (presenceInfo == null) ? false : (string)presenceInfo.GetValueOrDefault().ProductId == EOSSDK.m_ProductId;
 
       callback?.Invoke();
     });

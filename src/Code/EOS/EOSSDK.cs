@@ -20,7 +20,7 @@ namespace Code.EOS
         static string m_ProductName = "Biped";
         static string m_ProductVersion = "1.0";
         // All of these ID values can be found in the EOS Product Portal https://dev.epicgames.com/portal
-        static string m_ProductId = "YOUR_PRODUCT_ID";
+        internal static string m_ProductId = "YOUR_PRODUCT_ID";
         static string m_SandboxId = "YOUR_SANDBOX_ID";
         static string m_DeploymentId = "YOUR_DEPLOYMENT_ID";
         static string m_ClientId = "YOUR_CLIENT_ID";
