@@ -1054,7 +1054,6 @@ public class GameplayJobsTests
         var level = BuildLevel();
         var creature = StartWithPlayer(level);
         var rocket = creature.gameObject.AddComponent<RocketMoveUnit>();
-        creature.runtimeState = new CreatureRuntimeState(); // nothing in the sources creates it
         rocket.rocketTotalFuel = 5;
         rocket.rocketEnable = false;
         creature.leftLimb.groundChecker.contactType = GroundCheckerContactType.NONE;

@@ -128,6 +128,7 @@ namespace Biped
             ragdoll = ECS.Current.GetOrCreateEntityComponent(e, EntityComponentType.ECT_CreatureRagdoll) as CreatureRagdoll;
             skeleton = ECS.Current.GetOrCreateEntityComponent(e, EntityComponentType.ECT_CreatureSkeleton) as CreatureSkeleton;
             core = new CreatureCore(this);
+            runtimeState = new CreatureRuntimeState();
             leftLimb = new CreatureLimb(this, INDEX_LIMB_L);
             rightLimb = new CreatureLimb(this, INDEX_LIMB_R);
             limbs = new CreatureLimb[] { leftLimb, rightLimb };
