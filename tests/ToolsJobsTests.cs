@@ -454,6 +454,7 @@ public class ToolsJobsTests
         spark.GetComponent<ParticleSystem>().Stop();
         Run(1, 0.02f);
         Assert.False(spark.activeSelf);
+        trigger.ChangePrefab(trigger.particlePrefab); // a hit on the same material hands in the same prefab
         Assert.Same(spark, trigger.PlayEffect(Vector3.zero, Quaternion.identity));
         Assert.True(spark.activeSelf);
         Assert.Equal(1, trigger.transform.childCount);

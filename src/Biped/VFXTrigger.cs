@@ -52,15 +52,16 @@ namespace Biped
             }
         }
         /// <summary>
-        /// Loops are only told to stop, not destroyed; particleSys is cleared so the next play
-        /// makes a new instance.
+        /// Loops are only told to stop, not destroyed; particleSys is cleared when the prefab
+        /// differs, so the next play makes a new instance of it.
         /// </summary>
         public void ChangePrefab(GameObject prefab)
         {
             StopEffect();
 
+            if (prefab != particlePrefab)
+                particleSys = null;
             particlePrefab = prefab;
-            particleSys = null;
         }
 
         void CreateEffect()
